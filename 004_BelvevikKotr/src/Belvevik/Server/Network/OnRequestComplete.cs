@@ -1,0 +1,7 @@
+namespace Belvevik.Server.Network
+{
+	/// <summary>
+	/// Internal callback that receives the finished HTTP response.
+	/// </summary>
+	internal delegate void OnRequestComplete (HttpResponse response);
+}

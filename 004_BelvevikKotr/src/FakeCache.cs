@@ -1,0 +1,9 @@
+/// <summary>
+/// Empty IKotrCache implementation with no members.
+/// </summary>
+public class FakeCache : IKotrCache
+{
+    public FakeCache()
+    {
+    }
+}

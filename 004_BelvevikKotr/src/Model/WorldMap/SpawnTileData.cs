@@ -1,0 +1,11 @@
+using Belvevik.Kotr.Model.Units;
+
+namespace Belvevik.Kotr.Model.WorldMap
+{
+    /// <summary>
+    /// Has no fields; Tile holds it only as a marker for spawn tiles.
+    /// </summary>
+    public class SpawnTileData
+    {
+    }
+}

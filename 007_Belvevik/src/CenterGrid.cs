@@ -1,0 +1,34 @@
+using UnityEngine;
+
+[RequireComponent(typeof(UIGrid))]
+public class CenterGrid : MonoBehaviour
+{
+    private UIGrid _myGrid;
+    public float startCenter;
+	
+	void Start ()
+	{
+	    _myGrid = gameObject.GetComponent<UIGrid>();
+        _myGrid.onReposition -= this.Repositioned;
+        _myGrid.onReposition += this.Repositioned;
+        Repositioned(_myGrid.gameObject);
+	}
+
+    private void Repositioned(GameObject grid)
+    {
+        if (_myGrid.arrangement == UIGrid.Arrangement.Horizontal)
+        {
+            // The row width counts only up to maxPerLine cells, so 7 children with maxPerLine 5
+            // and cell width 100 give 500, shifting the grid left by 250.
+            float width = (Mathf.Min(_myGrid.ActiveDirectChildrenCount(), _myGrid.maxPerLine) * _myGrid.cellWidth);
+            grid.transform.localPosition = new Vector3(startCenter - width * .5f, grid.transform.localPosition.y, grid.transform.localPosition.z);
+        }
+        else
+        {
+            float height = (Mathf.Min(_myGrid.ActiveDirectChildrenCount(), _myGrid.maxPerLine) * _myGrid.cellHeight);
+            // The vertical case also shifts x by half the height, so the grid is offset
+            // horizontally by its column height.
+            grid.transform.localPosition = new Vector3(startCenter - height * .5f, grid.transform.localPosition.y, grid.transform.localPosition.z);
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using Belvevik.Lumberjack;
+using UnityEngine;
+
+[AddComponentMenu("Digit/UI/OnClick/EnableDisable GO")]
+[RequireComponent(typeof(Collider))]
+public class OnClickEnableOrDisable : MonoBehaviour 
+{
+	public GameObject Target;
+	
+	// Active state applied to the target on click
+	private bool OnClickActivityState;
+	
+	private void OnClick()
+	{
+		if (Target)
+		{
+		  // OnClickActivityState is private and not serialized, so it keeps its default false and
+		  // a click always deactivates the target.
+		  Target.SetActive(OnClickActivityState);
+		}
+    	else
+    	{
+	      Logger.LogUi(LogLevel.Error, "OnClickEnableOrDisable component on " + gameObject.name + ": target is null");
+		}
+	}
+}

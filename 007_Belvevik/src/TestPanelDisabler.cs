@@ -1,0 +1,12 @@
+using Belvevik.Kotr.Services;
+using UnityEngine;
+
+public class TestPanelDisabler : MonoBehaviour
+{
+	private void Start()
+	{
+		ClientConfig.GameConfig gameConfig = ClientSingleton.Instance.GameConfig;
+		// Shows this object only when the config enables dev tools.
+		base.gameObject.SetActive(gameConfig.ShowDevTools);
+	}
+}
