@@ -2,12 +2,14 @@ namespace Belvevik.Lumberjack
 {
     public enum LogLevel
     {
+        OFF,
         FATAL,
         EXCEPTION,
         ERROR,
         WARN,
         INFO,
         DEBUG,
+        VERBOSE,
         END
     }
 

@@ -43,7 +43,7 @@ namespace Belvevik.RoboPuppy
             catch (System.Exception ex)
             {
                 // Exceptions are logged and swallowed, so callers never see dispatch failures.
-                Logger.LogCommand(LogLevel.LIVE, string.Format("In Robopuppy unhandled exception calling dispatch : {0}", ex));
+                Logger.LogCommand(LogLevel.ERROR, string.Format("In Robopuppy unhandled exception calling dispatch : {0}", ex));
             }
         }
 

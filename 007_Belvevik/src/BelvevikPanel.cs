@@ -36,7 +36,7 @@ public abstract class BelvevikPanel : ShowableWidget
         }
         catch (Exception e)
         {
-            Logger.LogUi(LogLevel.Warning, string.Format("Exception occurred from CancelInvoke (msg: {0})", e.Message));
+            Logger.LogUi(LogLevel.WARN, string.Format("Exception occurred from CancelInvoke (msg: {0})", e.Message));
         }
         Hide();
     }

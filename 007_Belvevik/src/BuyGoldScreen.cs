@@ -142,7 +142,7 @@ public class BuyGoldScreen : MonoBehaviour, IUIManaged
 	/// </summary>
 	public void TransactionCompleted(string emptyParm)
 	{
-        Logger.LogUi(LogLevel.debug, "Transaction Completed");
+        Logger.LogUi(LogLevel.DEBUG, "Transaction Completed");
         if (_mediator != null)
         {
             _mediator.UpdateModel();
@@ -169,7 +169,7 @@ public class BuyGoldScreen : MonoBehaviour, IUIManaged
 	
 	public void TransactionStarted(string emptyParm)
 	{
-        Logger.LogUi(LogLevel.debug, "Transaction started");
+        Logger.LogUi(LogLevel.DEBUG, "Transaction started");
 	}
 
 	public void CloseGoldStore()
@@ -201,7 +201,7 @@ public class BuyGoldScreen : MonoBehaviour, IUIManaged
         {
             this.HideWaitingText();
             this.ShowProducts(false);
-            Logger.LogUi(LogLevel.error, "BuyGoldScreen:ProblemDoingPurchaseEncountered");
+            Logger.LogUi(LogLevel.ERROR, "BuyGoldScreen:ProblemDoingPurchaseEncountered");
             Utilities.ShowAlert(Alert.AlertType.confirmOnly, L10NUtils.Localize("payment_service_error"), string.Format(L10NUtils.Localize("payment_service_failure"), "Context:ProblemDoingPurchaseEncountered Timeout"), this.CloseAfterErrorAlertCallback);
         }
         yield return null;
@@ -245,7 +245,7 @@ public class BuyGoldScreen : MonoBehaviour, IUIManaged
         {
             this.HideWaitingText();
             this.ShowProducts(false);
-            Logger.LogUi(LogLevel.error, "BuyGoldScreen:ProblemGettingProductsEncountered");
+            Logger.LogUi(LogLevel.ERROR, "BuyGoldScreen:ProblemGettingProductsEncountered");
             Utilities.ShowAlert(Alert.AlertType.confirmOnly, L10NUtils.Localize("payment_service_error"), string.Format(L10NUtils.Localize("payment_service_failure"), "Context:ProblemGettingProductsEncountered Timeout"), this.CloseAfterErrorAlertCallback);
         }
         yield return null;
@@ -269,7 +269,7 @@ public class BuyGoldScreen : MonoBehaviour, IUIManaged
 
     private void InitatePurchase(int purchaseId, UINetworkImageButton button)
     {
-        Logger.LogUi(LogLevel.debug, "init_checkout this.UserId:" + this.UserId + "purchaseId:" + purchaseId);
+        Logger.LogUi(LogLevel.DEBUG, "init_checkout this.UserId:" + this.UserId + "purchaseId:" + purchaseId);
 
         if (_mediator != null)
         {
@@ -319,18 +319,18 @@ public class BuyGoldScreen : MonoBehaviour, IUIManaged
                     StartCoroutine("ProblemGettingProductsEncountered");
                 }
 
-                Logger.LogUi(LogLevel.debug, "RequestStoreItems() called");
-                Logger.LogUi(LogLevel.debug, "CurrencyCode:" + this.CurrencyCode + " StoreId:" + this.StoreId);
+                Logger.LogUi(LogLevel.DEBUG, "RequestStoreItems() called");
+                Logger.LogUi(LogLevel.DEBUG, "CurrencyCode:" + this.CurrencyCode + " StoreId:" + this.StoreId);
                 _mediator.RequestStoreItems(this.StoreId, this.CurrencyCode);
             }
             else
             {
-                Logger.LogUi(LogLevel.error, "BuyGoldScreen:Setup _mediator is null");
+                Logger.LogUi(LogLevel.ERROR, "BuyGoldScreen:Setup _mediator is null");
             }
         }
         else
         {
-            Logger.LogUi(LogLevel.debug, "Setup() not ready yet. CurrencyCode:" + this.CurrencyCode + " StoreId:" + this.StoreId);
+            Logger.LogUi(LogLevel.DEBUG, "Setup() not ready yet. CurrencyCode:" + this.CurrencyCode + " StoreId:" + this.StoreId);
         }
     }
 
@@ -433,7 +433,7 @@ public class BuyGoldScreen : MonoBehaviour, IUIManaged
 	{
         if (_mediator == null)
         {
-            Logger.LogUi(LogLevel.debug, "BuyGoldScreen:AddMediatorIfNeeded Creating mediator");
+            Logger.LogUi(LogLevel.DEBUG, "BuyGoldScreen:AddMediatorIfNeeded Creating mediator");
             // The mediator is shared with the gold HUD found by object name; this throws if that
             // object or component is absent.
             _mediator = GameObject.Find("GoldChestHud").GetComponent<BuyGoldHudUI>().Mediator;
@@ -441,7 +441,7 @@ public class BuyGoldScreen : MonoBehaviour, IUIManaged
         }
         else
         {
-            Logger.LogUi(LogLevel.debug, "BuyGoldScreen:AddMediatorIfNeeded Already have mediator");
+            Logger.LogUi(LogLevel.DEBUG, "BuyGoldScreen:AddMediatorIfNeeded Already have mediator");
         }
 	}
     
@@ -453,7 +453,7 @@ public class BuyGoldScreen : MonoBehaviour, IUIManaged
         CancelInvoke("UpdateofferExipryTime");
         InvokeRepeating("UpdateofferExipryTime", 0, 1);
 
-        Logger.LogUi(LogLevel.debug, "BuyGoldScreen:ShowUI called");
+        Logger.LogUi(LogLevel.DEBUG, "BuyGoldScreen:ShowUI called");
         ClientSingleton.Instance.MetricsManager.SendMetricsEvent("iap.screen.opened");
 
         this.ShowProducts(false);
@@ -465,7 +465,7 @@ public class BuyGoldScreen : MonoBehaviour, IUIManaged
 
         if (!this.gameObject.activeSelf)
         {
-            Logger.LogUi(LogLevel.error, "BuyGoldScreen must be active");
+            Logger.LogUi(LogLevel.ERROR, "BuyGoldScreen must be active");
         }
 
         // Cleared on every show so the watchdogs judge only this session's responses.

@@ -42,7 +42,7 @@ public class CascadableActiveComponent : MonoBehaviour, ICascadeableActive {
 				ParentContainer.RestoreActiveState();
 			} else if(!gameObject.activeInHierarchy)
 			{
-				Logger.LogUi(LogLevel.Critical, name + ":: is not active and ParentContainer is null::" + gameObject.name);	
+				Logger.LogUi(LogLevel.FATAL, name + ":: is not active and ParentContainer is null::" + gameObject.name);	
 			}
 		}
 	}

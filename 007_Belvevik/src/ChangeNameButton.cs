@@ -90,7 +90,7 @@ public class ChangeNameButton : MediatedUi {
             }
             catch (Exception e)
             {
-                Belvevik.Lumberjack.Logger.LogUi(LogLevel.Warning, string.Format("Exception occurred from CancelInvoke CheckIfTutorialComplete (msg: {0})", e.Message));
+                Belvevik.Lumberjack.Logger.LogUi(LogLevel.WARN, string.Format("Exception occurred from CancelInvoke CheckIfTutorialComplete (msg: {0})", e.Message));
             }
         }
     }

@@ -367,17 +367,17 @@ public class ChatScreen : Belvevik.Shared.UI.MediatedUi
         else if (text.StartsWith("//setloglevel"))
         {
             var logLevelString = text.Substring("//setloglevel".Length).Trim();
-            int logLevel = (int)LogLevel.SYSTEM;
+            int logLevel = (int)LogLevel.INFO;
 
             if (Int32.TryParse(logLevelString, out logLevel))
             {
-                Logger.LogUi(LogLevel.SYSTEM, 
+                Logger.LogUi(LogLevel.INFO, 
                     String.Format("Setting log level to {0}", ((LogLevel)logLevel).ToString()));
                 ClientSingleton.Instance.UiModel.ReleaseModeLogLevel = (LogLevel)logLevel;
             }
             else
             {
-                Logger.LogUi(LogLevel.SYSTEM,
+                Logger.LogUi(LogLevel.INFO,
                     String.Format("Failed to change the log level -> invalid string {0}", logLevelString));
             }
         }

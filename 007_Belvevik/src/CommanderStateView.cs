@@ -226,7 +226,7 @@ public class CommanderStateView : MonoBehaviour
        
         else if (commander.Id == 0)
         {
-            Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.Warning, "commander has id 0.");
+            Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.WARN, "commander has id 0.");
         }
             
         else if (_state == State.GridView)

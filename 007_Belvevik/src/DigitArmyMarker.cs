@@ -74,7 +74,7 @@ public class DigitArmyMarker : DigitBaseTile
         if (string.IsNullOrEmpty(userId) || kingdomInfo == null || (!string.IsNullOrEmpty(UserID) && userId != UserID))
         {
             sigilSpriteData = null;
-            Logger.LogUi(LogLevel.Debug, "KingdomInfoRecievedCallback userID changed");
+            Logger.LogUi(LogLevel.DEBUG, "KingdomInfoRecievedCallback userID changed");
         }
 
         _kingdomInfo = kingdomInfo;

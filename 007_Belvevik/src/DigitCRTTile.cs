@@ -128,7 +128,7 @@ public class DigitCRTTile : DigitBaseTile
         if (string.IsNullOrEmpty(userId) || kingdomInfo == null || (!string.IsNullOrEmpty(UserID) && userId != UserID))
         {
             sigilSpriteData = null;
-            Logger.LogUi(LogLevel.Debug, "KingdomInfoRecievedCallback userID changed");
+            Logger.LogUi(LogLevel.DEBUG, "KingdomInfoRecievedCallback userID changed");
         }
 
         _kingdomInfo           = kingdomInfo;
@@ -169,7 +169,7 @@ public class DigitCRTTile : DigitBaseTile
             {
                 UserID = _occupierUserId;
                 requestKingdomInfo = true;
-                Logger.LogUi(LogLevel.Debug, "UpdateContents requestKingdomInfo");
+                Logger.LogUi(LogLevel.DEBUG, "UpdateContents requestKingdomInfo");
             }
 
             sigilSpriteData = null;

@@ -656,7 +656,7 @@ public class DigitKingdomTile : DigitBaseTile
 	}
 	
 	public void SetAllianceState(bool isMember){
-		Belvevik.Lumberjack.Logger.LogUi(LogLevel.Info, "Setting alliance state : " + isMember);
+		Belvevik.Lumberjack.Logger.LogUi(LogLevel.INFO, "Setting alliance state : " + isMember);
 	}
 	
 	private void SetSigilCallBack(string userId, UIAtlas.Sprite sigilSprite)

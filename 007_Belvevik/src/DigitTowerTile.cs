@@ -116,7 +116,7 @@ public class DigitTowerTile : DigitBaseTile
                 sigilSpriteData[userId] = null;
             }
 						
-            Logger.LogUi(LogLevel.Error, "KingdomInfoRecievedCallback userID changed");
+            Logger.LogUi(LogLevel.ERROR, "KingdomInfoRecievedCallback userID changed");
         }
 			
         _kingdomInfo = kingdomInfo;

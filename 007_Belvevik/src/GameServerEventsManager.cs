@@ -40,7 +40,7 @@ public class GameServerEventsManager : MediatedUi
     {
         while (true)
         {
-            Logger.LogUi(LogLevel.Info, "Periodic RefreshMapInfo NOW");
+            Logger.LogUi(LogLevel.INFO, "Periodic RefreshMapInfo NOW");
             (_mediator as GameServerEventsMediator).RefreshMapInfo();
             // Waits between 300 and 330 seconds, so that many clients do not all refresh at the
             // same moment.
@@ -63,7 +63,7 @@ public class GameServerEventsManager : MediatedUi
     {
         // Waits 2 seconds after the region change before asking for map data.
         yield return new WaitForSeconds(2f);
-        Logger.LogUi(LogLevel.Info, "RefreshMapInfo NOW DUE TO Region Changed");
+        Logger.LogUi(LogLevel.INFO, "RefreshMapInfo NOW DUE TO Region Changed");
         (_mediator as GameServerEventsMediator).RefreshMapInfo();
     }
 }

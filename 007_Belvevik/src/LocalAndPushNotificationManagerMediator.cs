@@ -42,7 +42,7 @@ public class LocalAndPushNotificationManagerMediator : BaseMediator
         if (MessagesService != null)
         {
             MessagesService.UnSubscribeAllTopics(new CallbackContainer<string>(
-                (success) => { Logger.LogUi(LogLevel.TRACE, "Unregistered for push notifications"); },
+                (success) => { Logger.LogUi(LogLevel.VERBOSE, "Unregistered for push notifications"); },
                 (error) => { Logger.LogUi(LogLevel.ERROR, "Failed to Unregister for push notifications"); }
             ));
         }
@@ -60,7 +60,7 @@ public class LocalAndPushNotificationManagerMediator : BaseMediator
         if (MessagesService != null)
         {
             MessagesService.SubscribeToDefaultTopicOnly(new CallbackContainer<string>(
-                (success) => { Logger.LogUi(LogLevel.TRACE, "Subscribeed for default push notifications"); },
+                (success) => { Logger.LogUi(LogLevel.VERBOSE, "Subscribeed for default push notifications"); },
                 (error) =>
                 {
                     Logger.LogUi(LogLevel.ERROR, "Failed to Subscribe for default for push notifications");

@@ -245,7 +245,7 @@ public class MarketTradeScreen : MediatedUi, IUIManaged
 	{
 		if (args.Length < 1)
 		{
-			Logger.LogUi(LogLevel.WARNING, string.Format("InitUIFromCache for MarketTradeScreen requires all the args describing the target Kingdom to open"));
+			Logger.LogUi(LogLevel.WARN, string.Format("InitUIFromCache for MarketTradeScreen requires all the args describing the target Kingdom to open"));
 			return;
 		}
 		if (_mediator == null)

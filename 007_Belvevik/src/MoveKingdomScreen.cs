@@ -51,7 +51,7 @@ public class MoveKingdomScreen : MonoBehaviour, IUIManaged
         }
         else
         {
-            Logger.LogUi(LogLevel.Critical, "MoveKingdomScreen Awake: could not access WorldMapManager");
+            Logger.LogUi(LogLevel.FATAL, "MoveKingdomScreen Awake: could not access WorldMapManager");
         }
         _audioManager = ClientSingleton.Instance.AudioManager;
         

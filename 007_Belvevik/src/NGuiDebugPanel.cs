@@ -18,15 +18,15 @@ public class NGUIDebugPanel : PopoutPanel {
 	void Start () {
 
 		// Inclusive bound, so "All" itself is listed as a level. Contexts stop before All.
-		for (int i = 0; i <= (int) LogLevel.All; i++) {
+		for (int i = 0; i <= (int) LogLevel.END; i++) {
 			_logLevels.items.Add(((LogLevel) i).ToString());
 		}
 
-		for (int i = 0; i < (int) LogContextType.All; i++) {
+		for (int i = 0; i < (int) LogContextType.END; i++) {
 			_logContexts.items.Add(((LogContextType) i).ToString());
 		}
 
-		_logLevels.selection = LogLevel.All.ToString();
+		_logLevels.selection = LogLevel.END.ToString();
 		_logContexts.selection = _logContexts.items[0];
 
 		_initialised = true;

@@ -36,7 +36,7 @@ public class OnButtonSnapDraggablePanel : MonoBehaviour
 		}
 		else
 		{
-			Logger.LogUi(LogLevel.Error, "OnButtonSnapGrid component on " + gameObject.name + ": target is null");
+			Logger.LogUi(LogLevel.ERROR, "OnButtonSnapGrid component on " + gameObject.name + ": target is null");
 		}
     }
 }

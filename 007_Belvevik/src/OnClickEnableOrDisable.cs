@@ -20,7 +20,7 @@ public class OnClickEnableOrDisable : MonoBehaviour
 		}
     	else
     	{
-	      Logger.LogUi(LogLevel.Error, "OnClickEnableOrDisable component on " + gameObject.name + ": target is null");
+	      Logger.LogUi(LogLevel.ERROR, "OnClickEnableOrDisable component on " + gameObject.name + ": target is null");
 		}
 	}
 }

@@ -20,7 +20,7 @@ public class OnClickEnablePrefabResource : MonoBehaviour
 	        GameObject go = (GameObject)Resources.Load(ResourceName, typeof(GameObject));
 	        if (go == null)
 	        {
-		      Logger.LogUi(LogLevel.Error, "OnClickEnablePrefabResource failed to load '" + ResourceName + "' as GO from Resources");
+		      Logger.LogUi(LogLevel.ERROR, "OnClickEnablePrefabResource failed to load '" + ResourceName + "' as GO from Resources");
 		      return;
 	        }
 			else

@@ -35,7 +35,7 @@ public class OnClickScreenSpaceSnapDraggable : MonoBehaviour
 		}
     	else
     	{
-	      Logger.LogUi(LogLevel.Error, "OnClickScreenSpaceSnapDraggable component on " +  gameObject.name + ": target is null");
+	      Logger.LogUi(LogLevel.ERROR, "OnClickScreenSpaceSnapDraggable component on " +  gameObject.name + ": target is null");
 		}
     }
 	

@@ -14,7 +14,7 @@ public class OnGridSnapSetMesh : MonoBehaviour
     {
 		if (Target == null)
 		{
-			Logger.LogUi(LogLevel.Error, "OnDraggableSnappedDoEnableGO - Target is empty! GO is: " + gameObject.name);
+			Logger.LogUi(LogLevel.ERROR, "OnDraggableSnappedDoEnableGO - Target is empty! GO is: " + gameObject.name);
 			return;
 		}
 		

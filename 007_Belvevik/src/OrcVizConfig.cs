@@ -58,12 +58,12 @@ public class OrcVizConfig : MonoBehaviour
             }
             else
             {
-                Logger.LogUi(LogLevel.WARNING, "OrcVizConfig:CollectGameObjects - For " + Specialisation.ToString() + " there is no GameObject available for Level " + OrcLevel.ToString() );
+                Logger.LogUi(LogLevel.WARN, "OrcVizConfig:CollectGameObjects - For " + Specialisation.ToString() + " there is no GameObject available for Level " + OrcLevel.ToString() );
             }
         }
         else
         {
-            Logger.LogUi(LogLevel.WARNING, "OrcVizConfig:CollectGameObjects - no GameObject available for " + Specialisation.ToString());
+            Logger.LogUi(LogLevel.WARN, "OrcVizConfig:CollectGameObjects - no GameObject available for " + Specialisation.ToString());
         }
     }
 
@@ -110,7 +110,7 @@ public class OrcVizConfig : MonoBehaviour
                 default:
                     {
                         // Unknown children are logged and skipped, so they never enter the lookup.
-                        Logger.LogUi(LogLevel.WARNING, "OrcVizConfig:CollectGameObjects - unknown type " + child.name.ToLower());
+                        Logger.LogUi(LogLevel.WARN, "OrcVizConfig:CollectGameObjects - unknown type " + child.name.ToLower());
                         specFound = true;
                         break;
                     }

@@ -50,7 +50,7 @@ public class QueueWidgetItem : MonoBehaviour {
 		}
 		catch(Exception ex)
 		{
-			Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.Error, string.Format("Exception occurred from CancelInvoke HideQueueMessageHolder (msg: {0})", ex.Message));
+			Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.ERROR, string.Format("Exception occurred from CancelInvoke HideQueueMessageHolder (msg: {0})", ex.Message));
 		}
 
 		_queueMessageHolder.gameObject.SetActive(false);

@@ -94,7 +94,7 @@ public class RealmGatesMediator : BaseMediator
         }
         else
         {
-            Logger.LogUi(LogLevel.WARNING,"RealmGatesMediator:GetRoughTileLedToFrom gateproblem");
+            Logger.LogUi(LogLevel.WARN,"RealmGatesMediator:GetRoughTileLedToFrom gateproblem");
 	        return null;
         }
 
@@ -128,7 +128,7 @@ public class RealmGatesMediator : BaseMediator
         {
             return new MapPoint(myRealm.X - 1, myRealm.Y);
         }
-        Logger.LogUi(LogLevel.WARNING,"RealmGatesMediator:GetRegionLedToFrom gateproblem");
+        Logger.LogUi(LogLevel.WARN,"RealmGatesMediator:GetRegionLedToFrom gateproblem");
         return null;
     }
 

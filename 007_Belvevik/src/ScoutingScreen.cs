@@ -221,7 +221,7 @@ public class ScoutingScreen : MediatedUi, IUIManaged
         // The atlas is loaded before this check, so ReturnUIToCache can still unload it.
         if (args.Length < 2)
         {
-            Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.Error, string.Format("InitUIFromCache for ScoutingScreen requires all the args describing the target Kingdom to open"));
+            Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.ERROR, string.Format("InitUIFromCache for ScoutingScreen requires all the args describing the target Kingdom to open"));
             return;
         }
 

@@ -116,11 +116,11 @@ public class SendPVEAttackScreen : MediatedUi, IUIManaged {
                 _commandersRow = (HudCommandersBar)_stateManager.SceneComponents["MapCommanderBar"];
             }
             else {
-                Logger.LogUi (LogLevel.Error, "SendPVEAttackScreen: Awake missing MapCommanderBar");
+                Logger.LogUi (LogLevel.ERROR, "SendPVEAttackScreen: Awake missing MapCommanderBar");
             }
         }
         else {
-            Logger.LogUi (LogLevel.Error, "SendPVEAttackScreen: Awake _stateManager null");
+            Logger.LogUi (LogLevel.ERROR, "SendPVEAttackScreen: Awake _stateManager null");
         }
 
         _strongVsWidget = _strongVsPrefab.InstantiatePrefab<StrongVsWidget>();
@@ -371,7 +371,7 @@ public class SendPVEAttackScreen : MediatedUi, IUIManaged {
         // Fewer than four args leaves the screen without a target and mediator; Update then does
         // no existence check until one exists.
         if (args.Length < 4) {
-            Logger.LogUi (LogLevel.Info, string.Format("InitUIFromCache for SendPVEAttackScreen requires all the args describing the target to open" + args.Length ));
+            Logger.LogUi (LogLevel.INFO, string.Format("InitUIFromCache for SendPVEAttackScreen requires all the args describing the target to open" + args.Length ));
             return;
         }
 

@@ -110,7 +110,7 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 		}
 		else
 		{
-			Logger.LogUi(LogLevel.NONE, "SendTileAttackScreen Awake: could not access MapCommanderBar");
+			Logger.LogUi(LogLevel.WARN, "SendTileAttackScreen Awake: could not access MapCommanderBar");
 		}
 		
 		UIEventListener.Get(_closeButton.gameObject).onClick += OnCloseClick;

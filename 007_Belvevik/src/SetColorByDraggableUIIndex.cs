@@ -32,7 +32,7 @@ public class SetColorByDraggableUIIndex : MonoBehaviour
 			_sprite = transform.GetChild(index).GetComponent<UISprite>();
 			if(_sprite == null)
 			{
-				Logger.LogUi(LogLevel.Error, "SetMatColorBy - UPSprite component not found on: " + transform.GetChild(index).name);
+				Logger.LogUi(LogLevel.ERROR, "SetMatColorBy - UPSprite component not found on: " + transform.GetChild(index).name);
 				return;
 			}
 			TargetMaterial.SetColor(ColorName, _sprite.color);

@@ -39,7 +39,7 @@ using Belvevik.Lumberjack;
 		}
 
 		private IEnumerator LoadAtlasesImpl() {
-			Logger.LogUi(LogLevel.DEBUGUI, "Start Initing Atlases");
+			Logger.LogUi(LogLevel.DEBUG, "Start Initing Atlases");
 
 			// The group already exists, so it is only marked ready and not loaded again.
 			if (NewSettlementAtlases != null) {
@@ -64,7 +64,7 @@ using Belvevik.Lumberjack;
 				}
 
 				AssetsReady = true;
-				Logger.LogUi(LogLevel.DEBUGUI, "Finished Initing Atlases");
+				Logger.LogUi(LogLevel.DEBUG, "Finished Initing Atlases");
 			}
 		}
 

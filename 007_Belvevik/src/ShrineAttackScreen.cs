@@ -406,7 +406,7 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
         }
         else
         {
-            Belvevik.Lumberjack.Logger.LogUi(LogLevel.NORMAL, "ShrineAttackScreen Awake: could not access MapCommanderBar");
+            Belvevik.Lumberjack.Logger.LogUi(LogLevel.WARN, "ShrineAttackScreen Awake: could not access MapCommanderBar");
         }
         UIEventListener.Get(_closeButton.gameObject).onClick += OnCloseClick;
         ResetUI();

@@ -84,7 +84,7 @@ public class SpecialLevelUp: MediatedUi, IUIManaged
         // throws InvalidCastException.
         if (args.Length < 3)
         {
-            Logger.LogUi(LogLevel.AddInfo, string.Format("LevelUp::InitUIFromCache() Not enough args recevied"));
+            Logger.LogUi(LogLevel.INFO, string.Format("LevelUp::InitUIFromCache() Not enough args recevied"));
             return;
         }
 

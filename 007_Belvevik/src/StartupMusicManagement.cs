@@ -40,7 +40,7 @@ public class StartupMusicManagement : MonoBehaviour
         
 	    if (LoginProgress == null)
         {
-            Belvevik.Lumberjack.Logger.LogUi(LogLevel.WARNING, "StartupMusicManagement:Update => LoginProgress is null");
+            Belvevik.Lumberjack.Logger.LogUi(LogLevel.WARN, "StartupMusicManagement:Update => LoginProgress is null");
         }
 
 	    if (_audioMan != null && _musicComp != null && LoginProgress != null)

@@ -20,7 +20,7 @@ public class ToggleShowable : MonoBehaviour
             target = Utilities.InstantiatePrefab(PrefabResourceName);
             if (!target)
             {
-                Logger.LogUi(LogLevel.Error, "ToggleShowable: cannot load prefab resource " + PrefabResourceName);
+                Logger.LogUi(LogLevel.ERROR, "ToggleShowable: cannot load prefab resource " + PrefabResourceName);
                 return;
             }
             if (PrefabResourceParent)

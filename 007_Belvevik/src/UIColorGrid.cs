@@ -20,7 +20,7 @@ public class UIColorGrid : MonoBehaviour
 	{
 		if ( PrototypeUISprite == null )
 		{
-			Logger.LogUi(LogLevel.Warning, "UIColorGrid: prototype GO with UISprite component not available: "+name);
+			Logger.LogUi(LogLevel.WARN, "UIColorGrid: prototype GO with UISprite component not available: "+name);
 		}
 		
 		// PrototypeUISprite is dereferenced in PopulateGrid even after the null warning above.
@@ -38,7 +38,7 @@ public class UIColorGrid : MonoBehaviour
 		UISprite spriteProto = PrototypeUISprite.GetComponent<UISprite>();
 		if (spriteProto == null)
 		{
-			Logger.LogUi(LogLevel.Warning, "UIColorGrid: prototype GO has not UISprite component: "+name);
+			Logger.LogUi(LogLevel.WARN, "UIColorGrid: prototype GO has not UISprite component: "+name);
 			return;
 		}
 

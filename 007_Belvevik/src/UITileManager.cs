@@ -1051,7 +1051,7 @@ public class UITileManager
 			}
 			catch(Exception e)
 			{
-				Belvevik.Lumberjack.Logger.LogUi(LogLevel.Exception, string.Format("Tile type is {0}\ntried to make map uv for: {1}\nMissing tile information, cannot render tile properly : {2}", tile.Type, _sb.ToString(), e.ToString()));
+				Belvevik.Lumberjack.Logger.LogUi(LogLevel.EXCEPTION, string.Format("Tile type is {0}\ntried to make map uv for: {1}\nMissing tile information, cannot render tile properly : {2}", tile.Type, _sb.ToString(), e.ToString()));
 			}
 		}
 		

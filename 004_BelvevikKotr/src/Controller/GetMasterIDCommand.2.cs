@@ -48,7 +48,7 @@ namespace Belvevik.Kotr.Controller
 			catch (Exception ex)
 			{
 				string message = string.Format("GetMasterIDCommand:GetResponseEvent JSON parsing exception. Fields: {0} --- Exception: {1} ", responseData, ex.ToString());
-				Logger.LogCommand(LogLevel.Error, message);
+				Logger.LogCommand(LogLevel.ERROR, message);
 				KOTRError item = new KOTRError(-2, string.Empty, "UNABLE TO PARSE GET_MASTER ID");
 				List<KOTRError> list = new List<KOTRError>(1);
 				list.Add(item);

@@ -23,16 +23,16 @@ namespace Belvevik.Kotr.Service
             // We have a hash, and there is a mismatch between the hash (we cached the config previously)
             if (_configHash != null && _configHash != update.ConfigHash)
             {
-                Logger.LogCommand(LogLevel.Info, "Config hash is out of date - requesting new static model!");
+                Logger.LogCommand(LogLevel.INFO, "Config hash is out of date - requesting new static model!");
                 // Request the config again!
                 Services.GetService<GameService>().LoadStaticModel(new CallbackContainer<int>(
                     (nothing) =>
                     {
-                        Logger.LogCommand(LogLevel.Info, "New static model loaded successfully");
+                        Logger.LogCommand(LogLevel.INFO, "New static model loaded successfully");
                     },
                     (error) =>
                     {
-                        Logger.LogCommand(LogLevel.Error, string.Format("Error loading new static model: {0}", error.ToString()));
+                        Logger.LogCommand(LogLevel.ERROR, string.Format("Error loading new static model: {0}", error.ToString()));
                     }));
             }
             // The new hash is stored whether or not the reload succeeds, so a failed load is not

@@ -276,19 +276,19 @@ namespace Belvevik.Kotr.Service
             if (www.isDone)
             {
                 Logger.LogCommand(
-                    LogLevel.Warning, 
+                    LogLevel.WARN, 
                     string.Format(
                         "RequestMaker.HandleError | Error making HTTP {2} (for Url: {1}) : {0}", 
                         www.error, 
                         url, 
                         type.ToString()));
-                Logger.LogCommand(LogLevel.Warning, "RequestMaker.HandleError | More info : " + www.text);
+                Logger.LogCommand(LogLevel.WARN, "RequestMaker.HandleError | More info : " + www.text);
                 responseHandler(url, ERROR_BODY, www.responseHeaders, www.error);
             }
             else
             {
                 Logger.LogCommand(
-                    LogLevel.Warning, 
+                    LogLevel.WARN, 
                     string.Format("RequestMaker.HandleError | Timeout making HTTP {1} (for Url: {0})", url, type.ToString()));
                 // When a request times out there are no response headers, so an empty dictionary
                 // is passed and the callback never gets null.
@@ -444,7 +444,7 @@ namespace Belvevik.Kotr.Service
                         if (retries < MaxRetries)
                         {
                             Logger.LogCommand(
-                                LogLevel.Warning, 
+                                LogLevel.WARN, 
                                 string.Format(
                                     "RequestMaker.RetryRequestCoroutine | Retrying {3} request in {2} seconds to <{0}> due to error from WWW <{1}>", 
                                     url, 
@@ -462,14 +462,14 @@ namespace Belvevik.Kotr.Service
                         else
                         {
                             Logger.LogCommand(
-                                LogLevel.Warning, 
+                                LogLevel.WARN, 
                                 string.Format(
                                     "RequestMaker.RetryRequestCoroutine | Retryed request to <{0}> <{1}> times. Now failing forever.", 
                                     url, 
                                     retries));
                             this.HandleError(www, retries, url, headers, type, responseHandler, requestTimeoutTolerance, requestRetryTolerance);
                             
-                            Logger.LogCommand(LogLevel.Warning, string.Format("Breaking {0} {1} ", retries, url));
+                            Logger.LogCommand(LogLevel.WARN, string.Format("Breaking {0} {1} ", retries, url));
                             if (TrackWWWStats)
                             {
                                 // The last argument is 0 for a completed request and 1 for a
@@ -511,7 +511,7 @@ namespace Belvevik.Kotr.Service
                     if (retries < MaxRetries)
                     {
                         Logger.LogCommand(
-                            LogLevel.Warning, 
+                            LogLevel.WARN, 
                             string.Format("RequestMaker.RetryRequestCoroutine | Retrying request to <{0}> due to timeout.", url));
                         // On a timeout the old request is disposed before the retry, so its result
                         // is never delivered.
@@ -523,7 +523,7 @@ namespace Belvevik.Kotr.Service
                     else
                     {
                         Logger.LogCommand(
-                            LogLevel.Warning, 
+                            LogLevel.WARN, 
                             string.Format(
                                 "RequestMaker.RetryRequestCoroutine | Retryed request to <{0}> <{1}> times. Now failing forever.", 
                                 url, 

@@ -104,7 +104,7 @@ namespace Belvevik.AssetBundleManager
             {
                 if(!_immediateQueue.Contains(bundlePair.Key) && !_deferredQueue.Contains(bundlePair.Key))
                 {
-                    Logger.LogUi(LogLevel.TRACE, $"{"AssetBundleManager::StartDownload"}: Starting download of asset {bundlePair.Key}");
+                    Logger.LogUi(LogLevel.VERBOSE, $"{"AssetBundleManager::StartDownload"}: Starting download of asset {bundlePair.Key}");
                     DownloadDefault(bundlePair);
                 }
             }
@@ -166,14 +166,14 @@ namespace Belvevik.AssetBundleManager
         {
             if (string.IsNullOrEmpty(path))
             {
-                Logger.LogUi(LogLevel.WARNING, "Cant load an asset without a path");
+                Logger.LogUi(LogLevel.WARN, "Cant load an asset without a path");
                 return null;
             }
             
             var pathContents = path.Split(new char[] { '/' });
             if (pathContents.Length < 2)
             {
-                Logger.LogUi(LogLevel.WARNING, $"{"AssetBundleManager::LoadAsset"}: Asset identifier {path} not in correct format. Supply a FOLDER/ASSETNAME style identifier");
+                Logger.LogUi(LogLevel.WARN, $"{"AssetBundleManager::LoadAsset"}: Asset identifier {path} not in correct format. Supply a FOLDER/ASSETNAME style identifier");
                 return null;
             }
 
@@ -221,7 +221,7 @@ namespace Belvevik.AssetBundleManager
 
             if (asset == null)
             {
-                Logger.LogUi(LogLevel.WARNING, $"{"AssetBundleManager::LoadAsset"}: Asset identifier {assetName} not in correct format. Supply a FOLDER/ASSETNAME style identifier");
+                Logger.LogUi(LogLevel.WARN, $"{"AssetBundleManager::LoadAsset"}: Asset identifier {assetName} not in correct format. Supply a FOLDER/ASSETNAME style identifier");
             }
 
             return asset;
@@ -261,7 +261,7 @@ namespace Belvevik.AssetBundleManager
 
                 if (string.IsNullOrEmpty(data.error))
                 {
-                    Logger.LogUi(LogLevel.TRACE, $"{"AssetBundleManager::DynamicLoadCoroutine"}: Found local manifest, attempting to load locally");
+                    Logger.LogUi(LogLevel.VERBOSE, $"{"AssetBundleManager::DynamicLoadCoroutine"}: Found local manifest, attempting to load locally");
                     // We found a local version of a manifest we know about. Check if is up to date
                     BundlesDescriptor bundledManifest = BundlesDescriptor.FromJson(new JsonNode(data.text));
                     foreach (KeyValuePair<string, BundlesDescriptor.Bundle> bundlePair in bundledManifest.Bundles)
@@ -273,7 +273,7 @@ namespace Belvevik.AssetBundleManager
 						{
 							// This bundle is up to date, load it locally
 							var filepath = string.Format("{0}/Bundles/{1}", ABUtilities.GetStreamingAssetsPath(), quality.fileName);
-                            Logger.LogUi(LogLevel.TRACE, "AssetBundleManager::DynamicLoadCoroutine: Loading asset locally: " + quality.fileName);
+                            Logger.LogUi(LogLevel.VERBOSE, "AssetBundleManager::DynamicLoadCoroutine: Loading asset locally: " + quality.fileName);
 
                             using (WWW www = new WWW(filepath))
                             {
@@ -325,7 +325,7 @@ namespace Belvevik.AssetBundleManager
             var bundleContents = name.Split(new char[] { '/' });
             if (bundleContents.Length < 2)
             {
-                Logger.LogUi(LogLevel.WARNING, $"{"AssetBundleManager::LoadAssetAsync"}: Asset identifier {name} not in correct format. Supply a FOLDER/ASSETNAME style identifier");
+                Logger.LogUi(LogLevel.WARN, $"{"AssetBundleManager::LoadAssetAsync"}: Asset identifier {name} not in correct format. Supply a FOLDER/ASSETNAME style identifier");
                 return bundle;
             }
 
@@ -357,7 +357,7 @@ namespace Belvevik.AssetBundleManager
 
 		void DefaultOnError(AssetBundleDownload bundleDownload)
 		{
-            Logger.LogUi(LogLevel.WARNING, $"{"AssetBundleManager"}: Download {bundleDownload.Name} failed. Reason: {bundleDownload.Error}");
+            Logger.LogUi(LogLevel.WARN, $"{"AssetBundleManager"}: Download {bundleDownload.Name} failed. Reason: {bundleDownload.Error}");
 
             if (!FailedBundles.Contains(bundleDownload.Name))
             {

@@ -49,7 +49,7 @@ namespace Belvevik.Server.Core
             // it afterwards to see debug logs.
             LogUtils.LoggingConfig[Lumberjack.LogLevel.ERROR] = true;
             LogUtils.LoggingConfig[Lumberjack.LogLevel.INFO] = true;
-            LogUtils.LoggingConfig[Lumberjack.LogLevel.WARNING] = true;
+            LogUtils.LoggingConfig[Lumberjack.LogLevel.WARN] = true;
             LogUtils.LoggingConfig[Lumberjack.LogLevel.DEBUG] = false;
         }
 

@@ -116,7 +116,7 @@ namespace Belvevik.Kotr.Services
                             }
                             catch (Exception e)
                             {
-                                Logger.LogUi(LogLevel.WARNING, "Exception parsing json for allowed client versions:: " + e.ToString());
+                                Logger.LogUi(LogLevel.WARN, "Exception parsing json for allowed client versions:: " + e.ToString());
                                 // and just ignore....
                             }
                         }

@@ -192,7 +192,7 @@ namespace Belvevik.Kotr.Services
             {
                 if (CurrentMusic == null || !CurrentMusic.Equals(_sceneMusic[Application.loadedLevelName]))
                 {
-                    Logger.LogUi(LogLevel.TRACE, "Starting music " + _sceneMusic[Application.loadedLevelName]);
+                    Logger.LogUi(LogLevel.VERBOSE, "Starting music " + _sceneMusic[Application.loadedLevelName]);
                     PlayMusic(_sceneMusic[Application.loadedLevelName], true);
                 }
             }

@@ -442,7 +442,7 @@ namespace Belvevik.Kotr.Services
                     break;
 
                 case LogLevel.FATAL:
-                case LogLevel.SEVERE:
+                case LogLevel.EXCEPTION:
                     Debug.LogException(new System.Exception(logMessage));
                     break;
 

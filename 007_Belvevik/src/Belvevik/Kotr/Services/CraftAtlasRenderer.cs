@@ -143,7 +143,7 @@ public class CraftAtlasRenderer : MonoBehaviour
   void CheckRenderTextureStatus()
   {
     if (_renderTexture != null && !_renderTexture.IsCreated()) {
-      Lumberjack.Logger.LogUi(Lumberjack.LogLevel.Warn, "CraftAtlasRenderer::CheckRenderTextureStatus() Lost RenderTexture");
+      Lumberjack.Logger.LogUi(Lumberjack.LogLevel.WARN, "CraftAtlasRenderer::CheckRenderTextureStatus() Lost RenderTexture");
       RecreateRenderTexture();
     }
   }
@@ -208,7 +208,7 @@ public class CraftAtlasRenderer : MonoBehaviour
     _renderTexture.filterMode = FilterMode.Bilinear;
     // Listeners must re-render their icons, because every slot is empty after Create().
     CraftItemManager.TriggerOnRenderTextureRecreate();
-    Lumberjack.Logger.LogUi(Lumberjack.LogLevel.Warn, "CraftAtlasRenderer::RecreateRenderTexture() Recreated RenderTexture");
+    Lumberjack.Logger.LogUi(Lumberjack.LogLevel.WARN, "CraftAtlasRenderer::RecreateRenderTexture() Recreated RenderTexture");
   }
 
   /// <summary>

@@ -157,7 +157,7 @@ namespace Belvevik.Kotr.Services
                 prefab = GameObject.Instantiate(prefab) as GameObject;
                 if (prefab == null)
                 {
-                    Logger.LogUi(LogLevel.Error, "CraftAtlasRenderer - failed to load Prefab from Resources: craftingScene/CraftRenderSetup");
+                    Logger.LogUi(LogLevel.ERROR, "CraftAtlasRenderer - failed to load Prefab from Resources: craftingScene/CraftRenderSetup");
                     return;
                 }
 
@@ -168,7 +168,7 @@ namespace Belvevik.Kotr.Services
                 _craftItemRenderer = prefab.GetComponent<CraftAtlasRenderer>();
                 if (_craftItemRenderer == null)
                 {
-                    Logger.LogUi(LogLevel.Error, "CraftAtlasRenderer - failed to get CraftAtlasRenderer Component from Prefab with name: craftingScene/CraftRenderSetup");
+                    Logger.LogUi(LogLevel.ERROR, "CraftAtlasRenderer - failed to get CraftAtlasRenderer Component from Prefab with name: craftingScene/CraftRenderSetup");
                     return;
                 }
             }

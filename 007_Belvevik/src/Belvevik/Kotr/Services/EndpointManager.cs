@@ -61,7 +61,7 @@ namespace Belvevik.Kotr.Services
 
             // For example, a URL of "base" and build version "1.2" request "base/1.2".
             string fullUrl = string.Format("{0}/{1}", _url, _buildVersion);
-            Logger.LogUi(LogLevel.TRACE, "LoadEndpoints FullUrl: " + fullUrl);
+            Logger.LogUi(LogLevel.VERBOSE, "LoadEndpoints FullUrl: " + fullUrl);
 
             WWW www = new WWW(fullUrl);
             yield return www;

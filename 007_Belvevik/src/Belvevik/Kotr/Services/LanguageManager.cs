@@ -52,7 +52,7 @@ namespace Belvevik.Kotr.Services
             // Only the first call with a non-empty URL takes effect. Later calls are ignored.
             if (!string.IsNullOrEmpty(cndUrl))
             {
-                Logger.LogUi(LogLevel.TRACE, "Language Mananger already running, ignoring.");
+                Logger.LogUi(LogLevel.VERBOSE, "Language Mananger already running, ignoring.");
                 return;
             }
 
@@ -152,7 +152,7 @@ namespace Belvevik.Kotr.Services
         /// </summary>
         private IEnumerator UpdateLanguageVersion()
         {
-            Logger.LogUi(LogLevel.TRACE, "LANGUAGEMANGER:UpdateLanguageVersion from " + versionUrl);
+            Logger.LogUi(LogLevel.VERBOSE, "LANGUAGEMANGER:UpdateLanguageVersion from " + versionUrl);
             using (WWW req = new WWW(versionUrl))
             {
                 yield return req;
@@ -187,19 +187,19 @@ namespace Belvevik.Kotr.Services
             // If we've already loaded this language.
             if (_languageSetToLocalization == l && version == _versionSetToLocalization)
             {
-                Logger.LogUi(LogLevel.TRACE, "LANGUAGEMANGER:ActivateLanguage have correct version");
+                Logger.LogUi(LogLevel.VERBOSE, "LANGUAGEMANGER:ActivateLanguage have correct version");
                 Localization_Events.TriggerLanguageLoadedToLocalizationComplete(false, false);
                 _updateInProgress = false;
                 yield break;
             }
 
-            Logger.LogUi(LogLevel.TRACE, "LANGUAGEMANGER:ActivateLanguage getting language:0" + l.ToString());
+            Logger.LogUi(LogLevel.VERBOSE, "LANGUAGEMANGER:ActivateLanguage getting language:0" + l.ToString());
 
             WebAssetHolder.Instance.RequestWebAsset(Url(l), version, typeof (string), (a, item) =>
             {
                 if (a)
                 {
-                    Logger.LogUi(LogLevel.TRACE, "LANGUAGEMANGER:ActivateLanguage loadFromBytes");
+                    Logger.LogUi(LogLevel.VERBOSE, "LANGUAGEMANGER:ActivateLanguage loadFromBytes");
                     // The downloaded item is treated as a string and converted to UTF-8 bytes for
                     // Localization.
                     Localization.instance.Load(l.ToString(), Encoding.UTF8.GetBytes((string) item.Item));
@@ -211,7 +211,7 @@ namespace Belvevik.Kotr.Services
                 }
                 else
                 {
-                    Logger.LogUi(LogLevel.TRACE, "LANGUAGEMANGER:ActivateLanguage had error");
+                    Logger.LogUi(LogLevel.VERBOSE, "LANGUAGEMANGER:ActivateLanguage had error");
                     Localization_Events.TriggerLanguageLoadedToLocalizationComplete(true, false);
                     _updateInProgress = false;
                 }

@@ -33,13 +33,13 @@ namespace Belvevik.Kotr.Services
             // polling begins.
             if (!string.IsNullOrEmpty(InfoUrl))
             {
-                Logger.LogUi(LogLevel.TRACE, "Maintenance Mananger already running, ignoring.");
+                Logger.LogUi(LogLevel.VERBOSE, "Maintenance Mananger already running, ignoring.");
                 return;
             }
 
             // For example, "base" gives "base/v1/products/1".
             InfoUrl = cdnUrl + "/" + _infoUrl;
-            Logger.LogUi(LogLevel.TRACE, "using InfoUrl: " + InfoUrl);
+            Logger.LogUi(LogLevel.VERBOSE, "using InfoUrl: " + InfoUrl);
             ClientSingleton.Instance.StartCoroutine(UpdateVersion());
 
         }
@@ -86,7 +86,7 @@ namespace Belvevik.Kotr.Services
                 {
                     // notify maintenance
                     _inMaintenance = true;
-                    Logger.LogUi(LogLevel.TRACE, "Server in Maintenance");
+                    Logger.LogUi(LogLevel.VERBOSE, "Server in Maintenance");
                     KotrContext.Instance.NotifyMaintenance(true, productInfo.Message);
                 }
             }

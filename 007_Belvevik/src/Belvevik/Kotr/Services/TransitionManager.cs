@@ -278,7 +278,7 @@ namespace Belvevik.Kotr.Services
             _cameraHolder.DefaultCamerasActive(false);
             Resources.UnloadUnusedAssets();
             GC.Collect();
-            Logger.LogUi(LogLevel.Debug, "Loading Scene:" + sceneName + " complete. Took sec:" + (Time.time - start));
+            Logger.LogUi(LogLevel.DEBUG, "Loading Scene:" + sceneName + " complete. Took sec:" + (Time.time - start));
             App.TriggerOnSceneLoaded(sceneName);
 
             if (null != callback)
@@ -300,7 +300,7 @@ namespace Belvevik.Kotr.Services
             yield return async;
             Resources.UnloadUnusedAssets();
             GC.Collect();
-            Logger.LogUi(LogLevel.Debug, "Loading Scene:" + sceneName + " complete. Took sec:" + (Time.time - start));
+            Logger.LogUi(LogLevel.DEBUG, "Loading Scene:" + sceneName + " complete. Took sec:" + (Time.time - start));
             App.TriggerOnSceneLoaded(sceneName);
         }
 

@@ -62,7 +62,7 @@ namespace Belvevik.Kotr.Services{
 			switch (libLogLevel)
 			{
 			case SMLogLevel.WARNING:
-				appLogLevel = LogLevel.WARNING;
+				appLogLevel = LogLevel.WARN;
 				break;
 			case SMLogLevel.VERBOSE:
 				appLogLevel = LogLevel.VERBOSE;

@@ -12,14 +12,14 @@ namespace Belvevik.Kotr.Services
 		private static readonly string REL_MODE_KEY = "release_log_level";
 		private int _numUnreadBattleReports;
 		private int _prevNumUnreadBattleReports;
-		private LogLevel _releaseModeLogLevel = LogLevel.WARNING;
+		private LogLevel _releaseModeLogLevel = LogLevel.WARN;
 	
 		public UiModel()
 		{
 			ZoomLocked = false;
 			// Uses the unprefixed key, so this preference is shared by all accounts and can be
 			// read before ChangeCurrentAccount.
-			ReleaseModeLogLevel = UserPrefs.HasKey(REL_MODE_KEY, false) ? (LogLevel) UserPrefs.GetInt(REL_MODE_KEY, false) : LogLevel.WARNING;
+			ReleaseModeLogLevel = UserPrefs.HasKey(REL_MODE_KEY, false) ? (LogLevel) UserPrefs.GetInt(REL_MODE_KEY, false) : LogLevel.WARN;
 		}
 
 		public ClientConfig.ClientConfig ClientConfig{get{return _clientConfig;}}

@@ -176,7 +176,7 @@ namespace Belvevik.Shared.UI
 			}
 			catch(Exception e)
 			{
-				Logger.LogUi(LogLevel.Warn, string.Format("Exception occurred from CancelInvoke (msg: {0})", e.Message));
+				Logger.LogUi(LogLevel.WARN, string.Format("Exception occurred from CancelInvoke (msg: {0})", e.Message));
 			}
 			
 		}

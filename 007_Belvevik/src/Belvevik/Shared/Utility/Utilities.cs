@@ -316,7 +316,7 @@ namespace Belvevik.Shared.Utility
         {
             if (sprite.atlas == null || sprite.atlas.GetSprite(spriteName) == null)
             {
-                Logger.LogUi(LogLevel.Fatal, "Utilities::ChangeSprite, SpriteName not found : " + spriteName);
+                Logger.LogUi(LogLevel.FATAL, "Utilities::ChangeSprite, SpriteName not found : " + spriteName);
                 return;
             }
             
@@ -872,7 +872,7 @@ namespace Belvevik.Shared.Utility
             }
             catch (System.Exception)
             {
-                Logger.LogUi(LogLevel.Fatal, "Exception in RemoveSpecialCharacters using string: " + str);
+                Logger.LogUi(LogLevel.FATAL, "Exception in RemoveSpecialCharacters using string: " + str);
             }
             return sb.ToString();
         }

@@ -35,7 +35,7 @@ namespace Belvevik.Server.Core.Utils
 
 		public static void LogWarning (string formatString, params  object[] msgArgs)
 		{
-			LogUtils.Log(LogLevel.WARNING, formatString, msgArgs);
+			LogUtils.Log(LogLevel.WARN, formatString, msgArgs);
 		}
 
 		public static void LogInfo (string formatString, params  object[] msgArgs)

@@ -100,7 +100,7 @@ namespace Belvevik.Kotr.Services.Context
 			}
 			else
 			{
-				Logger.LogUi(LogLevel.WARNING, "Attempting to initialise KOTR context again!");
+				Logger.LogUi(LogLevel.WARN, "Attempting to initialise KOTR context again!");
 			}
 		}
 
@@ -146,12 +146,12 @@ namespace Belvevik.Kotr.Services.Context
 				}
 				else
 				{
-					Logger.LogUi(LogLevel.WARNING, "Attempting to initialise KOTR context network settings again!");
+					Logger.LogUi(LogLevel.WARN, "Attempting to initialise KOTR context network settings again!");
 				}
 			}
 			else
 			{
-				Logger.LogUi(LogLevel.WARNING, "Attempting to initialise KOTR context network settings, before initialising context!");
+				Logger.LogUi(LogLevel.WARN, "Attempting to initialise KOTR context network settings, before initialising context!");
 			} 
 		}
 
@@ -171,7 +171,7 @@ namespace Belvevik.Kotr.Services.Context
 			}
 			else
 			{
-				Logger.LogUi(LogLevel.WARNING, "Attempting to override KOTR context network settings, before initialising context & network!");
+				Logger.LogUi(LogLevel.WARN, "Attempting to override KOTR context network settings, before initialising context & network!");
 			} 
 		}
     }

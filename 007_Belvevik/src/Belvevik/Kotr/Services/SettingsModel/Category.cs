@@ -63,7 +63,7 @@ namespace Belvevik.Kotr.Services.SettingsModel
 			}
 			catch(Exception ex)
 			{
-				Logger.LogUi(LogLevel.Error, string.Format("Exception thrown parsing settings model category node.\nInput json::{0}\nException thrown::{1}", inputNode.ToString(), ex.ToString()));
+				Logger.LogUi(LogLevel.ERROR, string.Format("Exception thrown parsing settings model category node.\nInput json::{0}\nException thrown::{1}", inputNode.ToString(), ex.ToString()));
 				// "throw ex" resets the stack trace to this line; "throw;" would keep the original
 				// one.
 				throw ex;

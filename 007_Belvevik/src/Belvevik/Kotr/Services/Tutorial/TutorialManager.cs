@@ -1058,7 +1058,7 @@ namespace Belvevik.Kotr.Services.Tutorial
 
             if(_worldmapManager == null)
             {
-                Logger.LogUi(LogLevel.ERRORS, string.Format("TutorialManager:GetWorldPositionForPVECamp() WorldMapManager is null. Cant find pveCamp at level {0}", level));
+                Logger.LogUi(LogLevel.ERROR, string.Format("TutorialManager:GetWorldPositionForPVECamp() WorldMapManager is null. Cant find pveCamp at level {0}", level));
                 return position;
             }
 
@@ -1070,7 +1070,7 @@ namespace Belvevik.Kotr.Services.Tutorial
             }
             else
             {
-                Logger.LogUi(LogLevel.ERRORS, string.Format("TutorialManager:GetWorldPositionForPVECamp() No PvE target could be found for level {0}", level));
+                Logger.LogUi(LogLevel.ERROR, string.Format("TutorialManager:GetWorldPositionForPVECamp() No PvE target could be found for level {0}", level));
             }
 
             return position;

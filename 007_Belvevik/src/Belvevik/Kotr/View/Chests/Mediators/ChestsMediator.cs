@@ -34,7 +34,7 @@ namespace Belvevik.Kotr.View.Chests.Mediators {
 					_ui.UpdateChests(result);
 				}
 			}, error => {
-				Logger.LogUi(LogLevel.Error, "ChestsMediator RefreshWithLiveChests expected chests response");
+				Logger.LogUi(LogLevel.ERROR, "ChestsMediator RefreshWithLiveChests expected chests response");
 			}));
 		}
 		

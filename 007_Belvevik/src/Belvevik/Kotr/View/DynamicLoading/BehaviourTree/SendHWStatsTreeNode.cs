@@ -24,22 +24,22 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
             MetricsManager metricsManager = ClientSingleton.Instance.MetricsManager;
             if (metricsManager == null)
             {
-                Logger.LogUi(LogLevel.WARNING, "SendHWStatsTreeNode: MetricsMan is null error");
+                Logger.LogUi(LogLevel.WARN, "SendHWStatsTreeNode: MetricsMan is null error");
                 return Belvevik.Kotr.Utility.BehaviourTree.BehaviourState.BTN_SUCCESS;
             }
             if (_mediatingManager == null)
             {
-                Logger.LogUi(LogLevel.WARNING, "SendHWStatsTreeNode: parent mediator is null error");
+                Logger.LogUi(LogLevel.WARN, "SendHWStatsTreeNode: parent mediator is null error");
                 return Belvevik.Kotr.Utility.BehaviourTree.BehaviourState.BTN_SUCCESS;
             }
             if (_mediatingManager.AccountInfo == null)
             {
-                Logger.LogUi(LogLevel.WARNING, "SendHWStatsTreeNode: account info is null error");
+                Logger.LogUi(LogLevel.WARN, "SendHWStatsTreeNode: account info is null error");
                 return Belvevik.Kotr.Utility.BehaviourTree.BehaviourState.BTN_SUCCESS;
             }
             if (_mediatingManager.AccountInfo.MasterSessionId == string.Empty)
             {
-                Logger.LogUi(LogLevel.WARNING, "SendHWStatsTreeNode: empty master session");
+                Logger.LogUi(LogLevel.WARN, "SendHWStatsTreeNode: empty master session");
                 return Belvevik.Kotr.Utility.BehaviourTree.BehaviourState.BTN_SUCCESS;
             }
             metricsManager.SendHardwareStats(_mediatingManager.AccountInfo.MasterId, _mediatingManager.AccountInfo.MasterSessionId);

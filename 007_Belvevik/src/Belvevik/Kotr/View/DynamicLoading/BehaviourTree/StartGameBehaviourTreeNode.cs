@@ -30,7 +30,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
             {
                 if (KotrContext.Instance.ServerContext.Api.Models.FetchModel<Kingdom>().RaceSpec == null)
                 {
-                    Logger.LogUi(LogLevel.WARNING, "RaceSpec should be set by now");
+                    Logger.LogUi(LogLevel.WARN, "RaceSpec should be set by now");
                 }
                 else
                 {

@@ -43,7 +43,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 		{
 			clearEvents();
 			_state = InnerState.completed_ok;
-			Logger.LogUi( LogLevel.info, "Player data loaded." );
+			Logger.LogUi( LogLevel.INFO, "Player data loaded." );
 			var metric = ClientSingleton.Instance.MetricsManager;
 			metric.SendFunnelEvent("fte_p02", "inital_sync_done");
 		}

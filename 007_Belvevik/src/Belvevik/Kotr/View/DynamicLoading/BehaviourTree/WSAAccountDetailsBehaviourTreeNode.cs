@@ -22,7 +22,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 		/// </summary>
 		private void RetrieveAppLoginCredentials()
 		{
-			Logger.LogUi(LogLevel.info, "++++++++++++++ WSAAccountDetailsBehaviourTreeNode Do Cloud AccountDetection... ++++++++++++++");
+			Logger.LogUi(LogLevel.INFO, "++++++++++++++ WSAAccountDetailsBehaviourTreeNode Do Cloud AccountDetection... ++++++++++++++");
 
 			_SocialAuthenticateDone = true;
 			_cloudStuffDone = true;
@@ -31,18 +31,18 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 			// push token and flags are updated.
 			if ( PlayerPrefs.HasKey( "KotR-pp-HasLoginData" ) ) 
 			{
-				Logger.LogUi(LogLevel.info, "XXXXXXXXXXXXXXXXXX WSAAccountDetailsBehaviourTreeNode has playerpref account data XXXXXXXXXXXXXXXXXX");
+				Logger.LogUi(LogLevel.INFO, "XXXXXXXXXXXXXXXXXX WSAAccountDetailsBehaviourTreeNode has playerpref account data XXXXXXXXXXXXXXXXXX");
 			}
 			else
 			{ 
 
 				bool AllSocialFailed = true;
 
-				Logger.LogUi(LogLevel.info, "XXXXXXXXXXXXXXXXXX WSAAccountDetailsBehaviourTreeNode _SocialAuthenticateSuccess:" + _SocialAuthenticateSuccess );
+				Logger.LogUi(LogLevel.INFO, "XXXXXXXXXXXXXXXXXX WSAAccountDetailsBehaviourTreeNode _SocialAuthenticateSuccess:" + _SocialAuthenticateSuccess );
 
-				Logger.LogUi(LogLevel.info, "XXXXXXXXXXXXXXXXXX Social.localUser.authenticated:"+Social.localUser.authenticated );
-				Logger.LogUi(LogLevel.info, "XXXXXXXXXXXXXXXXXX Social.localUser.userName:"+Social.localUser.userName.ToLower() );
-				Logger.LogUi(LogLevel.info, "XXXXXXXXXXXXXXXXXX NO localUser socially authenticated XXXXXXXXXXXXXXXXXX");
+				Logger.LogUi(LogLevel.INFO, "XXXXXXXXXXXXXXXXXX Social.localUser.authenticated:"+Social.localUser.authenticated );
+				Logger.LogUi(LogLevel.INFO, "XXXXXXXXXXXXXXXXXX Social.localUser.userName:"+Social.localUser.userName.ToLower() );
+				Logger.LogUi(LogLevel.INFO, "XXXXXXXXXXXXXXXXXX NO localUser socially authenticated XXXXXXXXXXXXXXXXXX");
 
 				// Social login is treated as failed in every case, so the credential branch below
 				// always runs.
@@ -50,7 +50,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 
 				if ( AllSocialFailed )
 				{
-					Logger.LogUi(LogLevel.info, "XXXXXXXXXXXXXXXXXX WSAAccountDetailsBehaviourTreeNode Creating new account info unique unity ID XXXXXXXXXXXXXXXXXX");
+					Logger.LogUi(LogLevel.INFO, "XXXXXXXXXXXXXXXXXX WSAAccountDetailsBehaviourTreeNode Creating new account info unique unity ID XXXXXXXXXXXXXXXXXX");
 
 					DynamicLoadingNGUIMediator.AdHocCredentialsItem toUse;
 					var tmp = toUse = _manager.GetPrimaryCredentials();

@@ -474,17 +474,17 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
 
 		public void LogAdhocCredentials(string sourceIdentifier)
 		{
-			Lumberjack.Logger.LogUi(LogLevel.WARNING, "********* " + sourceIdentifier + " -- Start AdhocCredentials - Count::" + _adHocCredentials.Count + " *******");
+			Lumberjack.Logger.LogUi(LogLevel.WARN, "********* " + sourceIdentifier + " -- Start AdhocCredentials - Count::" + _adHocCredentials.Count + " *******");
 			for (int loop = 0; loop < _adHocCredentials.Count; loop++)
 			{
 				AdHocCredentialsItem item = _adHocCredentials[loop];
-				Lumberjack.Logger.LogUi(LogLevel.WARNING, string.Format("_adhocCredentials[{0}] '{1}' ('{2}','{3}','{4}','{5}'", loop, (item == null) ? "null" : item.ToString(),
+				Lumberjack.Logger.LogUi(LogLevel.WARN, string.Format("_adhocCredentials[{0}] '{1}' ('{2}','{3}','{4}','{5}'", loop, (item == null) ? "null" : item.ToString(),
 					(item == null) ? "null" : item.CrossPlatformID,
 					(item == null) ? "null" : item.SocialID,
 					(item == null) ? "null" : item.AdHocID,
 					(item == null) ? "null" : (string.IsNullOrEmpty(item.AdHocPassword) ? string.Empty : "********")));
 			}
-			Lumberjack.Logger.LogUi(LogLevel.WARNING, "*********End AdhocCredentials - primaryAdhocCredentialIndex::" + _primaryAdhocCredentialIndex + " *******");
+			Lumberjack.Logger.LogUi(LogLevel.WARN, "*********End AdhocCredentials - primaryAdhocCredentialIndex::" + _primaryAdhocCredentialIndex + " *******");
 		}
 
 		#endregion

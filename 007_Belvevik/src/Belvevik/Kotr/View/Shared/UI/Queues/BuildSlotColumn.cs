@@ -219,7 +219,7 @@ namespace Belvevik.Kotr.View.Shared.UI.Queues {
 			}
 			catch(Exception ex)
 			{
-				Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.Error, string.Format("Exception occurred from CancelInvoke HideQueueMessageHolder (msg: {0})", ex.Message));
+				Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.ERROR, string.Format("Exception occurred from CancelInvoke HideQueueMessageHolder (msg: {0})", ex.Message));
 			}
 			if(QueueMessageHolder != null)
 				QueueMessageHolder.gameObject.SetActive(false);
