@@ -58,9 +58,9 @@ public class DigitThread
 		// The polling coroutine must start before the work begins, so that its queue and
 		// _callerContext exist when the completion is posted.
 		_monoBehaviour.StartCoroutine (ProcessThreadCallback());
-		// BeginInvoke on a delegate with more than one subscriber throws. Exactly one OnDoWork
-		// handler is required.
-		_threadDoWork.BeginInvoke (arg, ref this.Data, OnCompleteCallback, null);
+		// The work runs on a thread-pool task that starts from the current Data; the value the
+		// handlers leave in data is the result.
+		System.Threading.Tasks.Task.Run(() => { object data = this.Data; _threadDoWork(arg, ref data); return data; }).ContinueWith(task => OnCompleteCallback(task));
 	}
 	
 	public static void SetCoroutineStarter(ICoroutineStarter monoBehavior)
@@ -95,7 +95,7 @@ public class DigitThread
 	}
 	
 	/// <summary>
-	/// Runs on the worker thread. The result posted to callers is the ref value EndInvoke wrote
+	/// Runs on the worker thread. The result posted to callers is the ref value the work wrote
 	/// back. An exception is logged and the result still gets posted.
 	/// </summary>
 	private void OnCompleteCallback(System.IAsyncResult iar)
@@ -105,7 +105,7 @@ public class DigitThread
 		{
 			try
 			{
-				_threadDoWork.EndInvoke(ref result, iar);
+				result = ((System.Threading.Tasks.Task<object>)iar).Result;
 			}
 			catch(System.Exception e)
 			{

@@ -5,7 +5,6 @@ using NodeCanvas.Tasks.Actions;
 using NodeCanvas.Tasks.Conditions;
 using Belvevik.Kotr.Services;
 using Belvevik.StateManager.Client;
-using Kotr.Common.Model.Api;
 using Belvevik.Kotr.Model;
 
 public class AOTHelper : MonoBehaviour

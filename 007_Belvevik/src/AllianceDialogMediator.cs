@@ -1,25 +1,19 @@
 using UnityEngine;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.View.Cameras;
-using Belvevik.Kotr.Ui;
-using Belvevik.Kotr.Utility.GhettoBuild;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.View;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Shared.UI;
-using Belvevik.Shared.Asset;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Context;
 using Belvevik.Shared.Utility;
 using Belvevik.Lumberjack;
-using Belvevik.Kotr.Controller.Network.Event;
 using Belvevik.Server.Api;
 using Belvevik.Kotr.Model.Info;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Api;
 
 using Logger = Belvevik.Lumberjack.Logger;
-using Medal = Belvevik.Kotr.Medal;
 
 /// <summary>
 /// Turns alliance dialog actions into AllianceInfoService requests; every result, success or error,

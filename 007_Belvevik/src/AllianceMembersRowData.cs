@@ -1,4 +1,3 @@
-using Valteren.UI.View;
 
 public class AllianceMembersRowData : LeaderboardRowData
 {

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
-using Ant2D.Common;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Events.Server;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Info;
 using Belvevik.Kotr.Model.Platform;
-using Belvevik.Kotr.Service.Platform;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.View.Shared.Events;
 
@@ -101,7 +99,7 @@ public class AllianceMembersViewMediator : RankingViewMediator
 	private void RequestAllianceRankings(List<string> allianceMembers)
 	{
 		//Request the battle ratings of all the users in the current alliance.
-		LeaderboardsService.GetAllianceRankings(allianceMembers, LeaderboardRequestType.STANDARD);
+		LeaderboardsService.GetAllianceRankings(allianceMembers, LeaderboardRequestType.PLAYER);
 	}
 	
 	private void LatestAllianceInfoUpdate(string allianceId, AllianceInfo info)

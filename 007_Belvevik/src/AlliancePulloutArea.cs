@@ -4,9 +4,7 @@ using Belvevik.StateManager.API;
 using Belvevik.Shared.UI;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Model.Info;
-using Digit.Logging;
 using Belvevik.Lumberjack;
-using Belvevik.Kotr.Messages;
 
 /// <summary>
 /// Class: Alliance Pullout Area

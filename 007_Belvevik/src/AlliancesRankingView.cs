@@ -154,9 +154,9 @@ public class AlliancesRankingView : RankingView
     /// </summary>
     public override void OnLeaderboardUpdate(LeaderboardData leaderboard, int ourPosition)
     {
-        // Entry keys are the lower-cased enum names, for example "topalliance" and "shrine".
-        string topPlayersKey = LeaderboardType.topalliance.ToString().ToLower();
-        string shrineKey = LeaderboardType.shrine.ToString().ToLower();
+        // Entry keys are the lower-cased enum names, for example "battle_rating" and "shrines_captured".
+        string topPlayersKey = LeaderboardType.BATTLE_RATING.ToString().ToLower();
+        string shrineKey = LeaderboardType.SHRINES_CAPTURED.ToString().ToLower();
         LeaderboardEntry topAlliancesLeaderboardEntry = null;
         LeaderboardEntry shrinesLeaderboardEntry = null;
         if (leaderboard.Leaderboard.LeaderboardEntries.ContainsKey(topPlayersKey))
@@ -312,7 +312,7 @@ public class AlliancesRankingView : RankingView
 
         // Create scrolling list Table
         _scrollTable = Utilities.InstantiatePrefab("LeaderboardTable", gameObject).GetComponent<LeaderboardTable>();
-        _scrollTable.Init("AllianceRow", HEADER_WIDTH, 175);
+        _scrollTable.Init("AllianceRow", HEADER_WIDTH, 175, LeaderboardTable.BackgroundType.NORMAL);
         gameobjects.Add(_scrollTable.gameObject);
         _tableColumn.AddWidgetsInOrder(gameobjects);
     }

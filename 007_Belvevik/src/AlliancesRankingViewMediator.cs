@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Ant2D.Common;
 using UnityEngine.UI;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model.Platform;
-using Belvevik.Kotr.Service.Platform;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Info;
@@ -27,13 +25,13 @@ public class AlliancesRankingViewMediator : RankingViewMediator
 		//This list is used for every leaderboard request, so it is created once here.
 		_allAlliancesList = new List<LeaderboardType>
 		{
-			LeaderboardType.SHRINE,
-			LeaderboardType.BATTLE
+			LeaderboardType.SHRINES_CAPTURED,
+			LeaderboardType.BATTLE_RATING
 		};
 		
 		// Lower-cased names are the keys used in the leaderboard entries dictionary.
-		_shrinesKey = LeaderboardType.SHRINE.ToString().ToLower();
-		_battlesKey = LeaderboardType.BATTLE.ToString().ToLower();
+		_shrinesKey = LeaderboardType.SHRINES_CAPTURED.ToString().ToLower();
+		_battlesKey = LeaderboardType.BATTLE_RATING.ToString().ToLower();
 	}
 	
 	public override void RegisterEvents()
@@ -109,8 +107,8 @@ public class AlliancesRankingViewMediator : RankingViewMediator
 	
 	public override void RequestLeaderboard(List<LeaderboardType> types, int position, int count)
 	{
-		//Request the alliance leaderboards for battles and shrines, filtered by recent activity.
-		LeaderboardsService.GetLeaderboard(types, LeaderboardRequestType.ALLIANCE, LeaderboardFilterType.RECENT_ACTIVITY, false, position, count);
+		//Request the alliance leaderboards for battles and shrines, across the instance.
+		LeaderboardsService.GetLeaderboard(types, LeaderboardRequestType.ALLIANCE, LeaderboardFilterType.INSTANCE, false, position, count);
 	}
 	
 	//The responses for the battles and shrines leaderboards come back here, there can be multiple leaderboards included in this.

@@ -4,9 +4,7 @@ using UnityEngine;
 using Belvevik.Shared.UI;
 using System;
 using Belvevik.Kotr.View.Settlement.Mediators;
-using Belvevik.Shared.Execution.Mediators;
 using Belvevik.Shared.Utility;
-using Belvevik.Shared.Utility.Messaging;
 
 [Serializable]
 public class AntController : MediatedUi

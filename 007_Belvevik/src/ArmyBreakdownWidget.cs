@@ -1,7 +1,7 @@
 using UnityEngine;
 using Belvevik.Kotr.Model;
 using Belvevik.Shared.Utility;
-using Belvevik.Kotr.Model.UnitSpec;
+using static Belvevik.Kotr.Model.UnitSpec;
 using Belvevik.Shared.Utility.Locale;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Model;
-using DG.Tweening;
 
 /// <summary>
 /// Extra column for an incoming attack; it does not fetch data itself, so the data callbacks are

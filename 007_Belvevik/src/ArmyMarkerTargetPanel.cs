@@ -112,7 +112,7 @@ public class ArmyMarkerTargetPanel : MediatedUi, IMediatedWidget, IMapPanelColum
 
         // PvP shows the player, targets and time groups; every other battle type shows the
         // non-player target and centre group instead.
-        var isOnPvpMission = data.Commander.BattleType == BType.PvP;
+        var isOnPvpMission = data.Commander.BattleType == BType.RAID;
         _playerInfo.gameObject.SetActive(isOnPvpMission);
         _targetsWidget.gameObject.SetActive(isOnPvpMission);
         _timeDivGroup.SetActive(isOnPvpMission);

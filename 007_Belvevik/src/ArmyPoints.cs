@@ -1,7 +1,6 @@
 using UnityEngine;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Kotr.StateManager;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
 using Belvevik.StateManager.API;

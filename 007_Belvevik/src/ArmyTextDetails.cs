@@ -2,7 +2,6 @@ using UnityEngine;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.StateManager;
 using Belvevik.Kotr.Services;
 
 /// <summary>

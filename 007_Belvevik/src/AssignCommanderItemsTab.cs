@@ -111,7 +111,7 @@ public class AssignCommanderItemsTab : MediatedUi, IMediatedWidget
 
     Belvevik.StateManager.Client.ControllerData cd = new Belvevik.StateManager.Client.ControllerData();
 		
-		cd.TypeOfUI = Belvevik.StateManager.Client.UITypes.PopupWindow;
+		cd.TypeOfUI = Belvevik.StateManager.Client.UITypes.POPUP;
 		cd.Animated = true;
 		cd.HasBgCollider = true;
 		cd.CloseOnBgClick = true;
@@ -147,7 +147,7 @@ public class AssignCommanderItemsTab : MediatedUi, IMediatedWidget
     // The clip name comes from the slot type in lower case; hand slots add "_one" or "_two" for
     // one- or two-handed items.
     string bundlePath = "craftingScene/assign_item_" + item.CommanderItemInfo.SlotType.ToString().ToLower();
-    if (item.CommanderItemInfo.SlotType == Belvevik.Kotr.Model.Items.SlotType.hand)
+    if (item.CommanderItemInfo.SlotType == Belvevik.Kotr.Model.Items.SlotType.HAND)
     {
       if (item.CommanderItemInfo.IsTwoHanded)
         bundlePath += "_two";
@@ -272,8 +272,8 @@ public class AssignCommanderItemsTab : MediatedUi, IMediatedWidget
     Belvevik.Kotr.Model.CommanderData data = CommanderService.GetCommander(_currentCommanderId);
     // Items can only be edited while the commander is available or has finished a task, and is
     // neither healing nor injured.
-    bool isAvail = (data.Commander.State == Belvevik.Kotr.Model.CommanderState.available
-      || data.Commander.State == Belvevik.Kotr.Model.CommanderState.task_finish)
+    bool isAvail = (data.Commander.State == Belvevik.Kotr.Model.CommanderState.IDLE
+      || data.Commander.State == Belvevik.Kotr.Model.CommanderState.LOOT_IDLE)
       && data.Commander.IsHealing == false 
       && data.Commander.IsInjured == false;
     _commanderUnavailableGroup.SetActive(!isAvail);
@@ -304,7 +304,7 @@ public class AssignCommanderItemsTab : MediatedUi, IMediatedWidget
   void OnItemViewButtonClick(GameObject go)
   {
     // Expects the crafting screen to be on the UI stack; this tab is shown inside it.
-    Belvevik.StateManager.Client.GSUIState ui = _stateManager.GetFromStack("CraftingScreen");
+    GameObject ui = _stateManager.GetFromStack("CraftingScreen");
     CraftingScreen craftScreen = ui.GetComponent<CraftingScreen>();
     craftScreen.OpenItems();
   }
@@ -355,7 +355,7 @@ public class AssignCommanderItemsTab : MediatedUi, IMediatedWidget
       // Clears the item shown elsewhere before the new selection is handled.
       Belvevik.Kotr.Events.Crafting.TriggerOnChangeItem(null);
 
-      Belvevik.Kotr.Model.Items.SlotType type = Belvevik.Kotr.Model.Items.SlotType.INVALID;
+      Belvevik.Kotr.Model.Items.SlotType type = Belvevik.Kotr.Model.Items.SlotType.NONE;
       if (item != null && item.CommanderItemInfo != null)
       {
         type = item.CommanderItemInfo.SlotType;
@@ -365,7 +365,7 @@ public class AssignCommanderItemsTab : MediatedUi, IMediatedWidget
         if (_commanderEquipmentSlots.SelectedSlotId == -1 ||
           _commanderEquipmentSlots.SelectedSlotType != type ||
           item.CommanderItemInfo.IsTwoHanded ||
-          (type == Belvevik.Kotr.Model.Items.SlotType.hand && _commanderEquipmentSlots.HasEmptyHandSlot))
+          (type == Belvevik.Kotr.Model.Items.SlotType.HAND && _commanderEquipmentSlots.HasEmptyHandSlot))
         {
           _commanderEquipmentSlots.ForceSelectSlot(type, item.CommanderItemInfo.IsTwoHanded);
         }

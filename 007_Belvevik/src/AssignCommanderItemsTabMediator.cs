@@ -6,7 +6,6 @@ using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Context;
 using Belvevik.Server.Api;
 using Belvevik.Shared.UI;
-using Belvevik.Kotr.Model.Commanders;
 
 /// <summary>
 /// Passes crafting inventory and commander state from the crafting service to

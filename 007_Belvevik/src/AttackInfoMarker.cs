@@ -1,6 +1,5 @@
 using Belvevik.Kotr.Services;
 using Belvevik.Lumberjack;
-using MovementEffects;
 using UnityEngine;
 
 /// <summary>

@@ -13,9 +13,7 @@ using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.StateManager.API;
 using Belvevik.StateManager.Client;
 using Belvevik.Server.Api;
-using Belvevik.Kotr.Model.Enums;
 using Belvevik.Kotr.Model.Scouting;
-using Belvevik.Kotr.Model.ServerConfig;
 
 //AttackPlayerScreen
 public class AttackPlayerScreen : Belvevik.Shared.UI.MediatedUi, IUIManaged
@@ -31,6 +29,23 @@ public class AttackPlayerScreen : Belvevik.Shared.UI.MediatedUi, IUIManaged
 		Keep			= 4,
 	
 		Count, //total count
+	}
+
+	/// <summary>
+	/// Positions of InitUIFromCache's arguments, in the order RemoteKingdomRadialMenu passes them.
+	/// Slot 4 holds the kingdom's level number, which this screen does not read; KINGDOM_LEVEL is
+	/// the flag that the level is in attack range.
+	/// </summary>
+	private enum ArgumentType
+	{
+		EXPLORE_MAP				= 0,
+		KINGDOM_ID				= 1,
+		KINGDOM_NAME			= 2,
+		KINGDOM_ALLIANCE_INFO	= 3,
+		KINGDOM_LEVEL			= 5,
+		KINGDOM_PVP_ALLOWED		= 6,
+		KINGDOM_TRAVEL_PATH		= 7,
+		KINGDOM_SHIELDED		= 8,
 	}
 
 	public AttackDistrictsDelegate OnAttack;
@@ -99,19 +114,19 @@ public class AttackPlayerScreen : Belvevik.Shared.UI.MediatedUi, IUIManaged
 		switch ( dist )
 		{
 			case AttackDistricts.Food:
-				return Belvevik.Kotr.Model.ResourceTypes.Food;
+				return Belvevik.Kotr.Model.ResourceTypes.FOOD;
 			case AttackDistricts.Ore:
-				return Belvevik.Kotr.Model.ResourceTypes.Ore;
+				return Belvevik.Kotr.Model.ResourceTypes.ORE;
 			case AttackDistricts.Stone:
-				return Belvevik.Kotr.Model.ResourceTypes.Stone;
+				return Belvevik.Kotr.Model.ResourceTypes.STONE;
 			case AttackDistricts.Timber:
-				return Belvevik.Kotr.Model.ResourceTypes.Lumber;
+				return Belvevik.Kotr.Model.ResourceTypes.TIMBER;
 			case AttackDistricts.Keep:
 					break;
 		}
 
 		// Keep and any index outside the enum both map to the keep.
-		return Belvevik.Kotr.Model.ResourceTypes.Keep;
+		return Belvevik.Kotr.Model.ResourceTypes.KEEP;
 	}
 
 	private void UpdateBattleRatingPotential( bool showRating )
@@ -142,7 +157,7 @@ public class AttackPlayerScreen : Belvevik.Shared.UI.MediatedUi, IUIManaged
 		if ( _inLevelRange && !_pvpOnTargetAllowed)
 		{
 			ControllerData cd = new ControllerData();
-			cd.TypeOfUI = UITypes.Window;
+			cd.TypeOfUI = UITypes.PANEL;
 			cd.Animated = true;
 			string level = L10NUtils.LocalizeNumber( ServerConfig.StaticModel.Config.PvpConfig.MinPvpLevel );
 			// The same localized level fills both placeholders of the beginner message.
@@ -154,7 +169,7 @@ public class AttackPlayerScreen : Belvevik.Shared.UI.MediatedUi, IUIManaged
 		else if ( !_inLevelRange )
 		{
 			ControllerData cd = new ControllerData();
-			cd.TypeOfUI = UITypes.Window;
+			cd.TypeOfUI = UITypes.PANEL;
 			cd.Animated = true;
 			GameObject popup = _stateManager.InstantiateUI("PopupWindowSmall", cd, "LevelBandingPopup" );
 			_stateManager.ShowUI( popup );
@@ -660,7 +675,7 @@ public class AttackPlayerScreen : Belvevik.Shared.UI.MediatedUi, IUIManaged
 			{
 				// Travel time depends on the number of path points, so a missing path would throw
 				// here; canDoAttack checks it first.
-				_travelTime.text = L10NUtils.LocalizeTimeToTwoDegrees( selectedCommander.TravelTimeMiliseconds( _travelPath.Points.Count ) );
+				_travelTime.text = L10NUtils.LocalizeTimeToTwoDegrees( selectedCommander.TravelTimeMiliseconds( _travelPath.Points.Count, BType.RAID, ConquerableType.Resource ) );
 				if (_selectedDistricts.Count > 0)
 				{
 					_attackButton.gameObject.SetActive( selectedCommander.CanAttack );

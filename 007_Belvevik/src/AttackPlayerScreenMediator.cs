@@ -3,16 +3,12 @@ using System;
 using System.Collections.Generic;
 
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Core.Interfaces;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Kotr.View.Data;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Core;
-using Belvevik.Kotr.SaveLoad.View;
 using Belvevik.Kotr.Events.Server;
-using Belvevik.Kotr.Events.Server.Command;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Model.Scouting;

@@ -30,23 +30,23 @@ public class BattleReportResourceTarget : MonoBehaviour {
     /// </summary>
     private void Awake() {
         switch (ResourceType) {
-            case ResourceTypes.Food:
+            case ResourceTypes.FOOD:
                 Utilities.ChangeSprite(_icon, FOOD_ICON);
                 break;
 
-            case ResourceTypes.Gold:
+            case ResourceTypes.ORE:
                 Utilities.ChangeSprite(_icon, ORE_ICON);
                 break;
 
-            case ResourceTypes.Silver:
+            case ResourceTypes.SILVER:
                 Utilities.ChangeSprite(_icon, SILVER_ICON);
                 break;
 
-            case ResourceTypes.Stone:
+            case ResourceTypes.STONE:
                 Utilities.ChangeSprite(_icon, STONE_ICON);
                 break;
 
-            case ResourceTypes.Wood:
+            case ResourceTypes.TIMBER:
                 Utilities.ChangeSprite(_icon, TIMBER_ICON);
                 break;
         }

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.UI.API;
-using Belvevik.Shared.Game.GUI;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.View.BattleReport.Mediators;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Services.API;
 using Belvevik.StateManager.API;
 using Belvevik.Kotr.Model.Scouting;
 using Belvevik.Shared.Utility.Locale;
@@ -187,7 +185,7 @@ public class BattleScoutReportView : MediatedUi, IMediatedWidget
 		BattleReportAtlas = null;
 		// Only battle items hold a commander atlas. The cast assumes every item in the BATTLE pool
 		// is a BattleReportListItem.
-		ReportListItem[] arr = reportTypes[(int)ReportListItem.ReportType.BATTLE];
+		ReportListItem[] arr = reportTypes[(int)ReportListItem.ReportType.BattleListItem];
 		for (int j = 0; j < REPORTS_PER_PAGE; ++j) 
 		{
 			((BattleReportListItem)arr[j]).CommanderAtlas = null;
@@ -199,7 +197,7 @@ public class BattleScoutReportView : MediatedUi, IMediatedWidget
 		_unreadAttackCount = 0;
 		_unreadDefenseCount = 0;
 		
-		ReportListItem[] battleReportWidgets = reportTypes[(int)ReportListItem.ReportType.BATTLE];
+		ReportListItem[] battleReportWidgets = reportTypes[(int)ReportListItem.ReportType.BattleListItem];
 		for (int j = 0; j < REPORTS_PER_PAGE; ++j) 
 		{
 			if(j < reports.Count)
@@ -256,7 +254,7 @@ public class BattleScoutReportView : MediatedUi, IMediatedWidget
 	{
 		_unreadScoutCount = 0;
 		
-		ReportListItem[] scoutsReportWidgets = reportTypes[(int)ReportListItem.ReportType.SCOUT];
+		ReportListItem[] scoutsReportWidgets = reportTypes[(int)ReportListItem.ReportType.ScoutListItem];
 		for (int j = 0; j < REPORTS_PER_PAGE; ++j) 
 		{
 			if(j < reports.Count)

@@ -57,7 +57,7 @@ public class BelvevikScrollTabsWidget : MonoBehaviour
 	private List<RadioButton> _radioButtonArr;
 	private List<UIEventListener> _tabButtonEventArr;
 	private List<BelvevikTabWidget> _tabButtonArr;
-	private BelvevikWidgetContainer _widgetContainer;
+	private DigitWidgetContainer _widgetContainer;
 	private float _requiredWidth;
 
 	private float _scrollAmount = 600;
@@ -120,7 +120,7 @@ public class BelvevikScrollTabsWidget : MonoBehaviour
 	
 	private void Awake()
 	{
-		_widgetContainer = Utilities.InstantiatePrefab("BelvevikWidgetRow", _dragPanel.gameObject).GetComponent<BelvevikWidgetContainer>();
+		_widgetContainer = Utilities.InstantiatePrefab("BelvevikWidgetRow", _dragPanel.gameObject).GetComponent<DigitWidgetContainer>();
 		_widgetContainer.AnimateReposition = false;
 		_widgetContainer.Horizontal = true;
 		

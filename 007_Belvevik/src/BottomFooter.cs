@@ -1,4 +1,3 @@
-using Belvevik.Kotr.Network;
 using Belvevik.Lumberjack;
 using UnityEngine;
 using Belvevik.Kotr.Services.ClientConfig;

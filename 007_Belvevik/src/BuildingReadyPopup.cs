@@ -2,12 +2,10 @@ using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Services.ClientConfig;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Kotr.Views;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility.Locale;
 using UnityEngine;
 
-using Blackboards = NodeCanvas.BehaviourTrees.BlackboardsScript;
 using System.Collections.Generic;
 
 /// <summary>

@@ -11,7 +11,6 @@ using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using UnityEngine;
-using Belvevik.Shared.Utility.DigitPackedTexture;
 
 /// <summary>
 /// Popup for one district building upgrade: effects, costs, build time, prerequisite and builder

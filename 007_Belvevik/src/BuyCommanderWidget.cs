@@ -3,7 +3,7 @@ using UnityEngine;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.StateManager;
+using Resources = Belvevik.Kotr.Model.Resources;
 using Belvevik.Kotr.Services;
 using Belvevik.StateManager.API;
 

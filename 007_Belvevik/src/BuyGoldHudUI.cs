@@ -1,8 +1,6 @@
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Services.GameRepresentativeControllers;
 using Belvevik.Kotr.View.Hud.Mediators;
-using Belvevik.Kotr.Widgets;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using System.Collections;

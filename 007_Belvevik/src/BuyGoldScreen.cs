@@ -5,9 +5,9 @@ using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.View.Hud.Mediators;
-using Belvevik.Kotr.Widgets;
 using Belvevik.Lumberjack;
 using Belvevik.Shared.UI;
+using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
 using UnityEngine;
@@ -457,7 +457,7 @@ public class BuyGoldScreen : MonoBehaviour, IUIManaged
         ClientSingleton.Instance.MetricsManager.SendMetricsEvent("iap.screen.opened");
 
         this.ShowProducts(false);
-        if (Application.isWebPlayer) { ClientSingleton.Instance.ScreenManager.ChangeFullscreen(isOn: false); }
+        if (Application.isWebPlayer) { ClientSingleton.Instance.ScreenManager.ChangeFullscreen(active: false); }
 
         // Wraps the state manager's callback so it runs when the show tweens finish.
         _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.StateManager;
 using Belvevik.StateManager.API;
 
 /// <summary>

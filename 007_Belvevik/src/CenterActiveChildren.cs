@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Services;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Shared.Types;
 
 /// <summary>
 /// Lays out active children in a horizontal row centred on this transform, with fixed width and

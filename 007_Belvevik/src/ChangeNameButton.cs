@@ -54,7 +54,7 @@ public class ChangeNameButton : MediatedUi {
             if(canChangeName) {
                 Utilities.ShowInputAlert(L10NUtils.Localize("player_change_name_dialog_title"),
                     L10NUtils.Localize("player_change_name_dialog_body"), L10NUtils.Localize("player_change_name_dialog_default"), 18, true, delegate(InputAlert.Action action, string input) {
-                    if (action == InputAlert.Action.OK) {
+                    if (action == InputAlert.Action.confirmed) {
                         if (!ClientSingleton.Instance.SwearFilter.ContaintsProfanity(input)) {
                             (this._mediator as ChangeNameButtonMediator).RequestNameChange(input);
                         } else {

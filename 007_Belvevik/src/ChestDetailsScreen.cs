@@ -102,14 +102,14 @@ public class ChestDetailsScreen : MonoBehaviour
     {
       // Rarity key is zero-padded to four digits, e.g. rarity 3 gives "crafting_mat_rarity_0003".
       string text = L10NUtils.Localize(string.Format("crafting_mat_rarity_{0:D4}", (object) item.Rarity));
-      if (item.Type == ItemType.Craft || item.Type == ItemType.Material)
+      if (item.Type == ItemType.MATERIAL || item.Type == ItemType.CRAFTING_STONE)
       {
         string str1 = Utilities.MaterialRarityTextColor(item.Rarity);
         string str2 = string.Empty;
         string str3 = string.Format(L10NUtils.Localize("building_panel_district_level"), (object) L10NUtils.LocalizeNumber(item.Level));
-        if (item.Type == ItemType.Material)
+        if (item.Type == ItemType.CRAFTING_STONE)
         {
-          // Material items always show the crafting stone name, whatever their ItemId.
+          // Crafting stones always show the crafting stone name, whatever their ItemId.
           str2 = L10NUtils.Localize(string.Format("crafting_mat_name_{0:D4}", (object) ChestDetailsScreen.CRAFTING_STONE_ID));
           // Format argument order differs from display order: count ({3}) is shown right after the
           // name.
@@ -122,7 +122,7 @@ public class ChestDetailsScreen : MonoBehaviour
           str = str + str1 + ChestDetailsScreen.BULLET + string.Format("{0} : {1} x{4} ({2} - {3})[-]\n", (object) str4, (object) str2, (object) text, (object) str3, (object) L10NUtils.LocalizeNumber(item.Count));
         }
       }
-      else if (item.Type == ItemType.Commander)
+      else if (item.Type == ItemType.ITEM)
       {
         string str5 = L10NUtils.Localize("chest_item_class");
         // Assumes CommanderItemInfo and its Set are populated for commander items.
@@ -132,7 +132,7 @@ public class ChestDetailsScreen : MonoBehaviour
         string str9 = L10NUtils.Localize(string.Format("crafting_sets_name_{0:D4}", (object) item.CommanderItemInfo.Set.Id));
         str = str + str6 + ChestDetailsScreen.BULLET + string.Format("{0} : {1} x{4} ({2} - {3})[-]\n", (object) str5, (object) str7, (object) str9, (object) str8, (object) L10NUtils.LocalizeNumber(item.Count));
       }
-      else if (item.Type == ItemType.Chest)
+      else if (item.Type == ItemType.CHEST)
       {
         string str1 = L10NUtils.Localize("chest_chest_class");
         string str2 = string.IsNullOrEmpty(item.ChestTitle) ? str1 : item.ChestTitle;

@@ -4,12 +4,9 @@ using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Utility;
-using Belvevik.Kotr.View.Generic.NGUIProgressBarComponents;
-using Belvevik.Kotr.View.DigitWidgets.Widgets;
 using Belvevik.Kotr.Model.Items;
 using Belvevik.Shared.Utility;
 using Belvevik.StateManager.API;
-using Belvevik.StateManager.Client.API;
 
 /// <summary>
 /// Holds the chest list and the chest details views and switches between them. It remembers the

@@ -2,9 +2,9 @@
 
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.View.Settlement.UI.API;
-using Belvevik.Shared.NGUIHelpers;
 using Belvevik.Shared.Utility;
 using UnityEngine;
+using Screen = UnityEngine.Screen;
 using Belvevik.Shared.Utility.Locale;
 #endregion
 /// <summary>

@@ -1,12 +1,9 @@
-using Belvevik.Kotr.Network;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Services.Tutorial;
 using Belvevik.Kotr.Services.ClientConfig;
 using Belvevik.Kotr.View.Settlement.Mediators;
 using Belvevik.Kotr.View.Settlement.UI.API;
-using Belvevik.Kotr.World.API.CommandModel.Query.DTO;
 using Belvevik.Lumberjack;
-using Belvevik.Shared.NGUIHelpers;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
@@ -120,13 +117,13 @@ public class CivicPanel : MediatedUi, IUIManaged, ICivicPanel
     {
         // Replaces any earlier finish callback, so only the latest show or hide notifies its
         // caller.
-        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
         _showHideGroup.Play(true);
     }
 	
 	public void HideUI(OnAnimationCompleted callback)
     {
-        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
         _showHideGroup.Play(false);
     }
 	

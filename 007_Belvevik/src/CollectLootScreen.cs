@@ -1,5 +1,4 @@
 using Belvevik.Kotr.Model.Items;
-using Belvevik.Kotr.Progression;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Utility;
 using Belvevik.Server.Api;
@@ -164,7 +163,7 @@ public class CollectLootScreen : MediatedUi, Belvevik.StateManager.API.IUIManage
             {
                 lootWidgets[i].CurrentState = CollectLootWidget.State.PremiumLocked;
             }
-            else if (lootItems[i].LootItem.Type == ItemType.Material || lootItems[i].LootItem.Type == ItemType.Newt)
+            else if (lootItems[i].LootItem.Type == ItemType.MATERIAL || lootItems[i].LootItem.Type == ItemType.CRAFTING_STONE)
             {
                 lootWidgets[i].Validate(materialSpacesAvail > 0, false);
                 if (lootWidgets[i].UserWantsItem())
@@ -172,7 +171,7 @@ public class CollectLootScreen : MediatedUi, Belvevik.StateManager.API.IUIManage
                     materialSpacesAvail--;
                 }
             }
-            else if (lootItems[i].LootItem.Type == ItemType.Equipment)
+            else if (lootItems[i].LootItem.Type == ItemType.ITEM)
             {
                 lootWidgets[i].Validate(itemSpacesAvail > 0, false);
                 if (lootWidgets[i].UserWantsItem())

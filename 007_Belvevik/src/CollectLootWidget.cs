@@ -91,7 +91,7 @@ public class CollectLootWidget : MediatedUi
                 _accepted = false;
             }
 
-            string fullKey = _lootSlot.LootItem.Type == ItemType.Equipment ? "crafting_items_full" : "crafting_cmdr_loot_materials_full";
+            string fullKey = _lootSlot.LootItem.Type == ItemType.ITEM ? "crafting_items_full" : "crafting_cmdr_loot_materials_full";
 
             _overlayHolder.SetActive(_state == State.FullWaitForUser || _state == State.Discard || _state == State.PremiumLocked);
             _overlayLabel.text = L10NUtils.Localize(_state == State.FullWaitForUser ? fullKey : "crafting_cmdr_loot_do_discard");
@@ -234,11 +234,11 @@ public class CollectLootWidget : MediatedUi
 
         switch (slot.LootItem.Type)
         {
-            case ItemType.Newt:
-                // Newt colours are indexed by level from 1, so a level of 0 would be out of range.
+            case ItemType.CRAFTING_STONE:
+                // Crafting stone colours are indexed by level from 1, so a level of 0 would be out of range.
                 _glowSpirte.color = colorSettings.MaterialSettings[slot.LootItem.Level - 1].bgColor;
                 break;
-            case ItemType.Equipment:
+            case ItemType.ITEM:
                 break;
             default:
                 // Rarity 0 is clamped to the first colour entry.
@@ -275,11 +275,11 @@ public class CollectLootWidget : MediatedUi
 
         try
         {   
-            if (slot.LootItem != null && slot.LootItem.Type == ItemType.Material)
+            if (slot.LootItem != null && slot.LootItem.Type == ItemType.MATERIAL)
             {
                 _itemName.text = L10NUtils.Localize(string.Format("crafting_mat_name_{0:D4}", slot.LootItem.ItemId)).ToUpperDigit();
             }
-            else if (slot.LootItem != null && slot.LootItem.Type == ItemType.Newt)
+            else if (slot.LootItem != null && slot.LootItem.Type == ItemType.CRAFTING_STONE)
             {
                 _itemName.text = L10NUtils.Localize(string.Format("crafting_mat_name_{0:D4}", 70)).ToUpperDigit();
             }

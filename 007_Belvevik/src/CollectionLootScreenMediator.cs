@@ -5,8 +5,6 @@ using Belvevik.Kotr.Model.Items;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Shared;
-using Belvevik.Shared.Events;
-using Belvevik.Kotr.Controller.Districts;
 using Belvevik.Shared.Utility;
 
 /// <summary>

@@ -154,7 +154,7 @@ public class CommanderActionTab : MonoBehaviour
 			
 			// if is in a defense, then allow a quick method of accessing and removing from defenses
 			// (otherwise, the player would need to load up the defenses screen, choose it, and then press remove)
-			if(data.Commander.State == CommanderState.IN_DEFENSE)
+			if(data.Commander.State == CommanderState.DEFENDING)
 			{
 				AddDivider(rowItems);
 					
@@ -170,10 +170,10 @@ public class CommanderActionTab : MonoBehaviour
 			}
 			
 			// Map view is offered only for states with a position on the map.
-			if( data.Commander.State == CommanderState.FORT_OR_LEGION ||
-				data.Commander.State == CommanderState.ON_MISSION_IDLING ||
-				data.Commander.State == CommanderState.AVAILABLE ||
-				data.Commander.State == CommanderState.ON_MISSION_TRANSIT ||
+			if( data.Commander.State == CommanderState.HOLDING ||
+				data.Commander.State == CommanderState.GATHERING ||
+				data.Commander.State == CommanderState.ATTACKING ||
+				data.Commander.State == CommanderState.TRAVELLING ||
 				data.Commander.State == CommanderState.RETURNING)
 			{
 				AddDivider(rowItems);
@@ -187,11 +187,11 @@ public class CommanderActionTab : MonoBehaviour
 				_numberActions++;
 			}
 
-			// Recall is offered for a subset of the map states; RETURNING and ON_MISSION_TRANSIT
+			// Recall is offered for a subset of the map states; RETURNING and TRAVELLING
 			// get no recall.
-			if( data.Commander.State == CommanderState.ON_MISSION_IDLING ||
-				data.Commander.State == CommanderState.FORT_OR_LEGION ||
-				data.Commander.State == CommanderState.AVAILABLE)
+			if( data.Commander.State == CommanderState.GATHERING ||
+				data.Commander.State == CommanderState.HOLDING ||
+				data.Commander.State == CommanderState.ATTACKING)
 			{
 				AddDivider(rowItems);
 				

@@ -5,14 +5,9 @@ using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Items;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.View.Shared.Mediators;
-using Belvevik.Kotr.View.Shared.Widgets;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.UI.API;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Shared.Utils;
-using Belvevik.Shared.Utils.Debugging;
-using Digit.SharedDomain.Api.Binding.Control;
-using Digit.Utils;
 using UnityEngine;
 using Object=UnityEngine.Object;
 
@@ -44,7 +39,7 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
 	private CommanderVisuals _commanderVisuals;
 	private ModifySlotWidget _modifySlotWidget;
 	private TroopGrid _troopGrid;
-	private DigitScrollTabsWidget _commanderTabWidget;
+	private BelvevikScrollTabsWidget _commanderTabWidget;
 	private CommanderStatus _commanderStatusWidget;
 	private LootSlotOverviewWidget  _lootOverview;
 	private CommanderRentSlotWidget _rentSlotWidget;
@@ -54,7 +49,7 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
 	/// This holds one entry per tab, indexed like the roster slots. UpdateCommanderTab writes into
 	/// it by rosterSlot.Index.
 	/// </summary>
-	private DigitTabData[] _commanderTabData;
+	private BelvevikTabData[] _commanderTabData;
 
 	// tmp variable used only when switching commanders
 	private List<UnitSlot> _mutableArmyList = new List<UnitSlot>();
@@ -146,7 +141,7 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
 		_commanderVisuals.SetVisualsState(CommanderVisuals.CommanderVisualsState.CVS_PICKED);
 
 		// set up commander select widget
-		_commanderTabWidget = _commanderSelectHolder.InstantiatePrefab<DigitScrollTabsWidget>();
+		_commanderTabWidget = _commanderSelectHolder.InstantiatePrefab<BelvevikScrollTabsWidget>();
 		_commanderTabWidget.TabResourceId = CommanderTabWidget.RES_ID;
 		_commanderTabWidget.StartEndPadding 	= 85f;
 		_commanderTabWidget.TabPadding 			= 5f;
@@ -223,7 +218,7 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
 
 	private void HandleModifySlotWidgetDismissedCallBack(ModifySlotWidget.Action state, int slotIdx, int unitId, int unitCount)
 	{
-		if (state == ModifySlotWidget.Action.MODIFY)
+		if (state == ModifySlotWidget.Action.CONFIRMED)
 		{
 			SubmitChanges();
 		}
@@ -259,7 +254,7 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
 		// current commander every time the rent view is refreshed.
 		LootSlots lootSlots = CraftingService.GetLootSlots( CurrentCommanderId );
 		int maxSlotTime = CraftingService.GetMaxLootSlotRentalHours();
-		int minCommanderTimeRemaining = CraftingService.MinRentalSlotTimeRemaining( CurrentCommanderId );
+		long minCommanderTimeRemaining = CraftingService.MinRentalSlotTimeRemaining( CurrentCommanderId );
 		_rentSlotWidget.SetData( lootSlots, maxSlotTime, minCommanderTimeRemaining );
 	}
 
@@ -280,7 +275,7 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
 	{
 		LootSlots lootSlots = CraftingService.GetLootSlots( CurrentCommanderId );
 		// slotIndex indexes LootSlotList directly, so it must be within the current slot list.
-		LootSlotInfo lootSlotInfo = lootSlots.LootSlotList[slotIndex];
+		LootSlot lootSlotInfo = lootSlots.LootSlotList[slotIndex];
 		int cost = lootSlotInfo.RentalCost;
 
 		CraftingService.RentSlot( CurrentCommanderId, 
@@ -342,9 +337,9 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
 
 		_collectLootWidget.LootTier = cmdData.LootTier;
 
-		// A convalescing commander forces COLLECT_LOOT the first time this runs. The other
+		// A LOOT_IDLE commander forces COLLECT_LOOT the first time this runs. The other
 		// branches then only refresh the rent or loot timers for the mode being shown.
-		if ( cmdData.Commander.State == CommanderState.CMDR_STATE_CONVALESCING &&
+		if ( cmdData.Commander.State == CommanderState.LOOT_IDLE &&
 			 CurrentPanelMode != Mode.COLLECT_LOOT )
 		{
 			CurrentPanelMode = Mode.COLLECT_LOOT;
@@ -506,7 +501,7 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
 		var rosterList = (_mediator as CommanderArmyPanelMediator).GetCommanderRoster();
 		// At most 6 roster slots get a tab. Any further slots are not shown.
 		int rosterCount = Mathf.Min(rosterList.Count, 6);
-		_commanderTabData = new DigitTabData[rosterCount];
+		_commanderTabData = new BelvevikTabData[rosterCount];
 
 		int finalSelectedIndex = 0;
 		for (int ii = 0; ii < rosterCount; ++ii)
@@ -551,7 +546,7 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
 		}
 		CommanderData data = (_mediator as CommanderArmyPanelMediator).GetCommanderData( commanderIdToSelect );
 
-		if ( data != null && data.Commander != null && data.Commander.State == CommanderState.CMDR_STATE_CONVALESCING )
+		if ( data != null && data.Commander != null && data.Commander.State == CommanderState.LOOT_IDLE )
 		{
 			CurrentPanelMode = Mode.COLLECT_LOOT;
 		}
@@ -668,7 +663,7 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
 
 		CommanderData commanderData = CurrentCommanderData;
 
-		if ( commanderData != null && commanderData.Commander != null && commanderData.Commander.State == CommanderState.CMDR_STATE_CONVALESCING )
+		if ( commanderData != null && commanderData.Commander != null && commanderData.Commander.State == CommanderState.LOOT_IDLE )
 		{
 			CurrentPanelMode = Mode.COLLECT_LOOT;
 		}
@@ -768,16 +763,16 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
 		// so we want to make the widgets show what the commanders state will be when you finally submit your
 		// changes to the army that caused the commander to show as injured
 		// this will prevent all widgets from doing business as usual
-		if (state != CommanderState.CMDR_STATE_DEPLOYED && commanderData.Commander.IsInjured)
+		if (state != CommanderState.RETURNING && commanderData.Commander.IsInjured)
 		{
-			state = CommanderState.CMDR_STATE_INJURED;
+			state = CommanderState.INJURED;
 		}
 
 
 		// immediately change selected commander state to healing
 		if (commanderData.Commander.IsHealing)
 		{
-			state = CommanderState.CMDR_STATE_HEALING;
+			state = CommanderState.HEALING;
 		}
 
 		return state;
@@ -793,7 +788,7 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
 		int maxArmyPoints = (_mediator as CommanderArmyPanelMediator).GetMaxArmyPoints(commanderData.Commander.Id);
 		// Injured or healing commanders show the injured bar with the injury percentage instead of
 		// an edit delta.
-		if (state == CommanderState.CMDR_STATE_INJURED || state == CommanderState.CMDR_STATE_HEALING)
+		if (state == CommanderState.INJURED || state == CommanderState.HEALING)
 		{
 			_armyPointsWidget.SetData(ArmyPoints.ArmyPointsState.APS_INJURED, _oldArmyPoints, maxArmyPoints, commanderData.Commander.InjuredPercentage);
 		}
@@ -805,8 +800,8 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
 			int armyPoints = Mathf.Abs(deltaArmyPoints - _oldArmyPoints);
 			float percentage = (float)armyPoints / (float)maxArmyPoints;
 			ArmyPoints.ArmyPointsState armyState = (deltaArmyPoints > _oldArmyPoints)
-				? ArmyPoints.ArmyPointsState.APS_ARMY_POINT_DELTA_POSITIVE
-				: (deltaArmyPoints < _oldArmyPoints) ? ArmyPoints.ArmyPointsState.APS_ARMY_POINT_DELTA_NEGATIVE : ArmyPoints.ArmyPointsState.APS_NORMAL;
+				? ArmyPoints.ArmyPointsState.APS_INCREASE
+				: (deltaArmyPoints < _oldArmyPoints) ? ArmyPoints.ArmyPointsState.APS_DECREASE : ArmyPoints.ArmyPointsState.APS_NORMAL;
 
 			_armyPointsWidget.SetData(armyState, _oldArmyPoints, maxArmyPoints, percentage, deltaArmyPoints);
 		}

@@ -63,7 +63,7 @@ public class CommanderEquipmentSlots : MonoBehaviour {
         get
         {
             // A Hand slot is empty when its widget has no item.
-            return _allSlots.Find(b => b.SlotType == SlotType.Hand && !b.HasItem) != null;
+            return _allSlots.Find(b => b.SlotType == SlotType.HAND && !b.HasItem) != null;
         }
     }
 
@@ -84,7 +84,7 @@ public class CommanderEquipmentSlots : MonoBehaviour {
                 }
             }
 
-            return SlotType.None;
+            return SlotType.NONE;
         }
     }
 
@@ -155,7 +155,7 @@ public class CommanderEquipmentSlots : MonoBehaviour {
 
         foreach (EquipItemWidget s in _allSlots)
         {
-            if (s.SlotType == SlotType.Hand && !s.HasItem)
+            if (s.SlotType == SlotType.HAND && !s.HasItem)
             {
                 emptyHandslot = s;
                 break;
@@ -164,8 +164,8 @@ public class CommanderEquipmentSlots : MonoBehaviour {
 
         // The main Hand slot is the one in the dictionary; the other Hand slot is found in the
         // full list.
-        EquipItemWidget twoHandedMainSlot = _slots[SlotType.Hand];
-        EquipItemWidget justHandSlot = _allSlots.Find(b => b.SlotType == SlotType.Hand && b != twoHandedMainSlot);
+        EquipItemWidget twoHandedMainSlot = _slots[SlotType.HAND];
+        EquipItemWidget justHandSlot = _allSlots.Find(b => b.SlotType == SlotType.HAND && b != twoHandedMainSlot);
 
         if (twoHanded)
         {
@@ -178,7 +178,7 @@ public class CommanderEquipmentSlots : MonoBehaviour {
 
         foreach (EquipItemWidget slot in _allSlots)
         {
-            if (slotType == SlotType.Hand && slot.SlotType == SlotType.Hand)
+            if (slotType == SlotType.HAND && slot.SlotType == SlotType.HAND)
             {
                 // For Hand, the first empty hand slot is preferred; otherwise the first Hand slot
                 // is used.
@@ -249,9 +249,9 @@ public class CommanderEquipmentSlots : MonoBehaviour {
             }
         }
 
-        if (_secondHandSlot.Selected && _slots[SlotType.Hand].Selected && !_secondHandSlot.HasItem)
+        if (_secondHandSlot.Selected && _slots[SlotType.HAND].Selected && !_secondHandSlot.HasItem)
         {
-            _slots[SlotType.Hand].Selected = true;
+            _slots[SlotType.HAND].Selected = true;
         }
     }
 }

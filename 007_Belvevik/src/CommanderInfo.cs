@@ -36,7 +36,7 @@ public class CommanderInfo : MonoBehaviour
 			Utilities.ShowAlert (Alert.AlertType.confirmOnly, L10NUtils.Localize ("commander_max_level_popup_title"), L10NUtils.Localize ("commander_max_level_popup_body"), 0L);
 		} else {
 			Belvevik.StateManager.Client.ControllerData controllerData = new Belvevik.StateManager.Client.ControllerData();
-			controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.ModalPopup;
+			controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.DIALOG;
 			controllerData.Animated = true;
 			controllerData.HasBgCollider = true;
 			controllerData.CloseOnBgClick = true;

@@ -106,7 +106,7 @@ public class CommanderInfoPopup : MonoBehaviour, IPopupWidget
 			_unlockedCommanderName.text=L10NUtils.Localize("commander_name_CMD_" + commander.Id);
 			
 			// A platform not listed here leaves the labels with their previous text.
-			if ( commander.Spec.AvailablePlatform == CommanderSpec.Platform.Android) 
+			if ( commander.Spec.AvailablePlatform == CommanderSpec.Platform.ANDROID) 
 			{
 				_unlockedTitle.text= L10NUtils.Localize("commander_unlock_android");
 				_unlockedSubTitle.text= L10NUtils.Localize("commander_unlock_android_text");
@@ -116,12 +116,12 @@ public class CommanderInfoPopup : MonoBehaviour, IPopupWidget
 				_unlockedTitle.text= L10NUtils.Localize("commander_unlock_ios");
 				_unlockedSubTitle.text= L10NUtils.Localize("commander_unlock_ios_text");
 			}
-			else if(	commander.Spec.AvailablePlatform == CommanderSpec.Platform.Web ) 
+			else if(	commander.Spec.AvailablePlatform == CommanderSpec.Platform.BROWSER ) 
 			{
 				_unlockedTitle.text= L10NUtils.Localize("commander_unlock_web");
 				_unlockedSubTitle.text= L10NUtils.Localize("commander_unlock_web_text");
 			}
-			else if(	commander.Spec.AvailablePlatform == CommanderSpec.Platform.Windows ) 
+			else if(	commander.Spec.AvailablePlatform == CommanderSpec.Platform.MICROSOFT ) 
 			{
 				_unlockedTitle.text= L10NUtils.Localize("commander_unlock_windows");
 				_unlockedSubTitle.text= L10NUtils.Localize("commander_unlock_windows_text");

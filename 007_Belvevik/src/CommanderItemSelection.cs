@@ -5,7 +5,6 @@ using Belvevik.Kotr.Buffs;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Items;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using UnityEngine;
@@ -313,19 +312,19 @@ public class CommanderItemSelection : MonoBehaviour
     {
       switch (commanderData.Commander.State)
       {
-        case CommanderState.AVAILABLE:
+        case CommanderState.HOLDING:
           color = Utilities.KOTR_Green_Color;
           break;
-        case CommanderState.WOUNDED:
+        case CommanderState.ATTACKING:
           color = Utilities.KOTR_Red_Color;
           break;
-        case CommanderState.SQUAD:
+        case CommanderState.GATHERING:
           color = Utilities.KOTR_Alliance_Own_Color;
           break;
-        case CommanderState.BARRACKS:
+        case CommanderState.RETURNING:
           color = Color.white;
           break;
-        case CommanderState.REVIVING:
+        case CommanderState.TRAVELLING:
           color = Utilities.KOTR_Blue_Color;
           break;
       }

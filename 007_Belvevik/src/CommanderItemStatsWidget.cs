@@ -129,7 +129,7 @@ public class CommanderItemStatsWidget : MonoBehaviour
     Item = null;
     ForInventory = true;
     // A one-null list with selected false starts the widget in the nothing-selected state.
-    SetData(false, SlotType.General, new List<ItemInfo> { null }, 0);
+    SetData(false, SlotType.NONE, new List<ItemInfo> { null }, 0);
   }
 
   public void SetActionButtonActive(bool active)

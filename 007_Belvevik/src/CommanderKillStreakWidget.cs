@@ -1,7 +1,6 @@
 using UnityEngine;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Buffs;
-using Belvevik.Kotr.Triggers;
 
 /// <summary>
 /// Kill-streak display in two layouts, a simple count or a detailed view with band name and bonus;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Belvevik.Shared.UI.API;
 using Belvevik.Shared.UI;
 using Belvevik.Kotr.Model;
-using Belvevik.Shared.Network;
 using Belvevik.Kotr.Events;
 
 /// <summary>
@@ -139,12 +138,12 @@ public class CommanderRosterPanel : MediatedUi, IMediatedWidget
 		{
 			// While the filter is on, PC commanders are skipped, so no scroll target is found
 			// then.
-			if ((_filterLockedXplatformCommanders && commanderData.Spec.AvailablePlatform == CommanderSpec.Platform.PC))
+			if ((_filterLockedXplatformCommanders && commanderData.Spec.AvailablePlatform == CommanderSpec.Platform.MICROSOFT))
 				continue;
 
 			commanderVisualsData.Add(new CommanderVisuals.CommanderVisualsData(){ CommanderData = commanderData, NumFreeSlots = numFreeSlots, CurrentResources = resources } );
 
-			if (foundFilteredLockedIdx == 0 && commanderData.IsLocked && commanderData.Spec.AvailablePlatform == CommanderSpec.Platform.PC)
+			if (foundFilteredLockedIdx == 0 && commanderData.IsLocked && commanderData.Spec.AvailablePlatform == CommanderSpec.Platform.MICROSOFT)
 				foundFilteredLockedIdx = found;
 											
 			++found;

@@ -9,7 +9,6 @@ using Belvevik.Kotr.View.Mediators;
 using Belvevik.Lumberjack;
 using Belvevik.Server.Api;
 using Belvevik.Shared.Utility;
-using DG.Tweening;
 
 #endregion
 

@@ -86,7 +86,7 @@ public class CommanderSelection : MonoBehaviour {
 				commanderScreenData = new ControllerData("CommandersScreen");
 			commanderScreenData.Anchor = SceneAnchor.RIGHT; 
 			commanderScreenData.Animated = true;
-			commanderScreenData.TypeOfUI = UITypes.NGUI_WORLD_SPACE;
+			commanderScreenData.TypeOfUI = UITypes.PANEL;
 		
 			CommanderScreenArgs commandersArgs = new CommanderScreenArgs();
 			commandersArgs.commanderIdToShow = this._data[this._commanderIndex].Id;
@@ -162,14 +162,14 @@ public class CommanderSelection : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Returns the first attack-capable commander that is not IN_CAMP, otherwise the first
-	/// attack-capable one in camp, otherwise -1.
+	/// Returns the first attack-capable commander that is not LOOT_IDLE, otherwise the first
+	/// attack-capable LOOT_IDLE one, otherwise -1.
 	/// </summary>
 	int GetAvailableAttackCommander() {
 		int fallback = -1;
 		foreach (CommanderData data in this._data) {
 			if (data.CanAttack) {
-				if (data.Commander.State == CommanderState.IN_CAMP) {
+				if (data.Commander.State == CommanderState.LOOT_IDLE) {
 					if (fallback == -1)
 						fallback = data.Id;
 				} else {

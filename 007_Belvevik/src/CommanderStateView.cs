@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Model;
+using Commander = Belvevik.Kotr.Events.Commander;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 
@@ -139,24 +140,24 @@ public class CommanderStateView : MonoBehaviour
             {
                 switch (commander.Commander.State)
                 {
-                    // Unlisted states, including the Killed state SetCommanderData derives, fall
+                    // Unlisted states, including the INJURED state SetCommanderData derives, fall
                     // through to an empty strip.
                     default:
-                    case CommanderState.Injured:
-                    case CommanderState.Stationed:
+                    case CommanderState.DEFENDING:
+                    case CommanderState.IDLE:
                         _commanderBottom.state = CommanderBottom.State.Empty;
                         break;
-                    case CommanderState.Looting:
+                    case CommanderState.GATHERING:
                         _commanderBottom.state = CommanderBottom.State.Status;
                         _commanderBottom.SetStatusText(commander.ResourcesCollected.ToString());
                         break;
-                    case CommanderState.Healing:
+                    case CommanderState.HEALING:
                         _commanderBottom.state = CommanderBottom.State.Status;
                         _commanderBottom.SetStatusText(ShowTime(commander.Commander.HealingTimeLeft));
                         break;
-                    case CommanderState.AttackSent:
-                    case CommanderState.AttackRecalled:
-                    case CommanderState.ScoutSent:
+                    case CommanderState.ATTACKING:
+                    case CommanderState.RETURNING:
+                    case CommanderState.TRAVELLING:
                         _commanderBottom.state = CommanderBottom.State.Status;
                         _commanderBottom.SetStatusText(ShowTime(commander.Commander.JourneyTimeLeft));
                         break;
@@ -265,22 +266,22 @@ public class CommanderStateView : MonoBehaviour
             // below.
             _statusButton.EnableOverlaySprite(commander.Commander.IsInjured);
             
-            // An injured commander sitting at home is shown as Killed, so it gets the heal-related
+            // An injured commander sitting at home is shown as INJURED, so it gets the heal-related
             // label and progress bar; injured commanders in other states keep their state.
-            if (commander.Commander.IsInjured && state == CommanderState.Stationed)
+            if (commander.Commander.IsInjured && state == CommanderState.IDLE)
             {
-                state = CommanderState.Killed;
+                state = CommanderState.INJURED;
             }
             
-            // Healing overrides every other state, including the Killed substitution above.
+            // Healing overrides every other state, including the INJURED substitution above.
             if (commander.Commander.IsHealing)
             {
-                state = CommanderState.Healing;
+                state = CommanderState.HEALING;
             }
 
             // The level is shown only for idle states; all active states use the bottom strip for
             // a timer or a count.
-            if (state == CommanderState.Injured || state == CommanderState.Stationed)
+            if (state == CommanderState.DEFENDING || state == CommanderState.IDLE)
             {
                 _commanderBottom.ShowLevel(true);
             }
@@ -289,7 +290,7 @@ public class CommanderStateView : MonoBehaviour
                 _commanderBottom.ShowLevel(false);
             }
 
-            if (state == CommanderState.Injured)
+            if (state == CommanderState.DEFENDING)
             {
                 _commanderBottom.SetDistrictDefending(commander.DefendingDistrict);
             }
@@ -307,12 +308,12 @@ public class CommanderStateView : MonoBehaviour
             _statusButton.SetBottomText(L10NUtils.Localize(string.Format("commander_states_label_{0}", state.ToString())));
             switch (state)
             {
-                case CommanderState.ScoutSent:
+                case CommanderState.TRAVELLING:
                     progress = commander.Commander.JourneyCompletion;
                     _statusButton.SetProgressColor(Utilities.KOTR_Blue_Color);
                     _statusButton.SetBottomTextColor(_defaultStateColor);
                     break;
-                case CommanderState.Injured:
+                case CommanderState.DEFENDING:
                     _statusButton.SetBottomTextColor(_defaultStateColor);
                     progress = commander.Commander.InjuredPercentage;
                     _statusButton.SetProgressColor(Utilities.KOTR_Red_Color);
@@ -323,31 +324,31 @@ public class CommanderStateView : MonoBehaviour
 	                    outOfAction = true;
                     }
                     break;
-                case CommanderState.Looting:
+                case CommanderState.GATHERING:
                     _statusButton.SetBottomTextColor(_defaultStateColor);
                     progress = commander.CarryCapacityProgress;
                     _statusButton.SetProgressColor(Utilities.KOTR_Green_Color);
                     break;
                 // Healing sets no bottom text colour, so the colour from the last update stays in
                 // place.
-                case CommanderState.Healing:
+                case CommanderState.HEALING:
                     progress = commander.Commander.HealingCompletion;
                     _statusButton.SetProgressColor(Utilities.KOTR_Red_Color);
                     break;
-                case CommanderState.Stationed:
+                case CommanderState.IDLE:
                     _statusButton.SetBottomTextColor(_defaultStateColor);
                     break;
-                case CommanderState.AttackRecalled:
+                case CommanderState.RETURNING:
                     progress = commander.Commander.JourneyCompletion;
                     _statusButton.SetProgressColor(Color.white);
                     _statusButton.SetBottomTextColor(_defaultStateColor);
                     break;
-                case CommanderState.AttackSent:
+                case CommanderState.ATTACKING:
                     progress = commander.Commander.JourneyCompletion;
                     _statusButton.SetProgressColor(Utilities.KOTR_Blue_Color); 
                     _statusButton.SetBottomTextColor(_defaultStateColor);
                     break;
-                case CommanderState.Killed:
+                case CommanderState.INJURED:
                     progress = commander.Commander.InjuredPercentage;
                     _statusButton.SetProgressColor(Utilities.KOTR_Red_Color);
                     _statusButton.SetBottomTextColor(_defaultStateColor);

@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Belvevik.Kotr.Model;
 using Belvevik.Shared.Utility;
-using DigitBase.TinyTask;
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Unit;
 using Belvevik.Shared.Utility.Locale;
 
 /// <summary>

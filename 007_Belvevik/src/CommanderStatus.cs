@@ -107,8 +107,8 @@ public class CommanderStatus : MonoBehaviour
         _silverSpeedHealButton.PremiumValue = 0;
         _silverSpeedHealButton.PremiumButtonType = PremiumButton.ButtonType.Speedup;
         
-        // Starts as Stationed so the panel shows the roster group before any data arrives.
-        _state = CommanderState.Stationed;
+        // Starts as IDLE so the panel shows the roster group before any data arrives.
+        _state = CommanderState.IDLE;
         _titleLabel.text = GetTitleText();
 
         UpdateState();
@@ -120,12 +120,12 @@ public class CommanderStatus : MonoBehaviour
 
     private void UpdateState()
     {
-        _rosterGroup.SetActive(_state == CommanderState.Stationed || _state == CommanderState.Rostered);
-        _defendingGroup.SetActive(_state == CommanderState.Injured);
-        _targetInfoHolder.gameObject.SetActive(_state == CommanderState.ScoutSent || _state == CommanderState.AttackSent || _state == CommanderState.AttackRecalled
-            || _state == CommanderState.Looting || _state == CommanderState.TreasuryRun);
-        _injuredGroup.SetActive(_state == CommanderState.Killed);
-        _healingGroup.SetActive(_state == CommanderState.Healing);
+        _rosterGroup.SetActive(_state == CommanderState.IDLE || _state == CommanderState.LOOT_IDLE);
+        _defendingGroup.SetActive(_state == CommanderState.DEFENDING);
+        _targetInfoHolder.gameObject.SetActive(_state == CommanderState.TRAVELLING || _state == CommanderState.ATTACKING || _state == CommanderState.RETURNING
+            || _state == CommanderState.GATHERING || _state == CommanderState.HOLDING);
+        _injuredGroup.SetActive(_state == CommanderState.INJURED);
+        _healingGroup.SetActive(_state == CommanderState.HEALING);
     }
 
     public UIEventListener GetRecallButtonListener()
@@ -175,39 +175,39 @@ public class CommanderStatus : MonoBehaviour
 
         // Injury overrides only states where the commander is not returning or carrying loot; the
         // others keep their own display.
-        if (_state != CommanderState.Rostered &&
-            _state != CommanderState.AttackRecalled &&
-            _state != CommanderState.Looting &&
-            _state != CommanderState.TreasuryRun &&
+        if (_state != CommanderState.LOOT_IDLE &&
+            _state != CommanderState.RETURNING &&
+            _state != CommanderState.GATHERING &&
+            _state != CommanderState.HOLDING &&
             data.commanderData.Commander.IsInjured)
         {
-            _state = CommanderState.Killed;
+            _state = CommanderState.INJURED;
         }
 
         if (data.commanderData.Commander.IsHealing)
         {
-            _state = CommanderState.Healing;
+            _state = CommanderState.HEALING;
         }
 
         UpdateState();
 
         _titleLabel.text = GetTitleText();
 
-        if (_state == CommanderState.Stationed || _state == CommanderState.Rostered)
+        if (_state == CommanderState.IDLE || _state == CommanderState.LOOT_IDLE)
         {
             _rosterText.text = L10NUtils.Localize(string.Format("commander_states_label_{0}_desc", _state.ToString()));
             _rosterTitle.text = L10NUtils.Localize(string.Format("commander_states_label_{0}", _state.ToString()));
         }
-        else if (_state == CommanderState.Injured)
+        else if (_state == CommanderState.DEFENDING)
         {
             _defenseInfo.SetData(data.commanderData.DefendingDistrict);
         }
-        else if (_state == CommanderState.ScoutSent || _state == CommanderState.AttackSent || _state == CommanderState.AttackRecalled
-            || _state == CommanderState.Looting || _state == CommanderState.TreasuryRun)
+        else if (_state == CommanderState.TRAVELLING || _state == CommanderState.ATTACKING || _state == CommanderState.RETURNING
+            || _state == CommanderState.GATHERING || _state == CommanderState.HOLDING)
         {
             _targetInfoWidget.SetData(data, _state);
         }
-        else if (_state == CommanderState.Killed)
+        else if (_state == CommanderState.INJURED)
         {
             ResourceBundle resources = new ResourceBundle(data.commanderData.Commander.HealingCost.SilverCost,
                                                             data.commanderData.Commander.HealingCost.FoodCost,
@@ -224,12 +224,12 @@ public class CommanderStatus : MonoBehaviour
     /// </summary>
     public void UpdateData(CommanderStatusData data)
     {
-        if (_state == CommanderState.ScoutSent || _state == CommanderState.AttackSent || _state == CommanderState.AttackRecalled
-            || _state == CommanderState.Looting || _state == CommanderState.TreasuryRun)
+        if (_state == CommanderState.TRAVELLING || _state == CommanderState.ATTACKING || _state == CommanderState.RETURNING
+            || _state == CommanderState.GATHERING || _state == CommanderState.HOLDING)
         {
             _targetInfoWidget.UpdateData(CalculateProgress(data), GetProgressBarText(data));
         }
-        else if (_state == CommanderState.Killed)
+        else if (_state == CommanderState.INJURED)
         {
             bool canAfford = _resourcesWidget.UpdateCanAfford(data.kingdomResources);
             // totalHealTime is scaled by 1000 here, so it is taken as seconds and the button gets
@@ -239,7 +239,7 @@ public class CommanderStatus : MonoBehaviour
 
             _buyResourcesButton.gameObject.SetActive(!canAfford);
         }
-        else if (_state == CommanderState.Healing)
+        else if (_state == CommanderState.HEALING)
         {
             _speedHealButton.PremiumValue = data.commanderData.HealSpeedUpCost;
             _silverSpeedHealButton.PremiumValue = data.commanderData.SilverSpeedUpCost;
@@ -271,11 +271,11 @@ public class CommanderStatus : MonoBehaviour
     private string GetTitleText()
     {
         string ret = string.Empty;
-        if (_state == CommanderState.Healing)
+        if (_state == CommanderState.HEALING)
         {
             ret = string.Empty;
         }
-        else if (_state == CommanderState.Killed)
+        else if (_state == CommanderState.INJURED)
         {
             ret = L10NUtils.Localize(CommanderStatus.INJURED_LOC_KEY);
         }
@@ -291,19 +291,19 @@ public class CommanderStatus : MonoBehaviour
     {
         float progress = 0f;
 
-        if (_state == CommanderState.ScoutSent || _state == CommanderState.AttackSent)
+        if (_state == CommanderState.TRAVELLING || _state == CommanderState.ATTACKING)
         {
             progress = data.commanderData.Commander.JourneyCompletion;
         }
-        else if (_state == CommanderState.AttackRecalled)
+        else if (_state == CommanderState.RETURNING)
         {
             progress = data.commanderData.Commander.JourneyCompletion;
         }
-        else if (_state == CommanderState.Looting)
+        else if (_state == CommanderState.GATHERING)
         {
             progress = data.commanderData.CarryCapacityProgress;
         }
-        else if (_state == CommanderState.Healing)
+        else if (_state == CommanderState.HEALING)
         {
             // Inverted so the bar empties; completion 0.25 shows 0.75.
             progress = 1f - data.commanderData.Commander.HealingCompletion;
@@ -316,7 +316,7 @@ public class CommanderStatus : MonoBehaviour
     {
         string ret = string.Empty;
 
-        if (_state == CommanderState.ScoutSent || _state == CommanderState.AttackSent)
+        if (_state == CommanderState.TRAVELLING || _state == CommanderState.ATTACKING)
         {
             // The timer is clamped below only in the Healing branch; here a negative remaining
             // time is passed through.
@@ -328,7 +328,7 @@ public class CommanderStatus : MonoBehaviour
                 NotifyRefreshNeeded();
             }
         }
-        else if (_state == CommanderState.AttackRecalled)
+        else if (_state == CommanderState.RETURNING)
         {
             ret = L10NUtils.LocalizeTime((long)data.commanderData.Commander.TravelTimeRemaining.TotalMilliseconds,
                 false);
@@ -338,11 +338,11 @@ public class CommanderStatus : MonoBehaviour
                 NotifyRefreshNeeded();
             }
         }
-        else if (_state == CommanderState.Looting)
+        else if (_state == CommanderState.GATHERING)
         {
             ret = L10NUtils.LocalizeNumber(data.commanderData.ResourcesCollected);
         }
-        else if (_state == CommanderState.Healing)
+        else if (_state == CommanderState.HEALING)
         {
             ret = L10NUtils.LocalizeTime(Math.Max(0L, data.commanderData.Commander.HealingTimeLeft), false);
 

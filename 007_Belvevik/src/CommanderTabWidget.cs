@@ -4,9 +4,9 @@ using Belvevik.Kotr.Model;
 using Belvevik.Shared.Utility;
 
 /// <summary>
-/// A widget to be used of DigitTabWidget
+/// A widget to be used of BelvevikTabWidget
 /// </summary>
-[RequireComponent(typeof(DigitTabWidget))]
+[RequireComponent(typeof(BelvevikTabWidget))]
 public class CommanderTabWidget : MonoBehaviour
 {
     /// <summary>
@@ -20,11 +20,11 @@ public class CommanderTabWidget : MonoBehaviour
 
     public static readonly string RES_ID = "CommanderTabWidget";
 
-    private DigitTabWidget _tabWidget;
+    private BelvevikTabWidget _tabWidget;
 
     private void Awake()
     {
-        _tabWidget = GetComponent<DigitTabWidget>();
+        _tabWidget = GetComponent<BelvevikTabWidget>();
 
         // Removing before adding keeps exactly one subscription, so a repeated Awake cannot make
         // the handlers fire twice.
@@ -86,7 +86,7 @@ public class CommanderTabWidget : MonoBehaviour
 
             _tabWidget.TextColor = Color.white;
         }
-        else if (data.commanderData.Commander.State == CommanderState.LOOTED)
+        else if (data.commanderData.Commander.State == CommanderState.LOOT_IDLE)
         {
             _injuredSprite.gameObject.SetActive(false);
             _lootSprite.gameObject.SetActive(!_tabWidget.RadioButton.isChecked);

@@ -2,9 +2,7 @@ using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.View.IlliadMap;
 using Belvevik.Lumberjack;
-using Belvevik.Shared.DeviceDetails;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
@@ -144,9 +142,9 @@ public class CommanderTargetInfo : MonoBehaviour
         // "commander_states_label_RETURNING".
         _stateLabel.text = L10NUtils.Localize(string.Format(COMMANDER_STATE_LOC_KEY, state.ToString()));
 
-        // TRAVELING and ATTACKING share one layout. Any other state leaves the previous layout in
+        // TRAVELLING and ATTACKING share one layout. Any other state leaves the previous layout in
         // place.
-        if (state == CommanderState.TRAVELING
+        if (state == CommanderState.TRAVELLING
             || state == CommanderState.ATTACKING)
         {
             SetForTravelling(data, state);
@@ -188,7 +186,7 @@ public class CommanderTargetInfo : MonoBehaviour
             Utility.ChangeSprite(_icon, string.Format(PVE_ICON_PREFIX, data.pveTarget.ResourceType.ToString().ToLower()));
         }
         else if (data.commanderData.PendingBattle.BattleType.Equals("RESOURCE_TILE")
-            || data.commanderData.Commander.DeploymentData.DeploymentType == BType.RESOURCE)
+            || data.commanderData.Commander.DeploymentData.DeploymentType == BType.RESOURCE_TILE)
         {
             if (data.commanderData.ConqueredTile == null) {
                 if (!_data.dontClearForUnknown) {
@@ -271,7 +269,7 @@ public class CommanderTargetInfo : MonoBehaviour
                 _sigil.gameObject.SetActive(true);
             }
         }
-        else if (data.commanderData.Commander.DeploymentData.DeploymentType == BType.RESOURCE
+        else if (data.commanderData.Commander.DeploymentData.DeploymentType == BType.RESOURCE_TILE
             && data.commanderData.ConqueredTile != null)
         {
             SetGatheringInfo(data.commanderData.ConqueredTile.GetConquerableTileDescriptor<ResourceTileDescriptor>().Resource);
@@ -288,7 +286,7 @@ public class CommanderTargetInfo : MonoBehaviour
             else
             { Utility.ChangeSprite(_icon, "pve_icon_timber"); }
         }
-        else if (data.commanderData.Commander.DeploymentData.DeploymentType == BType.SHRINE)
+        else if (data.commanderData.Commander.DeploymentData.DeploymentType == BType.RAID)
         {
             _icon.gameObject.SetActive(false);
             _viewOnMapButton.gameObject.SetActive(true);

@@ -2,10 +2,8 @@ using UnityEngine;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Model;
 using Belvevik.StateManager.API;
-using Belvevik.Kotr.ClientCommon.State;
 using Belvevik.StateManager.Client;
 using Belvevik.Kotr.Services;
-using Digit.Localization.Model;
 using Belvevik.Shared.Utility.Locale;
 using System.Collections.Generic;
 using Belvevik.Kotr.Events;
@@ -126,7 +124,7 @@ public class CommanderVisuals : MonoBehaviour, IDigitScrollWidget {
             // instead.
             if (commanderData.IsLocked) {
                 _commanderKillStreakWidget.ShowDetailed(false);
-                if (commanderData.Spec.AvailablePlatform == CommanderSpec.Platform.WEB_DPAY_TRIAL)
+                if (commanderData.Spec.AvailablePlatform == CommanderSpec.Platform.CROSS)
                     _reverseOverlayColumn.SetWidgetsActive(_rosterViewNormalEnlist, true);
                 else
                     _reverseOverlayColumn.SetWidgetsActive(_rosterLockedPlatform, true);
@@ -217,14 +215,14 @@ public class CommanderVisuals : MonoBehaviour, IDigitScrollWidget {
             
             // Rostered commanders show points in use, while others show the points available at
             // their level. Missing stats count as 0 used.
-            _armyPoints.SetData(commanderData.IsRostered ? ArmyPoints.ArmyPointsState.CURRENT : ArmyPoints.ArmyPointsState.AVAILABLE,
-                commanderData.CommanderStats != null ? commanderData.CommanderStats.ArmyPointsUsed : 0, (int)commanderData.Level.ArmyPoints);
+            _armyPoints.SetData(commanderData.IsRostered ? ArmyPoints.ArmyPointsState.APS_NORMAL : ArmyPoints.ArmyPointsState.APS_INACTIVE,
+                commanderData.CommanderStats != null ? commanderData.CommanderStats.ArmyPointsUsed : 0, (int)commanderData.Level.ArmyPoints, 0);
 
-            if (commanderData.IsLocked && commanderData.Spec.AvailablePlatform == CommanderSpec.Platform.WEB_DPAY_TRIAL) {
+            if (commanderData.IsLocked && commanderData.Spec.AvailablePlatform == CommanderSpec.Platform.CROSS) {
                 _buyCommanderWidget.SetData(commanderData.Spec.Cost, currentResources);
             }
 
-            if (commanderData.IsLocked && commanderData.Spec.AvailablePlatform != CommanderSpec.Platform.WEB_DPAY_TRIAL) {
+            if (commanderData.IsLocked && commanderData.Spec.AvailablePlatform != CommanderSpec.Platform.CROSS) {
                 _lockedCrossCommanderWidget.SetData(commanderData.Spec.AvailablePlatform);
             }
             // The roster branch returns early, so this flag has to be set here as well as at the
@@ -241,19 +239,19 @@ public class CommanderVisuals : MonoBehaviour, IDigitScrollWidget {
             Color c = new Color32(41, 162, 216, 255);
             if (commanderData.Commander != null) {
                 switch (commanderData.Commander.State) {
-                    case CommanderState.REINFORCING:
+                    case CommanderState.HOLDING:
                         c = Utilities.KOTR_Green_Color;
                         break;
-                    case CommanderState.WARDING:
+                    case CommanderState.ATTACKING:
                         c = Utilities.KOTR_Red_Color;
                         break;
-                    case CommanderState.PILLAGING:
+                    case CommanderState.GATHERING:
                         c = Utilities.KOTR_Alliance_Own_Color;
                         break;
-                    case CommanderState.RETURNING_TO_CASTLE:
+                    case CommanderState.RETURNING:
                         c = Color.white;
                         break;
-                    case CommanderState.MOVING:
+                    case CommanderState.TRAVELLING:
                         c = Utilities.KOTR_Blue_Color;
                         break;
                 }
@@ -287,7 +285,7 @@ public class CommanderVisuals : MonoBehaviour, IDigitScrollWidget {
 
     private void OnInfoClick(GameObject go) {
         ControllerData controllerData = new ControllerData();
-        controllerData.TypeOfUI = UITypes.POPUP_WINDOW;
+        controllerData.TypeOfUI = UITypes.POPUP;
         controllerData.Animated = true;
         GameObject commanderPopup = _stateManager.InstantiateUI("PopupWindow", controllerData, "CommanderInfoPopup", _commanderData);
         _stateManager.ShowUI(commanderPopup);

@@ -238,7 +238,7 @@ public class CommandersScreen : MonoBehaviour, IUIManaged
 
     private void OnInvalidChangeCallback(Alert.Action action)
     {
-        if (action == Alert.Action.ACCEPT)
+        if (action == Alert.Action.confirmed)
         {
             _stateManager.HideUI(gameObject);
         }
@@ -246,7 +246,7 @@ public class CommandersScreen : MonoBehaviour, IUIManaged
 
     private void OnInvalidChangeCommanderSwitchCallback(Alert.Action action)
     {
-        if (action == Alert.Action.ACCEPT)
+        if (action == Alert.Action.confirmed)
         {
             _commanderArmyPanel.SwitchCommander(_commanderSwitchId);
         } else {

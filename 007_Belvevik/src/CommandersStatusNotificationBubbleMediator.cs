@@ -45,9 +45,9 @@ public class CommandersStatusNotificationBubbleMediator : BaseMediator
 
                 if (commander.Commander.IsInjured && !commander.Commander.IsHealing)
                 {
-                    // Ambush-crushed commanders count alongside idle ones; any other state is
+                    // LOOT_IDLE commanders count alongside IDLE ones; any other state is
                     // excluded even when injured.
-                    if (commander.Commander.State == CommanderState.Idle || commander.Commander.State == CommanderState.AmbushCrushed)
+                    if (commander.Commander.State == CommanderState.IDLE || commander.Commander.State == CommanderState.LOOT_IDLE)
                     {
                         availableCommanders++;
                     }

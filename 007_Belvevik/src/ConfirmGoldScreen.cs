@@ -1,6 +1,5 @@
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.Client;
-using Belvevik.StateManager.MessageCenter;
 using Belvevik.StateManager.API;
 using Belvevik.Kotr.Services;
 using UnityEngine;
@@ -37,7 +36,7 @@ public class ConfirmGoldScreen : MonoBehaviour
 
 	private void OnConfirmClick(Alert.Action action)
 	{
-		if (action == Alert.Action.Positive)
+		if (action == Alert.Action.confirmed)
 		{
 			// The preference is stored only on the positive action. Cancelling leaves the saved
 			// value unchanged.

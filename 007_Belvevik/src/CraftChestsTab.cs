@@ -2,20 +2,12 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Belvevik.UI;
 using Belvevik.Kotr.Model.Items;
-using Belvevik.Shared.Managers;
 using Belvevik.Shared.UI;
-using Belvevik.Client;
 using Belvevik.Shared.UI.API;
-using Belvevik.Kotr.Client;
 using Belvevik.Kotr.Services;
-using Belvevik.StateManager.Server;
 using Belvevik.StateManager.API;
-using Belvevik.StateManager.Managers;
-using Belvevik.StateManager.API.Enums;
 using Belvevik.StateManager.Client;
-using Belvevik.Shared.Debug;
 
 /// <summary>
 /// Tab that lists the player's chests, shows the selected chest's contents and opens it; the
@@ -83,7 +75,7 @@ public class CraftChestsTab : MediatedUi, IMediatedWidget
 		}
 		cd.Anchor = SceneAnchor.TOP_LEFT;
 		cd.Animated = true;
-		cd.TypeOfUI = UITypes.FINITE;
+		cd.TypeOfUI = UITypes.PANEL;
 		
 		GameObject uigo = _stateManager.InstantiateUI(ChestsScreen.RES_ID, cd);
 		_stateManager.ShowUI(uigo);

@@ -6,7 +6,6 @@ using Belvevik.Kotr.Model.Items;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.View;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Kotr.View.UI;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context;
 using Belvevik.Server.Api;

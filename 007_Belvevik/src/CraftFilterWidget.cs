@@ -6,12 +6,9 @@ using UnityEngine;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Items;
-using Belvevik.Shared.Loader;
-using Belvevik.Shared.Character;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.UI.API;
-using Belvevik.Kotr.Client;
 using Belvevik.Shared.Utility.Locale;
 
 /// <summary>
@@ -59,7 +56,7 @@ public class CraftFilterWidget : MediatedUi
     /// Display order of the item-type dropdown; the selected index into this array maps back to a
     /// SlotType.
     /// </summary>
-    private static readonly SlotType[] UX_ITEM_ORDER = { SlotType.weapon, SlotType.helm, SlotType.armor, SlotType.book, SlotType.none};
+    private static readonly SlotType[] UX_ITEM_ORDER = { SlotType.HAND, SlotType.HELM, SlotType.BODY, SlotType.TRINKET, SlotType.NONE};
     
     private ListType _listType;
     private ItemSetMode _setMode;

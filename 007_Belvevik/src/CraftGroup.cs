@@ -61,26 +61,26 @@ public class CraftGroup : MonoBehaviour
 	}
 
     /// <summary>
-    /// Picks the cost icon by resource type; Gold and any unlisted type share the silver icon.
+    /// Picks the cost icon by resource type; Silver and any unlisted type share the silver icon.
     /// </summary>
     public void UpdateCosts(ResourceTypes type, int cost)
     {
         _craftCost.text = L10NUtils.LocalizeNumber(cost);
         switch (type)
         {
-            case ResourceTypes.Gold:
+            case ResourceTypes.SILVER:
                 Utilities.ChangeSprite(_costResourceIcon, "icon_18px_silver");
                 break;
-            case ResourceTypes.Food:
+            case ResourceTypes.FOOD:
                 Utilities.ChangeSprite(_costResourceIcon, "icon_18px_food");
                 break;
-            case ResourceTypes.Ore:
+            case ResourceTypes.ORE:
                 Utilities.ChangeSprite(_costResourceIcon, "icon_18px_ore");
                 break;
-            case ResourceTypes.Stone:
+            case ResourceTypes.STONE:
                 Utilities.ChangeSprite(_costResourceIcon, "icon_18px_stone");
                 break;
-            case ResourceTypes.Timber:
+            case ResourceTypes.TIMBER:
                 Utilities.ChangeSprite(_costResourceIcon, "icon_18px_timber");
                 break;
             default:

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using Belvevik.Kotr;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Events.Server;
-using Belvevik.Kotr.Extensions;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Items;
-using Belvevik.Kotr.Model.Timeline;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Services;
 using Belvevik.Shared.UI;
@@ -246,9 +244,9 @@ public class CraftItemPanel : MonoBehaviour
 		{
 			controllerData = new Belvevik.StateManager.Client.ControllerData("MarketTradeScreen");
 		}
-		controllerData.Anchor = Belvevik.StateManager.Client.SceneAnchor.Nearest;
+		controllerData.Anchor = Belvevik.StateManager.Client.SceneAnchor.CENTER;
 		controllerData.Animated = true;
-		controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.PopUp;
+		controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.POPUP;
 		GameObject ui = _stateManager.InstantiateUI("MarketTradeScreen", controllerData, 1);
 		_stateManager.ShowUI(ui);
 	}

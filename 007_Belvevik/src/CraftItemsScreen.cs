@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Exception;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Items;
 using Belvevik.Kotr.Services;

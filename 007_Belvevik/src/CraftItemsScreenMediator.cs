@@ -1,10 +1,8 @@
 using System;
-using Belvevik.Kotr.Controller.Notifications;
 using Belvevik.Kotr.Events.Server;
-using Belvevik.Kotr.Events.SlotManager;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Items;
-using Belvevik.Kotr.Model.QueueData;
+using static Belvevik.Kotr.Model.QueueData;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Server.Api;
@@ -94,7 +92,7 @@ public class CraftItemsScreenMediator : BaseMediator
     {
         // Task start and collect events fire for every queue; only research tasks affect the
         // recipe list.
-        if (type == QueueType.Research)
+        if (type == QueueType.RESEARCHER)
         {
             _ui.RefreshRecipes(true);
         }
@@ -128,7 +126,7 @@ public class CraftItemsScreenMediator : BaseMediator
         {
             // Uses the recipe's running research task id, so this expects research to already be
             // in progress.
-            SettlementService.SpeedupQueueItem(QueueType.Research, recipe.ResearchTask.TaskId);
+            SettlementService.SpeedupQueueItem(QueueType.RESEARCHER, recipe.ResearchTask.TaskId);
         }
     }
 }

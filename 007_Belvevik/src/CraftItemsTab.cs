@@ -1,26 +1,18 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ProductTypeClient;
 using Belvevik.Kotr.Model.Items;
-using Belvevik.Kotr.Factories;
 using Belvevik.Server.Api;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Model.Commanders;
 using Belvevik.StateManager.API;
 using System.Linq;
 using Belvevik.Shared.UI.API;
 using Belvevik.Shared.UI;
-using Belvevik.Kotr.UIScreens;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Kotr.Shop.Model;
-using Belvevik.Kotr.Shop;
-using Belvevik.Kotr.UI.Themes;
 using Belvevik.Shared.Utility.Locale;
 using System.Collections;
 using Belvevik.StateManager.Client;
 using Belvevik.Kotr.Events;
-using Belvevik.Kotr.Upgrades;
 using Belvevik.StateManager.Client.Events;
 using Belvevik.Shared.Utility;
 
@@ -259,7 +251,7 @@ public class CraftItemsTab : MediatedUi, IMediatedWidget
 			   Alert.AlertType.continueOrCancel, L10NUtils.Localize("market_warning_title"),
 			   L10NUtils.Localize("market_warning"), delegate (Alert.Action action)
 			   {
-				   if (action == Alert.Action.VALIDATE)
+				   if (action == Alert.Action.confirmed)
 				   {
 					   SellItems();
 				   }
@@ -300,7 +292,7 @@ public class CraftItemsTab : MediatedUi, IMediatedWidget
 
     private void BuySlots(PremiumButton button)
     {
-        CraftingService.ExtendInventory(ItemType.ITEM_SLOTS_EXTENSION, new CallbackContainer<ItemType>(
+        CraftingService.ExtendInventory(ItemType.ITEM, new CallbackContainer<ItemType>(
             delegate (ItemType item)
             {
                 // Set before the refresh that ResetPanelState triggers, so the added slots' row is

@@ -1,19 +1,13 @@
 using Belvevik.Kotr.View.Mediators;
 using Belvevik;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Model.Sectors;
 using Belvevik.Kotr.Model.Items;
 using Belvevik.Kotr.Model;
 using Belvevik.StateManager.Client;
 using Belvevik.StateManager.Client.Events;
-using Belvevik.Kotr.UIScreens;
 using Belvevik.Shared.UI;
 using Belvevik.Kotr.Utility;
-using Belvevik.Kotr.Model.Factions;
 using Belvevik.Server.Api;
-using Belvevik.Kotr.Shop;
-using Belvevik.Kotr.Shop.Model;
-using Belvevik.Kotr.Model.Commanders;
 
 public class CraftItemsTabMediator : BaseMediator
 {

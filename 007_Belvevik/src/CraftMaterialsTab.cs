@@ -320,7 +320,7 @@ public class CraftMaterialsTab : MediatedUi, Belvevik.Shared.UI.API.IMediatedWid
             Utilities.ShowAlert(Alert.AlertType.continueOrCancel, L10NUtils.Localize("market_warning_title"),
                 L10NUtils.Localize("market_warning"), (action) =>
                 {
-                    if (action == Alert.Action.Confirmed)
+                    if (action == Alert.Action.confirmed)
                     {
                         SellItems();
                     }

@@ -31,7 +31,7 @@ public class CraftMaterialsTabMediator : BaseMediator
     public void BuyMoreMaterialSlots()
     {
         CraftingService.ExtendInventory(
-            ItemType.Refining,
+            ItemType.MATERIAL,
             new CallbackContainer<ItemType>(BuySlotsComplete, BuySlotsError)
         );
     }

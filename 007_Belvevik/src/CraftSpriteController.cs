@@ -2,6 +2,8 @@ using System.Collections;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Model.Items;
 using Belvevik.Kotr.Services;
+using CraftItemManager = Belvevik.Kotr.Services.CraftItemManager;
+using SigilManager = Belvevik.Kotr.Events.SigilManager;
 using Belvevik.Shared.Utility;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using Belvevik.Kotr.Model.Items;
 
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Gripe;
 
 public class CraftingChestContentRowData {
     public ChestItem item;
@@ -83,26 +82,26 @@ public class CraftingChestContentRow : MonoBehaviour, IDigitScrollWidget {
         _craftSprite.SetupItem(_data.item);
 
         // Set data here.
-        if ( _data.item.Type == ItemType.Material ) {
+        if ( _data.item.Type == ItemType.MATERIAL ) {
             string itemColor = Utilities.MaterialRarityTextColor(_data.item.Rarity);
             _name.text = itemColor + L10NUtils.Localize( string.Format( MATERIAL_NAME_FMT, _data.item.ItemId ) ) + "[-]";
             // Format argument {2} is the colour tag, so it is placed first in the text before the
             // rarity and level.
             _level.text = string.Format( "{2}{0} - {1}[-]", L10NUtils.Localize( string.Format( "crafting_mat_rarity_{0:D4}", _data.item.Rarity ) ), string.Format( L10NUtils.Localize( LEVEL_KEY ), L10NUtils.LocalizeNumber( _data.item.Level ) ), itemColor);
-        } else if (_data.item.Type == ItemType.CraftingStone) {
+        } else if (_data.item.Type == ItemType.CRAFTING_STONE) {
             string itemColor = Utilities.MaterialRarityTextColor(_data.item.Rarity);
             // Crafting stones take their name from the fixed material id 70, not from their own
             // item id.
             _name.text = itemColor + L10NUtils.Localize( string.Format( MATERIAL_NAME_FMT, CRAFTING_STONE_ID ) ) + "[-]";
             _level.text = string.Format( "{2}{0} - {1}[-]", L10NUtils.Localize( string.Format( "crafting_mat_rarity_{0:D4}", _data.item.Rarity ) ), string.Format( L10NUtils.Localize( LEVEL_KEY ), L10NUtils.LocalizeNumber( _data.item.Level ) ), itemColor );
-        } else if ( _data.item.Type == ItemType.Item ) {
+        } else if ( _data.item.Type == ItemType.ITEM ) {
             string itemColor = Utilities.ItemSetTextColor( _data.item.CommanderItemInfo.Set.Id );
             _name.text = itemColor + L10NUtils.Localize( string.Format( ITEM_NAME_FMT, _data.item.ItemId ) ) + "[-]";
             
             string slotType = string.Empty;
             // Weapons are labelled by handedness. Other slots use the slot type number padded to
             // four digits, e.g. slot 3 gives crafting_item_type_0003.
-            if (_data.item.CommanderItemInfo.SlotType == CommanderItemSlotType.Weapon) {
+            if (_data.item.CommanderItemInfo.SlotType == SlotType.HAND) {
                 slotType = L10NUtils.Localize(_data.item.CommanderItemInfo.IsTwoHanded ? TWO_HANDED_KEY : ONE_HANDED_KEY);
             } else {
                 slotType = L10NUtils.Localize( string.Format( SLOT_TYPE_KEY_FMT, (int)_data.item.CommanderItemInfo.SlotType ) );

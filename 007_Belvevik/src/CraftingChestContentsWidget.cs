@@ -3,20 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using Belvevik.Shared.UI;
 
-using Belvevik.Kotr.Model.Buildings;
-using Belvevik.Kotr.Model.GameData;
 using Belvevik.Kotr.Model.Items;
-using Belvevik.Kotr.Model.Notifications;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Services.Native;
 using Belvevik.Kotr.Utility;
 
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Shared.Services;
-using Belvevik.Shared.Services.Native;
-using Belvevik.Shared.View;
-using Belvevik.Shared.View.Effects;
 using Belvevik.Lumberjack;
 
 public class CraftingChestContentsWidget : MediatedUi
@@ -236,7 +228,7 @@ public class CraftingChestContentsWidget : MediatedUi
 			}
 			
 			// Count Summary
-			int materialCount = item.GetChestItemCount(ItemType.MATERIAL) + item.GetChestItemCount(ItemType.GREATER_CRAFTING_STONE);
+			int materialCount = item.GetChestItemCount(ItemType.MATERIAL) + item.GetChestItemCount(ItemType.CRAFTING_STONE);
 			int itemCount = item.GetChestItemCount(ItemType.ITEM);
 			
 			string summaryText = string.Empty;

@@ -2,20 +2,18 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using BelvevikTransitionCore;
 
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Items;
 using Belvevik.Kotr.Services;
+using TransitionManager = Belvevik.Kotr.Services.TransitionManager;
 using Belvevik.StateManager.API;
 using Belvevik.StateManager.Client;
-using UnityStateManager;
 using Belvevik.Kotr.Events;
 
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using System;
-using DG.Tweening;
 
 /// <summary>
 /// Hosts the crafting backdrop for the current SceneMode, opens the matching crafting screen, spins

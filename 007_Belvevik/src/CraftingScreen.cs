@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Model.Items;
 using Belvevik.Kotr.Services;
@@ -22,6 +21,13 @@ public class CraftingScreen : MonoBehaviour, IUIManaged
 	#region Constants
 
 	public static readonly string RES_ID = "CraftingScreen";
+
+	/// <summary>
+	/// History state ids a tab pushes while in its sell mode: going back from ITEMS_SCREEN leaves
+	/// sell mode, and going back from MARKET_SCREEN closes the screen.
+	/// </summary>
+	public const int MARKET_SCREEN = 0;
+	public const int ITEMS_SCREEN = 1;
 
 	#endregion
 

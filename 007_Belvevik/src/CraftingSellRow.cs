@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Belvevik.Shared.Services;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
@@ -122,7 +121,7 @@ public class CraftingSellRow : MonoBehaviour, IDigitScrollWidget
 		{
 			_name.text = L10NUtils.Localize(string.Format(MATERIAL_NAME_FMT, _data.item.ItemId));
 		}
-		else if (_data.item.Type == ItemType.GREATER_CRAFTING_STONE)
+		else if (_data.item.Type == ItemType.CRAFTING_STONE)
 		{
 			_name.text = L10NUtils.Localize(string.Format(MATERIAL_NAME_FMT, CRAFTING_STONE_ID));
 		}

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.GameData;
 using Belvevik.Kotr.Model.Items;
 
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Services.Native;
 
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;

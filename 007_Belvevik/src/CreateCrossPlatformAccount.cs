@@ -1,15 +1,12 @@
 using System.Timers;
 using UnityEngine;
-using Belvevik.Kotr.Events.Startup;
-using Belvevik.Kotr.Events.Account;
+using static Belvevik.Kotr.Events.Startup;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Shared.UI;
-using Belvevik.Shared.Utility.Logging;
 using Belvevik.StateManager.API;
-using Belvevik.StateManager.API.Impl;
 
 public class CreateCrossPlatformAccount : MediatedUi, IUIManaged
 {

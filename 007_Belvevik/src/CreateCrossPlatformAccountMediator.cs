@@ -5,7 +5,7 @@ using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.View.Mediators;
 using UnityEngine;
-using Belvevik.Kotr.Events.Startup;
+using static Belvevik.Kotr.Events.Startup;
 
 /// <summary>
 /// Adds an email login to the current account and reports taken names, bad emails or other failures

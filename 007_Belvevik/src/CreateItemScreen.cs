@@ -113,7 +113,7 @@ public class CreateItemScreen : MediatedUi, Belvevik.StateManager.API.IUIManaged
 					if(craftResult.MaterialLost.HasValue) {
 						// The lost material is built at the crafted item's level, not the
 						// material's own level.
-						_lostMaterial.SetupItem(ItemInfo.CreateDebugItem(craftResult.MaterialLost.Value, ItemType.Refined_Material, _itemLevel));
+						_lostMaterial.SetupItem(ItemInfo.CreateDebugItem(craftResult.MaterialLost.Value, ItemType.MATERIAL, _itemLevel));
 					}
 				}), 
 			new OnError( (error) => { resultReceived = true; } )));
@@ -196,13 +196,13 @@ public class CreateItemScreen : MediatedUi, Belvevik.StateManager.API.IUIManaged
 		_item = (ItemInfo)args[4];
 		
 		GameObject scene3dPrefab = ClientSingleton.Instance.AssetBundleManager.LoadAsset("craftingScene/Blacksmith_Anvil", typeof(UIAtlas)) as GameObject;
-		_3dScene = scene3dPrefab.InstantiatePrefab(null, true);
+		_3dScene = Utilities.InstantiatePrefab(scene3dPrefab, null, true);
 		// Places the anvil scene at x = 7, apart from the UI at the origin.
 		_3dScene.transform.position = new Vector3(7,0,0);
 		_3dSceneReferences = _3dScene.GetComponent<RefCreateItemHolder>();
 		
 		GameObject loadedPrefab = ClientSingleton.Instance.AssetBundleManager.LoadAsset(ClientSingleton.Instance.CraftingManifestManager.GetAssetPathForItemId(_itemId), typeof(UIAtlas)) as GameObject;
-		_loadedMesh = loadedPrefab.InstantiatePrefab(this.gameObject, true).gameObject;
+		_loadedMesh = Utilities.InstantiatePrefab(loadedPrefab, this.gameObject, true).gameObject;
 		// Parks the loaded item far back at z = 2000. Only its mesh, texture and crafting
 		// transform are copied onto the anvil scene's item.
 		_loadedMesh.transform.localPosition = new Vector3(0,0,2000);
@@ -258,7 +258,7 @@ public class CreateItemScreen : MediatedUi, Belvevik.StateManager.API.IUIManaged
 		{
 			ClientSingleton.Instance.UIStateManager.HideUI(this.gameObject);
 			ControllerData criptData = new ControllerData();
-			criptData.TypeOfUI = UITypes.FullScreen;
+			criptData.TypeOfUI = UITypes.EXCLUSIVE_PANEL;
 			criptData.CloseOnBgClick = false;
 			criptData.AutoAckNotifications = false;
 			criptData.IgnoreBackButton = false;
@@ -275,7 +275,7 @@ public class CreateItemScreen : MediatedUi, Belvevik.StateManager.API.IUIManaged
 		{
 			ClientSingleton.Instance.UIStateManager.HideUI(this.gameObject);
 			ControllerData cData = new ControllerData();
-			cData.TypeOfUI = UITypes.FullScreen;
+			cData.TypeOfUI = UITypes.EXCLUSIVE_PANEL;
 			cData.CloseOnBgClick = false;
 			cData.AutoAckNotifications = false;
 			cData.IgnoreBackButton = false;

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Events.Server;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.Factories;
-using Belvevik.Kotr.Model.Notifications;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Lumberjack;

@@ -4,7 +4,6 @@ using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
 using Belvevik.StateManager.Client;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Services.API;
 using Belvevik.Kotr.Model;
 
 /// <summary>
@@ -52,10 +51,10 @@ public class DefenceSigilButton : MonoBehaviour, IDigitScrollWidget
 		if(controllerData == null)
 		{
 			controllerData = new ControllerData();
-			controllerData.Anchor = Belvevik.StateManager.Client.SceneAnchor.Top;
+			controllerData.Anchor = Belvevik.StateManager.Client.SceneAnchor.TOP_CENTER;
 		}
 		
-		controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.Inserted;
+		controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.PANEL;
 		controllerData.Animated = true;
 		
 		GameObject battleReportUi = _stateManager.InstantiateUI(BattleReportUI.RES_ID, controllerData, _data.battleId);

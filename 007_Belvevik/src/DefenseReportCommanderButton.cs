@@ -1,7 +1,6 @@
 using UnityEngine;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Services.API;
 using Belvevik.StateManager.API;
 using System;
 using Belvevik.Shared.Utility.Locale;
@@ -170,7 +169,7 @@ public class DefenseReportCommanderButton : MonoBehaviour
 		// The overlay marks a commander who is injured, out of action or away scouting.
 		_colourOverlay.gameObject.SetActive(commander.Commander.IsInjured || 
 			commander.Commander.IsOutOfAction ||
-			commander.Commander.State == CommanderState.SCOUTING);
+			commander.Commander.State == CommanderState.TRAVELLING);
 		
 		// Experience is shown only for commanders who took part in the battle. Otherwise, the
 		// label stays hidden and keeps its old text.

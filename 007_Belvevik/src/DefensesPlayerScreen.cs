@@ -609,14 +609,14 @@ public class DefensesPlayerScreen : MediatedUi, IUIManaged
 
 	private bool CanSelectedCommanderDefend()
 	{
-		// A commander can defend only if they are IDLE or NONE, not injured and not healing. An id
+		// A commander can defend only if they are IDLE or LOOT_IDLE, not injured and not healing. An id
 		// of 0 or below, a missing service or missing data all give false.
 		if (_selectedCommanderId > 0 && CommanderService != null)
 		{
 			var commander = CommanderService.GetCommander(_selectedCommanderId);
 			if (commander != null && commander.Commander != null)
 			{
-				if (commander.Commander.State == CommanderState.IDLE || commander.Commander.State == CommanderState.NONE)
+				if (commander.Commander.State == CommanderState.IDLE || commander.Commander.State == CommanderState.LOOT_IDLE)
 				{
 					if (!commander.Commander.IsInjured && !commander.Commander.IsHealing)
 					{
@@ -641,7 +641,7 @@ public class DefensesPlayerScreen : MediatedUi, IUIManaged
 			var commander = CommanderService.GetCommander(_selectedCommanderId);
 			// GetCommander must return data here. Unlike CanSelectedCommanderDefend, this method
 			// does not null-check it.
-			if (commander.Commander.State == CommanderState.IDLE || commander.Commander.State == CommanderState.NONE)
+			if (commander.Commander.State == CommanderState.IDLE || commander.Commander.State == CommanderState.LOOT_IDLE)
 			{
 				if (commander.Commander.IsInjured || commander.Commander.IsHealing)
 				{

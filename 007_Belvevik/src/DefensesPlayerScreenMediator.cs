@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Belvevik.Kotr.View.Mediators;
+using Belvevik.Kotr;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Utility;

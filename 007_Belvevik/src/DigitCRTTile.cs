@@ -72,11 +72,11 @@ public class DigitCRTTile : DigitBaseTile
         if (_resourceSpriteNames == null)
         {
             _resourceSpriteNames = new Dictionary<ResourceTypes, string>();
-            _resourceSpriteNames.Add(ResourceTypes.Food, "resource_tile_food");
-            _resourceSpriteNames.Add(ResourceTypes.Ore, "resource_tile_ore");
-            _resourceSpriteNames.Add(ResourceTypes.Silver, "resource_tile_silver");
-            _resourceSpriteNames.Add(ResourceTypes.Stone, "resource_tile_stone");
-            _resourceSpriteNames.Add(ResourceTypes.Timber, "resource_tile_timber");                
+            _resourceSpriteNames.Add(ResourceTypes.FOOD, "resource_tile_food");
+            _resourceSpriteNames.Add(ResourceTypes.ORE, "resource_tile_ore");
+            _resourceSpriteNames.Add(ResourceTypes.SILVER, "resource_tile_silver");
+            _resourceSpriteNames.Add(ResourceTypes.STONE, "resource_tile_stone");
+            _resourceSpriteNames.Add(ResourceTypes.TIMBER, "resource_tile_timber");                
 
             foreach (var atlasName in _resourceSpriteNames.Values)
             {
@@ -87,11 +87,11 @@ public class DigitCRTTile : DigitBaseTile
         if (_resourceMarkerFree == null)
         {
             _resourceMarkerFree = new Dictionary<ResourceTypes, string>();
-            _resourceMarkerFree.Add(ResourceTypes.Food, "map_ct_level_food_unoccupied");
-            _resourceMarkerFree.Add(ResourceTypes.Ore, "map_ct_level_ore_unoccupied");
-            _resourceMarkerFree.Add(ResourceTypes.Silver, "map_ct_level_silver_unoccupied");
-            _resourceMarkerFree.Add(ResourceTypes.Stone, "map_ct_level_stone_unoccupied");
-            _resourceMarkerFree.Add(ResourceTypes.Timber, "map_ct_level_timber_unoccupied");
+            _resourceMarkerFree.Add(ResourceTypes.FOOD, "map_ct_level_food_unoccupied");
+            _resourceMarkerFree.Add(ResourceTypes.ORE, "map_ct_level_ore_unoccupied");
+            _resourceMarkerFree.Add(ResourceTypes.SILVER, "map_ct_level_silver_unoccupied");
+            _resourceMarkerFree.Add(ResourceTypes.STONE, "map_ct_level_stone_unoccupied");
+            _resourceMarkerFree.Add(ResourceTypes.TIMBER, "map_ct_level_timber_unoccupied");
 
             foreach (var atlasName in _resourceMarkerFree.Values)
             {
@@ -102,11 +102,11 @@ public class DigitCRTTile : DigitBaseTile
         if (_resourceMarkerOccupied == null)
         {
             _resourceMarkerOccupied = new Dictionary<ResourceTypes, string>();
-            _resourceMarkerOccupied.Add(ResourceTypes.Food, "map_ct_level_food_occupied");
-            _resourceMarkerOccupied.Add(ResourceTypes.Ore, "map_ct_level_ore_occupied");
-            _resourceMarkerOccupied.Add(ResourceTypes.Silver, "map_ct_level_silver_occupied");
-            _resourceMarkerOccupied.Add(ResourceTypes.Stone, "map_ct_level_stone_occupied");
-            _resourceMarkerOccupied.Add(ResourceTypes.Timber, "map_ct_level_timber_occupied");
+            _resourceMarkerOccupied.Add(ResourceTypes.FOOD, "map_ct_level_food_occupied");
+            _resourceMarkerOccupied.Add(ResourceTypes.ORE, "map_ct_level_ore_occupied");
+            _resourceMarkerOccupied.Add(ResourceTypes.SILVER, "map_ct_level_silver_occupied");
+            _resourceMarkerOccupied.Add(ResourceTypes.STONE, "map_ct_level_stone_occupied");
+            _resourceMarkerOccupied.Add(ResourceTypes.TIMBER, "map_ct_level_timber_occupied");
 
             foreach (var atlasName in _resourceMarkerOccupied.Values)
             {

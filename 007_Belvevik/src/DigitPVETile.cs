@@ -124,11 +124,11 @@ public class DigitPVETile : DigitBaseTile
 		{
 			_resourceSpriteNames = new Dictionary<ResourceTypes, string>();
 			
-			_resourceSpriteNames.Add(ResourceTypes.Food, "map_pve_mid_food");
-			_resourceSpriteNames.Add(ResourceTypes.Metal, "map_pve_mid_ore");
-			_resourceSpriteNames.Add(ResourceTypes.Silver, "map_pve_mid_silver");
-			_resourceSpriteNames.Add(ResourceTypes.Stone, "map_pve_mid_stone");
-			_resourceSpriteNames.Add(ResourceTypes.Timber, "map_pve_mid_timber");
+			_resourceSpriteNames.Add(ResourceTypes.FOOD, "map_pve_mid_food");
+			_resourceSpriteNames.Add(ResourceTypes.ORE, "map_pve_mid_ore");
+			_resourceSpriteNames.Add(ResourceTypes.SILVER, "map_pve_mid_silver");
+			_resourceSpriteNames.Add(ResourceTypes.STONE, "map_pve_mid_stone");
+			_resourceSpriteNames.Add(ResourceTypes.TIMBER, "map_pve_mid_timber");
 			
 			foreach (var spriteData in _resourceSpriteNames.Values)
 			{
@@ -140,11 +140,11 @@ public class DigitPVETile : DigitBaseTile
 		{
 			_resourceMarkers = new Dictionary<ResourceTypes, string>();
 			
-			_resourceMarkers.Add(ResourceTypes.Food, "map_pve_food");
-			_resourceMarkers.Add(ResourceTypes.Metal, "map_pve_ore");
-			_resourceMarkers.Add(ResourceTypes.Silver, "map_pve_silver");
-			_resourceMarkers.Add(ResourceTypes.Stone, "map_pve_stone");
-			_resourceMarkers.Add(ResourceTypes.Timber, "map_pve_timber");
+			_resourceMarkers.Add(ResourceTypes.FOOD, "map_pve_food");
+			_resourceMarkers.Add(ResourceTypes.ORE, "map_pve_ore");
+			_resourceMarkers.Add(ResourceTypes.SILVER, "map_pve_silver");
+			_resourceMarkers.Add(ResourceTypes.STONE, "map_pve_stone");
+			_resourceMarkers.Add(ResourceTypes.TIMBER, "map_pve_timber");
 			
 			foreach (var spriteData in _resourceMarkers.Values)
 			{

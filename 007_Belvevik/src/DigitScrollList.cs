@@ -341,7 +341,7 @@ public class DigitScrollList : MonoBehaviour
                 }
                 else
                 {
-                    index = index.Clamp(0, dataList.Count - 1);
+                    index = Utilities.Clamp(index, 0, dataList.Count - 1);
                     widget.Index = index;
                     if (index > -1)
                     {
@@ -723,7 +723,7 @@ public class DigitScrollList : MonoBehaviour
                 if (contents[contents.Count - 1].transform.localPosition.x > _panelSize.x)
                 {
                     int indx = widgets[0].Index - 1;
-                    indx = indx.Clamp(0, dataList.Count - 1);
+                    indx = Utilities.Clamp(indx, 0, dataList.Count - 1);
                     widgets[widgets.Count - 1].Index = indx;
                     widgets[widgets.Count - 1].SetData(dataList[indx]);
                     // -4000 and 4000 only need to be beyond any real position so the sort puts the
@@ -743,7 +743,7 @@ public class DigitScrollList : MonoBehaviour
                     int lastWidgetIndex = widgets[widgets.Count - 1].Index;
 
                     int indx = lastWidgetIndex + 1;
-                    indx = indx.Clamp(0, dataList.Count - 1);
+                    indx = Utilities.Clamp(indx, 0, dataList.Count - 1);
                     widgets[0].Index = indx;
                     widgets[0].SetData(dataList[indx]);
                     contents[0].transform.localPosition = new Vector3(4000, 0, 0);
@@ -828,7 +828,7 @@ public class DigitScrollList : MonoBehaviour
                 {
                     int lastWidgetIndex = widgets[widgets.Count - 1].Index;
                     int indx = lastWidgetIndex + 1;
-                    indx = indx.Clamp(0, dataList.Count - 1);
+                    indx = Utilities.Clamp(indx, 0, dataList.Count - 1);
                     widgets[0].Index = indx;
                     widgets[0].SetData(dataList[indx]);
                     contents[0].transform.localPosition = new Vector3(0, -4000, 0);
@@ -844,7 +844,7 @@ public class DigitScrollList : MonoBehaviour
                     int firstWidgetIndex = widgets[0].Index;
 
                     int indx = firstWidgetIndex - 1;
-                    indx = indx.Clamp(0, dataList.Count - 1);
+                    indx = Utilities.Clamp(indx, 0, dataList.Count - 1);
                     widgets[widgets.Count - 1].Index = indx;
                     widgets[widgets.Count - 1].SetData(dataList[indx]);
 

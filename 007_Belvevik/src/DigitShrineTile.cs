@@ -28,7 +28,7 @@ public class DigitShrineTile : DigitBaseTile
 	
 	public static Vector3 ShrineShadowOffset = new Vector3(210f, -120f, 0);
 
-	ShrineTypes _resourceType = ShrineTypes.Life;
+	ShrineTypes _resourceType = ShrineTypes.FAITH;
 
 	bool _occupied = false;
 
@@ -151,23 +151,23 @@ public class DigitShrineTile : DigitBaseTile
 			_shrineSpriteHeld = new Dictionary<ShrineTypes, string>();
 			_shrineOffsets = new Dictionary<ShrineTypes, Vector3>();
 			
-			_shrineSpriteHeld.Add(ShrineTypes.Abolition, "shrine_abolition_occupied");
-			_shrineSpriteHeld.Add(ShrineTypes.Damned, "shrine_damned_occupied");
-			_shrineSpriteHeld.Add(ShrineTypes.Life, "shrine_life_occupied");
-			_shrineSpriteHeld.Add(ShrineTypes.Fire, "shrine_fire_occupied");
-			_shrineSpriteHeld.Add(ShrineTypes.Wind, "shrine_wind_occupied");
-			_shrineSpriteHeld.Add(ShrineTypes.Protection, "shrine_protection_occupied");
-			_shrineSpriteHeld.Add(ShrineTypes.Strength, "shrine_strength_occupied");
+			_shrineSpriteHeld.Add(ShrineTypes.OPPRESSION, "shrine_abolition_occupied");
+			_shrineSpriteHeld.Add(ShrineTypes.DAMNED, "shrine_damned_occupied");
+			_shrineSpriteHeld.Add(ShrineTypes.FAITH, "shrine_life_occupied");
+			_shrineSpriteHeld.Add(ShrineTypes.FIRE, "shrine_fire_occupied");
+			_shrineSpriteHeld.Add(ShrineTypes.HASTE, "shrine_wind_occupied");
+			_shrineSpriteHeld.Add(ShrineTypes.PROTECTION, "shrine_protection_occupied");
+			_shrineSpriteHeld.Add(ShrineTypes.STRENGTH, "shrine_strength_occupied");
 			
 			
 
-			_shrineOffsets.Add(ShrineTypes.Abolition, new Vector3(0, 0, 0));
-			_shrineOffsets.Add(ShrineTypes.Damned, new Vector3(0, 0, 0));
-			_shrineOffsets.Add(ShrineTypes.Life, new Vector3(0, 0, 0));
-			_shrineOffsets.Add(ShrineTypes.Fire, new Vector3(0, 0, 0));
-			_shrineOffsets.Add(ShrineTypes.Wind, new Vector3(0, 0, 0));
-			_shrineOffsets.Add(ShrineTypes.Protection, new Vector3(-0, 0, 0));
-			_shrineOffsets.Add(ShrineTypes.Strength, new Vector3(0, 0, 0));
+			_shrineOffsets.Add(ShrineTypes.OPPRESSION, new Vector3(0, 0, 0));
+			_shrineOffsets.Add(ShrineTypes.DAMNED, new Vector3(0, 0, 0));
+			_shrineOffsets.Add(ShrineTypes.FAITH, new Vector3(0, 0, 0));
+			_shrineOffsets.Add(ShrineTypes.FIRE, new Vector3(0, 0, 0));
+			_shrineOffsets.Add(ShrineTypes.HASTE, new Vector3(0, 0, 0));
+			_shrineOffsets.Add(ShrineTypes.PROTECTION, new Vector3(-0, 0, 0));
+			_shrineOffsets.Add(ShrineTypes.STRENGTH, new Vector3(0, 0, 0));
 			
 			foreach (var spriteData in _shrineSpriteHeld.Values)
 			{

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Belvevik.Kotr.Information;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Info;
-using Belvevik.Kotr.Model.Map;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Tiles;
 using Belvevik.Lumberjack;
 using UnityEngine;
 

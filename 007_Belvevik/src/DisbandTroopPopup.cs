@@ -5,7 +5,6 @@ using Belvevik.Kotr.Services;
 using Belvevik.StateManager.API;
 using UnityEngine;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Network;
 
 /// <summary>
 /// Lets the player pick how many troops of one unit to disband, then sends the request through the

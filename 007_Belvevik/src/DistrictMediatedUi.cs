@@ -2,16 +2,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Belvevik.Kotr.Network;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Services.Tutorial;
 using Belvevik.Kotr.Services.ClientConfig;
-using Belvevik.Kotr.Services.Tutorial.TutorialEvents;
 using Belvevik.Kotr.View.Settlement.Mediators;
 using Belvevik.Kotr.View.Settlement.UI.API;
-using Belvevik.Kotr.World.API.CommandModel.Query.DTO;
 using Belvevik.Lumberjack;
-using Belvevik.Shared.NGUIHelpers;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.DigitPackedTexture;

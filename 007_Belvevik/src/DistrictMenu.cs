@@ -6,13 +6,8 @@ using Belvevik.Kotr.View.Settlement.Mediators;
 using Belvevik.Kotr.Services;
 using Belvevik.Lumberjack;
 using Belvevik.Kotr.Events;
-using Belvevik.Kotr.Model.EntityComponents;
 using Belvevik.Kotr.Model;
-using Belvevik.Shared.Services;
 using Belvevik.Kotr.Services.ClientConfig;
-using Belvevik.Kotr.Services.Data;
-using Belvevik.Shared.Services.Data;
-using Belvevik.Kotr.Model.Data;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Screen = UnityEngine.Screen;
 using System.Collections;
 using Belvevik;
 using Belvevik.Kotr;
@@ -8,20 +9,13 @@ using Belvevik.StateManager.API;
 using Belvevik.Shared;
 using Belvevik.Shared.UI;
 using Belvevik.Kotr.Events;
-using ProtoDef;
 using Belvevik.Lumberjack;
-using Belvevik.Kotr.DataModels;
-using digit.networking;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
 using GooglePlayGames;
-using Belvevik.Lumberjack.ClientAPI;
-using Belvevik.Kotr.Events.Settlement;
-using Belvevik.Kotr.Events.Startup;
+using static Belvevik.Kotr.Events.Startup;
 using System;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Kotr.Events.Login;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.ClientAPI;
 
 
 /// <summary>

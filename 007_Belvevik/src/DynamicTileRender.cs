@@ -65,8 +65,8 @@ public class DynamicTileRender
             _generatedMeshFilters.Add(meshRenderer.GetComponent<MeshFilter>());
         }
 
-        BelvevikKingdomTile.InfluenceMaterial = dynamicTileMeshRenderers[0].material;
-        BelvevikBaseTile.ParticleAdditiveMaterial = dynamicTileMeshRenderers[4].material;
+        DigitKingdomTile.InfluenceMaterial = dynamicTileMeshRenderers[0].material;
+        DigitBaseTile.ParticleAdditiveMaterial = dynamicTileMeshRenderers[4].material;
 
         dynamicTileMeshRenderers[1].material = fontMat;
         dynamicTileMeshRenderers[2].material = mapAtlas.spriteMaterial;
@@ -77,7 +77,7 @@ public class DynamicTileRender
         _materials.Add(fontMat);
         _materials.Add(mapAtlas.spriteMaterial);
         _materials.Add((sigilAtlas == null ? null : sigilAtlas.spriteMaterial));
-        _materials.Add(BelvevikBaseTile.ParticleAdditiveMaterial);
+        _materials.Add(DigitBaseTile.ParticleAdditiveMaterial);
         _materials.Add(mapAtlas.spriteMaterial);
         _materials.Add((sigilAtlas == null ? null : sigilAtlas.spriteMaterial));
 
@@ -111,7 +111,7 @@ public class DynamicTileRender
         _fontAtlasChanged = true;
     }
 
-    public void DrawChunks(List<UITileChunk> chunks, Dictionary<UIPath, BelvevikArmyMarker> armies, MapRect visibleRect)
+    public void DrawChunks(List<UITileChunk> chunks, Dictionary<UIPath, DigitArmyMarker> armies, MapRect visibleRect)
     {
         // Any exception ends this call silently and skips the remaining slots until the next call.
         try
@@ -120,19 +120,19 @@ public class DynamicTileRender
                 return;
 
             Vector3 cameraPos = _generatedMeshFilters[0].transform.InverseTransformPoint(Camera.allCameras[0].transform.position);
-            BelvevikBaseTile.CameraPos = cameraPos * 1000;
+            DigitBaseTile.CameraPos = cameraPos * 1000;
 
             Vector3 v = _generatedMeshFilters[0].transform.InverseTransformPoint(Camera.allCameras[0].ViewportToWorldPoint(new Vector3(0f, 1f)));
             Vector3 m = _generatedMeshFilters[0].transform.InverseTransformPoint(Camera.allCameras[0].ViewportToWorldPoint(new Vector3(1f, 1f)));
 
-            BelvevikBaseTile.CameraWidth = Mathf.Abs(v.x - m.x) * 250;
-            BelvevikBaseTile.zoomLevel = 1f / MapTouchCapture.MapCamera.orthographicSize;
+            DigitBaseTile.CameraWidth = Mathf.Abs(v.x - m.x) * 250;
+            DigitBaseTile.zoomLevel = 1f / MapTouchCapture.MapCamera.orthographicSize;
             // This is 0 at orthographic size 7 or more and 1 at size 1 or less, then squared: size
             // 4 gives 0.5, then 0.25. Mesh 2 moves to -55 once the squared value reaches 0.5,
             // which is below about size 2.76.
-            BelvevikBaseTile.zoomLevelNormalized = Mathf.InverseLerp(7, 1, MapTouchCapture.MapCamera.orthographicSize);
-            BelvevikBaseTile.zoomLevelNormalized *= BelvevikBaseTile.zoomLevelNormalized;
-            _generatedMeshFilters[2].transform.localPosition = new Vector3(0f, 0f, BelvevikBaseTile.zoomLevelNormalized < .5f ? -40f : -55f);
+            DigitBaseTile.zoomLevelNormalized = Mathf.InverseLerp(7, 1, MapTouchCapture.MapCamera.orthographicSize);
+            DigitBaseTile.zoomLevelNormalized *= DigitBaseTile.zoomLevelNormalized;
+            _generatedMeshFilters[2].transform.localPosition = new Vector3(0f, 0f, DigitBaseTile.zoomLevelNormalized < .5f ? -40f : -55f);
 
             ClientSingleton.Instance.SigilManager.RenderSigils();
             ClientSingleton.Instance.SigilLargeManager.RenderSigils();
@@ -161,7 +161,7 @@ public class DynamicTileRender
                     // 375 sigil quads: 1500 vertices and 2250 indices.
                     if (material == SigilAtlas.spriteMaterial)
                         maxQuadsCount /= 3;
-                    else if (material == BelvevikBaseTile.ParticleAdditiveMaterial)
+                    else if (material == DigitBaseTile.ParticleAdditiveMaterial)
                         maxQuadsCount /= 4;
 
                     var verticesArrayLength = maxQuadsCount * 4;
@@ -212,7 +212,7 @@ public class DynamicTileRender
                 {
                     foreach (UITileChunk chunk in chunks)
                     {
-                        foreach (BelvevikBaseTile tile in chunk.Tiles)
+                        foreach (DigitBaseTile tile in chunk.Tiles)
                         {
                             int tileX = tile.GetTilePosition().X;
                             int tileY = tile.GetTilePosition().Y;
@@ -222,7 +222,7 @@ public class DynamicTileRender
                             // units toward the view centre: a tower at (0,0) with the centre at
                             // (10,0) tests at (4,0). Zoomed in, a tower within 14 units of the
                             // centre counts as at the centre.
-                            if (tile is BelvevikTowerTile)
+                            if (tile is DigitTowerTile)
                             {
                                 var tilePosition = new Vector2(tileX, tileY);
                                 var cameraLookingAt = new Vector2(visibleRect.Left + visibleRect.Width * 0.5f, visibleRect.Top + visibleRect.Height * 0.5f);
@@ -260,13 +260,13 @@ public class DynamicTileRender
                 }
                 else
                 {
-                    foreach (BelvevikArmyMarker army in armies.Values)
+                    foreach (DigitArmyMarker army in armies.Values)
                     {
                         if (army == null)
                             continue;
                         army.GenerateMeshData(material, ref vertices, ref meshColors, ref uvs, ref generatedMeshVerts, vertexSize);
                     }
-                    foreach (BelvevikDebugTile dt in debugPoints)
+                    foreach (DigitDebugTile dt in debugPoints)
                     {
                         dt.GenerateMeshData(material, ref vertices, ref meshColors, ref uvs, ref generatedMeshVerts, vertexSize);
                     }
@@ -312,7 +312,7 @@ public class DynamicTileRender
         }
     }
 
-    private static List<BelvevikDebugTile> debugPoints = new List<BelvevikDebugTile>();
+    private static List<DigitDebugTile> debugPoints = new List<DigitDebugTile>();
 
     public static void AddDebugPoint(MapPoint pos)
     {

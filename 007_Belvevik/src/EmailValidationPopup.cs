@@ -4,11 +4,8 @@ using Belvevik.StateManager.API;
 using Belvevik.Kotr.Services;
 using Belvevik.StateManager.Client.Events;
 using Belvevik.Kotr.Events;
-using ProtoDef.Packet;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
-using Belvevik.Kotr.Events.Startup;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Kotr.ClientAPI;
 using Belvevik.Lumberjack;
 
 /// <summary>

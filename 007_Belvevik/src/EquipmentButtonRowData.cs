@@ -23,11 +23,11 @@ public class EquipmentButtonRowData
 
     public void SetSelectedResearch(EquipmentType type)
     {
-        // Exactly one slot ends up selected; LOOTING maps to the bag slot.
+        // Exactly one slot ends up selected; BAG maps to the bag slot.
         weaponData.selected = (type == EquipmentType.WEAPON ? true : false);
-        armourData.selected = (type == EquipmentType.ARMOR ? true : false);
+        armourData.selected = (type == EquipmentType.ARMOUR ? true : false);
         shieldData.selected = (type == EquipmentType.SHIELD ? true : false);
-        bagData.selected = (type == EquipmentType.LOOTING ? true : false);
+        bagData.selected = (type == EquipmentType.BAG ? true : false);
     }
 
     public void UnselectResearch()

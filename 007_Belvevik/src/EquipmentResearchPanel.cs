@@ -1,5 +1,6 @@
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Model;
+using Resources = Belvevik.Kotr.Model.Resources;
 using Belvevik.Kotr.View.Shared.Mediators;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.UI.API;
@@ -23,7 +24,7 @@ public class EquipmentResearchPanel : MediatedUi, IMediatedWidget
     static readonly string UNIT_LOC_KEY = "unit_TRINITY_UNIT_short_{0}";
     TroopInfoColumn _troopInfo;
     EquipmentInfoColumn _equipInfo;
-    DigitScrollTabsWidget _troopTabWidget;
+    BelvevikScrollTabsWidget _troopTabWidget;
     EquipmentSelectWidget _equipSelectWidget;
     UnitSpec _selectedUnitSpec;
     int _selectedUnitId;
@@ -78,7 +79,7 @@ public class EquipmentResearchPanel : MediatedUi, IMediatedWidget
         _equipInfo.RegisterPremiumButtonClick(OnSpeedupResearch);
         _equipInfo.RegisterResearchButtonClick(OnStartResearch);
 
-        _troopTabWidget = _troopTabHolder.InstantiatePrefab<DigitScrollTabsWidget>();
+        _troopTabWidget = _troopTabHolder.InstantiatePrefab<BelvevikScrollTabsWidget>();
         _troopTabWidget.StartEndPadding = 20f;
         _troopTabWidget.TabPadding = 5f;
         _troopTabWidget.TabHeight = 30f;
@@ -169,7 +170,7 @@ public class EquipmentResearchPanel : MediatedUi, IMediatedWidget
 
         foreach (QueueItem q in research)
         {
-            if (q.ItemType != ItemType.EQUIPMENT)
+            if (q.ItemType != 1) // item type 1: unit equipment
                 continue;
 
             if (q.ItemId == _equipSelectWidget.SelectedEquipment.Id)
@@ -224,7 +225,7 @@ public class EquipmentResearchPanel : MediatedUi, IMediatedWidget
         // Only units that have equipment become tabs, so the tab order follows the order this
         // filter returns.
         List<UnitInfo> validUnits = ((EquipmentResearchPanelMediator)_mediator).GetUnitsWithEquipment(units);
-        DigitTabData[] dataArr = new DigitTabData[validUnits.Count];
+        BelvevikTabData[] dataArr = new BelvevikTabData[validUnits.Count];
 
         for(int i=0; i<validUnits.Count; i++)
         {

@@ -374,6 +374,47 @@ public partial class EquipmentSelectWidget : MediatedUi, IMediatedWidget
         NotifyEquipmentSelected();
     }
 
+    /// <summary>
+    /// Selects the first equipped item, searching the rows from level 1 and on each row in the
+    /// order weapon, armour, shield, bag; if nothing is equipped, no selection is made and no event
+    /// is raised.
+    /// </summary>
+    void SelectFirstAvailableEquippedEquipment()
+    {
+        for (int i = 0; i < _equipmentRowData.Count; i++)
+        {
+            EquipmentButtonRowData rowData = (EquipmentButtonRowData)_equipmentRowData[i];
+            if (rowData.weaponData.visible && rowData.weaponData.equipped)
+            {
+                rowData.weaponData.selected = true;
+                _currentEquipment = rowData.weaponData.equipment;
+            }
+            else if (rowData.armourData.visible && rowData.armourData.equipped)
+            {
+                rowData.armourData.selected = true;
+                _currentEquipment = rowData.armourData.equipment;
+            }
+            else if (rowData.shieldData.visible && rowData.shieldData.equipped)
+            {
+                rowData.shieldData.selected = true;
+                _currentEquipment = rowData.shieldData.equipment;
+            }
+            else if (rowData.bagData.visible && rowData.bagData.equipped)
+            {
+                rowData.bagData.selected = true;
+                _currentEquipment = rowData.bagData.equipment;
+            }
+            else
+            {
+                continue;
+            }
+
+            _equipmentRowData[i] = rowData;
+            NotifyEquipmentSelected();
+            return;
+        }
+    }
+
     void UpdateEquipDataForLevel(int level, ref EquipmentButtonData data, Equipment equipment)
     {
         // A null item marks the cell as hidden, and the other fields keep their defaults.
@@ -490,7 +531,7 @@ public partial class EquipmentSelectWidget : MediatedUi, IMediatedWidget
     {
         foreach (QueueItem q in researchQueue)
         {
-            if (q.ItemType != ItemType.EQUIPMENT)
+            if (q.ItemType != 1) // item type 1: unit equipment
                 continue;
             
             for (int i = 0; i < _equipmentRowData.Count; i++)

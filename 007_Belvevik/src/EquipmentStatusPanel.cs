@@ -1,7 +1,5 @@
 using UnityEngine;
-using Digit.AssetManager;
 using Belvevik.Shared.Utility;
-using Belvevik.Kotr.Scripts.Controller.HUD;
 
 /// <summary>
 /// Strip showing four slot levels, with either a manage button or a confirm/cancel pair.

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Digit.AssetManager;
 using Belvevik.Shared.Utility;
 using Object = UnityEngine.Object;
 

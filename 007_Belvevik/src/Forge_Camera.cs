@@ -2,14 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Assets;
 using Belvevik.Kotr.Model.Items;
-using Belvevik.Kotr.Services.Character;
-using Belvevik.Kotr.Assets.UI;
-using Belvevik.Kotr.UI;
-using Belvevik.Kotr.Assets.Effects;
-using Belvevik.Kotr.Services.Scenes;
-using Belvevik.Kotr.UI.Controllers;
 using Belvevik.Shared.Utility;
 
 /// <summary>

@@ -3,15 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Assets;
 using Belvevik.Kotr.Model.Items;
-using Belvevik.Kotr.Services.Character;
-using Belvevik.Kotr.Assets.UI;
-using Belvevik.Kotr.UI;
-using Belvevik.Kotr.Assets.Effects;
-using Belvevik.Kotr.Services.Scenes;
-using Belvevik.Kotr.UI.Controllers;
-using Belvevik.Kotr.Services.Managers;
 
 /// <summary>
 /// Spawns the forge effects and plays sounds from animation events; the private effect and Audio

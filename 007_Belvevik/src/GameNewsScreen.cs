@@ -4,7 +4,6 @@ using UnityEngine;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.StateManager.API;
-using Digit.Platform.Model;
 using Belvevik.Kotr;
 using Belvevik.Kotr.View.BattleReport.Mediators;
 using Belvevik.Kotr.Services;

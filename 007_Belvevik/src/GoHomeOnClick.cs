@@ -1,6 +1,5 @@
 using UnityEngine;
 using Belvevik.Shared.Utility;
-using Belvevik.Shared.Service;
 
 public class GoHomeOnClick : MonoBehaviour
 {

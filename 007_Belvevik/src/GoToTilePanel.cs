@@ -1,6 +1,4 @@
 using UnityEngine;
-using Belvevik.Kotr.Models;
-using Belvevik.Shared.Service;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Model;
@@ -8,7 +6,6 @@ using Belvevik.Kotr.View;
 using Belvevik.Kotr.View.WorldMap.Mediators;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Events;
-using Digit.InputSystem.Service;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;

@@ -210,7 +210,7 @@ public class HUDCommanderStatusButton : MonoBehaviour {
 	{
 		var sceneData = new Dictionary<string, object>();
 		sceneData.Add("commanderId", CommanderId);
-		Events.Crafting.TriggerOpenCraftingScreen(CraftingScene.SceneMode.LootCollection, sceneData);
+		Belvevik.Kotr.Events.Crafting.TriggerOpenCraftingScreen(CraftingScene.SceneMode.LootCollection, sceneData);
 	}
 	
 	/// <summary>
@@ -252,7 +252,7 @@ public class HUDCommanderStatusButton : MonoBehaviour {
 		bool showCommanderSprite = commander != null && !isLocked;
 		
 		
-		CommanderState commanderState = commander != null ? commander.Commander.State : CommanderState.Normal;
+		CommanderState commanderState = commander != null ? commander.Commander.State : CommanderState.IDLE;
 		
 		bool isInjured = commander != null ? commander.Commander.IsInjured : false;
 		bool isHealing = commander != null ? commander.Commander.IsHealing : false;
@@ -260,17 +260,17 @@ public class HUDCommanderStatusButton : MonoBehaviour {
 				
 		// && binds tighter than ||, so this reads as (injured and away) or (out of action and
 		// away) or healing.
-		bool showWatchOut = isInjured && commanderState != CommanderState.Normal && commanderState != CommanderState.Returning || isInAction && commanderState != CommanderState.Normal && commanderState != CommanderState.Returning || isHealing;
+		bool showWatchOut = isInjured && commanderState != CommanderState.IDLE && commanderState != CommanderState.RETURNING || isInAction && commanderState != CommanderState.IDLE && commanderState != CommanderState.RETURNING || isHealing;
 		
-		bool showPrimaryBar = (commanderState != CommanderState.Normal || showWatchOut || (commanderState == CommanderState.Normal && (isInjured || isInAction))) && !isLocked;
-		bool showColorOverlay = (commanderState != CommanderState.Normal || isInjured) && commander != null && !isLocked;
+		bool showPrimaryBar = (commanderState != CommanderState.IDLE || showWatchOut || (commanderState == CommanderState.IDLE && (isInjured || isInAction))) && !isLocked;
+		bool showColorOverlay = (commanderState != CommanderState.IDLE || isInjured) && commander != null && !isLocked;
 		
-		bool showDefaultCapacityBar = commander == null || commanderState != CommanderState.Normal || isInjured;
+		bool showDefaultCapacityBar = commander == null || commanderState != CommanderState.IDLE || isInjured;
 		
-		bool showNameButton = commander != null && commanderState == CommanderState.Normal && !isInjured && !isLocked;
+		bool showNameButton = commander != null && commanderState == CommanderState.IDLE && !isInjured && !isLocked;
 		bool showCommanderLevel = commander != null && !isLocked;
 
-		bool isDefendingOrAttackingOrAtCapacity = (commanderState == CommanderState.AtCapacity || commanderState == CommanderState.Defending) && !isLocked;
+		bool isDefendingOrAttackingOrAtCapacity = (commanderState == CommanderState.GATHERING || commanderState == CommanderState.DEFENDING) && !isLocked;
 		
 		Color barColor = Color.white;
 		Color capacityBarColor = Color.white;
@@ -302,23 +302,23 @@ public class HUDCommanderStatusButton : MonoBehaviour {
 			CommanderId = commander.Id;
 			_commanderLevelLabel.text = L10NUtils.LocalizeNumber(commander.Level.Id);
 			Utilities.ChangeSprite(_commanderSprite, "hud_commander_thumb_" + CommanderId);
-			_lootChestGroup.SetActive(commanderState == CommanderState.LootChest);
-			if(commanderState == CommanderState.LootChest && commander.LootTier > 0)
+			_lootChestGroup.SetActive(commanderState == CommanderState.LOOT_IDLE);
+			if(commanderState == CommanderState.LOOT_IDLE && commander.LootTier > 0)
 			{
 				// Loot tiers start at 1 but sprite names start at 00, so tier 1 maps to
 				// "loot_crate_00".
 				Utilities.ChangeSprite(_lootChestSprite, string.Format("loot_crate_{0:D2}", commander.LootTier - 1));
 			}
-			_commanderGroup.SetActive(commanderState != CommanderState.LootChest);
+			_commanderGroup.SetActive(commanderState != CommanderState.LOOT_IDLE);
 			switch (commanderState)
 			{
-				case CommanderState.Normal:
-					capacityBarText = Locale.L10NUtils.Localize("commander_name_CMD_" + CommanderId).ToUpperDigit();
+				case CommanderState.IDLE:
+					capacityBarText = L10NUtils.Localize("commander_name_CMD_" + CommanderId).ToUpperDigit();
 					break;
-				case CommanderState.LootChest:
-					_lootButtonLabel.text = Locale.L10NUtils.Localize("commander_name_CMD_" + CommanderId).ToUpperDigit();
+				case CommanderState.LOOT_IDLE:
+					_lootButtonLabel.text = L10NUtils.Localize("commander_name_CMD_" + CommanderId).ToUpperDigit();
 					break;
-				case CommanderState.Defending:
+				case CommanderState.DEFENDING:
 					overlayColor = overlayColor = Utilities.KOTR_Grey_Color;
 					capacityBarFill = 1;
 					
@@ -348,21 +348,21 @@ public class HUDCommanderStatusButton : MonoBehaviour {
 					capacityBarText = L10NUtils.Localize("commander_states_label_DEFENDING");
 				
 					break;
-				case CommanderState.Attacking:
+				case CommanderState.ATTACKING:
 					overlayColor = Utilities.KOTR_Blue_Color;
 					barColor = Utilities.KOTR_Blue_Color;
 					capacityBarFill = commander.Commander.JourneyCompletion;
 				
 					capacityBarText = ShowTime(commander.Commander.JourneyTimeLeft, "commander_states_label_ATTACKING");
 					break;
-				case CommanderState.DefendingWithinTolerence:
+				case CommanderState.HOLDING:
 					overlayColor = Utilities.KOTR_Alliance_Own_Color;
 					barColor = Utilities.KOTR_Alliance_Own_Color;
 					capacityBarFill = 1;
 
 					capacityBarText = L10NUtils.Localize("commander_states_label_HOLDING");
 					break;
-				case CommanderState.AtCapacity:
+				case CommanderState.GATHERING:
 					barColor = Utilities.KOTR_Green_Color;
 					overlayColor = Utilities.KOTR_Green_Color;
 					capacityBarFill = commander.CarryCapacityProgress;
@@ -391,7 +391,7 @@ public class HUDCommanderStatusButton : MonoBehaviour {
 						}
 					}
 				break;
-				case CommanderState.Returning:
+				case CommanderState.RETURNING:
 					overlayColor = Color.white;
 					barColor = Color.white;
 					capacityBarFill = commander.Commander.JourneyCompletion;
@@ -406,17 +406,17 @@ public class HUDCommanderStatusButton : MonoBehaviour {
 		{
 			if (isInjured && !isHealing)
 			{
-				if (commanderState == CommanderState.Normal || commanderState == CommanderState.Returning || isInAction)
+				if (commanderState == CommanderState.IDLE || commanderState == CommanderState.RETURNING || isInAction)
 				{
 					overlayColor = Utilities.KOTR_Red_Color;
 				}
 				// The injured label replaces the state text only when idle, or when defending
 				// while out of action.
-				if (commanderState == CommanderState.Normal || (commanderState == CommanderState.Defending && isInAction))
+				if (commanderState == CommanderState.IDLE || (commanderState == CommanderState.DEFENDING && isInAction))
 				{
-					capacityBarText = Locale.L10NUtils.Localize("commander_states_label_INJURED");
+					capacityBarText = L10NUtils.Localize("commander_states_label_INJURED");
 				}
-				if (commanderState == CommanderState.Normal)
+				if (commanderState == CommanderState.IDLE)
 				{
 					// When idle the main bar shows the injury; in other states the injury goes on
 					// the overlay bar so the state progress stays visible.

@@ -3,18 +3,11 @@ using System.Collections.Generic;
 using System;
 using System.IO;
 
-using Digit.TelemetryClient;
-using Digit.JsonParser;
-using Digit.Tcp;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Service;
-using Belvevik.Kotr.Messages;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Utility.ClientPlayer;
-using Belvevik.Kotr.Utility.Animation;
-using Belvevik.Kotr.Service.FactRequests;
 using Belvevik.Kotr.View.Shared.Mediators;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.UI.API;
@@ -25,6 +18,7 @@ using Belvevik.StateManager.Client;
 using Belvevik.Kotr.Events;
 using Belvevik.StateManager.Client.Events;
 using Screen = UnityEngine.Screen;
+using TransitionManager = Belvevik.Kotr.Events.TransitionManager;
 
 public class HudCommandersBar : MediatedUi, IUIManaged, IMediatedWidget
 {
@@ -588,9 +582,9 @@ public class HudCommandersBar : MediatedUi, IUIManaged, IMediatedWidget
 			{
 				// The notification fires while the commander is healing, and also on the first
 				// update after a recorded Healing state.
-				if (commanderData.Commander.State == CommanderState.Healing || (_previousStateForCommander != null 
+				if (commanderData.Commander.State == CommanderState.HEALING || (_previousStateForCommander != null 
 					&& _previousStateForCommander.ContainsKey(commanderData.Id)
-					&& _previousStateForCommander[commanderData.Id] == CommanderState.Healing))
+					&& _previousStateForCommander[commanderData.Id] == CommanderState.HEALING))
 				{
 					//I need to make sure that the info I deliver is updated.
 					_onCommanderHoldingChange.Invoke(commanderData);	
@@ -703,9 +697,9 @@ public class HudCommandersBar : MediatedUi, IUIManaged, IMediatedWidget
 					{
 						customData = new ControllerData("CommandersScreen");
 					}
-					customData.Anchor = SceneAnchor.NoneAnchor;
+					customData.Anchor = SceneAnchor.CENTER;
 					customData.Animated = true;
-					customData.TypeOfUI = UITypes.Panel;
+					customData.TypeOfUI = UITypes.PANEL;
 				}
 
 				CommanderScreenArgs args = new CommanderScreenArgs();
@@ -805,7 +799,7 @@ public class HudCommandersBar : MediatedUi, IUIManaged, IMediatedWidget
 
 				// A defending commander that is not healing or injured is preferred. Failing that,
 				// the first non-empty slot is selected.
-				if (commanderData.Commander.State == CommanderState.Defending && !(commanderData.Commander.IsHealing || commanderData.Commander.IsInjured))
+				if (commanderData.Commander.State == CommanderState.DEFENDING && !(commanderData.Commander.IsHealing || commanderData.Commander.IsInjured))
 				{
 					SelectCommander(slot.CommanderId, true);
 					return true;
@@ -838,7 +832,7 @@ public class HudCommandersBar : MediatedUi, IUIManaged, IMediatedWidget
 				// Otherwise the first Home commander that can attack is selected.
 				if (commanderData.CanAttack)
 				{
-					if (commanderData.Commander.State == CommanderState.Home)
+					if (commanderData.Commander.State == CommanderState.IDLE)
 					{
 						if (lastCommanderId == -1)
 						{
@@ -896,7 +890,7 @@ public class HudCommandersBar : MediatedUi, IUIManaged, IMediatedWidget
 				((HudCommandersBarMediator) _mediator).PerformCommanderAction( action, rosterIndex, commanderId );
 			}
 		}
-		else if ( action == CommanderActionButton.CommanderActions.StatsScreen )
+		else if ( action == CommanderActionButton.CommanderActions.ShowInCommandersScreen )
 		{
 			ControllerData customData = null;
 			if (OpenCommandersScreenAsPanel)
@@ -906,9 +900,9 @@ public class HudCommandersBar : MediatedUi, IUIManaged, IMediatedWidget
 				{
 					customData = new ControllerData("CommandersScreen");
 				}
-				customData.Anchor = SceneAnchor.NoneAnchor;
+				customData.Anchor = SceneAnchor.CENTER;
 				customData.Animated = true;
-				customData.TypeOfUI = UITypes.Panel;
+				customData.TypeOfUI = UITypes.PANEL;
 			}
 
 			CommanderScreenArgs args = new CommanderScreenArgs();
@@ -949,7 +943,7 @@ public class HudCommandersBar : MediatedUi, IUIManaged, IMediatedWidget
 			if( commander != null )
 			{
 				CommanderState state = commander.Commander.State;
-				if( state == CommanderState.Occupying )
+				if( state == CommanderState.HOLDING )
 				{
 					if( commander.ConqueredTile != null )
 					{
@@ -963,7 +957,7 @@ public class HudCommandersBar : MediatedUi, IUIManaged, IMediatedWidget
 						ClientSingleton.ShowMapPoint( endPoint );
 					}
 				}
-				else if( state == CommanderState.Healing )
+				else if( state == CommanderState.HEALING )
 				{
 					MapPoint endPoint = commander.Commander.DeploymentData.Path.Points[ commander.Commander.DeploymentData.Path.Points.Count - 1 ];
 					ClientSingleton.ShowMapPoint( endPoint );

@@ -2,22 +2,14 @@
 
 using UnityEngine;
 using System;
-using Digit.LoginKit.Client.LTO.v3.Authentication;
 using Belvevik.Lumberjack;
-using Belvevik.Shared.View.Mediators;
-using Belvevik.Shared.Settings;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Service;
-using Belvevik.Kotr.Settings.Locale;
-using Belvevik.Kotr.Settings;
-using Belvevik.Kotr.Managers;
 using Belvevik.Kotr.Services;
-using Belvevik.Shared.Utility.Logging;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
-using Belvevik.Kotr.Settings.Scalaris;
 
 /// <summary>
 /// Shown after linking an email, naming the address the verification mail went to.

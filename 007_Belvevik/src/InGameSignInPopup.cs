@@ -3,22 +3,10 @@ using System;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Shared.Utility;
-using Belvevik.Shared.Services;
-using Belvevik.Shared.View.Controllers;
-using Belvevik.Shared.View.Elements;
-using Belvevik.Kotr.Main.Managers;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Settings.Handlers;
-using Belvevik.Kotr.Settings.Locale;
-using Belvevik.Kotr.Settings;
-using Belvevik.Shared.Settings;
-using Belvevik.Kotr.Managers;
-using Belvevik.Kotr.Levels;
 using Belvevik.Kotr.Core;
-using Belvevik.Kotr.View.Controllers;
 using Belvevik.StateManager.API;
 
-using IngameInterface = Belvevik.Kotr.View.IngameInterface;
 
 /// <summary>
 /// Email and password sign-in popup with loading, verified and sign-in views, exactly one active at

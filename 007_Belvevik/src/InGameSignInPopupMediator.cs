@@ -1,16 +1,11 @@
 using Belvevik.Lumberjack;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Shared.Settings;
+using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Service;
-using Belvevik.Kotr.Settings.Locale;
-using Belvevik.Kotr.Settings;
-using Belvevik.Kotr.Managers;
 using Belvevik.Kotr.Services;
-using Belvevik.Shared.Utility.Logging;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Events;
-using Digit.LoginKit.Client.LTO.v3;
 
 /// <summary>
 /// Bridges the email sign-in popup to the accounts service and maps server codes to popup states.
@@ -84,19 +79,19 @@ public class InGameSignInPopupMediator : BaseMediator
 		{
 			// These four codes leave the form open with a message so the player can retry; any
 			// other failure closes the popup.
-			if(code == (int)LTOStatusCode.USERNAME_EXISTS)
+			if(code == (int)ServerErrorEnums.Platform.DUPLICATE_ACCOUNT)
 			{
 				_ui.NotifyRecoverableError(InGameSignInPopup.RecoverableErrorConditions.USERNAME_IN_USE);
 			}
-			else if(code == (int)LTOStatusCode.USER_BAN)
+			else if(code == (int)ServerErrorEnums.Platform.USER_INACTIVE)
 			{
 				_ui.NotifyRecoverableError(InGameSignInPopup.RecoverableErrorConditions.ACCOUNT_BANNED);
 			}
-			else if(code == (int)LTOStatusCode.INVALID_DATA)
+			else if(code == (int)ServerErrorEnums.Platform.VALUE_ERROR)
 			{
 				_ui.NotifyRecoverableError(InGameSignInPopup.RecoverableErrorConditions.INVALID_DATA);
 			}
-			else if(code == (int)LTOStatusCode.INVALID_EMAIL)
+			else if(code == (int)ServerErrorEnums.Platform.INVALID_EMAIL)
 			{
 				_ui.NotifyRecoverableError(InGameSignInPopup.RecoverableErrorConditions.INVALID_EMAIL);
 			}

@@ -1,16 +1,11 @@
 using Belvevik.Lumberjack;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Shared.Settings;
+using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Service;
-using Belvevik.Kotr.Settings.Locale;
-using Belvevik.Kotr.Settings;
-using Belvevik.Kotr.Managers;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Events;
 using Belvevik.Shared.Utility;
-using Belvevik.Shared.Utility.Logging;
-using Digit.LoginKit.Client.LTO.v3;
 using GooglePlayGames;
 using UnityEngine;
 
@@ -60,7 +55,7 @@ public class IngameSocialSigninPopupMediator : BaseMediator
 		Accounts.OnMasterSessionExRequestCompleted -= HandleOnMasterSessionExRequestCompleted;
 		Accounts.OnAddAuthenticationToMasterIdCompleted -= HandleOnAddAuthenticationToMasterIdCompleted;
 		Accounts.OnGetInstanceAccountsRequestCompleted -= HandleGetInstanceAccountsCompleted;
-		(AccountsService as AccountsMain).SetUpdateBehaviour(AccountsMain.AccountsServiceUpdateBehaviour.Normal);
+		(AccountsService as AccountsMain).SetUpdateBehaviour(AccountsMain.AccountsServiceUpdateBehaviour.LocalAccount);
 		base.OnDestroy();
 	}
 	
@@ -126,7 +121,7 @@ public class IngameSocialSigninPopupMediator : BaseMediator
 		username = Social.localUser.id;
 		bool canContinue = false;
 		
-		source = Belvevik.Kotr.Model.Platform.UserAccount.LoginSources.google_user_auth.ToString ();
+		source = Belvevik.Kotr.Model.Platform.UserAccount.LoginSources.google_plus.ToString ();
 		
 		// Once interaction was required, the token comes from the retried path, not a fresh
 		// request.
@@ -153,9 +148,9 @@ public class IngameSocialSigninPopupMediator : BaseMediator
 		if (canContinue) 
 		{	
 			AccountsMain service = AccountsService as AccountsMain;
-			// Requests switch to GuestAccount behaviour until OnDestroy or ResetAccount restore
-			// Normal.
-			service.SetUpdateBehaviour(AccountsMain.AccountsServiceUpdateBehaviour.GuestAccount);
+			// Requests switch to DummyAccount behaviour until OnDestroy or ResetAccount restore
+			// LocalAccount.
+			service.SetUpdateBehaviour(AccountsMain.AccountsServiceUpdateBehaviour.DummyAccount);
 			
 			bool googlePlusVerified = false;
 			service.GetDummyAccount().SetGooglePlusCredentials(Social.localUser.id,0, Social.localUser.userName,
@@ -194,9 +189,9 @@ public class IngameSocialSigninPopupMediator : BaseMediator
 				accountsService.GetInstanceAccountsFromMasterId();
 			}
 		}
-		else if (code == (int)LTOStatusCode.AUTHENTICATION_FAILED)
+		else if (code == (int)ServerErrorEnums.Platform.USER_NOT_FOUND)
 		{
-			// AUTHENTICATION_FAILED means no account holds this Google id yet, so it is linked to
+			// USER_NOT_FOUND means no account holds this Google id yet, so it is linked to
 			// the current one.
 			accountsService.LinkAccount( username, password, source, null);
 		}
@@ -217,11 +212,11 @@ public class IngameSocialSigninPopupMediator : BaseMediator
 	}
 	
 	/// <summary>
-	/// Clears local account data and returns updates to Normal behaviour.
+	/// Clears local account data and returns updates to LocalAccount behaviour.
 	/// </summary>
 	public void ResetAccount()
 	{
 		(AccountsService as AccountsMain).GetUserAccount().ResetAccountData();
-		(AccountsService as AccountsMain).SetUpdateBehaviour(AccountsMain.AccountsServiceUpdateBehaviour.Normal);
+		(AccountsService as AccountsMain).SetUpdateBehaviour(AccountsMain.AccountsServiceUpdateBehaviour.LocalAccount);
 	}
 }

@@ -10,7 +10,6 @@ using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Items;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Digit.Gripe.Client;
 
 /// <summary>
 /// <para/>Class that contains a single inventory row in an item info panel

@@ -5,7 +5,6 @@ using Belvevik.Kotr;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Items;
 using Belvevik.Shared.Utility.Locale;
-using Gameplay;
 
 /// <summary>You need to use this class as the parent for the items. 
 /// see item info prefab for reference. By doing so, you can precisely control how items show up in inventory/crafting

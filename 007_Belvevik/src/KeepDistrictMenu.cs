@@ -4,13 +4,8 @@ using Belvevik.Kotr.View.Settlement.Mediators;
 using Belvevik.Kotr.Services;
 using Belvevik.Lumberjack;
 using Belvevik.Kotr.Events;
-using Belvevik.Kotr.Model.EntityComponents;
 using Belvevik.Kotr.Model;
-using Belvevik.Shared.Services;
 using Belvevik.Kotr.Services.ClientConfig;
-using Belvevik.Kotr.Services.Data;
-using Belvevik.Shared.Services.Data;
-using Belvevik.Kotr.Model.Data;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 
@@ -91,7 +86,7 @@ public class KeepDistrictMenu : DistrictMenu,
 		
 			// Offset scales with screen height: at 1024 pixels it is -0.2 world units, at 512 it
 			// is -0.4.
-			Vector3 posWithOffset = transform.position + new Vector3( 0, -0.2f * (1024f / Screen.height), 0 );
+			Vector3 posWithOffset = transform.position + new Vector3( 0, -0.2f * (1024f / UnityEngine.Screen.height), 0 );
 			
 			v = _cam.WorldToViewportPoint( posWithOffset );
 			v2 = _uicam.ViewportToWorldPoint( v );

@@ -2,7 +2,6 @@ using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Services.ClientConfig;
 using Belvevik.Kotr.View.Settlement.Mediators;
 using Belvevik.Kotr.View.Settlement.UI.API;
-using Belvevik.Shared.Services;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
@@ -105,13 +104,13 @@ public class KeepPanel : MediatedUi, IUIManaged, IKeepPanel
     {
         // The callback is rewrapped as the tween's delegate type; it replaces any earlier
         // onFinished handler.
-        this._showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        this._showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
         this._showHideGroup.Play(true);
     }
     
     public void HideUI(OnAnimationCompleted callback)
     {
-        this._showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        this._showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
         this._showHideGroup.Play(false);
     }
 

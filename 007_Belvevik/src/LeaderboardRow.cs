@@ -1,9 +1,7 @@
-using DigitMapStrategyLib;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
 using UnityEngine;
-using MapPointMetaModel = Belvevik.Kotr.Model.MapMetadataModel.Global.MapPointMetaModel;
 using System.Collections.Generic;
 using Belvevik.Kotr.Api;
 

@@ -1,6 +1,5 @@
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Shared.Utility.Locale;
-using MapPointMetaModel = Belvevik.Kotr.Model.MapMetadataModel.Global.MapPointMetaModel;
 
 /// <summary>
 /// Plain row model passed to LeaderboardRow.Setup. The defaults give a 560x50 row showing "?" as

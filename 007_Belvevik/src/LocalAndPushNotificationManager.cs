@@ -6,7 +6,6 @@ using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Lumberjack;
 using Belvevik.RoboPuppy;
-using Belvevik.Server.Api.Models;
 using Belvevik.Shared.UI;
 using UnityEngine;
 using Localization_Events = Belvevik.Kotr.Events.Localization;

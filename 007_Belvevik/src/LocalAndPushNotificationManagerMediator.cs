@@ -4,9 +4,7 @@ using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Lumberjack;
 using Belvevik.RoboPuppy;
-using Belvevik.Server.Api.Models;
 using UnityEngine;
-using Settlement_Data = Belvevik.Kotr.Events.Settlement_Data;
 
 /// <summary>
 /// Every queue-related hook rebuilds all local notifications through CreateLocalNotifications,

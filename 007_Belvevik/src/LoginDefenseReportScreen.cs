@@ -3,7 +3,6 @@ using UnityEngine;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.View.BattleReport.Mediators;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Constants;
 using Belvevik.Shared.UI;
 using Belvevik.Kotr.Events;
 

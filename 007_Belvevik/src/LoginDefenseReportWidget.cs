@@ -1,6 +1,6 @@
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.LoginReportData;
+using static Belvevik.Kotr.Model.LoginReportData;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Utility;

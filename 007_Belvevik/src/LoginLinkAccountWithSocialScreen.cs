@@ -6,7 +6,7 @@ using Belvevik.Shared.UI;
 using Belvevik.Kotr.Services;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Service;
-using Belvevik.Kotr.Events.Startup;
+using static Belvevik.Kotr.Events.Startup;
 
 /// <summary>
 /// Class LoginLinkAccountWithSocialScreen.
@@ -283,7 +283,7 @@ public class LoginLinkAccountWithSocialScreen : MediatedUi, IUIManaged
 		_behaviourTreeManager.SetBlackboardValue("load_has_master_session", null, true);
 		// Account updates return to normal behaviour once a choice is made; every exit path from
 		// this screen sets this the same way.
-		_behaviourTreeManager.GetAccountsService().SetUpdateBehaviour(AccountsService.AccountsServiceUpdateBehaviour.NORMAL);
+		_behaviourTreeManager.GetAccountsService().SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.LocalAccount);
 
 		// Close also resets the dummy account through the mediator, so it must come after the
 		// flags are set.
@@ -303,7 +303,7 @@ public class LoginLinkAccountWithSocialScreen : MediatedUi, IUIManaged
         _behaviourTreeManager.SetBlackboardValue("load_pre_interactive_done", null, true);
 		_behaviourTreeManager.SetBlackboardValue("load_interactive_done", null, true);
 		_behaviourTreeManager.SetBlackboardValue("load_has_master_session", null, true);
-		_behaviourTreeManager.GetAccountsService().SetUpdateBehaviour(AccountsService.AccountsServiceUpdateBehaviour.NORMAL);
+		_behaviourTreeManager.GetAccountsService().SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.LocalAccount);
 
 		// Looks up stored credentials by the signed-in Google user id; when none match, nothing is
 		// made default or saved and the screen still closes.
@@ -336,7 +336,7 @@ public class LoginLinkAccountWithSocialScreen : MediatedUi, IUIManaged
         _behaviourTreeManager.SetBlackboardValue("load_pre_interactive_done", null, true);
 		_behaviourTreeManager.SetBlackboardValue("load_interactive_done", null, true);
 		_behaviourTreeManager.SetBlackboardValue("load_has_master_session", null, true);
-		_behaviourTreeManager.GetAccountsService().SetUpdateBehaviour(AccountsService.AccountsServiceUpdateBehaviour.NORMAL);
+		_behaviourTreeManager.GetAccountsService().SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.LocalAccount);
 
 		Close();
 	}
@@ -370,7 +370,7 @@ public class LoginLinkAccountWithSocialScreen : MediatedUi, IUIManaged
         _behaviourTreeManager.SetBlackboardValue("load_pre_interactive_done", null, true);
 		_behaviourTreeManager.SetBlackboardValue("load_interactive_done", null, true);
 		_behaviourTreeManager.SetBlackboardValue("load_has_master_session", null, true);
-		_behaviourTreeManager.GetAccountsService().SetUpdateBehaviour(AccountsService.AccountsServiceUpdateBehaviour.NORMAL);
+		_behaviourTreeManager.GetAccountsService().SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.LocalAccount);
 
 		// Finds the entry by the id saved in LinkAccount; if it is null the screen stays open in
 		// the processing state.
@@ -408,7 +408,7 @@ public class LoginLinkAccountWithSocialScreen : MediatedUi, IUIManaged
 		// False here, unlike every other exit, because a fresh game has no existing master
 		// session.
 		_behaviourTreeManager.SetBlackboardValue("load_has_master_session", null, false);
-		_behaviourTreeManager.GetAccountsService().SetUpdateBehaviour(AccountsService.AccountsServiceUpdateBehaviour.NORMAL);
+		_behaviourTreeManager.GetAccountsService().SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.LocalAccount);
 
 		Close();
 	}

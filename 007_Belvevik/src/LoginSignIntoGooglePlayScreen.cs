@@ -5,7 +5,7 @@ using Belvevik.Shared.UI;
 using Belvevik.Kotr.Services;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Service;
-using Belvevik.Kotr.Events.Startup;
+using static Belvevik.Kotr.Events.Startup;
 
 /// <summary>
 /// Class LoginSignIntoGooglePlayScreen.
@@ -93,7 +93,7 @@ public class LoginSignIntoGooglePlayScreen : MediatedUi, IUIManaged
         _behaviourTreeManager.SetBlackboardValue("load_pre_interactive_done", null, true);
 		_behaviourTreeManager.SetBlackboardValue("load_interactive_done", null, true);
 		_behaviourTreeManager.SetBlackboardValue("load_has_master_session", null, true);
-		_behaviourTreeManager.GetAccountsService().SetUpdateBehaviour(AccountsService.AccountsServiceUpdateBehaviour.NORMAL);
+		_behaviourTreeManager.GetAccountsService().SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.LocalAccount);
 
 		// When no stored credential matches the Google user id, the default stays as it was and
 		// nothing is saved.
@@ -122,7 +122,7 @@ public class LoginSignIntoGooglePlayScreen : MediatedUi, IUIManaged
 		_behaviourTreeManager.SetBlackboardValue("load_interactive_done", null, true);
 		// False because a new game has no master session to load.
 		_behaviourTreeManager.SetBlackboardValue("load_has_master_session", null, false);
-		_behaviourTreeManager.GetAccountsService().SetUpdateBehaviour(AccountsService.AccountsServiceUpdateBehaviour.NORMAL);
+		_behaviourTreeManager.GetAccountsService().SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.LocalAccount);
 
 		Close();
 	}

@@ -32,7 +32,7 @@ public class LootSlotOverviewWidget : MonoBehaviour
         // instead of the unlock button.
         var unlocked = itemsCount > 0 && itemsCount < MAX_UI_TROOP_SLOTS;
 
-        _unlockButton.gameObject.SetActive((state == CommanderState.Normal || state == CommanderState.Defending) 
+        _unlockButton.gameObject.SetActive((state == CommanderState.IDLE || state == CommanderState.DEFENDING) 
             && unlocked
             && itemsCount < MAX_UI_TROOP_SLOTS);
         

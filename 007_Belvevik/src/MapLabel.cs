@@ -5,8 +5,6 @@ using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Services;
 using Belvevik.Lumberjack;
 using Belvevik.StateManager.API;
-using Belvevik.Kotr.Ui.Network;
-using Belvevik.Kotr.View.Cameras;
 using Belvevik.Shared.UI;
 using Logger = Belvevik.Lumberjack.Logger;
 

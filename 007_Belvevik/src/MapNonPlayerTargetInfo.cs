@@ -33,7 +33,7 @@ public class MapNonPlayerTargetInfo : MonoBehaviour
         // A target with no tile and a non-PvE battle type leaves the icon and labels as they were.
         if (data.TargetTile != null && data.TargetTile.IsConquerable())
         {
-            if (data.TargetTile.ConquerableTileData.Type == ConquerableType.RESOURCE)
+            if (data.TargetTile.ConquerableTileData.Type == ConquerableType.Resource)
             {
                 SetForCrt(data);
             }
@@ -97,11 +97,11 @@ public class MapNonPlayerTargetInfo : MonoBehaviour
         ShrineTypes shrineType = data.TargetTile.ConquerableTileData.GetConquerableTileDescriptor<ShrineTileDescriptor>().Type;
         // All the realm tower and gateway kinds, inactive or hidden included, share the tower
         // badge; every other shrine uses the shrine icon.
-        bool isRealmTower = shrineType == ShrineTypes.HIDDEN_TOWER
-            || shrineType == ShrineTypes.INACTIVE_REALM_GATEWAY
-            || shrineType == ShrineTypes.INACTIVE_REALM_TOWER
-            || shrineType == ShrineTypes.REALM_GATEWAY
-            || shrineType == ShrineTypes.REALM_TOWER;
+        bool isRealmTower = shrineType == ShrineTypes.TOWER
+            || shrineType == ShrineTypes.NW_WALL
+            || shrineType == ShrineTypes.NE_WALL
+            || shrineType == ShrineTypes.SW_WALL
+            || shrineType == ShrineTypes.SE_WALL;
 
         Utilities.ChangeSprite(_icon, isRealmTower ? REALM_TOWER_ICON : SHRINE_ICON);
         // The shrine title key is built from the enum's integer value, not its name.

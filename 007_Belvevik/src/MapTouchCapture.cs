@@ -6,6 +6,7 @@ using Belvevik.Kotr.View.WorldMap.Mediators;
 using Belvevik.Kotr.Services;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Model.WorldMap;
+using Screen = UnityEngine.Screen;
 
 public class MapTouchCapture : MonoBehaviour {
     public static float ZoomSensitivity = 4;

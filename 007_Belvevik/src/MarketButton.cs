@@ -27,6 +27,6 @@ public class MarketButton : MonoBehaviour {
     public void SetState(bool enabled)
     {
         _topLabel.color = enabled ? Color.white : Color.red;
-        _button.SetState(enabled ? UINetworkImageButton.State.Normal : UINetworkImageButton.State.Disabled);
+        _button.SetState(enabled ? UINetworkImageButton.State.kNormal : UINetworkImageButton.State.kDisabled);
     }
 }

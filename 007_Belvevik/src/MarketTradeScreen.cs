@@ -1,4 +1,5 @@
 using Belvevik.Kotr.View.Hud.Mediators;
+using Belvevik.Kotr.View.Mediators;
 using Belvevik.Kotr.Model;
 using Belvevik.Lumberjack;
 using Belvevik.Shared.Utility;
@@ -24,14 +25,14 @@ public class MarketTradeScreen : MediatedUi, IUIManaged
 	[SerializeField] private GameObject _tradeResourcesGroup;
 	[SerializeField] private UIImageButton _minusButton;
 	[SerializeField] private UIImageButton _plusButton;
-	[SerializeField] private BelvevikWidgetContainer _tradeColumnLeft;
+	[SerializeField] private DigitWidgetContainer _tradeColumnLeft;
 	[SerializeField] private UILabel _tradeQtyLabel;
 	[SerializeField] private UILabel _tradeCapLabel;
 	
 	[SerializeField] private GameObject _buyResourcesGroup;
 	[SerializeField] private List<RadioButton> _resourceTypeButtons; 
 	[SerializeField] private List<GameObject> _resourceTabBGs; 
-	[SerializeField] private BelvevikWidgetContainer _column;
+	[SerializeField] private DigitWidgetContainer _column;
 	
 	[SerializeField] private UIImageButton _closeButton;
 	[SerializeField] private TweenGroup _showHideGroup;
@@ -47,9 +48,9 @@ public class MarketTradeScreen : MediatedUi, IUIManaged
 	/// both the resource and its tab background.
 	/// </summary>
 	private List<ResourceTypes> _orderResourceTypes = new List<ResourceTypes>{
-		ResourceTypes.Silver,ResourceTypes.Timber,
-		ResourceTypes.Stone,ResourceTypes.Ore,
-		ResourceTypes.Food};
+		ResourceTypes.SILVER,ResourceTypes.TIMBER,
+		ResourceTypes.STONE,ResourceTypes.ORE,
+		ResourceTypes.FOOD};
 	
 	private IUIStateManager _stateManager;
 	private int[] _tradeQuantities;
@@ -319,7 +320,7 @@ public class MarketTradeScreen : MediatedUi, IUIManaged
 		_attemptResource = forResource;
 		
 		// Warns when the silver gained would push stored silver past its cap.
-		if(ShouldWarn(ResourceTypes.Silver, silverQty) )
+		if(ShouldWarn(ResourceTypes.SILVER, silverQty) )
 		{
 			Utilities.ShowAlert(Alert.AlertType.continueOrCancel, L10NUtils.Localize("market_warning_title"), L10NUtils.Localize("market_warning"), ConfirmTradeResourceForSilver);
 		}
@@ -353,31 +354,31 @@ public class MarketTradeScreen : MediatedUi, IUIManaged
 		bool result = false;
 		switch(type)
 		{
-		case ResourceTypes.Food:
+		case ResourceTypes.FOOD:
 			if(SettlementService.GetCurrentResources().Food + amount > SettlementService.GetCurrentResources().ResourceCaps.Food)
 			{
 				result = true;
 			}
 			break;
-		case ResourceTypes.Ore:
+		case ResourceTypes.ORE:
 			if(SettlementService.GetCurrentResources().Ore + amount > SettlementService.GetCurrentResources().ResourceCaps.Ore)
 			{
 				result = true;
 			}
 			break;
-		case ResourceTypes.Stone:
+		case ResourceTypes.STONE:
 			if(SettlementService.GetCurrentResources().Stone + amount > SettlementService.GetCurrentResources().ResourceCaps.Stone)
 			{
 				result = true;
 			}
 			break;
-		case ResourceTypes.Timber:
+		case ResourceTypes.TIMBER:
 			if(SettlementService.GetCurrentResources().Timber + amount > SettlementService.GetCurrentResources().ResourceCaps.Timber)
 			{
 				result = true;
 			}
 			break;
-		case ResourceTypes.Silver:
+		case ResourceTypes.SILVER:
 			if(SettlementService.GetCurrentResources().Silver + amount > SettlementService.GetCurrentResources().ResourceCaps.Silver)
 			{
 				result = true;
@@ -420,16 +421,16 @@ public class MarketTradeScreen : MediatedUi, IUIManaged
 			bool canAffordResource = false;
 			switch(res.ResourceType)
 			{
-			case ResourceTypes.Timber:
+			case ResourceTypes.TIMBER:
 				canAffordResource = query.HasTimber;
 				break;
-			case ResourceTypes.Stone:
+			case ResourceTypes.STONE:
 				canAffordResource = query.HasStone;
 				break;
-			case ResourceTypes.Ore:
+			case ResourceTypes.ORE:
 				canAffordResource = query.HasOre;
 				break;
-			case ResourceTypes.Food:
+			case ResourceTypes.FOOD:
 				canAffordResource = query.HasFood;
 				break;
 			}
@@ -560,14 +561,14 @@ public class MarketTradeScreen : MediatedUi, IUIManaged
 		((MarketTradeScreenMediator)_mediator).ManualRefresh();
 
 		// Show UI
-		_showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+		_showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
 		_showHideGroup.Play(true);
 	}
 
 	public void HideUI (OnAnimationCompleted callback)
 	{
 		// Hide UI
-		_showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+		_showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
 		_showHideGroup.Play(false);
 	}
 	

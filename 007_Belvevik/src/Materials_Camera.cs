@@ -4,14 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Assets;
 using Belvevik.Kotr.Model.Items;
-using Belvevik.Kotr.Services.Character;
-using Belvevik.Kotr.Assets.UI;
-using Belvevik.Kotr.UI;
-using Belvevik.Kotr.Assets.Effects;
-using Belvevik.Kotr.Services.Scenes;
-using Belvevik.Kotr.UI.Controllers;
 
 /// <summary>
 /// Shows the selected refining materials and keeps this camera framed inside a frame in the

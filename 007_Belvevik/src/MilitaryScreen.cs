@@ -3,12 +3,9 @@ using UnityEngine;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Events;
-using Belvevik.Kotr.Model.Events;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Shared.Utility;
 using Belvevik.StateManager.API;
-using Belvevik.Kotr.Unsorted;
-using Belvevik.Kotr.Commands.World;
 
 /// <summary>
 /// Screen with three tabs; recruitment and assignment share one panel, equipment has its own.
@@ -104,7 +101,7 @@ public class MilitaryScreen : MonoBehaviour, IUIManaged {
     }
 
     public void ShowUI(OnAnimationCompleted callback) {
-        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)BelvevikDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
         _showHideTween.Play(true);
 
         // If the mode was already RECRUITMENT the setter skips the refresh, so panel states are
@@ -115,7 +112,7 @@ public class MilitaryScreen : MonoBehaviour, IUIManaged {
     }
 
     public void HideUI(OnAnimationCompleted callback) {
-        _showHideTween.onFinished  = (TweenGroup.AllTweensCompleted)BelvevikDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideTween.onFinished  = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
         _showHideTween.Play(false);
     }
 

@@ -1,6 +1,5 @@
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
-using Belvevik.Shared.Event;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility.Locale;
 using System.Collections.Generic;
@@ -301,7 +300,7 @@ public class ModifySlotWidget : MediatedUi
 		_infoButton.onClick += delegate
 		{
 			Belvevik.StateManager.Client.ControllerData controllerData = new Belvevik.StateManager.Client.ControllerData();
-			controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.POPUP_WINDOW;
+			controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.POPUP;
 			controllerData.Animated = false;
 			int unitId = GetUnitId(CurrentUnitIdIndex);
 			GameObject ui = ClientSingleton.Instance.UIStateManager.InstantiateUI("PopupWindow", controllerData, "TroopInfoPopup", MilitaryService.GetUnitSpec(unitId), true);

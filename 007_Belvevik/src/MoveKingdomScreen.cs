@@ -6,7 +6,6 @@ using Belvevik.Shared.Utility;
 using Belvevik.StateManager.API;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Shared.Asset;
 using Belvevik.Lumberjack;
 
 using Logger = Belvevik.Lumberjack.Logger;

@@ -3,17 +3,14 @@ using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Services.ClientConfig;
 using Belvevik.Kotr.Services.Tutorial;
-using Belvevik.Kotr.Views;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
 using Belvevik.Lumberjack;
-using Belvevik.Kotr.Services.Actions;
 using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Framework;
 using System;
 using UnityEngine;
-using Blackboards = NodeCanvas.BehaviourTrees.BlackboardsScript;
 using System.Collections.Generic;
 
 /// <summary>

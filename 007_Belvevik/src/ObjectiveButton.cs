@@ -2,10 +2,6 @@ using UnityEngine;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Services.ClientConfig;
-using Belvevik.Kotr.Services.Data;
-using Belvevik.Shared.Services;
-using Belvevik.Shared.Services.Spawner;
-using Belvevik.Shared.Services.Data;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 

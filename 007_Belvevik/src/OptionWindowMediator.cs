@@ -1,9 +1,8 @@
 using System.Collections.Generic;
-using Alert;
+using static Alert;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Service;
-using Belvevik.Kotr.Service.ServerModel;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 
@@ -84,11 +83,11 @@ public class OptionWindowMediator : Belvevik.Kotr.View.Mediators.BaseMediator
 
 	/// <summary>
 	/// Casts to the concrete AccountsService to reach the reset and update-behaviour members. The
-	/// data is reset first, then the update behaviour is set to REQUEST.
+	/// data is reset first, then the update behaviour is set to LocalAccount.
 	/// </summary>
 	public void ResetAccount()
 	{
 		(AccountsService as AccountsService).GetUserAccount().ResetAccountData();
-		(AccountsService as AccountsService).SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.REQUEST);
+		(AccountsService as AccountsService).SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.LocalAccount);
 	}
 }

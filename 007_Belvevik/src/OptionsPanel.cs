@@ -1,4 +1,3 @@
-using Digit.Foundation.Domain;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,60 +9,13 @@ using Belvevik.StateManager.API;
 using Belvevik.StateManager.Client;
 using Belvevik.StateManager.Client.Events;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.Domain;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Services.SettingsModel;
-using Belvevik.Kotr.Services.Help;
-using Belvevik.Kotr.Services.Lists;
-using Belvevik.Kotr.Services.Map;
-using Belvevik.Kotr.Services.Notifications;
-using Belvevik.Kotr.Services.Player;
-using Belvevik.Kotr.Services.Server;
-using Belvevik.Kotr.Services.Server.Models;
-using Belvevik.Kotr.Services.Server.Models.NetworkResponses;
-using Belvevik.Kotr.View.Login;
-using Belvevik.Kotr.ViewModel.Alliances;
-using Belvevik.Kotr.ViewModel.Commodities;
-using Belvevik.Kotr.ViewModel.ContentJSON;
-using Belvevik.Kotr.ViewModel.Chat;
-using Belvevik.Kotr.ViewModel.Humanoid.Heroes;
-using Belvevik.Kotr.ViewModel.Humanoid.Heroes.Mercenaries;
-using Belvevik.Kotr.ViewModel.Humanoid.Heroes.Recruitment;
-using Belvevik.Kotr.ViewModel.Humanoid.Fighters;
-using Belvevik.Kotr.ViewModel.Humanoid.Fighters.Defenders;
-using Belvevik.Kotr.ViewModel.Humanoid.Fighters.Workers;
-using Belvevik.Kotr.ViewModel.Humanoid.Fighters.Attackers;
-using Belvevik.Kotr.ViewModel.Kingdoms;
-using Belvevik.Kotr.ViewModel.LobbyItem;
-using Belvevik.Kotr.ViewModel.Map;
-using Belvevik.Kotr.ViewModel.Missions;
-using Belvevik.Kotr.ViewModel.Quests;
-using Belvevik.Kotr.ViewModel.RaidLog;
-using Belvevik.Kotr.ViewModel.Resources;
-using Belvevik.Kotr.ViewModel.Server;
-using Belvevik.Kotr.ViewModel.Settlements;
-using Belvevik.Kotr.ViewModel.ShieldFlag;
-using Belvevik.Kotr.ViewModel.UserData;
-using Belvevik.Kotr.ViewModel.VisitedKingdoms;
-using Belvevik.Kotr.Services.Audio;
-using Belvevik.Kotr.ViewModel.Battle;
-using Belvevik.Kotr.ViewModel.Bonuses;
-using Belvevik.Kotr.ViewModel.Jobs;
 using LitJson;
 
-using Belvevik.Shared.Asserts;
-using Belvevik.Shared.Enumerations;
-using Belvevik.Shared.Extension;
-using Belvevik.Shared.Timers;
-using Belvevik.Shared.Utility.Alerts;
 
-using Kotr.Rules.Network.Data;
-using Digit.Foundation.Domain.Resource.Status;
-using Belvevik.Shared.UI.Layouts;
 
-using D = DebugLogger;
-using bitBelay;
 
 /// <summary>
 /// Settings window that lists root categories as badges, then the rows of one category. Rows call

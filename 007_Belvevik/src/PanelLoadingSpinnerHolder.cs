@@ -1,5 +1,4 @@
 using UnityEngine;
-using Belvevik.Shared.Environment;
 using Belvevik.StateManager.API;
 
 using Belvevik.StateManager.Client.Events;

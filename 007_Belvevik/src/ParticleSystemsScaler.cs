@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Belvevik.Lumberjack;
-using Belvevik.Shared.Environment;
 
 /// <summary>
 /// Rescales all child particle systems from the start values captured in Setup, driven by

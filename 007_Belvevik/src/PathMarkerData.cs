@@ -1,6 +1,7 @@
 using UnityEngine;
+using Belvevik.Kotr;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.Commander;
+using static Belvevik.Kotr.Model.Commander;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Model.Info;
@@ -214,7 +215,7 @@ public class PathMarkerData
 			case PathMarkerType.Travelling:
 			{
 				// Ideally this shouldn't be hard coded
-				if ((CommanderData.Commander.DeploymentData.DeploymentType == BType.RESOURCE_TILE) || (CommanderData.Commander.DeploymentData.DeploymentType == BType.RECALL))
+				if ((CommanderData.Commander.DeploymentData.DeploymentType == BType.RESOURCE_TILE) || (CommanderData.Commander.DeploymentData.IsRecalled))
 				{
 					attacker = false;
 				}

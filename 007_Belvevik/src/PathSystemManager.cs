@@ -1,3 +1,4 @@
+using System.Drawing;
 using UnityEngine;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.WorldMap;

@@ -1,14 +1,9 @@
 using UnityEngine;
-using KampaignKit.Shared.Utility.Json;
 using Belvevik.Kotr.Api;
-using Belvevik.Shared.Utility.Configuration;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Shared.Utility.Logging;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Model.Info;
-using Belvevik.Shared.Model.Rewards;
-using Belvevik.Shared.TemporalData.Local;
 using System;
 using System.Collections.Generic;
 using Belvevik.Kotr.Controller;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Belvevik.Kotr.Events;
-using Belvevik.Kotr.Events.Login;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Kotr.Service;
 

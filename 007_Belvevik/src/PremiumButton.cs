@@ -366,7 +366,7 @@ public class PremiumButton : MonoBehaviour
                 {
                     var data = new ControllerData
                     {
-                        Anchor = SceneAnchor.FromTop,
+                        Anchor = SceneAnchor.TOP_CENTER,
                         Animated = false,
                         AutoCacheAfterHide = true,
                         CloseOnBgClick = true,
@@ -374,8 +374,8 @@ public class PremiumButton : MonoBehaviour
                         IgnoreBackButton = false,
                         TypeOfUI =
                             ClientSingleton.Instance.TransitionManager.IsCurrentSceneAdditive()
-                                ? UITypes.Modal
-                                : UITypes.Fullscreen
+                                ? UITypes.DIALOG
+                                : UITypes.EXCLUSIVE_PANEL
                     };
 
                     screen = _stateManager.InstantiateUI("BuyGoldScreen", data);

@@ -7,13 +7,8 @@ using Belvevik.Kotr.View.Settlement.Mediators;
 using Belvevik.Kotr.Services;
 using Belvevik.Lumberjack;
 using Belvevik.Kotr.Events;
-using Belvevik.Kotr.Model.EntityComponents;
 using Belvevik.Kotr.Model;
-using Belvevik.Shared.Services;
 using Belvevik.Kotr.Services.ClientConfig;
-using Belvevik.Kotr.Services.Data;
-using Belvevik.Shared.Services.Data;
-using Belvevik.Kotr.Model.Data;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 
@@ -105,7 +100,7 @@ public class ProducerDistrictMenu : DistrictMenu,
                                                          transform.position.z);
 
             // Same screen-height scaled offset as the keep menu: -0.2 units at 1024 pixels high.
-            Vector3 posWithOffset = transform.position + new Vector3(0, -0.2f * (1024f / Screen.height), 0);
+            Vector3 posWithOffset = transform.position + new Vector3(0, -0.2f * (1024f / UnityEngine.Screen.height), 0);
 
             v = _cam.WorldToViewportPoint(posWithOffset);
             v2 = _uicam.ViewportToWorldPoint(v);

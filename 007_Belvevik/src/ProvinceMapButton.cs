@@ -1,5 +1,4 @@
 using Belvevik.Kotr.Services;
-using Belvevik.Shared.Services;
 using Belvevik.Kotr.Model.WorldMap;
 using UnityEngine;
 using Belvevik.Kotr.Utility;

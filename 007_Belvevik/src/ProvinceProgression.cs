@@ -10,7 +10,7 @@ using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Events.Server;
 using Belvevik.StateManager.Client;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.ServerConfig;
+using static Belvevik.Kotr.Model.ServerConfig;
 
 /// <summary>
 /// Shows the player's level, experience and province bands. Start picks one of three entries from
@@ -85,7 +85,7 @@ public class ProvinceProgression : Belvevik.Shared.UI.MediatedUi
 		//Show the final view first
         this.RefreshUIImpl();
 
-        TransitionManager tm = ClientSingleton.Instance.TransitionManager;
+        Belvevik.Kotr.Services.TransitionManager tm = ClientSingleton.Instance.TransitionManager;
         // Check to see if this world exiting is the tutorial world.
         object tutorialScene = tm.GetSceneArg("tutorial_intro");
         object levelUpScene = tm.GetSceneArg("note_event");
@@ -104,7 +104,7 @@ public class ProvinceProgression : Belvevik.Shared.UI.MediatedUi
 			cData.AutoAckNotifications = false;
 			cData.IgnoreBackButton = true;
 			cData.Animated = false;
-			cData.TypeOfUI = UITypes.Modal;
+			cData.TypeOfUI = UITypes.DIALOG;
 			GameObject UIGo = ClientSingleton.Instance.UIStateManager.InstantiateUI("TutorialIntro", cData);
 			ClientSingleton.Instance.UIStateManager.ShowUI(UIGo);
 			// don't show the default first screen of the province.
@@ -130,7 +130,7 @@ public class ProvinceProgression : Belvevik.Shared.UI.MediatedUi
 			cData.AutoAckNotifications = false;
 			cData.IgnoreBackButton = true;
 			cData.Animated = false;
-			cData.TypeOfUI = UITypes.Modal;
+			cData.TypeOfUI = UITypes.DIALOG;
             // The modal receives these in this order: premium coins, then level.
             object[] param = new object[] { premCoins, levelInNotification };
 			GameObject UIGo = ClientSingleton.Instance.UIStateManager.InstantiateUI("LevelupToProvince", cData, param);

@@ -1,13 +1,9 @@
 using UnityEngine;
-using Belvevik.Shared.Authentication;
 using Belvevik.Kotr.Services;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Animations;
 using System;
-using Belvevik.Shared.Utility.Environment;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Kotr.Properties;
-using Debug = Belvevik.Shared.Utility.Environment.DevelopmentUtilities;
 
 /// <summary>
 /// Side bar with a count bubble per queue; tapping it hides the bar and raises OnSideBarHide.

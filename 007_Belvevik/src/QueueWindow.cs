@@ -1,6 +1,6 @@
-using DG.Tweening;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.View.Shared.UI.Queues;
+using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
@@ -227,7 +227,7 @@ public class QueueWindow : MediatedUi, IUIManaged
             {
                 ControllerData data = _stateManager.GetDefaultControllerData(resourceId);
 
-                if (data.TypeOfUI == UITypes.UI_FULLSCREEN_ISH_UI)
+                if (data.TypeOfUI == UITypes.EXCLUSIVE_PANEL)
                 {
                     _stateManager.HideUI(this.gameObject);
                 }

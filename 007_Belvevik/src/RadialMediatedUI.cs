@@ -1,7 +1,6 @@
 using UnityEngine;
 using Belvevik.Shared.UI;
 using Belvevik.Kotr.Events;
-using Belvevik.Shared.Environment;
 
 /// <summary>
 /// Base for a screen that owns one radial menu; it forwards the menu's show, dismiss and press

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Belvevik;
-using Digit.Client.V2.Utility;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.WorldMap;
 using Belvevik.Shared.UI.Widget.API;
 using UnityEngine;
-using Alert = Belvevik.Kotr.Services.Alert;
 using Utilities = Belvevik.Shared.Utility.Utilities;
 
 /// <summary>

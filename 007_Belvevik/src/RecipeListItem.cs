@@ -1,15 +1,12 @@
 using UnityEngine;
 
 
-using Belvevik.Kotr.Commands;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Items;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Models;
 
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Gripe;
 
 public class RecipeListItemData {
 	

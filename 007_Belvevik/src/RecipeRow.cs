@@ -2,15 +2,12 @@ using UnityEngine;
 
 using System.Collections.Generic;
 
-using Belvevik.Kotr.Commands;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Items;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Models;
 
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Gripe;
 
 /// <summary>
 /// Holds two sets of four material widgets, one for researched and one for unresearched recipes.

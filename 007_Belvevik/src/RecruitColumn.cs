@@ -192,7 +192,7 @@ public class RecruitColumn : MonoBehaviour, IDigitScrollWidget
 			if(_troopData != null)
 			{
 				var data = new Belvevik.StateManager.Client.ControllerData();
-				data.TypeOfUI = Belvevik.StateManager.Client.UITypes.Popup;
+				data.TypeOfUI = Belvevik.StateManager.Client.UITypes.POPUP;
 				data.Animated = true;
 				GameObject TroopInfoPopup = ClientSingleton.Instance.UIStateManager.InstantiateUI("PopupWindow", data, "TroopInfoPopup", _unitSpec, _troopData.UnitInfo.Unlocked);
 				ClientSingleton.Instance.UIStateManager.ShowUI(TroopInfoPopup);   

@@ -31,7 +31,7 @@ public class RecruitLockedRequirement : MonoBehaviour
 		_infoButton.onClick += delegate(GameObject go) 
 		{ 
 			var controllerData = new Belvevik.StateManager.Client.ControllerData();
-			controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.Popup;
+			controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.POPUP;
 			controllerData.Animated = true;
 			GameObject buildingInfoPopup = ClientSingleton.Instance.UIStateManager.InstantiateUI("PopupWindow", controllerData,
 							 "BuildingScreen", _buildingId, DistrictId, null);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Belvevik.Shared.UI;
 using Belvevik.Shared.UI.API;
-using Belvevik.Shared.UI.DisplayList;
 
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;

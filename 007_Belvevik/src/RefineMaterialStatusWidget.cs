@@ -4,12 +4,10 @@ using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model.Items;
-using Belvevik.Kotr.Model.Buildings;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Shared.Utility;
 using Belvevik.StateManager.Client;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Model.Player;
 
 /// <summary>
 /// Shows the selected material's state: refine cost, building requirement, not enough materials, or
@@ -202,7 +200,7 @@ RefineMaterialStatusWidget : MonoBehaviour {
         info.CloseOnBgClick = true;
         info.HasBgCollider = true;
         info.IgnoreBackButton = false;
-        info.TypeOfUI = UITypes.Generic;
+        info.TypeOfUI = UITypes.PANEL;
 
         // Opens the market on the silver currency.
         GameObject market = ClientSingleton.Instance.UIStateManager.InstantiateUI("MarketTradeScreen", info, (int)CurrencyType.SILVER);

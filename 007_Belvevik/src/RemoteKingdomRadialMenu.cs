@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Model.Info;
-using Belvevik.Kotr.Model.AssetBundles;
-using Belvevik.Kotr.Hammertime;
 using Belvevik.StateManager.API;
 using Belvevik.Kotr.Services;
 using Belvevik.Shared.Utility.Locale;

@@ -3,7 +3,6 @@ using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Utility;
-using Belvevik.Kotr.View.Records;
 using UnityEngine;
 
 [RequireComponent(typeof(UIEventListener))]

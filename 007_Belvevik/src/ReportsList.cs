@@ -1,4 +1,3 @@
-using Belvevik.Shared.Events;
 using Belvevik.StateManager.API;
 using UnityEngine;
 using Belvevik.Kotr.Services;

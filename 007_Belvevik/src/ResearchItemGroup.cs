@@ -2,7 +2,6 @@ using UnityEngine;
 
 using System;
 
-using Belvevik.Kotr.Models;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Items;
 
@@ -136,7 +135,7 @@ public class ResearchItemGroup : MonoBehaviour {
             {
                 _researchNoStartedTime.text = L10NUtils.LocalizeTimePretty(recipe.ResearchTime);
 				// Research is always priced in silver here.
-				UpdateCosts( ResourceTypes.Silver, recipe.ResearchCost );
+				UpdateCosts( ResourceTypes.SILVER, recipe.ResearchCost );
             }
         }
 	}
@@ -164,23 +163,23 @@ public class ResearchItemGroup : MonoBehaviour {
 		
 		int have = 0;
 		switch ( type ) {
-			case ResourceTypes.Silver:
+			case ResourceTypes.SILVER:
 				Utilities.ChangeSprite( _costResourceIcon, "icon_18px_silver" );
 				have = _currentResources.Silver;
 				break;
-			case ResourceTypes.Food:
+			case ResourceTypes.FOOD:
 				Utilities.ChangeSprite( _costResourceIcon, "icon_18px_food" );
 				have = _currentResources.Food;
 				break;
-			case ResourceTypes.Ore:
+			case ResourceTypes.ORE:
 				Utilities.ChangeSprite( _costResourceIcon, "icon_18px_ore" );
 				have = _currentResources.Ore;
 				break;
-			case ResourceTypes.Stone:
+			case ResourceTypes.STONE:
 				Utilities.ChangeSprite( _costResourceIcon, "icon_18px_stone" );
 				have = _currentResources.Stone;
 				break;
-			case ResourceTypes.Timber:
+			case ResourceTypes.TIMBER:
 				Utilities.ChangeSprite( _costResourceIcon, "icon_18px_timber" );
 				have = _currentResources.Timber;
 				break;

@@ -177,44 +177,44 @@ public class RewardWidget : MediatedUi, IDigitScrollWidget
 			_levelBandLabel.text += string.Format("{0} - {1}", L10NUtils.LocalizeNumber(reward.StartPosition), L10NUtils.LocalizeNumber(reward.EndPosition));
 		}
 		_medalWidget.SetRewardData(rank);
-		if (reward.RewardType == RewardType.Unit)
+		if (reward.RewardType == RewardType.TROOPS)
 		{
 			_shortLabel.gameObject.SetActive(false);
 			_countLabel.gameObject.SetActive(true);
 			_countLabel.text = string.Format("{0}: x{1}", L10NUtils.Localize(string.Format(TROOP_FMT, reward.MetaData.typeId)), L10NUtils.LocalizeNumber(reward.Amount));
 		}
-		else if (reward.RewardType == RewardType.Coins)
+		else if (reward.RewardType == RewardType.GOLD)
 		{
 			_shortLabel.gameObject.SetActive(false);
 			_countLabel.gameObject.SetActive(true);
 			// Format arguments are swapped so the name comes first, e.g. "Gold: x500".
 			_countLabel.text = string.Format("{1}: x{0}", L10NUtils.LocalizeNumber(reward.Amount), L10NUtils.Localize(GOLD_LOC_KEY));
 		}
-		else if (reward.RewardType == RewardType.Stone)
+		else if (reward.RewardType == RewardType.STONE)
 		{
 			_shortLabel.gameObject.SetActive(false);
 			_countLabel.gameObject.SetActive(true);
 			_countLabel.text = string.Format("{1}: x{0}", L10NUtils.LocalizeNumber(reward.Amount), L10NUtils.Localize(STONE_LOC_KEY));
 		}
-		else if (reward.RewardType == RewardType.Timber)
+		else if (reward.RewardType == RewardType.TIMBER)
 		{
 			_shortLabel.gameObject.SetActive(false);
 			_countLabel.gameObject.SetActive(true);
 			_countLabel.text = string.Format("{1}: x{0}", L10NUtils.LocalizeNumber(reward.Amount), L10NUtils.Localize(TIMBER_LOC_KEY));
 		}
-		else if (reward.RewardType == RewardType.Ore)
+		else if (reward.RewardType == RewardType.ORE)
 		{
 			_shortLabel.gameObject.SetActive(false);
 			_countLabel.gameObject.SetActive(true);
 			_countLabel.text = string.Format("{1}: x{0}", L10NUtils.LocalizeNumber(reward.Amount), L10NUtils.Localize(ORE_LOC_KEY));
 		}
-		else if (reward.RewardType == RewardType.Food)
+		else if (reward.RewardType == RewardType.FOOD)
 		{
 			_shortLabel.gameObject.SetActive(false);
 			_countLabel.gameObject.SetActive(true);
 			_countLabel.text = string.Format("{1}: x{0}", L10NUtils.LocalizeNumber(reward.Amount), L10NUtils.Localize(FOOD_LOC_KEY));
 		}
-		else if (reward.RewardType == RewardType.Material)
+		else if (reward.RewardType == RewardType.CRAFTING_MATERIAL)
 		{
 			_shortLabel.gameObject.SetActive(false);
 			_countLabel.gameObject.SetActive(true);
@@ -222,19 +222,19 @@ public class RewardWidget : MediatedUi, IDigitScrollWidget
 			// crafting_mat_name_0007.
 			_countLabel.text = string.Format("{0}({1}): x{2}", L10NUtils.Localize(string.Format("crafting_mat_name_{0:D4}", reward.MetaData.typeId)), L10NUtils.LocalizeNumber(reward.MetaData.typeLevel), L10NUtils.LocalizeNumber(reward.Amount));
 		}
-		else if (reward.RewardType == RewardType.Wall)
+		else if (reward.RewardType == RewardType.CRAFTING_STONE)
 		{
 			_shortLabel.gameObject.SetActive(false);
 			_countLabel.gameObject.SetActive(true);
 			_countLabel.text = string.Format("{0}({1}): x{2}", L10NUtils.Localize(string.Format("crafting_stone_name_{0:D4}", reward.MetaData.typeId)), L10NUtils.LocalizeNumber(reward.MetaData.typeLevel), L10NUtils.LocalizeNumber(reward.Amount));
 		}
-		else if (reward.RewardType == RewardType.Gear)
+		else if (reward.RewardType == RewardType.CRAFTING_ITEM)
 		{
 			_shortLabel.gameObject.SetActive(false);
 			_countLabel.gameObject.SetActive(true);
 			_countLabel.text = string.Format("{0}({1}): x{2}", L10NUtils.Localize(string.Format("crafting_item_name_{0:D4}", reward.MetaData.typeId)), L10NUtils.LocalizeNumber(reward.MetaData.typeLevel), L10NUtils.LocalizeNumber(reward.Amount));
 		}
-		else if (reward.RewardType == RewardType.Chest)
+		else if (reward.RewardType == RewardType.CHEST)
 		{
 			// Stops a chest lookup started by an earlier SetData, since pooled rows are reused for
 			// new data.
@@ -253,7 +253,7 @@ public class RewardWidget : MediatedUi, IDigitScrollWidget
 		}
 		// Non-chest rows clear the chest state and hide the chest icon left by an earlier chest
 		// reward.
-		if (reward.RewardType != RewardType.Chest)
+		if (reward.RewardType != RewardType.CHEST)
 		{
 			_chestSetup = false;
 			_chestSprite.gameObject.SetActive(false);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Belvevik.Lumberjack;
 using Belvevik.Kotr.Events;
-using Belvevik.Shared.Environment;
 
 /// <summary>
 /// Forwards a zoom percentage to the sibling ParticleSystemsScaler as its scaling factor.

@@ -5,6 +5,7 @@ using Belvevik.Kotr.Services;
 using Belvevik.StateManager.API;
 using Belvevik.StateManager.Client;
 using Belvevik.Kotr.Events;
+using TransitionManager = Belvevik.Kotr.Services.TransitionManager;
 
 /// <summary>
 /// Two buttons that switch between the settlement and world map scenes; each hides itself when its

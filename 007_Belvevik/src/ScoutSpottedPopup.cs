@@ -1,4 +1,3 @@
-using Belvevik.Kotr.Controller.MapPointSelected;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Services;
 using Belvevik.Shared.Utility.Locale;

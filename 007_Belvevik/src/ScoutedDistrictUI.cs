@@ -1,24 +1,13 @@
 using UnityEngine;
 using Belvevik.Shared.UI;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Utility.GhettoBuild;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Kotr.Battle;
-using Belvevik.Kotr.Model.Livestock;
-using Belvevik.Kotr.Model.Technologies;
-using Belvevik.Kotr.Ui;
 using Belvevik.Kotr.View;
-using Belvevik.Shared.Asset;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Controller.Network.Event;
 using Belvevik.Lumberjack;
-using Belvevik.Kotr.Api.Action;
 using Logger = Belvevik.Lumberjack.Logger;
-using MedalModel = Belvevik.Kotr.Medal;
-using AttackDatum = MedalCongratulationsView.AttackDatum;
-using Medal = Belvevik.Kotr.Medal;
 
 /// <summary>
 /// Shows one resource district from a scouting report; district data may be null, and then the
@@ -59,7 +48,7 @@ public class ScoutedDistrictUI : MonoBehaviour
     {
         int value = 0;
         string qtyString = L10NUtils.Localize("none_resources");
-        if (_resourceType == ResourceTypes.Food)
+        if (_resourceType == ResourceTypes.FOOD)
         {
             if (resources != null)
             {
@@ -68,7 +57,7 @@ public class ScoutedDistrictUI : MonoBehaviour
             }     
             _districtNameAndQTY.text = L10NUtils.Localize("defenses_distict_food") + ": " + qtyString;
         }
-        else if (_resourceType == ResourceTypes.Gold)
+        else if (_resourceType == ResourceTypes.ORE)
         {
             if (resources != null)
             {
@@ -77,7 +66,7 @@ public class ScoutedDistrictUI : MonoBehaviour
             }     
             _districtNameAndQTY.text = L10NUtils.Localize("defenses_distict_ore") + ": " + qtyString;
         }
-        else if (_resourceType == ResourceTypes.Stone)
+        else if (_resourceType == ResourceTypes.STONE)
         {
             if (resources != null)
             {
@@ -86,7 +75,7 @@ public class ScoutedDistrictUI : MonoBehaviour
             }     
             _districtNameAndQTY.text = L10NUtils.Localize("defenses_distict_stone") + ": " + qtyString;
         }
-        else if (_resourceType == ResourceTypes.Wood)
+        else if (_resourceType == ResourceTypes.TIMBER)
         {
             if (resources != null)
             {

@@ -1,24 +1,13 @@
 using UnityEngine;
 using Belvevik.Shared.UI;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Utility.GhettoBuild;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Kotr.Battle;
-using Belvevik.Kotr.Model.Livestock;
-using Belvevik.Kotr.Model.Technologies;
-using Belvevik.Kotr.Ui;
 using Belvevik.Kotr.View;
-using Belvevik.Shared.Asset;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Controller.Network.Event;
 using Belvevik.Lumberjack;
-using Belvevik.Kotr.Api.Action;
 using Logger = Belvevik.Lumberjack.Logger;
-using MedalModel = Belvevik.Kotr.Medal;
-using AttackDatum = MedalCongratulationsView.AttackDatum;
-using Medal = Belvevik.Kotr.Medal;
 
 /// <summary>
 /// The keep lists every resource on its own label. Unlike the base class, null resources show as 0

@@ -2,7 +2,6 @@ using System.Collections;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Pve;
 using Belvevik.Kotr.Model.WorldMap;
-using Belvevik.Kotr.Serialization;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.View.WorldMap.Mediators;
 using Belvevik.Lumberjack;
@@ -10,7 +9,6 @@ using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
-using Belvevik.Kotr.Services.ClientHooks;
 using System.Collections.Generic;
 using UnityEngine;
 using Logger = Belvevik.Lumberjack.Logger;
@@ -270,7 +268,7 @@ public class SendPVEAttackScreen : MediatedUi, IUIManaged {
             _idleCommanderSelected = commanderData;
             _attackTravelTimeLabel.gameObject.SetActive(true);
 
-            long travelTime = _idleCommanderSelected.TravelTimeMiliseconds(_travelPath.Points.Count, BType.Attack, ConquerableType.Pve);
+            long travelTime = _idleCommanderSelected.TravelTimeMiliseconds(_travelPath.Points.Count, BType.PVE, default(ConquerableType));
             _attackTravelTimeLabel.text = L10NUtils.LocalizeTime(travelTime);
             
             // Set this as the selected commander
@@ -287,7 +285,7 @@ public class SendPVEAttackScreen : MediatedUi, IUIManaged {
 
             // Injured commanders in the training camp or healing get the injured message; every
             // other refusal falls back to the generic unavailable text.
-            if ((commanderData.Commander.State == CommanderState.Training_camp || commanderData.Commander.State == CommanderState.Healing) && commanderData.Commander.IsInjured) {
+            if ((commanderData.Commander.State == CommanderState.IDLE || commanderData.Commander.State == CommanderState.HEALING) && commanderData.Commander.IsInjured) {
                 _cantAttackLabel.text = L10NUtils.Localize("cannot_attack_injured");
             }
             else {

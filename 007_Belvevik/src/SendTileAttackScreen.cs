@@ -1,7 +1,6 @@
 using UnityEngine;
 using Belvevik.StateManager.API;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Shared.Services.Utility;
 using Belvevik.Kotr.Services;
 using Belvevik.Lumberjack;
 using Belvevik.Shared.Utility.Locale;
@@ -255,8 +254,8 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 				isAttacking = true;
 				// Travel time comes from the number of points on the planned path.
 				int travelPoints = _travelPath.Points.Count;
-				long travelTimeMS = _idleCommanderSelected.TravelTimeMiliseconds(travelPoints, BType.board, 
-					ConquerableType.RESOURCE);
+				long travelTimeMS = _idleCommanderSelected.TravelTimeMiliseconds(travelPoints, BType.RESOURCE_TILE, 
+					ConquerableType.Resource);
 				string attackText = string.Format(L10NUtils.Localize("send_attack_travel_time"),
 					L10NUtils.LocalizeTime(travelTimeMS));
 				
@@ -285,11 +284,11 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 		bool showSwap = showAttack;
 		// The chooser is shown when there is no tile yet, or when nothing can attack and the tile
 		// is not occupied.
-		bool showChoose = _resourceTile == null || (!showAttack && _resourceTile.ConquerableTileData.State != ConquerableTileState.Occupied);
+		bool showChoose = _resourceTile == null || (!showAttack && _resourceTile.ConquerableTileData.State != ConquerableTileState.OCCUPIEDBYME);
 
 		if (_resourceTile != null)
 		{
-			if (_resourceTile.ConquerableTileData.State == ConquerableTileState.Occupied)
+			if (_resourceTile.ConquerableTileData.State == ConquerableTileState.OCCUPIEDBYME)
 			{
 				// An occupied tile never shows the plain attack button. Only return or swap can
 				// appear.
@@ -323,13 +322,13 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 					_swapCommanderButton.SetState(UINetworkImageButton.State.kNormal);
 				}
 			}
-			else if (_resourceTile.ConquerableTileData.State == ConquerableTileState.Unoccupied)
+			else if (_resourceTile.ConquerableTileData.State == ConquerableTileState.UNOCCUPIED)
 			{
 				_swapButtonGroup.SetActive(false);
 				_returnButtonGroup.SetActive(false);
 				_title.text	= L10NUtils.Localize("conquerable_tiles_title_send_army");
 			}
-			else if (_resourceTile.ConquerableTileData.State == ConquerableTileState.UnderAttack)
+			else if (_resourceTile.ConquerableTileData.State == ConquerableTileState.OCCUPIEDOTHER)
 			{
 				_swapButtonGroup.SetActive(false);
 				_returnButtonGroup.SetActive(false);
@@ -355,13 +354,13 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 		_tileLevelLabel.text = string.Format(L10NUtils.Localize("level_difficulty_qty"), L10NUtils.LocalizeNumber(conquerableTileResource.Level));
 		_resQTYLabel.text = L10NUtils.LocalizeNumber(remainingTileResourceCount);
 
-		if (_resourceTile.ConquerableTileData.State != ConquerableTileState.Unoccupied)
+		if (_resourceTile.ConquerableTileData.State != ConquerableTileState.UNOCCUPIED)
 		{
 		
 			_occupied.SetActive(true);
 			_unoccupied.SetActive(false);
 		
-			if (_resourceTile.ConquerableTileData.State == ConquerableTileState.Occupied)
+			if (_resourceTile.ConquerableTileData.State == ConquerableTileState.OCCUPIEDBYME)
 			{
 				// Auto-selects the occupying commander once per commander id. Periodic refreshes
 				// then leave the player's own selection alone until the occupant changes.
@@ -437,7 +436,7 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 		
 		// Only the five listed resource types update the icon, title and images. Any other type
 		// keeps what was shown before.
-		if (conquerableTileResource.Resource == ResourceTypes.Food)
+		if (conquerableTileResource.Resource == ResourceTypes.FOOD)
 		{
 			Utilities.ChangeSprite(_resourceIcon, "icon_28px_food");
 			_tileTitleLabel.text = L10NUtils.Localize("conquerable_tile_food");
@@ -447,7 +446,7 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 			_silverImage.SetActive(false);
 			_stoneImage.SetActive(false);
 		}
-		else if (conquerableTileResource.Resource == ResourceTypes.Timber)
+		else if (conquerableTileResource.Resource == ResourceTypes.TIMBER)
 		{
 			Utilities.ChangeSprite(_resourceIcon, "icon_28px_timber");
 			_tileTitleLabel.text = L10NUtils.Localize("conquerable_tile_timber");
@@ -457,7 +456,7 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 			_silverImage.SetActive(false);
 			_stoneImage.SetActive(false);
 		}
-		else if (conquerableTileResource.Resource == ResourceTypes.Ore)
+		else if (conquerableTileResource.Resource == ResourceTypes.ORE)
 		{
 			Utilities.ChangeSprite(_resourceIcon, "icon_28px_ore");
 			_tileTitleLabel.text = L10NUtils.Localize("conquerable_tile_ore");
@@ -467,7 +466,7 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 			_silverImage.SetActive(false);
 			_stoneImage.SetActive(false);
 		}
-		else if (conquerableTileResource.Resource == ResourceTypes.Silver)
+		else if (conquerableTileResource.Resource == ResourceTypes.SILVER)
 		{
 			Utilities.ChangeSprite(_resourceIcon, "icon_28px_silver");
 			_tileTitleLabel.text = L10NUtils.Localize("conquerable_tile_silver");
@@ -477,7 +476,7 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 			_silverImage.SetActive(true);
 			_stoneImage.SetActive(false);
 		}
-		else if (conquerableTileResource.Resource == ResourceTypes.Stone)
+		else if (conquerableTileResource.Resource == ResourceTypes.STONE)
 		{
 			Utilities.ChangeSprite(_resourceIcon, "icon_28px_stone");
 			_tileTitleLabel.text = L10NUtils.Localize("conquerable_tile_stone");

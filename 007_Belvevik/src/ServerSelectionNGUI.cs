@@ -4,7 +4,6 @@ using Belvevik.Kotr.Services.ClientConfig;
 using Belvevik.Kotr.View.DynamicLoading;
 using Belvevik.Kotr.View.DynamicLoading.UI;
 using Belvevik.Kotr.View.LoginSequence.Mediators;
-using Belvevik.Shared.Services.Utility.Json;
 using Belvevik.Shared.UI;
 using UnityEngine;
 

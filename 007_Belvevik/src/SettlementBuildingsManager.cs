@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Belvevik.Kotr.Services;
+using ClientConfig = Belvevik.Kotr.Services.ClientConfig;
 using Belvevik.Shared.Animations;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.DigitPackedTexture;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Shared.UI;
 using Belvevik.Kotr.Services;
+using ClientConfig = Belvevik.Kotr.Services.ClientConfig;
 using Belvevik.Shared.Utility;
 using UnityEngine;
 using Belvevik.Kotr.Model;

@@ -4,7 +4,6 @@ using Belvevik.Kotr.Events.Server;
 using Belvevik.Shared.Utility;
 using System.Collections.Generic;
 using Belvevik.Kotr.Model;
-using DataStorage;
 
 /// <summary>
 /// Each update collects the damaged buildings of the fixed district list and passes them, with

@@ -7,7 +7,6 @@ using Belvevik.Lumberjack;
 using Belvevik.Shared.UI;
 using Belvevik.StateManager.API;
 using Belvevik.StateManager.Client;
-using Kotr.Common.Api.Providers;
 using NodeCanvas.Framework;
 using ParadoxNotion;
 using ParadoxNotion.Design;
@@ -32,7 +31,7 @@ public class ShowNotificationsUtils : MediatedUi
         _stateManager = ClientSingleton.Instance.UIStateManager;
     }
 
-    private ControllerData GetPanelDefaultData(string resourceId, string notificationUID, UITypes type = UITypes.Popup, SceneAnchor anchor = SceneAnchor.Top)
+    private ControllerData GetPanelDefaultData(string resourceId, string notificationUID, UITypes type = UITypes.POPUP, SceneAnchor anchor = SceneAnchor.TOP_CENTER)
     {
         List<string> list = new List<string>(1);
         list.Add(notificationUID);
@@ -43,7 +42,7 @@ public class ShowNotificationsUtils : MediatedUi
     /// Missing default data falls back to a fresh ControllerData with the given anchor; type,
     /// animation and a copy of the list are always set.
     /// </summary>
-    private ControllerData GetPanelDefaultData(string resourceId, List<string> notificationList, UITypes type = UITypes.Popup, SceneAnchor anchor = SceneAnchor.Top)
+    private ControllerData GetPanelDefaultData(string resourceId, List<string> notificationList, UITypes type = UITypes.POPUP, SceneAnchor anchor = SceneAnchor.TOP_CENTER)
     {
         ControllerData cd = _stateManager.GetDefaultControllerData(resourceId);
 
@@ -261,7 +260,7 @@ public class ShowNotificationsUtils : MediatedUi
 			return;
 		}
 		// Assumes Data is set; args built only from Args, such as game news, have null Data.
-		args.Data.TypeOfUI = UITypes.Panel;
+		args.Data.TypeOfUI = UITypes.PANEL;
 		_bb.SetValue("UIScreenArgs", args);
 	}
 

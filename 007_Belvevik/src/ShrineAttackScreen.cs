@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Buffs;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.EquipmentInfo;
 using Belvevik.Kotr.Model.Info;
-using Belvevik.Kotr.Model.ShrineTiles;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.View;
@@ -15,7 +13,6 @@ using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
-using Facebook;
 using UnityEngine;
 
 /// <summary>
@@ -372,19 +369,19 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
         if (_shrineSpriteHeld == null)
         {
             _shrineSpriteHeld = new Dictionary<ShrineTypes, string>();
-            _shrineSpriteHeld.Add(ShrineTypes.ABOLITION, "shrine_abolition_occupied");
+            _shrineSpriteHeld.Add(ShrineTypes.OPPRESSION, "shrine_abolition_occupied");
             _shrineSpriteHeld.Add(ShrineTypes.DAMNED, "shrine_damned_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.LIFE, "shrine_life_occupied");
+            _shrineSpriteHeld.Add(ShrineTypes.FAITH, "shrine_life_occupied");
             _shrineSpriteHeld.Add(ShrineTypes.FIRE, "shrine_fire_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.WIND, "shrine_wind_occupied");
+            _shrineSpriteHeld.Add(ShrineTypes.HASTE, "shrine_wind_occupied");
             _shrineSpriteHeld.Add(ShrineTypes.PROTECTION, "shrine_protection_occupied");
             _shrineSpriteHeld.Add(ShrineTypes.STRENGTH, "shrine_strength_occupied");
             // All four outer towers share one sprite. Only the primary tower has its own.
-            _shrineSpriteHeld.Add(ShrineTypes.PRIMARY_TOWER, "realm_tower_center");
-            _shrineSpriteHeld.Add(ShrineTypes.MIDDLE_TOWER, "realm_tower_small");
-            _shrineSpriteHeld.Add(ShrineTypes.SOUTH_TOWER, "realm_tower_small");
-            _shrineSpriteHeld.Add(ShrineTypes.WEST_TOWER, "realm_tower_small");
-            _shrineSpriteHeld.Add(ShrineTypes.EAST_TOWER, "realm_tower_small");
+            _shrineSpriteHeld.Add(ShrineTypes.TOWER, "realm_tower_center");
+            _shrineSpriteHeld.Add(ShrineTypes.NW_WALL, "realm_tower_small");
+            _shrineSpriteHeld.Add(ShrineTypes.SE_WALL, "realm_tower_small");
+            _shrineSpriteHeld.Add(ShrineTypes.SW_WALL, "realm_tower_small");
+            _shrineSpriteHeld.Add(ShrineTypes.NE_WALL, "realm_tower_small");
         }
 
         _stateManager = ClientSingleton.Instance.UIStateManager;
@@ -617,7 +614,7 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
 
             // The path length in points is passed as the travel range.
             int range = _travelPath.Points.Count;
-            long travelTime = _idleCommanderSelected.TravelTimeMiliseconds(range, BType.NORMAL, _conqTile.ConquerableTileData.Type);
+            long travelTime = _idleCommanderSelected.TravelTimeMiliseconds(range, BType.RESOURCE_TILE, _conqTile.ConquerableTileData.Type);
             _attackTravelTimeLabel.text = string.Format(L10NUtils.Localize("send_attack_travel_time"), L10NUtils.LocalizeTime(travelTime, false));
             _attackTravelTimeLabel2.text = _attackTravelTimeLabel.text;
             _attackTravelTimeLabel3.text = _attackTravelTimeLabel.text;
@@ -641,9 +638,9 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
         bool canAttack = _conqTile != null && _idleCommanderSelected != null && _idleCommanderSelected.CanAttack;
         bool sapperDisabled = false;
         bool towerClick = false;
-        // In tower mode a SHRINE_TOWER tile can be attacked only when the tower click allows it. A
+        // In tower mode a RealmTower tile can be attacked only when the tower click allows it. A
         // refusal there shows the tower warning state.
-        if (_towerMode && _conqTile != null && _conqTile.ConquerableTileData.Type == ConquerableType.SHRINE_TOWER)
+        if (_towerMode && _conqTile != null && _conqTile.ConquerableTileData.Type == ConquerableType.RealmTower)
         {
             towerClick = true;
             sapperDisabled = _worldMapManager.GetTowerClick().CanAttackTower();
@@ -651,9 +648,9 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
         }
         if (_conqTile != null)
         {
-            // ALIVE tiles use the Mine states, REMOVED tiles the Unoccupied states, and any other
+            // OCCUPIEDBYME tiles use the Mine states, UNOCCUPIED tiles the Unoccupied states, and any other
             // state the Occupied ones.
-            if (_conqTile.ConquerableTileData.State == ConquerableTileState.ALIVE)
+            if (_conqTile.ConquerableTileData.State == ConquerableTileState.OCCUPIEDBYME)
             {
                 if (canAttack)
                 {
@@ -676,7 +673,7 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
                     SetState(ScreenState.Mine);
                 }
             }
-            else if (_conqTile.ConquerableTileData.State == ConquerableTileState.REMOVED)
+            else if (_conqTile.ConquerableTileData.State == ConquerableTileState.UNOCCUPIED)
             {
                 if (canAttack)
                 {
@@ -758,15 +755,15 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
 
         _shrineMediator.RequestShrineData(details, ShrineCallbacks);
 
-        if (_conqTile.ConquerableTileData.State != ConquerableTileState.REMOVED)
+        if (_conqTile.ConquerableTileData.State != ConquerableTileState.UNOCCUPIED)
         {
             _commanderView.gameObject.SetActive(true);
-            if (_conqTile.ConquerableTileData.State == ConquerableTileState.ALIVE)
+            if (_conqTile.ConquerableTileData.State == ConquerableTileState.OCCUPIEDBYME)
             {
                 _commanderView.SetCommanderDataLite(_conqTile.ConquerableTileData.CommanderId, shrineBuild.CommanderLevel, true);
                 // _firstSelectedCommanderId is -1 only right after ResetUI, so auto-selection
                 // happens once per reset and later ticks leave the player's choice alone. On an
-                // ALIVE tile the tile's own commander id is selected. Otherwise 0 marks that the
+                // OCCUPIEDBYME tile the tile's own commander id is selected. Otherwise 0 marks that the
                 // choice has been made.
                 if (_firstSelectedCommanderId == -1)
                 {
@@ -865,8 +862,8 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
 
         if (_towerMode)
         {
-            _mainTowerSprite.enabled = _conqTile.ConquerableTileData.Type == ConquerableType.SHRINE_TOWER;
-            _gateHouseSprite.enabled = !(_conqTile.ConquerableTileData.Type == ConquerableType.SHRINE_TOWER);
+            _mainTowerSprite.enabled = _conqTile.ConquerableTileData.Type == ConquerableType.RealmTower;
+            _gateHouseSprite.enabled = !(_conqTile.ConquerableTileData.Type == ConquerableType.RealmTower);
 
             // Turns the gatehouse toward the tile's slot in the tower click: index 0 gives 0°, 1
             // gives -90°, 2 gives 90°, and anything else gives 180°. That includes -1 when the

@@ -2,7 +2,6 @@ using Belvevik.Kotr.Buffs;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Model.Info;
 using Belvevik.Kotr.Model.WorldMap;
-using Belvevik.Kotr.Model.Barbarians;
 using Belvevik.Kotr.Model;
 using Belvevik.Shared.Utility.Locale;
 using System;
@@ -132,18 +131,18 @@ public class ShrineWidget : MonoBehaviour, IDigitScrollWidget
         if (_shrineSpriteHeld == null)
         {
             _shrineSpriteHeld = new Dictionary<ShrineTypes, string>();
-            _shrineSpriteHeld.Add(ShrineTypes.Abolition, "shrine_abolition_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.Damned, "shrine_damned_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.Fountain, "shrine_life_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.Hearth, "shrine_fire_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.WindSpire, "shrine_wind_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.Sentinel, "shrine_protection_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.Vigor, "shrine_strength_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.Realm, "realm_tower_center");
-            _shrineSpriteHeld.Add(ShrineTypes.RealmNorth, "realm_tower_small");
-            _shrineSpriteHeld.Add(ShrineTypes.RealmEast, "realm_tower_small");
-            _shrineSpriteHeld.Add(ShrineTypes.RealmWest, "realm_tower_small");
-            _shrineSpriteHeld.Add(ShrineTypes.RealmSouth, "realm_tower_small");
+            _shrineSpriteHeld.Add(ShrineTypes.OPPRESSION, "shrine_abolition_occupied");
+            _shrineSpriteHeld.Add(ShrineTypes.DAMNED, "shrine_damned_occupied");
+            _shrineSpriteHeld.Add(ShrineTypes.FAITH, "shrine_life_occupied");
+            _shrineSpriteHeld.Add(ShrineTypes.FIRE, "shrine_fire_occupied");
+            _shrineSpriteHeld.Add(ShrineTypes.HASTE, "shrine_wind_occupied");
+            _shrineSpriteHeld.Add(ShrineTypes.PROTECTION, "shrine_protection_occupied");
+            _shrineSpriteHeld.Add(ShrineTypes.STRENGTH, "shrine_strength_occupied");
+            _shrineSpriteHeld.Add(ShrineTypes.TOWER, "realm_tower_center");
+            _shrineSpriteHeld.Add(ShrineTypes.NW_WALL, "realm_tower_small");
+            _shrineSpriteHeld.Add(ShrineTypes.NE_WALL, "realm_tower_small");
+            _shrineSpriteHeld.Add(ShrineTypes.SW_WALL, "realm_tower_small");
+            _shrineSpriteHeld.Add(ShrineTypes.SE_WALL, "realm_tower_small");
         }
     }
 
@@ -268,8 +267,8 @@ public class ShrineWidget : MonoBehaviour, IDigitScrollWidget
             _shrineImage.height = (int)_shrineImage.atlas.GetSprite(_shrineSpriteHeld[shrineDesc.Type]).inner.height;
 
             // The Realm tower gets its own offset and a 0.5 scale; every other type uses 0.6.
-            _shrineImage.transform.parent.localPosition = shrineDesc.Type == ShrineTypes.Realm ? new Vector3(100, -78, 0) : new Vector3(100, 0, 0);
-            _shrineImage.transform.parent.localScale = shrineDesc.Type == ShrineTypes.Realm ? Vector3.one * 0.5f : Vector3.one * 0.6f;
+            _shrineImage.transform.parent.localPosition = shrineDesc.Type == ShrineTypes.TOWER ? new Vector3(100, -78, 0) : new Vector3(100, 0, 0);
+            _shrineImage.transform.parent.localScale = shrineDesc.Type == ShrineTypes.TOWER ? Vector3.one * 0.5f : Vector3.one * 0.6f;
 
             _effectLabel.text = string.Empty;
 

@@ -5,17 +5,12 @@ using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.StateManager.API;
 using Belvevik.StateManager.Manager;
-using Belvevik.StateManager.View;
-using Nimble;
-using Balance.Data;
 
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Api.TCP;
 using Belvevik.Kotr.Model.Info;
 
 using System.Collections.Generic;
 using System.Collections;
-using Assets.Scripts.Content;
 using System;
 using Belvevik.Kotr.Buffs;
 using UnityEngine;

@@ -6,7 +6,6 @@ using Belvevik.Kotr.View.Mediators;
 using Belvevik.Kotr.Events.Server;
 using System.Collections.Generic;
 
-using Assets.Scripts.Content;
 //-----------------------------------------------------------------------------
 // ShrineWindowMediator
 public class ShrineWindowMediator : BaseMediator

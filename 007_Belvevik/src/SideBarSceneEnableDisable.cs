@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Belvevik.Kotr.Events;
-using Belvevik.Kotr.Events.Payloads;
 using Belvevik.StateManager.API;
 using UnityEngine;
 

@@ -1,13 +1,9 @@
 using UnityEngine;
 using Belvevik.StateManager.API;
 using Belvevik.Kotr.Services;
-using Belvevik.View.Kotr.Utility;
 using Belvevik.Kotr.Events.Server;
-using Belvevik.Kotr.Model.Api;
 using Belvevik.Kotr.Services.ClientConfig;
 using Belvevik.Shared.Utility;
-using CommandAPI = Belvevik.Kotr.Events.Commands.Api;
-using CommandDTO = Belvevik.Kotr.Events.Commands;
 using Belvevik.View.Shared.UI.Behaviours;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Model;

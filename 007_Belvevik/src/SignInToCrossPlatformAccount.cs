@@ -1,14 +1,11 @@
 using UnityEngine;
 using Belvevik.Shared.UI;
 using Belvevik.StateManager.API;
-using Belvevik.Kotr.Events.MetaLobby.Daily;
-using Belvevik.Kotr.Model.MetaLobby.Daily;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
 using Belvevik.Kotr.Model;
 using Belvevik.Lumberjack;
 using Belvevik.Kotr.Events;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Kotr.Events.Login;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Services;
 using UnityEngine.SocialPlatforms;

@@ -1,15 +1,10 @@
 using System;
-using Calsaria.TcpClientImplementation;
-using Digit.Platform.API;
-using Digit.Platform.IFacebook;
-using Calsaria;
 using Belvevik.Kotr.Events;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Service;
-using Belvevik.Kotr.Model.Platform.UserAccount;
+using static Belvevik.Kotr.Model.Platform.UserAccount;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
 using UnityEngine;
-using Belvevik.Kotr.UI;
 using UnityEngine.SocialPlatforms;
 using Belvevik.Kotr.View.Mediators;
 
@@ -122,9 +117,9 @@ public class SignInToCrossPlatformAccountMediator : BaseMediator
 		if( aTokenAquired )
 		{
 			AccountsService service = base.AccountsService as AccountsService;
-			// Delayed update stays on through the whole request chain and is set back to passive
+			// DummyAccount behaviour stays on through the whole request chain and is set back to LocalAccount
 			// only when the chain succeeds or the mediator is destroyed.
-			service.SetUpdateBehaviour( Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.DelayedUpdate );
+			service.SetUpdateBehaviour( Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.DummyAccount );
 			
 			// Checked before the request, so credentials for a social id not stored yet are
 			// flagged as new.
@@ -145,7 +140,7 @@ public class SignInToCrossPlatformAccountMediator : BaseMediator
 		Accounts.OnMasterSessionExRequestCompleted += HandleOnMasterSessionExRequestCompleted;
 
 		AccountsService service = base.AccountsService as AccountsService;
-		service.SetUpdateBehaviour( Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.DelayedUpdate );
+		service.SetUpdateBehaviour( Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.DummyAccount );
 		
 		// Any platform not listed below, the editor included, signs in as kCLI.
 		UserAccount.ClientPlatform clientPlatform = UserAccount.ClientPlatform.kCLI;
@@ -166,7 +161,7 @@ public class SignInToCrossPlatformAccountMediator : BaseMediator
 	public override void OnDestroy ()
 	{
 		AccountsService accountSvc = base.AccountsService as AccountsService;
-		accountSvc.SetUpdateBehaviour( Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.Passive );
+		accountSvc.SetUpdateBehaviour( Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.LocalAccount );
 		
 		Accounts.OnMasterSessionExRequestCompleted -= HandleOnMasterSessionExRequestCompleted;
 		Accounts.OnGetInstanceAccountsRequestCompleted -= HandleOnGetInstanceAccountsRequestCompleted;
@@ -313,7 +308,7 @@ public class SignInToCrossPlatformAccountMediator : BaseMediator
 		if (code == 200)
 		{
 			AccountsService accountSvc = base.AccountsService as AccountsService;
-			accountSvc.SetUpdateBehaviour( Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.Passive );
+			accountSvc.SetUpdateBehaviour( Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.LocalAccount );
 			
 			_ui.NotifySignedIn();
 		}

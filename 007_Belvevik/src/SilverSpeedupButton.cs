@@ -15,7 +15,7 @@ public class SilverSpeedupButton : PremiumButton
         if (OnClick != null && !_isLocked)
         {
             //Check to see if player has enough silver for SilverSpeedUp
-            if (settlementService.GetTotalResourceAmount(ResourceTypes.Silver) < PremiumValue)
+            if (settlementService.GetTotalResourceAmount(ResourceTypes.SILVER) < PremiumValue)
             {
                 GameObject marketTradeScreen = _stateManager.InstantiateUI("MarketTradeScreen", 0);
                 _stateManager.ShowUI(marketTradeScreen);
@@ -34,7 +34,7 @@ public class SilverSpeedupButton : PremiumButton
         switch (PremiumButtonType)
         {
             case ButtonType.Speedup:
-                if (settlementService.GetTotalResourceAmount(ResourceTypes.Silver) < PremiumValue)
+                if (settlementService.GetTotalResourceAmount(ResourceTypes.SILVER) < PremiumValue)
                 {
                     _button.normalSprite = "button_30px_navy_normal";
                     _button.hoverSprite = "button_30px_navy_hover";
@@ -67,7 +67,7 @@ public class SilverSpeedupButton : PremiumButton
     protected override void UpdateLater()
     {
         // Red cost text uses the same silver test that sends the tap to the market.
-        if (settlementService.GetTotalResourceAmount(ResourceTypes.Silver) < PremiumValue)
+        if (settlementService.GetTotalResourceAmount(ResourceTypes.SILVER) < PremiumValue)
         {
             _ammountLabel.color = Utilities.KOTR_Red_Color_On_Light;
         }

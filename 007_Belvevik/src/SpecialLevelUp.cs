@@ -1,28 +1,15 @@
-using Belvevik.Kotr.Barbarians;
 using Belvevik.Kotr.Events;
-using Belvevik.Kotr.FacebookInterop;
-using Belvevik.Kotr.GameResources;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.CampaignPlayer;
 using Belvevik.Kotr.Model.Info;
-using Belvevik.Kotr.Model.Stats;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Services.Settings;
-using Belvevik.Kotr.Sound;
-using Belvevik.Shared.CommandPattern;
 using Belvevik.Shared.UI;
-using Belvevik.Shared.UI.Commands;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
 using UnityEngine;
 using System;
-using Digit.Gripe.Messaging.Messages;
 using Belvevik.Lumberjack;
 using Belvevik.Shared;
-using Belvevik.Shared.Services;
 using Belvevik.Kotr.Buffs;
-using Belvevik.Kotr.Services.Api;
-using Belvevik.Kotr.Services.Api.Responses;
 
 
 /// <summary>

@@ -1,8 +1,6 @@
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Services;
-using Digit.Platform.API;
 using Belvevik.Shared.Utility.Locale;
-using Calsaria;
 using UnityEngine;
 
 public class StartupErrorMsgSwitch : MonoBehaviour

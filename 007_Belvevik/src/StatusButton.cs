@@ -3,10 +3,8 @@ using UnityEngine;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Utility;
-using Belvevik.Kotr.Utility.Packets;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
-using ObbeLix.Service;
 using Logger = Belvevik.Lumberjack.Logger;
 
 /// <summary>

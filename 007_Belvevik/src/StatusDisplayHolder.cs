@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Belvevik.Kotr.Api;
+using Belvevik.Kotr;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Service;
@@ -313,12 +314,12 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged
 						component.Reset();
 					}
 					_tournamentLabel.color = Color.white;
-					if (tournament.TimeInfo.RunningMode == TournamentRunningMode.Countdown)
+					if (tournament.TimeInfo.RunningMode == TournamentRunningMode.ANNOUNCING)
 					{
 						_tournamentLabel.text = L10NUtils.LocalizeTimeToTwoDegrees(tournament.TimeInfo.TimeRemaining);
 						_tournamentLabel.font = _treb12;
 					}
-					else if (tournament.TimeInfo.RunningMode == TournamentRunningMode.Active)
+					else if (tournament.TimeInfo.RunningMode == TournamentRunningMode.RUNNING)
 					{
 						_tournamentLabel.text = L10NUtils.Localize(NEW_BUBBLE_LOC_KEY);
 						_tournamentLabel.font = _treb16;
@@ -355,11 +356,11 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged
 				Tournament tournament = activeTournaments[0];
 				if (num == 1)
 				{
-					if (tournament.TimeInfo.RunningMode == TournamentRunningMode.Countdown)
+					if (tournament.TimeInfo.RunningMode == TournamentRunningMode.ANNOUNCING)
 					{
 						_tournamentLabel.text = L10NUtils.LocalizeTimeToTwoDegrees(tournament.TimeInfo.TimeRemaining);
 					}
-					else if (tournament.TimeInfo.RunningMode == TournamentRunningMode.Active && !_tournamentLabel.text.Equals(L10NUtils.Localize(NEW_BUBBLE_LOC_KEY)))
+					else if (tournament.TimeInfo.RunningMode == TournamentRunningMode.RUNNING && !_tournamentLabel.text.Equals(L10NUtils.Localize(NEW_BUBBLE_LOC_KEY)))
 					{
 						_tournamentLabel.text = L10NUtils.Localize(NEW_BUBBLE_LOC_KEY);
 						_tournamentLabel.color = Color.white;

@@ -6,7 +6,6 @@ using Belvevik.Kotr.Model;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.UI.API;
-using Belvevik.Kotr.Controller.UI;
 
 /// <summary>
 /// Four animated stat bars, each with a delta segment drawn green for a gain and grey for a loss.

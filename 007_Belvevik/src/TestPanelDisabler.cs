@@ -1,4 +1,5 @@
 using Belvevik.Kotr.Services;
+using ClientConfig = Belvevik.Kotr.Services.ClientConfig;
 using UnityEngine;
 
 public class TestPanelDisabler : MonoBehaviour

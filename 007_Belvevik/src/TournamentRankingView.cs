@@ -1,11 +1,7 @@
-using DG.Tweening;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Model.Info;
-using Belvevik.Kotr.Networking;
-using Belvevik.Kotr.Widget.Utility;
 using Belvevik.Lumberjack;
-using Belvevik.Shared.Networking;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using UnityEngine;

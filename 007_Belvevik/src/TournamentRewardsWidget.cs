@@ -13,15 +13,15 @@ public class TournamentRewardsWidget : MonoBehaviour
     [SerializeField]
     private UIScrollBar _scrollBar;
 
-    private BelvevikScrollList _scrollList;
+    private DigitScrollList _scrollList;
     private bool _milestoneTournament;
 
     private List<object> dataArr;
 
     private void Awake()
 	{
-        _scrollList = _scrollHolder.InstantiatePrefab<BelvevikScrollList>();
-        _scrollList.ScrollDirection = BelvevikScrollList.Direction.Vertical;
+        _scrollList = _scrollHolder.InstantiatePrefab<DigitScrollList>();
+        _scrollList.ScrollDirection = DigitScrollList.Direction.Vertical;
 		_scrollList.WidgetName = "RewardWidget";
         _scrollList.Init();
         _scrollList.GetDraggablePanel().scrollWheelFactor = 150;

@@ -65,21 +65,21 @@ public class TournamentTabWidget : MonoBehaviour
 	{
 		switch (data.runningMode)
 		{
-			case TournamentRunningMode.Running:
+			case TournamentRunningMode.RUNNING:
 				_greySprite.gameObject.SetActive(true);
 				_darkSprite.gameObject.SetActive(false);
 				_offSprite.gameObject.SetActive(false);
 				_tabWidget.RadioButton.offSprite = _greySprite;
 				_tabWidget.RadioButton.label.color = Utilities.KOTR_Yellow_Color;
 				break;
-			case TournamentRunningMode.Before:
+			case TournamentRunningMode.ANNOUNCING:
 				_greySprite.gameObject.SetActive(true);
 				_darkSprite.gameObject.SetActive(false);
 				_offSprite.gameObject.SetActive(false);
 				_tabWidget.RadioButton.offSprite = _greySprite;
 				_tabWidget.RadioButton.label.color = Utilities.KOTR_WhiteHalfOpacity_Color;
 				break;
-			case TournamentRunningMode.After:
+			case TournamentRunningMode.FINISHED:
 				_greySprite.gameObject.SetActive(false);
 				_darkSprite.gameObject.SetActive(true);
 				_offSprite.gameObject.SetActive(false);

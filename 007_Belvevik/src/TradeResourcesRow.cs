@@ -75,7 +75,7 @@ public class TradeResourcesRow: MonoBehaviour
 			_qtyRestSilverLabel.color = _canAffordResource ? Color.white : Utilities.KOTR_Red_Color;
 			// Unaffordable rows fall back to kNormal, not kDisabled, which is kept for an underway
 			// purchase.
-			_buyButton.ForceState(_canAffordSilver && _canAffordResource ? UINetworkImageButton.State.kEnabled : UINetworkImageButton.State.kNormal);
+			_buyButton.ForceState(_canAffordSilver && _canAffordResource ? UINetworkImageButton.State.kNormal : UINetworkImageButton.State.kNormal);
 		}
 		else
 		{
@@ -94,7 +94,7 @@ public class TradeResourcesRow: MonoBehaviour
 		_canAffordSilver = canAffordSilver;
 		_canAffordResource = canAffordResource;
 		
-		_silverSingleResource.Init(ResourceTypes.Silver, SingleDistrictGridItem.Variant.ACTIVE, SingleDistrictGridItem.Size.LARGE, 0, true);
+		_silverSingleResource.Init(ResourceTypes.SILVER, SingleDistrictGridItem.Variant.ACTIVE, SingleDistrictGridItem.Size.LARGE, 0, true);
 		_qtySilverLabel.text = L10NUtils.LocalizeNumber(silverQty);
 		
 		_resSingleResource.Init(resType, SingleDistrictGridItem.Variant.ACTIVE, SingleDistrictGridItem.Size.LARGE, 0, true);

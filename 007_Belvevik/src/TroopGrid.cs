@@ -109,17 +109,17 @@ public class TroopGrid : MonoBehaviour {
 	/// </summary>
 	public void UpdateDescriptionLabel(CommanderState state) {
 		switch (state) {
-			case CommanderState.Exploring:
-			case CommanderState.Scouting:
-			case CommanderState.Marching:
-			case CommanderState.Retreating:		
-			case CommanderState.Occupying:
+			case CommanderState.GATHERING:
+			case CommanderState.ATTACKING:
+			case CommanderState.TRAVELLING:
+			case CommanderState.RETURNING:		
+			case CommanderState.HOLDING:
 				_descriptionLabel.text = L10NUtils.Localize(OUTSIDE_LOC_KEY);
 				_descriptionLabel.color = Color.red;
 				SetGridInteractable(false);
 				break;
-			case CommanderState.Healing:
-			case CommanderState.Sleeping:
+			case CommanderState.HEALING:
+			case CommanderState.INJURED:
 				_descriptionLabel.text = L10NUtils.Localize(INJURED_LOC_KEY);
 				_descriptionLabel.color = Color.red;
 				SetGridInteractable(false);

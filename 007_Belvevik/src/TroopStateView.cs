@@ -1,7 +1,6 @@
 using Belvevik.Kotr.Model;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Red9.Utils;
 using UnityEngine;
 
 /// <summary>

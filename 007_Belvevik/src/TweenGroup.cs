@@ -67,7 +67,7 @@ public class TweenGroup: MonoBehaviour {
 	/// The counters restart on each Play. If the target is inactive and EnableThenPlay is not set,
 	/// nothing starts and onFinished never fires.
 	/// </summary>
-	public void Play(Boolean forward) {
+	public void Play(Boolean forward = true) {
 		playForward = forward;
 
 		finishedCount = 0;

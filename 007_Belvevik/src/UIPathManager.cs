@@ -2,15 +2,14 @@ using UnityEngine;
 using Belvevik.Shared.Utility.Locale;
 using System.Collections.Generic;
 using Belvevik.Kotr.Events;
+using Belvevik.Kotr;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Services.Tutorial;
-using Belvevik.Shared.Model;
 using Belvevik.Shared.Utility;
 using Belvevik.StateManager.API;
-using Belvevik.Shared.Utility.Json;
 
 /// <summary>
 /// This class manages all UI Paths.
@@ -432,7 +431,7 @@ public class UIPathManager
 		}
 	}
 	
-	public void UpdatePathMarker(int pathId, bool isReturning, float progress, long remainingTime, bool watchTowerDetected)
+	public void UpdatePathMarker(int pathId, bool isReturning, float progress, long remainingTime, bool watchTowerDetected = false)
 	{
 		if(_nonPlanningPaths.ContainsKey(pathId))
 		{

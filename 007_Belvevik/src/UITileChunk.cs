@@ -1,20 +1,19 @@
 using System.Collections.Generic;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Lumberjack;
-using Kotr.Scripts.Utilities;
 
 public class UITileChunk
 {
     public MapPoint TopLeft;
     public MapPoint BottomRight;
-    private readonly List<BelvevikBaseTile> _tileList = new List<BelvevikBaseTile>();
+    private readonly List<DigitBaseTile> _tileList = new List<DigitBaseTile>();
 
-    private readonly Dictionary<MapPoint, BelvevikBaseTile> _tileDict = new Dictionary<MapPoint, BelvevikBaseTile>();
-    private readonly Dictionary<MapPoint, BelvevikBaseTile> _errorDict = new Dictionary<MapPoint, BelvevikBaseTile>();
+    private readonly Dictionary<MapPoint, DigitBaseTile> _tileDict = new Dictionary<MapPoint, DigitBaseTile>();
+    private readonly Dictionary<MapPoint, DigitBaseTile> _errorDict = new Dictionary<MapPoint, DigitBaseTile>();
 
     public bool ShouldRender = true;
 
-    public List<BelvevikBaseTile> Tiles
+    public List<DigitBaseTile> Tiles
     {
         get { return _tileList; }
     }
@@ -23,7 +22,7 @@ public class UITileChunk
     /// The first tile at a position wins. Later ones stay out of Tiles and the lookup, and only the
     /// first duplicate per position is kept for the warning.
     /// </summary>
-    public void AddTile(BelvevikBaseTile tile)
+    public void AddTile(DigitBaseTile tile)
     {
         var position = tile.GetTilePosition();
         if (!_tileDict.ContainsKey(position))
@@ -42,7 +41,7 @@ public class UITileChunk
     /// The lookup entry at this tile's position is removed whichever tile holds it. Removing a
     /// duplicate therefore also drops the kept tile from lookups while it stays in Tiles.
     /// </summary>
-    public void RemoveTile(BelvevikBaseTile tile)
+    public void RemoveTile(DigitBaseTile tile)
     {
         _tileList.Remove(tile);
         _tileDict.Remove(tile.GetTilePosition());
@@ -54,9 +53,9 @@ public class UITileChunk
         BottomRight = new MapPoint(bottomRightX, bottomRightY);
     }
 
-    public BelvevikBaseTile GetTile(MapPoint p)
+    public DigitBaseTile GetTile(MapPoint p)
     {
-        BelvevikBaseTile tile = null;
+        DigitBaseTile tile = null;
 
         _tileDict.TryGetValue(p, out tile);
 

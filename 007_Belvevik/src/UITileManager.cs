@@ -314,14 +314,14 @@ public class UITileManager
 		DigitCRTTile crTile = new DigitCRTTile(resourceTileDescriptor.Resource,
 												resourceTileDescriptor.Level,
 												resourceTile.ConquerableTileData.UserId,
-												(resourceTile.ConquerableTileData.State != ConquerableTileState.Unconquered),
+												(resourceTile.ConquerableTileData.State != ConquerableTileState.UNOCCUPIED),
 												resourceTile.Point,
 												_realmData.BoundsUpperLeft,
 												_DynamicTileRenderer.FontMat,
 												_DynamicTileRenderer.MapAtlas,
 												_DynamicTileRenderer.SigilAtlas);
 		
-		if (resourceTile.ConquerableTileData.State != ConquerableTileState.Unconquered)
+		if (resourceTile.ConquerableTileData.State != ConquerableTileState.UNOCCUPIED)
 		{
 			// The player's own holdings use the local kingdom info at once instead of a server
 			// request.
@@ -347,14 +347,14 @@ public class UITileManager
 		ShrineTileDescriptor descriptor = conquerableTile.ConquerableTileData.GetConquerableTileDescriptor<ShrineTileDescriptor>();
 		DigitShrineTile shrineTile = new DigitShrineTile(descriptor.Type,
 														conquerableTile.ConquerableTileData.UserId,
-														(conquerableTile.ConquerableTileData.State != ConquerableTileState.Unconquered),
+														(conquerableTile.ConquerableTileData.State != ConquerableTileState.UNOCCUPIED),
 														conquerableTile.Point,
 														_realmData.BoundsUpperLeft,
 														_DynamicTileRenderer.FontMat,
 														_DynamicTileRenderer.MapAtlas,
 														_DynamicTileRenderer.SigilAtlas);
 		
-		if (conquerableTile.ConquerableTileData.State != ConquerableTileState.Unconquered)
+		if (conquerableTile.ConquerableTileData.State != ConquerableTileState.UNOCCUPIED)
 		{
 			if (_userId == shrineTile.UserID)
 			{
@@ -497,7 +497,7 @@ public class UITileManager
 			case ConquerableType.Shrine:
 				CreateShrineTile(tile, chunk);
 			break;
-			case ConquerableType.Tower:
+			case ConquerableType.RealmTower:
 				_worldMapManager.SetTowerClickColliders(tile.Point);
 				_worldMapManager.GetTowerClick().SetTowerTile(tile);
 				DigitTowerTile towerTile = new DigitTowerTile(new MapPoint(tile.X, tile.Y), _realmData.BoundsUpperLeft, _worldMapManager.GetTowerClick(), _DynamicTileRenderer.FontMat, _DynamicTileRenderer.MapAtlas, _DynamicTileRenderer.SigilAtlas);
@@ -505,7 +505,7 @@ public class UITileManager
 				
 				chunk.AddTile(towerTile);
 			break;
-			case ConquerableType.Wall:
+			case ConquerableType.RealmTowerDefence:
 				
 				_worldMapManager.GetTowerClick().AddWallTile(tile);
 				// Walls with no owner still get an entry, with null kingdom info.

@@ -47,7 +47,7 @@ public static class WP8UIOptimizer
     public static void OnGameStarted()
     {
         // only on low LOD hardware
-        if(ClientSingleton.Instance.LOD.Category == LODQuality.LOW)
+        if(ClientSingleton.Instance.LOD.Category == ClientSingleton.LevelOfDetail.DeviceSpec.Low)
         {
             // Each handler is removed before it is added, so calling OnGameStarted more than once
             // leaves exactly one subscription per event.

@@ -1,16 +1,13 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Belvevik.Shared.UI;
-using ServiceAPI = Belvevik.Kotr.Services.Api;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Kotr.Api;
 using Belvevik.StateManager.API;
 using Belvevik.Kotr.Model;
 using Belvevik.Shared.Utility;
-using Belvevik.Kotr.Model.Api;
 using Belvevik.Kotr.Services.ClientConfig;
-using CommandDTO = Belvevik.Kotr.Events.Commands;
 
 public class WallRepairMediatedUI : MediatedUi
 {

@@ -1,4 +1,3 @@
-using kotr.View.WorldMap.UI;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Services;

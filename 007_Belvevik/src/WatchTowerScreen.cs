@@ -6,7 +6,6 @@ using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
-using kotr.View.WorldMap.UI;
 using Belvevik.Kotr.View.WorldMap.Mediators;
 using Belvevik.Kotr.View.WorldMap.UI.API;
 using UnityEngine;

@@ -1,18 +1,15 @@
 using UnityEngine;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Services.Context;
-using Belvevik.Kotr.Utility.Stateful;
 using Belvevik.Shared.Utility;
 using Belvevik.Lumberjack;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Kotr.Context;
 using Belvevik.Gripeclient.Service;
 using Belvevik.Gripeclient.Model;
-using Belvevik.Kotr.ViewDataTypes;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Api;
 using Belvevik.Shared.Utility.CrossPlatform;
-using Belvevik.Kotr.Model.Subscription;
 using Belvevik.Kotr.Model;
 
 /// <summary>

@@ -6,7 +6,6 @@ using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
 using Belvevik.StateManager.Client.Events;
 using Belvevik.Kotr.Model.WorldMap;
-using Belvevik.Shared.Environment;
 
 /// <summary>
 /// Side panel of the world map: typing realm coordinates to pan to, going home, and entering

@@ -31,15 +31,15 @@ namespace Belvevik.Kotr.Api
             BaseCommand.BaseNetContext baseContext = new BaseCommand.BaseNetContext (context.RequestMaker, context.PlatformServicesServerAddress, context.ClientVersion);
 
             EventBus = new EventBus ();
-            EventBus.MapCommand (Context.Platform.Events.EventTypes.BUY_CHESTS_REQUEST, new BuyChestCommand (baseContext, context.PlatformApiKey));
-            EventBus.MapCommand (Context.Platform.Events.EventTypes.GET_CHESTS_REQUEST, new GetChestsCommand (baseContext, context.PlatformApiKey));
+            EventBus.MapCommand (EventTypes.BUY_CHESTS_REQUEST, new BuyChestCommand (baseContext, context.PlatformApiKey));
+            EventBus.MapCommand (EventTypes.GET_CHESTS_REQUEST, new GetChestsCommand (baseContext, context.PlatformApiKey));
 
             // The handler is mapped on both the global bus and this service's own bus, so one
             // response seen by both runs it twice. Each pass overwrites by Id, so the cache ends
             // up the same.
-            Context.KotrContext.Instance.MapHandler (Context.Platform.Events.EventTypes.GET_TOURNAMENT_RESULTS_RESPONSE, OnTournamentsResultsResponse);
+            KotrContext.Instance.MapHandler (EventTypes.GET_TOURNAMENT_RESULTS_RESPONSE, OnTournamentsResultsResponse);
 
-            EventBus.MapHandler (Context.Platform.Events.EventTypes.GET_TOURNAMENT_RESULTS_RESPONSE, OnTournamentsResultsResponse);
+            EventBus.MapHandler (EventTypes.GET_TOURNAMENT_RESULTS_RESPONSE, OnTournamentsResultsResponse);
 
         }
 
@@ -108,17 +108,17 @@ namespace Belvevik.Kotr.Api
                 } else {
                     callbacks.OnSuccess (response.OrderDetails);
                 }
-                Context.KotrContext.Instance.EventBus.UnmapHandler (Context.Platform.Events.EventTypes.BUY_CHESTS_RESPONSE, handler);
+                KotrContext.Instance.EventBus.UnmapHandler (EventTypes.BUY_CHESTS_RESPONSE, handler);
             };
 
-            Context.KotrContext.Instance.EventBus.MapHandler (Context.Platform.Events.EventTypes.BUY_CHESTS_RESPONSE, handler);
+            KotrContext.Instance.EventBus.MapHandler (EventTypes.BUY_CHESTS_RESPONSE, handler);
             EventBus.Dispatch (new BuyChest (chestId));
         }
 
         public void LoadUserChestDefinitions (
             CallbackContainer<Dictionary<int, ChestDefinition>> callbacks)
         {
-            PlayerInventory inventory = Context.KotrContext.Instance.ServerContext.Api.Models.FetchModel<PlayerInventory> ();
+            PlayerInventory inventory = KotrContext.Instance.ServerContext.Api.Models.FetchModel<PlayerInventory> ();
 
             List<int> chestsToLoad = new List<int> ();
             if (inventory != null) {
@@ -167,9 +167,9 @@ namespace Belvevik.Kotr.Api
                     }
                     callbacks.OnSuccess (GetCombinedDefinitions ());
                 }
-                KotrContext.Instance.EventBus.UnmapHandler (Context.Platform.Events.EventTypes.GET_CHESTS_RESPONSE, handler);
+                KotrContext.Instance.EventBus.UnmapHandler (EventTypes.GET_CHESTS_RESPONSE, handler);
             };
-            KotrContext.Instance.EventBus.MapHandler (Context.Platform.Events.EventTypes.GET_CHESTS_RESPONSE, handler);
+            KotrContext.Instance.EventBus.MapHandler (EventTypes.GET_CHESTS_RESPONSE, handler);
             EventBus.Dispatch (evt);
         }
 
@@ -218,10 +218,10 @@ namespace Belvevik.Kotr.Api
                             })
                     );
                 }
-                KotrContext.Instance.EventBus.UnmapHandler (Context.Platform.Events.EventTypes.GET_CHESTS_RESPONSE, handler);
+                KotrContext.Instance.EventBus.UnmapHandler (EventTypes.GET_CHESTS_RESPONSE, handler);
             };
 
-            KotrContext.Instance.EventBus.MapHandler (Context.Platform.Events.EventTypes.GET_CHESTS_RESPONSE, handler);
+            KotrContext.Instance.EventBus.MapHandler (EventTypes.GET_CHESTS_RESPONSE, handler);
             EventBus.Dispatch (evt);
         }
 

@@ -54,12 +54,12 @@ namespace Belvevik.Kotr.Controller
 			return true;
 		}
 
-		protected override BaseCommand.RequestTimeoutTolerance GetRequestTimeoutTolerance()
+		protected override RequestTimeoutTolerance GetRequestTimeoutTolerance()
 		{
 			return RequestTimeoutTolerance.LONG;
 		}
 
-		protected override BaseCommand.RequestRetryTolerance GetRequestRetryTolerance()
+		protected override RequestRetryTolerance GetRequestRetryTolerance()
 		{
 			return RequestRetryTolerance.MED;
 		}

@@ -61,12 +61,12 @@ namespace Belvevik.Kotr.Controller
 			return "{}";
 		}
 
-		protected override BaseCommand.RequestTimeoutTolerance GetRequestTimeoutTolerance()
+		protected override RequestTimeoutTolerance GetRequestTimeoutTolerance()
 		{
 			return RequestTimeoutTolerance.LONG;
 		}
 
-		protected override BaseCommand.RequestRetryTolerance GetRequestRetryTolerance()
+		protected override RequestRetryTolerance GetRequestRetryTolerance()
 		{
 			return RequestRetryTolerance.MED;
 		}

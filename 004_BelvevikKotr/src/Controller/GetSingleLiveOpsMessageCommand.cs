@@ -4,7 +4,6 @@ using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Utility;
 using Belvevik.RoboPuppy;
-using Belvevik.RoboPuppy.Internal;
 using System.Collections.Generic;
 
 namespace Belvevik.Kotr.Controller

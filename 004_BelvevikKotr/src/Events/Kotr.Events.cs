@@ -1,8 +1,5 @@
 using UnityEngine;
-using Belvevik.Kotr.Utils;
-using Belvevik.Kotr.Data;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.Alerts;
 
 
 namespace Belvevik.Kotr.Events

@@ -1,9 +1,7 @@
 using System;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Utils;
 using System.Collections.Generic;
-using Belvevik.Kotr.Data;
 using Belvevik.Server.Core.Utils;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model.Battles;

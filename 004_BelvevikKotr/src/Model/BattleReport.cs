@@ -134,7 +134,7 @@ namespace Belvevik.Kotr.Model {
         /// This is converted from server time on every read and is not cached.
         /// </summary>
         public DateTime BattleTime {
-            get { return ServerBattleTime.ServerToLocalTime(); }
+            get { return DateTimeUtils.ServerToLocalTime(ServerBattleTime); }
         }
 
         public Spoils Spoils { get; protected set; }

@@ -20,7 +20,8 @@ namespace Belvevik.Kotr.Model
 		FOOD,
 		TIMBER,
 		STONE,
-		SILVER
+		SILVER,
+		KEEP
 	}
 
 }

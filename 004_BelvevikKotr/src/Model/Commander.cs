@@ -157,13 +157,13 @@ namespace Belvevik.Kotr.Model {
 
 		public DateTime HealTimeStartLocal {
 			get {
-				return HealTimeStartServer.ServerToLocalTime();
+				return DateTimeUtils.ServerToLocalTime(HealTimeStartServer);
 			}
 		}
 
 		public DateTime HealTimeFinishLocal {
 			get {
-				return HealTimeFinishServer.ServerToLocalTime();
+				return DateTimeUtils.ServerToLocalTime(HealTimeFinishServer);
 			}
 		}
 		/// <summary>

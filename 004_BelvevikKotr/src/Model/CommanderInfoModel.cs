@@ -161,7 +161,7 @@ namespace Belvevik.Kotr.Model
 		{
 			get
 			{
-				if (IsDeployed && DeploymentData.DeploymentType == BType.PVP && DeploymentData.TargetData.ContainsKey("districts"))
+				if (IsDeployed && DeploymentData.DeploymentType == BType.RAID && DeploymentData.TargetData.ContainsKey("districts"))
 				{
 					// Returns null unless this is a PvP deployment that carries a "districts"
 					// entry.

@@ -1,6 +1,4 @@
 using System;
-using Belvevik.Kotr.Data.Server;
-using Belvevik.Kotr.Data;
 using Belvevik.Server.Core.Utils;
 
 

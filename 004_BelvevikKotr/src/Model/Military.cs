@@ -86,6 +86,21 @@ namespace Belvevik.Kotr.Model
 			return false;
 		}
 
+		/// <summary>
+		/// The commander with the given id, or null when the player has none with that id.
+		/// </summary>
+		public Commander getCommanderByID (int commanderId)
+		{
+			foreach (Commander commander in Commanders)
+			{
+				if (commander.Id == commanderId)
+				{
+					return commander;
+				}
+			}
+			return null;
+		}
+
 		// Digit.Server.Api.GSModel
 		// ----------------------
 		internal override void Reset ()

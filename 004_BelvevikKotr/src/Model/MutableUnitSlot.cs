@@ -1,4 +1,3 @@
-using Belvevik.Kotr.Models;
 
 namespace Belvevik.Kotr.Model
 {

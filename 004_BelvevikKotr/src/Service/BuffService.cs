@@ -270,7 +270,7 @@ namespace Belvevik.Kotr.Service {
     }
 
     /// <summary>
-    /// PvE gets only the orc situation. A NULL type gets just the two general PvP situations, and
+    /// PvE gets only the orc situation. A RAID gets just the two general PvP situations, and
     /// resource tiles add one situation set per tile kind.
     /// </summary>
     public List<BuffSituations> GetBattleBuffSituations(BType battleType, ConquerableType conquerableTileType) {
@@ -282,7 +282,7 @@ namespace Belvevik.Kotr.Service {
 
         foundBuffSituations.AddRange(new BuffSituations[] { BuffSituations.PVP_ATTACK, BuffSituations.PVP_ATTACK_OR_DEFENSE });
 
-        if (battleType == BType.NULL) {
+        if (battleType == BType.RAID) {
             return foundBuffSituations;
         }
 

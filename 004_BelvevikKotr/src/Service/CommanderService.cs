@@ -454,14 +454,14 @@ namespace Belvevik.Kotr.Service
             });
         }
 
-        public void SpeedupHealCommander(int commanderId, int cost, SPEEDUP_CURRENCY currency = SPEEDUP_CURRENCY.GEMS)
+        public void SpeedupHealCommander(int commanderId, int cost, SPEEDUP_CURRENCY currency = SPEEDUP_CURRENCY.GOLD)
         {
             var req = this.Dispatcher.GetDefaultGameServerRequest(GameServerEndpoints.COMMANDER_SPEEDUP_HEAL);
             JsonNode json = new JsonNode(JsonNode.Type.OBJECT);
             json.AddField("commander_id", commanderId);
             json.AddField("cost", cost);
 
-            if (currency == SPEEDUP_CURRENCY.GEMS)
+            if (currency == SPEEDUP_CURRENCY.GOLD)
                 json.AddField("currency", "gold");
             else
                 json.AddField("currency", "silver");

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.Perk;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Utility;
 using Belvevik.Server.Api;

@@ -4,8 +4,6 @@ namespace Belvevik.Kotr.Service
 {
 	using Model;
 	using Model.Items;
-	using Model.UI;
-	using Net;
 	using Belvevik.Server.Api;
     using Belvevik.Server.Core.Utils;
     using Belvevik.Server.Network;

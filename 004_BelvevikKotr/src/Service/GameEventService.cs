@@ -8,7 +8,7 @@ namespace Belvevik.Kotr.Service
     using Model;
     using Model.Info;
 
-    using UI;
+    using Api;
 
     public class GameEventService : GSService
     {

@@ -5,11 +5,9 @@ namespace Belvevik.Kotr.Service
 	using Model;
 	using Model.Info;
 
-	using Net;
 	using Context;
 	using Events.Server;
 	using Server.Api;
-    using UI;
     using Utility;
 
     using Belvevik.Kotr.Api;

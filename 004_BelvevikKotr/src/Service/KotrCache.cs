@@ -10,7 +10,6 @@ using Belvevik.Server.Core.Utils;
 using Belvevik.Server.Core;
 using Belvevik.Server.Network;
 using Belvevik.Server.Api;
-using Belvevik.Kotr.Active;
 
 namespace Belvevik.Kotr.Service
 {

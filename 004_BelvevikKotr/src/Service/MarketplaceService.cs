@@ -7,10 +7,7 @@ using Belvevik.Server.Core;
 using Belvevik.Kotr.Events.Server;
 using Belvevik.Server.Core.Utils;
 using Belvevik.Server.Network;
-using Belvevik.Server.Api.Services;
-using Belvevik.Server.Api.Json;
 using Belvevik.Kotr.Utility;
-using Belvevik.Server.Api.Model.Users;
 
 namespace Belvevik.Kotr.Service
 {

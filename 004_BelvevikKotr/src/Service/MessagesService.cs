@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Context.ImprovedEvents;
 using Belvevik.Kotr.Context.Platform.Events;
 using Belvevik.Kotr.Controller;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Platform;
-using Belvevik.Kotr.Task;
 using Belvevik.Kotr.Utility;
 using Belvevik.RoboPuppy;
 

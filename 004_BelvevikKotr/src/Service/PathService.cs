@@ -123,7 +123,7 @@ namespace Belvevik.Kotr.Service
         {
             foreach (KeyValuePair<int, TravelPath> pair in CommanderPaths)
             {
-                CommanderData data = ServerContext.Models.FetchModel<Military>().getCommanderByID(pair.Key);
+                Commander data = Models.FetchModel<Military>().getCommanderByID(pair.Key);
                 if (data != null && data.State == state)
                 {
                     yield return pair;

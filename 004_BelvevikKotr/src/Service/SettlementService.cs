@@ -8,11 +8,7 @@ using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Context.Events;
-using Belvevik.Kotr.Context.Events.Server;
-using Belvevik.Kotr.Context.Events.Client;
 using Belvevik.Kotr.Events.Server;
-using Belvevik.Kotr.Events.Client;
-using Belvevik.Kotr.Scripts.Kotr.Digit.Kotr.Service;
 
 namespace Belvevik.Kotr.Service
 {
@@ -143,8 +139,8 @@ namespace Belvevik.Kotr.Service
                     data.KeepDefended = false;
 
                     WorldMapService mapService = Services.GetService<WorldMapService>();
-                    WorldMap.MapPoint region1 = MapUtils.TileToRegion(_loginReport.KeepAttacker.Position);
-                    WorldMap.MapPoint region2 = MapUtils.TileToRegion(_kingdom.Location);
+                    Model.WorldMap.MapPoint region1 = MapUtils.TileToRegion(_loginReport.KeepAttacker.Position);
+                    Model.WorldMap.MapPoint region2 = MapUtils.TileToRegion(_kingdom.Location);
                     int inRange = mapService.GetRealmDistance(region2, region1);
                     // Regions count as in range when the realm distance is 0 (same region) or 1
                     // (adjacent region).
@@ -610,8 +606,8 @@ namespace Belvevik.Kotr.Service
                     if (kvp.Key.Equals(objectiveId) && spec.AchievementSpec != null)
                     {
                         AchievementPlatformSpec platformSpec;
-                        // Any environment other than DEV uses the Live ids.
-                        if (environment == AchievementEnvironment.DEV)
+                        // Any environment other than Dev uses the Live ids.
+                        if (environment == AchievementEnvironment.Dev)
                         {
                             platformSpec = spec.AchievementSpec.Dev;
                         }
@@ -622,8 +618,8 @@ namespace Belvevik.Kotr.Service
 
                         if (platformSpec != null)
                         {
-                            // Any platform other than AND is given the iOS id.
-                            if (platform == AchievementPlatform.AND)
+                            // Any platform other than Android is given the iOS id.
+                            if (platform == AchievementPlatform.Android)
                             {
                                 return platformSpec.Android;
                             }

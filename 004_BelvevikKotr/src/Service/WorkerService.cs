@@ -5,8 +5,6 @@ using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Events.Server;
-using Belvevik.Kotr.Scripts.Kotr.Digit.Kotr.Service;
-using Belvevik.Kotr.Context.Events.Client;
 
 namespace Belvevik.Kotr.Service
 {

@@ -3,14 +3,12 @@
 using System;
 using System.Collections.Generic;
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Core.Configuration;
 using Belvevik.Kotr.Events.Server;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Utility;
 using Belvevik.Server.Api;
 using Belvevik.Server.Core;
-using Belvevik.Server.Core.Errors;
 using Belvevik.Server.Core.Utils;
 using Belvevik.Server.Network;
 

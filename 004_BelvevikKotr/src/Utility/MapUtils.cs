@@ -1,6 +1,5 @@
 #region Namespaces
 
-using Belvevik.Kotr.Core.Configuration;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.WorldMap;
 

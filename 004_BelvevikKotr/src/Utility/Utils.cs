@@ -4,7 +4,7 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Belvevik.Kotr.Core.Configuration;
+using Belvevik.Kotr.Model;
 using UnityEngine;
 
 #endregion

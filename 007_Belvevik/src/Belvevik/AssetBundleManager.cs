@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.SceneManagement;
 
 namespace Belvevik
 {

@@ -14,6 +14,12 @@ namespace Cymetec
 		/// </summary>
 		public static System.Action<string> OnDeviceTokenReceived;
 		public static string		ApiKey { get; set; }
+		/// <summary>
+		/// Base URL of the analytics collector (the config's TitanUrl); events go to its /event
+		/// and registration to its /register. Like ApiKey it must be set before the component is
+		/// added.
+		/// </summary>
+		public static string		CollectorUrl { get; set; }
 		public static AnalyticsBuildType	BuildType { get; set; }
 
 
@@ -76,8 +82,8 @@ namespace Cymetec
 
 		private static AnalyticsService instance;
 
-		private Uri eventsUri = new Uri("https://collector.analytics.example/event");
-		private Uri registrarUri = new Uri("https://collector.analytics.example/register");
+		private Uri eventsUri = new Uri(CollectorUrl + "/event");
+		private Uri registrarUri = new Uri(CollectorUrl + "/register");
 
 		private Dictionary<string, string> titanHeaders = new Dictionary<string, string>()
 		{
@@ -996,7 +1002,7 @@ namespace Cymetec
 
             isFlushing = true;
 
-            IList<string> persistedBatches = batchRepository.PersistedBatches;
+            IEnumerable<string> persistedBatches = batchRepository.PersistedBatches;
             foreach (string id in persistedBatches)
             {
                 if (IsVerbose)

@@ -313,8 +313,9 @@ namespace Cymetec {
 
             AttributionWrapper.Instance.Initialize(sdkConfig.AttributionConfig, sdkConfig.combinedMATUserIdDeviceToken);
 
-            AnalyticsBuildType analyticsBuildType = sdkConfig.ProductionMode ? AnalyticsBuildType.Production : AnalyticsBuildType.StagingDebug;
+            AnalyticsBuildType analyticsBuildType = sdkConfig.ProductionMode ? AnalyticsBuildType.Production : AnalyticsBuildType.Debug;
             AnalyticsService.ApiKey = sdkConfig.TitanKey;
+            AnalyticsService.CollectorUrl = sdkConfig.TitanUrl;
             AnalyticsService.BuildType = analyticsBuildType;
 
             AnalyticsService.OnDeviceTokenReceived += (token) => {

@@ -21,6 +21,9 @@ namespace Cymetec
 		private string _titanKey;
 
 		[SerializeField]
+		private string _titanUrl;
+
+		[SerializeField]
 		private string _airshipDevKey;
 
 		[SerializeField]
@@ -140,6 +143,7 @@ namespace Cymetec
 				string configJson = Encoding.UTF8.GetString(data, 0, data.Length);
 				var config = BraroBex.JSON.Parse(configJson);
 				_titanKey = config["TitanKey"];
+				_titanUrl = config["TitanUrl"];
 				_airshipDevKey = config["AirshipDevKey"];
 				_airshipDevSecret = config["AirshipDevSecret"];
 				_airshipProdKey = config["AirshipProdKey"];
@@ -196,6 +200,9 @@ namespace Cymetec
 		}
 		public string TitanKey {
 			get { return _titanKey; }
+		}
+		public string TitanUrl {
+			get { return _titanUrl; }
 		}
 		public string AirshipDevKey {
 			get { return _airshipDevKey; }

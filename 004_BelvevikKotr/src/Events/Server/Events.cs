@@ -1,7 +1,6 @@
 using UnityEngine;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Model;
-using Belvevik.Server.Context;
 using Belvevik.Server.Core.Utils;
 
 namespace Belvevik.Kotr.Events.Server

@@ -2,7 +2,7 @@ namespace Belvevik.Kotr.Model.Items
 {
 	public enum CraftingType {CRAFTING_STONE = 0}
     public enum CommanderUseType { ALL = 0, MEREK, FARG, STRAJEN }
-    public enum SlotType { HAND = 0, LEGS = 1, BODY = 2, HELM = 3, TRINKET = 4 }
+    public enum SlotType { HAND = 0, LEGS = 1, BODY = 2, HELM = 3, TRINKET = 4, NONE = 5 }
     public enum MaterialType
     {
         SET = 0,

@@ -133,7 +133,7 @@ namespace Belvevik.Kotr.Model.Items
 			if (level < 1 || level > ItemLevels.Count)
 				throw new System.InvalidOperationException(string.Format("Invalid level {0}, must be between 1 and {1} (inclusive)", level, ItemLevels.Count));
 
-			Belvevik.Kotr.Models.Resources resources = Belvevik.Kotr.Context.KotrContext.Instance.ServerContext.Api.Models.FetchModel<Belvevik.Kotr.Models.Resources>();
+			Belvevik.Kotr.Model.Resources resources = Belvevik.Kotr.Context.KotrContext.Instance.ServerContext.Api.Models.FetchModel<Belvevik.Kotr.Model.Resources>();
 			int resourceAvailable = resources.GetAvailableAmount(_spec.ResourceType);
 
 			bool resourceCostAvailable = ItemLevels[level-1].CraftResourceCost <= resourceAvailable;

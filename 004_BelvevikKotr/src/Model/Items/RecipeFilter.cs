@@ -6,7 +6,7 @@ namespace Belvevik.Kotr.Model.Items
 	/// </summary>
 	public class RecipeFilter
 	{
-		public enum TypeFilter {SET, SLOT_TYPE, ALL};
+		public enum TypeFilter {ITEM_SET, SLOT_TYPE, ALL};
 		internal TypeFilter BaseFilter { get; set; }
 		internal SlotType? SlotType { get; set; }
 		internal int? ItemSet {get; set; }

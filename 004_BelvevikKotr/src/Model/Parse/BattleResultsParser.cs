@@ -77,7 +77,7 @@ namespace Belvevik.Kotr.Model.Parse
                 // reset to false once set.
                 foreach (UnitBattleResult ubr in cid.Value.Slots)
                 {
-                    if (ubr.UnitId == (int)Constants.UnitId.SLAVE_WAGON)
+                    if (ubr.UnitId == BattleResult.SLAVE_WAGON_ID)
                     {
                         result.HasSlaveWagon = true;
                         break;

@@ -36,8 +36,8 @@ namespace Belvevik.Kotr.Model.Parse
 			kingdom.LastMovedServer = DateTimeFactory.Parse(inputJson.GetField("last_moved").str);
 			kingdom.LastAllianceJoinServer = DateTimeFactory.Parse(inputJson.GetField("last_alliance_join").str);
 			kingdom.LongestKillStreak = inputJson["longest_kill_streak"].i;
-			// A missing or null state counts as RECENTLY_CREATED.
-			kingdom.State = (inputJson.HasFieldValue("state") ? ((KingdomState)inputJson["state"].i) : KingdomState.RECENTLY_CREATED);
+			// A missing or null state counts as NoState.
+			kingdom.State = (inputJson.HasFieldValue("state") ? ((KingdomState)inputJson["state"].i) : KingdomState.NoState);
 			kingdom.Alliance = ((inputJson.GetField("alliance").type != JsonNode.Type.NULL) ? inputJson.GetField("alliance").str : null);
 			kingdom.NameChangeCount = (inputJson.HasField("name_change_cnt") ? inputJson["name_change_cnt"].i : 0);
 			kingdom.XP = inputJson["xp"].l;

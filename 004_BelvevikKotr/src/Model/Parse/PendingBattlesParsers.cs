@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using Belvevik.Kotr.Model.Battles;
-using Belvevik.Kotr.Model.Unit;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Service;
 using Belvevik.Server.Api;
-using Belvevik.Server.Log;
 using Belvevik.Server.System;
 using Belvevik.Kotr.Context;
 

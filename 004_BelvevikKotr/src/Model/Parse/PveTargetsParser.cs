@@ -1,8 +1,6 @@
 using System;
-using Belvevik.Kotr.Exception;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Server.Api;
-using Belvevik.Server.Log;
 using Belvevik.Kotr.Model.Pve;
 using Belvevik.Server.System;
 

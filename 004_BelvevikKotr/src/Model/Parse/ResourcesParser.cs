@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Belvevik.Server.Api;
-using Belvevik.Server.Log;
 using Belvevik.Server.System;
 
 namespace Belvevik.Kotr.Model.Parse

@@ -1,5 +1,4 @@
 using Belvevik.Server.Api;
-using Belvevik.Server.Log;
 using Belvevik.Server.System;
 
 namespace Belvevik.Kotr.Model.Parse

@@ -1,6 +1,5 @@
 using System;
 using Belvevik.Server.Api;
-using Belvevik.Server.Log;
 using Belvevik.Server.System;
 using Belvevik.Kotr.Context;
 

@@ -1,7 +1,5 @@
 using Belvevik.Kotr.Model.WorldMap;
-using Belvevik.Kotr.Exception;
 using Belvevik.Server.Api;
-using Belvevik.Server.Log;
 using Belvevik.Server.System;
 
 namespace Belvevik.Kotr.Model.Parse

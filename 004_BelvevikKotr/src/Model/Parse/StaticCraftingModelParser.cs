@@ -1,7 +1,6 @@
 using Belvevik.Kotr.Buffs;
 using Belvevik.Kotr.Model.Items;
 using Belvevik.Server.Api;
-using Belvevik.Server.Log;
 using Belvevik.Server.System;
 using System;
 using System.Collections.Generic;

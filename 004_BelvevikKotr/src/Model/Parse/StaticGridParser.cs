@@ -1,8 +1,6 @@
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Server.Api;
-using Belvevik.Server.Log;
 using Belvevik.Server.System;
-using Belvevik.Kotr.Exception;
 
 namespace Belvevik.Kotr.Model.Parse
 {

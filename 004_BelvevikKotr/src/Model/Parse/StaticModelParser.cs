@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Belvevik.Kotr.Buffs;
 using Belvevik.Server.Api;
 using Belvevik.Server.System;
-using GSCore.System.Dt;
-using Belvevik.Server.Model.Config;
 
 namespace Belvevik.Kotr.Model.Parse
 {

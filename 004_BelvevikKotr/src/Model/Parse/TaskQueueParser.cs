@@ -1,6 +1,5 @@
 using Belvevik.Server.Api;
 using Belvevik.Server.System;
-using GSCore.System.Dt;
 
 namespace Belvevik.Kotr.Model.Parse
 {

@@ -72,8 +72,8 @@ namespace Belvevik.Kotr.Model.Platform {
 			string requestType = sourceSplitted[2];
 			string leaderboardIcon = string.Empty;
 			leaderboardIcon = json["icon"].str;
-			// Any value other than "player" is treated as a segment leaderboard.
-			LeaderboardRequestType leaderboardRequestType = requestType.Equals("player") ? LeaderboardRequestType.player: LeaderboardRequestType.segment;
+			// Any value other than "player" is treated as an alliance leaderboard.
+			LeaderboardRequestType leaderboardRequestType = requestType.Equals("player") ? LeaderboardRequestType.PLAYER: LeaderboardRequestType.ALLIANCE;
 						
 			string id = json["config_id"].str;
 			string description = json["desc"].str;
@@ -95,7 +95,7 @@ namespace Belvevik.Kotr.Model.Platform {
 						// Null result entries are logged and skipped, so the row count can be
 						// lower than the array length.
 						if(row.type == JsonNode.Type.NULL) {
-							DebugUtils.Log("ranking row is empty");
+							LogUtils.LogDebug("ranking row is empty");
 						} else {
 							rows.Add(RankingRow.FromJson(row));
 						}

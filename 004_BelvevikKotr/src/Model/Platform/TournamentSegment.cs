@@ -34,7 +34,7 @@ namespace Belvevik.Kotr.Model.Platform {
 			if (rewardsList.Count > 0) {
                 foreach(JsonNode jsonReward in rewardsList) {
 					if (jsonReward.type == JsonNode.Type.NULL) {
-						DebugUtils.Log("reward is null");
+						LogUtils.LogDebug("reward is null");
 					} else {
 						rewards.Add(Reward.FromJson(jsonReward));
 					}

@@ -1,4 +1,3 @@
-using Belvevik.Kotr.Model.Units;
 
 namespace Belvevik.Kotr.Model.WorldMap
 {

@@ -5,7 +5,6 @@ using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Service;
-using Belvevik.Kotr.Localization;
 using Belvevik.RoboPuppy;
 using UnityEngine;
 using Event = Belvevik.RoboPuppy.Event;

@@ -4,12 +4,10 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Belvevik.Kotr.Events;
-using Belvevik.Kotr.Gameflow;
 using Belvevik.Lumberjack;
 using Object = UnityEngine.Object;
 
 using Random = UnityEngine.Random;
-using UnityEngine.EventSystems;
 
 namespace Belvevik.AssetBundleManager
 {

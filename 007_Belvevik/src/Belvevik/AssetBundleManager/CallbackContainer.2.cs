@@ -6,9 +6,7 @@ using Object = UnityEngine.Object;
 
 using BestHTTP;
 
-using UnityEngine.Networking;
 
-using Belvevik.Kotr.Gameflow;
 using Belvevik.Kotr.Events;
 using Belvevik.Lumberjack;
 

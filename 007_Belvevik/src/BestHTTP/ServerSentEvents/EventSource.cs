@@ -1,7 +1,3 @@
-#if !UNITY_WEBGL || UNITY_EDITOR
-using BestHTTP.Extensions;
-#endif
-
 using BestHTTP.Logger;
 using LegacySystem;
 

@@ -1,6 +1,5 @@
 using System;
 
-using BestHTTP.Extensions;
 
 namespace BestHTTP.SignalR
 {

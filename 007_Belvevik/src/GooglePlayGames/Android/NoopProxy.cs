@@ -1,7 +1,6 @@
 using UnityEngine;
 using GooglePlayGames;
 using GooglePlayGames.OurUtils;
-using GooglePlayGames.BasicApi.Multiplayer;
 
 namespace GooglePlayGames.Android {
     /// <summary>

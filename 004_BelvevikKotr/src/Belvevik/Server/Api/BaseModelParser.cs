@@ -1,7 +1,6 @@
 #region
 
 using Belvevik.Server.System;
-using Gwi.Lumberjack;
 using UnityEngine;
 
 #endregion

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using Belvevik.Server.System;
-using Gwi.Lumberjack;
 using UnityEngine;
 
 #endregion

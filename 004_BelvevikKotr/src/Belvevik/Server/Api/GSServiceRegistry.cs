@@ -23,7 +23,7 @@ namespace Belvevik.Server.Api
             return GetEnumerator();
         }
 
-        internal void RegisterService<T>(GSService service) where T : GSService
+        internal void RegisterService<T>(T service) where T : GSService
         {
             LogUtils.LogDebug("Service Controller: New service registered. Type={0}", typeof(T));
             // Keyed by T, not by the service's runtime type, so GetService finds it only when

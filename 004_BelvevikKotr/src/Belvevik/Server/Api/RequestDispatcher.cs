@@ -136,7 +136,7 @@ namespace Belvevik.Server.Api
                     // Only parsing runs in OnDoWork. Storing, notifying and the caller's callback
                     // go through OnCompleteByCallerContext, the same ProcessResult as the
                     // synchronous branch.
-                    BelvevikThread thread = new BelvevikThread();
+                    DigitThread thread = new DigitThread();
 
                     thread.OnDoWork += (object arg, ref object data) =>
                     {

@@ -1,7 +1,7 @@
 namespace Belvevik.Server.Network
 {
-	using System.Collections.Generic;
-	using System.Text;
+	using global::System.Collections.Generic;
+	using global::System.Text;
 
 	using Belvevik.Server.Network;
 
@@ -11,6 +11,8 @@ namespace Belvevik.Server.Network
 	/// </summary>
 	internal class GetRequest : HttpRequest
 	{
+		public GetRequest(string url, string path) : base(url, path) { }
+
 		/// <summary>
 		/// Exposes the parameter map itself, not a copy, so entries added here appear in
 		/// UrlWithParams.

@@ -35,6 +35,7 @@ namespace Belvevik.Server.Network
 		internal RequestRetryTolerance RetryWaitPolicy { get; set; }
 		internal int MaxRetries { get; set; }
 		public Dictionary<string, string> Headers { get; private set; }
+		protected Dictionary<string, string> parameters = new Dictionary<string, string>();
 
 		public HttpRequest (string url, string path)
 		{

@@ -9,7 +9,8 @@ namespace Belvevik.StateManager.Client
 
 	/// <summary>
 	/// Severity rises down the list, from DEBUG (0) to FATAL (4), so levels can be compared as
-	/// integers.
+	/// integers. VERBOSE and OFF follow FATAL, and WARNING is another name for WARN; the app's log
+	/// hook maps these by name.
 	/// </summary>
 	public enum SMLogLevel
 	{
@@ -17,6 +18,9 @@ namespace Belvevik.StateManager.Client
 		INFO,
 		WARN,
 		ERROR,
-		FATAL
+		FATAL,
+		VERBOSE,
+		OFF,
+		WARNING = WARN
 	}
 }

@@ -334,7 +334,7 @@ namespace Belvevik.StateManager.Manager
 			foreach(UIController controller in Stack)
 			{
 				// Notifications never count, even when they have a background collider.
-				if(controller.TypeOfUI != UITypes.NOTIFICATION)
+				if(!StateManagerUtils.IsNotification(controller.TypeOfUI))
 				{
 					if(controller.HasBgCollider)
 					{

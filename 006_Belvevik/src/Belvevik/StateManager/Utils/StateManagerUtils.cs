@@ -52,9 +52,10 @@ namespace Belvevik.StateManager.Utils
 
         /// <summary>
         /// MoveOffscreen leaves the object active and only moves it. Any other mode toggles its
-        /// active state, and the success flag from SetActive is dropped here.
+        /// active state, and the success flag from SetActive is dropped here. Left out, active is
+        /// false: the object goes into its cached (hidden) state.
         /// </summary>
-        public static void SetGOCacheState(GameObject go, CacheMode mode, bool active)
+        public static void SetGOCacheState(GameObject go, CacheMode mode, bool active = false)
         {
             if (mode == CacheMode.MoveOffscreen)
             {

@@ -1,8 +1,6 @@
 using UnityEngine;
-using Belvevik.Kotr.Client;
 using Belvevik.Shared.UI.API;
 using Belvevik.Shared.UI;
-using Belvevik.Shared.Loader;
 using Belvevik.Kotr.Model.Items;
 using Belvevik.Shared.Utility;
 

@@ -149,7 +149,7 @@ namespace Belvevik.Kotr.Events
 			}
 		}
 
-		public static void TriggerOpenCraftingScreen(SceneMode mode, Dictionary<string, object> args)
+		public static void TriggerOpenCraftingScreen(SceneMode mode, Dictionary<string, object> args = null)
 		{
 			if (OnOpenCraftingScreenDelegate != null)
 			{

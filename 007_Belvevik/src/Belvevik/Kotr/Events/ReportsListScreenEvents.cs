@@ -1,7 +1,4 @@
-using Belvevik.Shared.Events;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.GameNews;
-using Belvevik.Kotr.Model.Home;
 using Belvevik.Kotr.Services;
 using UnityEngine;
 

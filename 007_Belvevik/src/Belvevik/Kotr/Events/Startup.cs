@@ -1,7 +1,4 @@
 using UnityEngine;
-using Common;
-using Lumberjack;
-using Messages;
 
 namespace Belvevik.Kotr.Events
 {

@@ -13,8 +13,8 @@ namespace Belvevik.Kotr.Leaderboards
     public class TournamentInfoWidget : MonoBehaviour
     {
         /// <summary>
-        /// The running mode is lower-cased before being inserted, so Upcoming becomes the key
-        /// suffix "upcoming".
+        /// The running mode is lower-cased before being inserted, so ANNOUNCING becomes the key
+        /// suffix "announcing".
         /// </summary>
         private static readonly string TIME_FMT_KEY = "leaderboards_screen_tournament_mode_{0}";
 
@@ -26,7 +26,7 @@ namespace Belvevik.Kotr.Leaderboards
         [SerializeField] private RadioButton    _longDescriptionRadio;
         [SerializeField] private RadioButton    _longDescriptionCloseRadio;
         /// <summary>
-        /// Raised every frame while time remaining is at or below 0 in a mode other than Upcoming,
+        /// Raised every frame while time remaining is at or below 0 in a mode other than ANNOUNCING,
         /// so a handler may be called many times.
         /// </summary>
         public UIEventListener.VoidDelegate onNoTimeRemaining;
@@ -90,7 +90,7 @@ namespace Belvevik.Kotr.Leaderboards
             this._leftLabel.text = L10NUtils.Localize(string.Format(TIME_FMT_KEY, _mode.ToString().ToLower()));
             // The countdown is hidden for upcoming tournaments; the time text is still updated but
             // not shown.
-            this._timeRemaining.gameObject.SetActive(_mode != TournamentRunningMode.Upcoming);
+            this._timeRemaining.gameObject.SetActive(_mode != TournamentRunningMode.ANNOUNCING);
             this.UpdateTimeRemaining();
 
             this._description.text = Utilities.ProcessPlatformString(this._tournament.Description);
@@ -119,7 +119,7 @@ namespace Belvevik.Kotr.Leaderboards
                 // Fires on every frame after expiry, not just once, until the mode changes or the
                 // handler stops it.
                 if (onNoTimeRemaining != null &&
-                    newMode != TournamentRunningMode.Upcoming &&
+                    newMode != TournamentRunningMode.ANNOUNCING &&
                     this._tournament.TimeInfo.TimeRemaining <= 0)
                 {
                     onNoTimeRemaining(this.gameObject);

@@ -9,7 +9,7 @@ using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Model.WorldMap;
-using Belvevik.Kotr.Model.GameState;
+using static Belvevik.Kotr.Model.GameState;
 using Belvevik.Kotr.Services.ClientConfig;
 using Belvevik.Kotr.Services.Tutorial;
 using Belvevik.Kotr.View.Chat.Mediators;
@@ -25,6 +25,7 @@ using Belvevik.StateManager.Client.Events;
 using Cymetec;
 using SharpRaven;
 using Logger = Belvevik.Lumberjack.Logger;
+using Screen = UnityEngine.Screen;
 
 namespace Belvevik.Kotr.Services
 {
@@ -323,6 +324,7 @@ namespace Belvevik.Kotr.Services
         }
 
         public LanguageManager LanguageManager { get; protected set; }
+        public Belvevik.Kotr.ClientData.GameController GameController { get; protected set; }
         public MaintenanceManager MaintenanceManager { get; protected set; }
 
         public void SetupAssetManager(string urlBase, string manifest)
@@ -334,15 +336,15 @@ namespace Belvevik.Kotr.Services
             {
                 if (Application.isEditor)
                 {
-                    _assetBundleManager = new Belvevik.AssetBundleManager.AssetBundleManager(urlBase, manifest, AssetBundleManagerOptions.IsEditor, usingManifest: false);
+                    _assetBundleManager = new Belvevik.AssetBundleManager.AssetBundleManager(urlBase, manifest, AssetBundleManagerOptions.IsEditor, trackCallbacks: false);
                 }
                 else if (Application.isWebPlayer)
                 {
-                    _assetBundleManager = new Belvevik.AssetBundleManager.AssetBundleManager(urlBase, manifest, AssetBundleManagerOptions.None, usingManifest: false);
+                    _assetBundleManager = new Belvevik.AssetBundleManager.AssetBundleManager(urlBase, manifest, AssetBundleManagerOptions.None, trackCallbacks: false);
                 }
                 else
                 {
-                    _assetBundleManager = new Belvevik.AssetBundleManager.AssetBundleManager(urlBase, manifest, AssetBundleManagerOptions.LoadLocal, usingManifest: false);
+                    _assetBundleManager = new Belvevik.AssetBundleManager.AssetBundleManager(urlBase, manifest, AssetBundleManagerOptions.LoadLocal, trackCallbacks: false);
                 }
 
                 // Both the state-manager plugin and the texture manager must share this one
@@ -397,7 +399,7 @@ namespace Belvevik.Kotr.Services
 
         private void OnCloseAppDialogResult(Alert.Action action)
         {
-            if (action == Alert.Action.CONFIRMED)
+            if (action == Alert.Action.confirmed)
             {
                 Application.Quit();
             }
@@ -408,7 +410,7 @@ namespace Belvevik.Kotr.Services
         /// </summary>
         private void HandleReloadTriggered()
         {
-            IAccountsService accountsService = (IAccountsService)Context.KotrContext.Instance.Services.GetService(KotrContext.ServiceType.ACCOUNTS);
+            IAccountsService accountsService = (IAccountsService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.ACCOUNTS_SERVICE);
             if (accountsService != null)
             {
                 accountsService.ResetAccountDetails();

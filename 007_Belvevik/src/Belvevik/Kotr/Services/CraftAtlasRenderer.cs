@@ -207,7 +207,7 @@ public class CraftAtlasRenderer : MonoBehaviour
     ClearRenderTarget();
     _renderTexture.filterMode = FilterMode.Bilinear;
     // Listeners must re-render their icons, because every slot is empty after Create().
-    CraftItemManager.TriggerOnRenderTextureRecreate();
+    Belvevik.Kotr.Events.CraftItemManager.TriggerOnRenderTextureRecreate();
     Lumberjack.Logger.LogUi(Lumberjack.LogLevel.WARN, "CraftAtlasRenderer::RecreateRenderTexture() Recreated RenderTexture");
   }
 
@@ -289,7 +289,7 @@ public class CraftAtlasRenderer : MonoBehaviour
 
   
   void ApplyConfig(CraftItemConfig config) {
-    if (config != null && config.item != null && config.item.Type == ItemType.Sigil) {
+    if (config != null && config.item != null && config.item.Type == ItemType.ITEM) {
       
       // The sigil prefab is loaded once and reused for both passes. CleanUpMeshesIfNeeded destroys
       // it at the end of RenderConfigToSlot.
@@ -321,8 +321,8 @@ public class CraftAtlasRenderer : MonoBehaviour
     BG2.gameObject.SetActive(!glowMode && config != null && !config.noBG);
     BG3.gameObject.SetActive(!glowMode && config != null && !config.noBG);
 
-    ItemUpResSprite.gameObject.SetActive(!glowMode && config != null && config.item != null && !config.grayScale && config.item.Type == ItemType.Sigil);
-    ItemUpResSpriteGray.gameObject.SetActive(!glowMode && config != null && config.item != null && config.grayScale && config.item.Type == ItemType.Sigil);
+    ItemUpResSprite.gameObject.SetActive(!glowMode && config != null && config.item != null && !config.grayScale && config.item.Type == ItemType.ITEM);
+    ItemUpResSpriteGray.gameObject.SetActive(!glowMode && config != null && config.item != null && config.grayScale && config.item.Type == ItemType.ITEM);
 
     MaterialBGPip.gameObject.SetActive(!glowMode && config != null && config.item != null && config.hasPip);
     
@@ -349,18 +349,18 @@ public class CraftAtlasRenderer : MonoBehaviour
       int itemId = (int)config.item.ItemId;
       Color32 modColor = Color.black;
       Color color = Color.white;
-      if (config.item.Type == ItemType.GemstoneSmall) {
+      if (config.item.Type == ItemType.CRAFTING_STONE) {
         CraftMaterialColorSettings.MaterialSetting s = colorSettings.CraftStoneSettings[level];
         modColor = s.bgColor;
         color = s.glowColor;
         
-        BelvevikBaseTile.CachedSpriteData sd = new BelvevikBaseTile.CachedSpriteData();
+        DigitBaseTile.CachedSpriteData sd = new DigitBaseTile.CachedSpriteData();
         sd.FillData(MaterialAtlas.GetSprite ("material_slot_pip"), MaterialAtlas, false);
         MaterialBGPip.mesh.vertices = sd.vertices;
         MaterialBGPip.mesh.uv = sd.uvs;
         MaterialBGPip.mesh.triangles = new int[] { 0, 1, 2, 2, 1, 3 };
 
-        BelvevikBaseTile.CachedSpriteData sdd = new BelvevikBaseTile.CachedSpriteData();
+        DigitBaseTile.CachedSpriteData sdd = new DigitBaseTile.CachedSpriteData();
         sdd.FillData(MaterialAtlas.GetSprite ("crafting_stone_1_" + (level + 1)), MaterialAtlas, false);
         BaseSprite.mesh.vertices = sdd.vertices;
         BaseSprite.mesh.uv = sdd.uvs;
@@ -372,7 +372,7 @@ public class CraftAtlasRenderer : MonoBehaviour
         if (!glowMode) {
           for (int i = 0; i < spriteNames.Length; i++) { 
             string spriteName = spriteNames[i];
-            BelvevikBaseTile.CachedSpriteData sprite = new BelvevikBaseTile.CachedSpriteData();
+            DigitBaseTile.CachedSpriteData sprite = new DigitBaseTile.CachedSpriteData();
             sprite.FillData(MaterialAtlas.GetSprite (spriteName), MaterialAtlas, false);
             
             float alpha = 255;
@@ -403,18 +403,18 @@ public class CraftAtlasRenderer : MonoBehaviour
             meshes[i].mesh.triangles = new int[] { 0, 1, 2, 2, 1, 3 };
           }
         }
-      } else if (config.item.Type == ItemType.MaterialA) {
+      } else if (config.item.Type == ItemType.MATERIAL) {
         // Rarity 0 and 1 both use MaterialSettings[0].
         CraftMaterialColorSettings.MaterialSetting s  = colorSettings.MaterialSettings[Mathf.Max(config.item.Rarity - 1, 0)];
         modColor = s.bgColor;
         color = s.glowColor;
-        BelvevikBaseTile.CachedSpriteData sd = new BelvevikBaseTile.CachedSpriteData();
+        DigitBaseTile.CachedSpriteData sd = new DigitBaseTile.CachedSpriteData();
         sd.FillData(MaterialAtlas.GetSprite ("material_slot_pip"), MaterialAtlas, false);
         MaterialBGPip.mesh.vertices = sd.vertices;
         MaterialBGPip.mesh.uv = sd.uvs;
         MaterialBGPip.mesh.triangles = new int[] { 0, 1, 2, 2, 1, 3 };
         
-        BelvevikBaseTile.CachedSpriteData sdd = new BelvevikBaseTile.CachedSpriteData();
+        DigitBaseTile.CachedSpriteData sdd = new DigitBaseTile.CachedSpriteData();
         sdd.FillData(MaterialAtlas.GetSprite (config.materialSpriteName), MaterialAtlas, false);
         // Lower-level materials are drawn smaller. Index 0 is drawn at 65% size and index 5 at
         // full size.
@@ -429,7 +429,7 @@ public class CraftAtlasRenderer : MonoBehaviour
         if (!glowMode) {
           for (int i = 0; i < spriteNames.Length; i++) { 
             string spriteName = spriteNames[i];
-            BelvevikBaseTile.CachedSpriteData sprite = new BelvevikBaseTile.CachedSpriteData();
+            DigitBaseTile.CachedSpriteData sprite = new DigitBaseTile.CachedSpriteData();
             sprite.FillData(MaterialAtlas.GetSprite (spriteName), MaterialAtlas, false);
             float alpha = 255;
             switch (i) {
@@ -455,7 +455,7 @@ public class CraftAtlasRenderer : MonoBehaviour
             meshes[i].mesh.triangles = new int[] { 0, 1, 2, 2, 1, 3 };
           }
         }
-      } else if (config.item.Type == ItemType.Sigil) {
+      } else if (config.item.Type == ItemType.ITEM) {
         if (_loadedMesh) {
           ItemPlacementHelper helper = _loadedMesh.GetComponent<ItemPlacementHelper>();
           modColor = helper.BgColor;
@@ -469,7 +469,7 @@ public class CraftAtlasRenderer : MonoBehaviour
         if (!glowMode) {
           for (int i = 0; i < spriteNames.Length; i++) { 
             string spriteName = spriteNames[i];
-            BelvevikBaseTile.CachedSpriteData sprite = new BelvevikBaseTile.CachedSpriteData();
+            DigitBaseTile.CachedSpriteData sprite = new DigitBaseTile.CachedSpriteData();
             sprite.FillData(MaterialAtlas.GetSprite (spriteName), MaterialAtlas, false);
             float alpha = 255;
             switch (i) {
@@ -527,14 +527,14 @@ public class CraftAtlasRenderer : MonoBehaviour
         GlowSprite.mesh.uv = UVs;
         
         int colorModifier = 255;
-        if (config.item.Type == ItemType.MaterialA) 
+        if (config.item.Type == ItemType.MATERIAL) 
         {
           // For materials and sigils, the glow brightness ramps from 0 at index 1 to 255 at index
           // 4. Stones ramp from 20 to 120.
           colorModifier = Shared.Utility.Utilities.LinearMap(level, 1, 4, 0, 255);
-        } else if (config.item.Type == ItemType.GemstoneSmall) {
+        } else if (config.item.Type == ItemType.CRAFTING_STONE) {
           colorModifier = Shared.Utility.Utilities.LinearMap(level, 0, 8, 20, 120);
-        } else if (config.item.Type == ItemType.Sigil) {
+        } else if (config.item.Type == ItemType.ITEM) {
           colorModifier = Shared.Utility.Utilities.LinearMap(level, 1, 4, 0, 255);
         }
         // The glow colour components are 0..1 floats, so multiplying by the modifier gives 0..255

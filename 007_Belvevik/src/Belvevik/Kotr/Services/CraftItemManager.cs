@@ -520,13 +520,13 @@ namespace Belvevik.Kotr.Services
                 this.ItemId = item.ItemId;
                 switch (Type)
                 {
-                    case ItemType.Crafting:
+                    case ItemType.CRAFTING_STONE:
                         this._craftingStoneInfo = item.CraftingStoneInfo;
                         break;
-                    case ItemType.Material:
+                    case ItemType.MATERIAL:
                         this._materialInfo = item.MaterialInfo;
                         break;
-                    case ItemType.Commander:
+                    case ItemType.ITEM:
                         this._commanderItemInfo = item.CommanderItemInfo;
                         break;
                 }

@@ -230,7 +230,7 @@ namespace Belvevik.Kotr.Services
             _renderTexture.Create();
             ClearRenderTarget();
             _renderTexture.filterMode = FilterMode.Point;
-            SigilManager.TriggerOnRenderTextureRecreate();
+            Belvevik.Kotr.Events.SigilManager.TriggerOnRenderTextureRecreate();
             Belvevik.Lumberjack.Logger.LogUi(LogLevel.WARN, "SigilAtlasRenderer::RecreateRenderTexture() Recreated RenderTexture");
         }
 

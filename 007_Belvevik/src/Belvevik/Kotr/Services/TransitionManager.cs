@@ -49,13 +49,13 @@ namespace Belvevik.Kotr.Services
         {
             // Removing before adding keeps a single subscription if this constructor runs more
             // than once.
-            Crafting.OnOpenCraftingScreen -= HandleOpenCraftingEvent;
-            Crafting.OnOpenCraftingScreen += HandleOpenCraftingEvent;
+            Belvevik.Kotr.Events.Crafting.OnOpenCraftingScreen -= HandleOpenCraftingEvent;
+            Belvevik.Kotr.Events.Crafting.OnOpenCraftingScreen += HandleOpenCraftingEvent;
         }
 
         ~TransitionManager()
         {
-            Crafting.OnOpenCraftingScreen -= HandleOpenCraftingEvent;
+            Belvevik.Kotr.Events.Crafting.OnOpenCraftingScreen -= HandleOpenCraftingEvent;
         }
 
         public string GetCurrentSceneName()

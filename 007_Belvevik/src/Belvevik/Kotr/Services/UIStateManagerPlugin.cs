@@ -14,7 +14,7 @@ namespace Belvevik.Kotr.Services{
 
 		}
 
-		public AssetBundleManager AssetManager { get; set; }
+		public Belvevik.AssetBundleManager.AssetBundleManager AssetManager { get; set; }
 
 		/// <summary>
 		/// Installs this plugin's callbacks on the shared state manager context, so logging, asset

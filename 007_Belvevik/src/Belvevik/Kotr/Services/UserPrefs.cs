@@ -27,6 +27,8 @@ namespace Belvevik.Kotr.Services {
 		public static readonly string KEY_CONFIRM_DISCARD_LOOT = "DiscardLoot_";
 		public static readonly string KEY_DEFENSE_REPORTS = "DefenseReports_";
 		public static readonly string KEY_PUSH_NOTIFICATIONS = "recieve_push_notifications_";
+		public static readonly string NOTIFICATION_UPGRADE_TIME_COMPLETE_KEY_G = "notification_upgrade_time_complete";
+		public static readonly string NOTIFICATION_ACTION_TEXT_KEY_G = "notification_action_text";
 
 		public delegate void PlayerPrefChangedEvent(string key);
 		public static  event PlayerPrefChangedEvent OnPlayerPrefChangedEvent;

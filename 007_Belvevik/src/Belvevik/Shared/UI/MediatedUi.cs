@@ -9,8 +9,6 @@ using Belvevik.Kotr.Services;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Lumberjack;
 using Belvevik.Server.Api;
-using Belvevik.Shared.Audio;
-using Belvevik.Shared.ClientServices;
 using Belvevik.Shared.UI.API;
 using UnityEngine;
 
@@ -140,9 +138,9 @@ namespace Belvevik.Shared.UI
 
 			var services = KotrContext.Instance.Services;
 
-			AccountsService = (IAccountsService)services.GetService(KotrContext.ServiceType.AccountsService);
-			ChestsService = (IChestService)services.GetService(KotrContext.ServiceType.ChestService);
-			MessagesService = (IMessagesService) services.GetService(KotrContext.ServiceType.MessagesService);
+			AccountsService = (IAccountsService)services.GetService(KotrContext.ServiceType.ACCOUNTS_SERVICE);
+			ChestsService = (IChestService)services.GetService(KotrContext.ServiceType.CHEST_SERVICE);
+			MessagesService = (IMessagesService) services.GetService(KotrContext.ServiceType.MESSAGES_SERVICE);
 
 			Awoken();
 		}

@@ -10,14 +10,12 @@ using Belvevik.Lumberjack;
 using Belvevik.Shared.UI.Widget;
 using Belvevik.Shared.UI.Widget.API;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Shared.Utility.String;
 using Belvevik.StateManager.Client;
 using System.Security.Cryptography;
 using System.Text;
-using Belvevik.Kotr.Model.Platform.UserAccount;
+using static Belvevik.Kotr.Model.Platform.UserAccount;
 using Belvevik.Kotr.Buffs;
 using UnityEngine;
-using Belvevik.Kotr.Model.Json;
 
 namespace Belvevik.Shared.Utility
 {
@@ -240,16 +238,16 @@ namespace Belvevik.Shared.Utility
         {
             switch (resourceType)
             {
-                case ResourceTypes.Food:
+                case ResourceTypes.FOOD:
                     return KOTR_FOOD_Color;
 
-                case ResourceTypes.Ore:
+                case ResourceTypes.ORE:
                     return KOTR_ORE_Color;
 
-                case ResourceTypes.Stone:
+                case ResourceTypes.STONE:
                     return KOTR_STONE_Color;
 
-                case ResourceTypes.Timber:
+                case ResourceTypes.TIMBER:
                     return KOTR_TIMBER_Color;
             }
 
@@ -262,7 +260,7 @@ namespace Belvevik.Shared.Utility
         /// <returns></returns>
         public static CommanderSpec.Platform GetCurrentPlatformMask()
         {
-            CommanderSpec.Platform platformMask = CommanderSpec.Platform.Android;
+            CommanderSpec.Platform platformMask = CommanderSpec.Platform.ANDROID;
 #if UNITY_IPHONE
             platformMask = CommanderSpec.Platform.iOS;
 #endif
@@ -412,7 +410,7 @@ namespace Belvevik.Shared.Utility
                 data.CloseOnBgClick = true;
                 data.HasBgCollider = true;
                 data.IgnoreBackButton = false;
-                data.TypeOfUI = UITypes.PERSISTENT;
+                data.TypeOfUI = UITypes.PANEL;
                 alert = ClientSingleton.Instance.UIStateManager.InstantiateUI(
                     "Dialog",
                     data,
@@ -624,7 +622,7 @@ namespace Belvevik.Shared.Utility
             return (GameObject)GameObject.Instantiate(ClientSingleton.Instance.AssetBundleManager.ResourcesLoad(resourceId));
         }
 
-        public static GameObject InstantiatePrefab(string resourceId, GameObject parent, bool resetTransform)
+        public static GameObject InstantiatePrefab(string resourceId, GameObject parent, bool resetTransform = true)
         {
             GameObject createdGo =  (GameObject)(GameObject.Instantiate(ClientSingleton.Instance.AssetBundleManager.ResourcesLoad(resourceId)) as GameObject);
             createdGo.transform.parent = parent.transform;
@@ -778,7 +776,7 @@ namespace Belvevik.Shared.Utility
 
         public static string GetAccountId()
         {
-            AccountsService accountsService = KotrContext.Instance.Services.GetService(Belvevik.Kotr.Context.KotrContext.ServiceType.Accounts) as AccountsService;
+            AccountsService accountsService = KotrContext.Instance.Services.GetService(Belvevik.Kotr.Context.KotrContext.ServiceType.ACCOUNTS_SERVICE) as AccountsService;
             if (accountsService != null && accountsService.GetUserAccount() != null)
                 return accountsService.GetUserAccount().InstanceAccountId;
 
@@ -912,28 +910,28 @@ namespace Belvevik.Shared.Utility
             {
                 case RuntimePlatform.IPhonePlayer:
                 {
-                    return ClientPlatform.Android;
+                    return ClientPlatform.iOS;
                 }
 
                 case RuntimePlatform.Android:
                 {
-                    return ClientPlatform.iOS;
+                    return ClientPlatform.GooglePlay;
                 }
 				
             	case RuntimePlatform.WP8Player:
 				{	
-					return ClientPlatform.Web;
+					return ClientPlatform.WP8;
 				}
 
                 case RuntimePlatform.MetroPlayerX86:
                 case RuntimePlatform.MetroPlayerX64:
                 case RuntimePlatform.MetroPlayerARM:
                 {
-                    return ClientPlatform.Mac;
+                    return ClientPlatform.WindowsStoreApp;
                 }
                 default:
                 {
-                    return ClientPlatform.Default;
+                    return ClientPlatform.DesktopBrowser;
                 }
             }
         }
@@ -955,18 +953,18 @@ namespace Belvevik.Shared.Utility
             int refIndex = 0;
             switch (buffUnit)
             {
-                case BuffUnitTypes.AllUnitTypes:
+                case BuffUnitTypes.ALL:
                     {
                         localizedKey = APPLIES_TO_ALL_KEY;
                         break;
                     }
-                case BuffUnitTypes.UnitType:
+                case BuffUnitTypes.UNIT_TYPE:
                     {
                         localizedKey = APPLIES_TO_TYPE_KEY;
                         refIndex = buff.UnitRefType;
                         break;
                     }
-                case BuffUnitTypes.UnitID:
+                case BuffUnitTypes.UNIT_ID:
                     {
                         localizedKey = APPLIES_TO_UNIT_KEY;
                         refIndex = buff.UnitRefId;

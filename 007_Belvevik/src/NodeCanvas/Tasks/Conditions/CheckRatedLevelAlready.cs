@@ -23,7 +23,7 @@ namespace NodeCanvas.Tasks.Conditions
         protected override bool OnCheck()
         {
             bool rated = false;
-            ClientConfig.GameConfig gameConfig = ClientSingleton.Instance.GameConfig;
+            Belvevik.Kotr.Services.ClientConfig.GameConfig gameConfig = ClientSingleton.Instance.GameConfig;
             string ratedVersion = UserPrefs.GetString("ratedVersion", true);
             // The check is a substring match, so a stored string can cover several versions, or a
             // longer version that contains the current one.

@@ -73,7 +73,7 @@ namespace Belvevik.Kotr.Services.ClientConfig
 
 			for (var i = 0; i < arrayOfAssets.list.Count; i++)
 			{
-				AssetConfig asset = AssetConfig.FromJson(arrayOfAssets.list[i], name);
+				AssetConfig asset = AssetConfig.FromJson((JsonNode)arrayOfAssets.list[i], name);
 				assets.Add(asset);
 			}
 
@@ -81,16 +81,16 @@ namespace Belvevik.Kotr.Services.ClientConfig
 			{
 				// Entries without a type field are skipped silently, so an empty object in the
 				// array is allowed.
-				if(arrayOfScaffoldAssets.list[i].HasField("type")){
-				AssetConfig scaffoldAssetConfig = AssetConfig.FromJson(arrayOfScaffoldAssets.list[i], name);
+				if(((JsonNode)arrayOfScaffoldAssets.list[i]).HasField("type")){
+				AssetConfig scaffoldAssetConfig = AssetConfig.FromJson((JsonNode)arrayOfScaffoldAssets.list[i], name);
 				scaffoldAssets.Add(scaffoldAssetConfig);
 				}
 			}
 
 			for (var i = 0; i < arrayOfPlotAssets.list.Count; i++)
 			{
-				if(arrayOfPlotAssets.list[i].HasField("type")){
-					AssetConfig scaffoldAssetConfig = AssetConfig.FromJson(arrayOfPlotAssets.list[i], name);
+				if(((JsonNode)arrayOfPlotAssets.list[i]).HasField("type")){
+					AssetConfig scaffoldAssetConfig = AssetConfig.FromJson((JsonNode)arrayOfPlotAssets.list[i], name);
 					plotAssets.Add(scaffoldAssetConfig);
 				}
 			}
@@ -109,7 +109,7 @@ namespace Belvevik.Kotr.Services.ClientConfig
 					// adds Roof to the list under Tower. Empty segments are dropped, so
 					// "/Tower//Roof" parses the same way. A name with no slash leaves only one
 					// element, and reading index 1 then throws.
-					var assetToHide = arrayOfHideAssets.list[i].GetField( "name" ).str.Split( separator, StringSplitOptions.RemoveEmptyEntries );
+					var assetToHide = ((JsonNode)arrayOfHideAssets.list[i]).GetField( "name" ).str.Split( separator, StringSplitOptions.RemoveEmptyEntries );
 					// Repeated parents add to the same list, and duplicate parts are kept as-is.
 					if ( assetsToHide.ContainsKey( assetToHide[0] ) )
 					{

@@ -91,7 +91,7 @@ namespace Belvevik.Kotr.Services.Context
 				KotrContext.Instance.PlatformApiKey = platformApiKey;
 
                 // Chat and alliance chat each get their own service instance.
-                KotrContext.Instance.SetupChat(chatService: new WebSocketChatService(), newAllianceChatService: new WebSocketChatService());
+                KotrContext.Instance.SetupChat(chatService: new WebSocketChatService(), eventService: new WebSocketChatService());
 				KotrContext.Instance.SetupCaching (UnityEngine.Application.persistentDataPath, isWebPlayer);
 				// Reads ClientSingleton's GameConfig, so the game config must be loaded before
 				// this runs.
@@ -115,10 +115,10 @@ namespace Belvevik.Kotr.Services.Context
             // This is not guarded by the initialised flags, so it applies on every call, including
             // before InitialiseContext.
             KotrContext.Instance.SetupGame (
-                gameServerUrl:       gameServerUrl, 
-                chatServerUrl:       chatServerUrl, 
+                gameUrl:             gameServerUrl, 
+                chatUrl:             chatServerUrl, 
                 bellmanEventsUrl:    bellmanEventsUrl,
-                useAsyncJsonParsing: Shared.Utility.Utilities.UseAsyncJsonParsing());
+                asyncJsonParsing:    Shared.Utility.Utilities.UseAsyncJsonParsing());
         }
 
         /// <summary>
@@ -139,9 +139,9 @@ namespace Belvevik.Kotr.Services.Context
 				if (NetworkInitialised == false)
 				{
 					KotrContext.Instance.SetupPlatform(
-                        accountsServerUrl: accountsServerUrl, 
-                        paymentsServerUrl: paymentsServerUrl, 
-                        platformServicesUrl: platformServicesUrl);
+                        accountsUrl: accountsServerUrl, 
+                        paymentsServerAddress: paymentsServerUrl, 
+                        platformServicesServerAddress: platformServicesUrl);
 					NetworkInitialised = true;
 				}
 				else
@@ -165,9 +165,9 @@ namespace Belvevik.Kotr.Services.Context
 			if(ContextInitialised && NetworkInitialised)
 			{
 				KotrContext.Instance.OverridePlatformUrls(
-					accountsServerUrl: accountsServerUrl, 
-					paymentsServerUrl: paymentsServerUrl, 
-					platformServicesUrl: platformServicesUrl);
+					accountsUrl: accountsServerUrl, 
+					paymentsServerAddress: paymentsServerUrl, 
+					platformServicesServerAddress: platformServicesUrl);
 			}
 			else
 			{

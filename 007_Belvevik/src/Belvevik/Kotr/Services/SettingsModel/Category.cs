@@ -30,7 +30,7 @@ namespace Belvevik.Kotr.Services.SettingsModel
 
 				var items = new List<BaseSettingsRowItem>();
 				var itemNodes = inputNode.GetField("items");
-				foreach(var itemNode in itemNodes.list)
+				foreach(JsonNode itemNode in itemNodes.list)
 				{
 					var type = (itemNode.GetField("type").str);
 					switch(type)

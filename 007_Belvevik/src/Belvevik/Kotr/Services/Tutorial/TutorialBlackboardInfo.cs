@@ -9,7 +9,7 @@ namespace Belvevik.Kotr.Services.Tutorial
     /// </summary>
     public class TutorialBlackboardInfo
     {
-        public TutorialBlackboardInfo(IComparable additionalInfo, IComparable value, GameObject go, Vector2 posOffset)
+        public TutorialBlackboardInfo(IComparable additionalInfo, IComparable value, GameObject go = null, Vector2 posOffset = default(Vector2))
         {
             AdditionalInfo = additionalInfo;
             Value = value;

@@ -10,6 +10,7 @@ using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Kotr.Services.ClientConfig;
+using Screen = UnityEngine.Screen;
 using Logger = Belvevik.Lumberjack.Logger;
 
 namespace Belvevik.Kotr.Services.Tutorial

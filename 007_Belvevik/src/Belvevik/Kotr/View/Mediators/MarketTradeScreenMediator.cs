@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Belvevik.Kotr.Services.View;
 using Belvevik.Kotr.Model;
-using L10N = Belvevik.Shared.Utility.Locale.L10NUtils;
-using Loading = Belvevik.Kotr.Services.View.LoadingService;
 using Belvevik.Kotr.Events.Server;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.View.Hud.Mediators;
@@ -67,8 +64,8 @@ namespace Belvevik.Kotr.View.Mediators
 			int silverValue = this.MarketplaceService.GetSilverValue(tradeQty);
 
 			List<MarketResource> options = new List<MarketResource>();
-			options.Add(new MarketResource(ResourceTypes.METAL, 0, silverValue));
-			options.Add(new MarketResource(ResourceTypes.WOOD, 0, silverValue));
+			options.Add(new MarketResource(ResourceTypes.ORE, 0, silverValue));
+			options.Add(new MarketResource(ResourceTypes.TIMBER, 0, silverValue));
 			options.Add(new MarketResource(ResourceTypes.FOOD, 0, silverValue));
 			options.Add(new MarketResource(ResourceTypes.SILVER, 0, silverValue));
 

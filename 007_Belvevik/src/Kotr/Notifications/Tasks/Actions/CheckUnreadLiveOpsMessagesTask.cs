@@ -19,7 +19,7 @@ namespace Kotr.Notifications.Tasks.Actions
         /// </summary>
         protected override bool OnCheck()
         {
-            var messageService = (MessagesService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.MESSAGES);
+            var messageService = (MessagesService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.MESSAGES_SERVICE);
             return GameNewsView.AnyUnreadGameNewsItems(messageService.GetMessages());
         }
     }

@@ -34,8 +34,8 @@ namespace Kotr.Notifications.Tasks.Actions
                 // synchronously is still caught.
                 LiveOpsEvents.OnMessagesReceived += HandleOnMessagesReceived;
                 PlatformEvents.OnPlatformError += HandleOnPlatformError;
-                var messageService = (MessagesService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.MESSAGES);
-                var accountsService = (AccountsService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.ACCOUNTS);
+                var messageService = (MessagesService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.MESSAGES_SERVICE);
+                var accountsService = (AccountsService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.ACCOUNTS_SERVICE);
                 UserAccount account = accountsService.GetUserAccount();
                 messageService.GetLiveOpsMessages(account.InstanceAccountId, account.MasterSessionId, L10NUtils.GetCurrentLanguageCode());
             }

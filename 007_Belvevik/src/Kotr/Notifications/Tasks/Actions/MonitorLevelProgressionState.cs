@@ -77,9 +77,9 @@ namespace Kotr.Notifications.Tasks.Actions
         private void OnKingdomStateChange()
         {
             Logger.LogUi(LogLevel.DEBUG, "MonitorLevelProgressionState::OnKingdomStateChange " + SettlementService.GetKingdomState().ToString());
-            // With an INVALID state nothing is sent, and the action keeps waiting for the next
+            // With no state (NoState) nothing is sent, and the action keeps waiting for the next
             // change.
-            if (SettlementService.GetKingdomState() != KingdomState.INVALID)
+            if (SettlementService.GetKingdomState() != KingdomState.NoState)
             {
 
                 MarkTimeOfLastHandleStateRequest();

@@ -38,7 +38,7 @@ namespace Belvevik.Kotr.View.BattleReport.Mediators {
 		/// </summary>
 		public void GetMessage( string id ) {
 			UserAccount userAccount = AccountsService.GetUserAccount();
-			MessagesService.GetSingleLiveOpsMessage( userAccount.InstanceAccountId, userAccount.MasterSessionId, Shared.Utility.Locale.L10NUtils.GetCurrentLanguageCode(), id );
+			MessagesService.GetSingleLiveOpsMessage( userAccount.InstanceAccountId, userAccount.MasterSessionId, Belvevik.Shared.Utility.Locale.L10NUtils.GetCurrentLanguageCode(), id );
 		}
 
 		private void HandlePlatformError( KOTRError error ) {

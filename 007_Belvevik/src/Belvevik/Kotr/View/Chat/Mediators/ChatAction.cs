@@ -1,5 +1,4 @@
 using System;
-using Belvevik.Kotr.View.Chat.Components;
 using UnityEngine;
 
 namespace Belvevik.Kotr.View.Chat.Mediators

@@ -1,14 +1,10 @@
 using System;
 using UnityEngine;
 
-using Digit.Gripe.Client;
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Core.Server;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.Player;
 using Belvevik.Kotr.Utility.BehaviourTree;
 using Belvevik.Kotr.View.Mediators;
-using Digit.Common;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
@@ -16,18 +12,12 @@ using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Events;
 using Belvevik.Server.Events;
 using Belvevik.Server.Api;
-using Belvevik.Kotr.Events.Startup;
-using Belvevik.Kotr.Player.Loot;
+using static Belvevik.Kotr.Events.Startup;
 using Belvevik.Lumberjack;
-using Belvevik.Kotr.View.MainDisplay.Views;
-using Belvevik.Kotr.Events.Accounts;
-using Belvevik.Kotr.Model.Notes;
-using Belvevik.Kotr.Model.Platform.UserAccount;
-using Belvevik.Kotr.Events.GlobalEvents;
+using static Belvevik.Kotr.Events.Accounts;
+using static Belvevik.Kotr.Model.Platform.UserAccount;
 using Belvevik.Shared.Utility;
 
-using DigitGSClientExtra.Configuration;
-using DigitGSClient.Configuration;
 using GooglePlayGames;
 using UnityEngine.SocialPlatforms;
 
@@ -66,7 +56,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                 bool failed = false;
                 // The stored token is cleared before any new token is requested, so a cleared
                 // token is never handed back.
-                if((bool)_manager.GetValueFromBlackboard("load_clear_google_token"))
+                if((bool)_manager.GetValueFromBlackboard("load_clear_google_token", null))
                 {
                     _manager.SetBlackboardValue("load_google_token_cleared", true);
                     CrossComs.ClearAndroidGooglePlusToken(_storedToken);
@@ -175,7 +165,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                             Utilities.GetChannelAquisitionPartnerID(),
                             adHocCredentialsItem.AdHocPassword,
                             Utilities.GetClientPlatformIDForDigitPlatformAPI(),
-                            LoginSources.LS_DIGIT,
+                            LoginSources.unknown,
                             false
                         );
                     }
@@ -193,7 +183,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                             Utilities.GetChannelAquisitionPartnerID(),
                             Utilities.CreateEncriptedPass(SystemInfo.deviceUniqueIdentifier),
                             Utilities.GetClientPlatformIDForDigitPlatformAPI(),
-                            LoginSources.LS_DIGIT,
+                            LoginSources.unknown,
                             true
                         );
                     }

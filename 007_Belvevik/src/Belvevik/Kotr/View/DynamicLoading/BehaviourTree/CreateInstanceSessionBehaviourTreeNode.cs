@@ -1,7 +1,7 @@
 using Belvevik.Kotr.Utility.BehaviourTree;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
-using Belvevik.Kotr.Events.Accounts;
-using Belvevik.Kotr.Events.Startup;
+using Belvevik.Kotr.Events;
+using static Belvevik.Kotr.Events.Startup;
 
 namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 {

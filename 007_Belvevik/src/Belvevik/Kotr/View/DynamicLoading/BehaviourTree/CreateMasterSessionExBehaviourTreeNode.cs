@@ -2,8 +2,8 @@ using System;
 
 using Belvevik.Kotr.Utility.BehaviourTree;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
-using Belvevik.Kotr.Events.Startup;
-using Belvevik.Kotr.Events.Accounts;
+using static Belvevik.Kotr.Events.Startup;
+using Belvevik.Kotr.Events;
 
 namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 {
@@ -34,8 +34,8 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                 // Code 12 drops the saved login it refers to: for Google or iOS-integrated logins
                 // only the social link is cleared, otherwise the saved item is deleted.
                 case 12:
-                    if (_manager.AccountInfo.LoginSource.Equals(Model.Platform.UserAccount.LoginSources.LS_G_PLUS.ToString())
-                        || _manager.AccountInfo.LoginSource.Equals(Model.Platform.UserAccount.LoginSources.LS_IOS_INTEGRATED.ToString()))
+                    if (_manager.AccountInfo.LoginSource.Equals(Model.Platform.UserAccount.LoginSources.google_plus.ToString())
+                        || _manager.AccountInfo.LoginSource.Equals(Model.Platform.UserAccount.LoginSources.game_center.ToString()))
                     {
                         DynamicLoadingNGUIMediator.AdHocCredentialsItem item = _manager.GetCredentialsItemFromSocialId(_manager.AccountInfo.ExtraUserName);
                         if (item != null)
@@ -65,7 +65,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
             {
                 // save the adhoc crededentials here for use if we need to log in with a credential that didnt work before
                 // ie. the account has been deleted since we last logged in.
-                if(_manager.AccountInfo.LoginSource.Equals(Model.Platform.UserAccount.LoginSources.LS_G_PLUS.ToString()) 
+                if(_manager.AccountInfo.LoginSource.Equals(Model.Platform.UserAccount.LoginSources.google_plus.ToString()) 
                     || _manager.AccountInfo.IsLoginMethodCrossplatform())
                 {
 					DynamicLoadingNGUIMediator.AdHocCredentialsItem item = _manager.GetCredentialsItemFromSocialId(_manager.AccountInfo.ExtraUserName);
@@ -111,7 +111,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
             {
                 // if no aid/pwd has been passed back then use the first matching credentials if it is different to that currently cached
                 DynamicLoadingNGUIMediator.AdHocCredentialsItem matchingItem = null;
-                if(_manager.AccountInfo.LoginSource.Equals(Model.Platform.UserAccount.LoginSources.LS_G_PLUS.ToString()) 
+                if(_manager.AccountInfo.LoginSource.Equals(Model.Platform.UserAccount.LoginSources.google_plus.ToString()) 
                     || _manager.AccountInfo.IsLoginMethodCrossplatform())
                 {
                     matchingItem = _manager.GetCredentialsItemFromSocialId(_manager.AccountInfo.ExtraUserName);

@@ -3,11 +3,11 @@ using System;
 using Belvevik.Lumberjack;
 using Belvevik.Kotr.Utility.BehaviourTree;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
-using Belvevik.Kotr.Events.Accounts;
-using Belvevik.Kotr.Events.Startup;
+using Belvevik.Kotr.Events;
+using static Belvevik.Kotr.Events.Startup;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Model.Platform.UserAccount;
+using static Belvevik.Kotr.Model.Platform.UserAccount;
 using Belvevik.Kotr.Services;
 
 namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
@@ -44,7 +44,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                 {
                     // save the adhoc crededentials here for use if we need to log in with a credential that didnt work before
                     // ie. the account has been deleted since we last logged in.
-					if(_manager.AccountInfo.LoginSource.Equals(LoginSources.LS_G_PLUS.ToString()) 
+					if(_manager.AccountInfo.LoginSource.Equals(LoginSources.google_plus.ToString()) 
                         || _manager.AccountInfo.IsLoginMethodCrossplatform())
                     {
                         string userName = string.Empty;
@@ -96,8 +96,8 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
         {
             // Device logins send no user name, password, email or extra name; only Google and
             // iOS-integrated logins keep them.
-            if(!_manager.AccountInfo.LoginSource.Equals(LoginSources.LS_G_PLUS.ToString())
-                && !_manager.AccountInfo.LoginSource.Equals(LoginSources.LS_IOS_INTEGRATED.ToString()))
+            if(!_manager.AccountInfo.LoginSource.Equals(LoginSources.google_plus.ToString())
+                && !_manager.AccountInfo.LoginSource.Equals(LoginSources.game_center.ToString()))
             {
                 _manager.AccountInfo.UserName = String.Empty;
                 _manager.AccountInfo.Password = String.Empty;

@@ -1,7 +1,8 @@
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Utility.BehaviourTree;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
-using Belvevik.Kotr.Events.Startup;
+using static Belvevik.Kotr.Events.Startup;
+using Belvevik.Kotr.Events;
 
 using Belvevik.Lumberjack;
 
@@ -73,7 +74,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
         private void HandleOnDownloadErrorInfo(DownloadIssueType issue, string msg)
         {
             // A none issue is ignored and leaves the handler attached.
-            if (issue != DownloadIssueType.none)
+            if (issue != DownloadIssueType.no_error)
             {
                 _manager.SetBlackboardValue("load_error_message", msg);
                 _manager.NotifyError(DynamicLoadingNGUIMediator.LoadLoginErrorArea.LLEA_BUNDLES, issue);

@@ -1,11 +1,9 @@
 using UnityEngine;
 using Belvevik.Lumberjack;
-using Belvevik.Shared.Server;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Model.Platform;
-using Belvevik.Kotr.Events.Startup;
-using Belvevik.Kotr.Events.Accounts;
-using Belvevik.Kotr.Services.File.Accounts;
+using static Belvevik.Kotr.Events.Startup;
+using static Belvevik.Kotr.Events.Accounts;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
 using Belvevik.Kotr.Utility.BehaviourTree;
@@ -29,12 +27,12 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree {
 				_manager.AccountInfo.SetGenericCredentialsForMobile(cred.AdHocID, 0, string.Empty,
 				  	Utilities.GetChannelAquisitionPartnerName(), Utilities.GetPublishChannelName(), Utilities.GetChannelAquisitionPartnerID(),
 				  	cred.AdHocPassword, Utilities.GetClientPlatformIDForDigitPlatformAPI(),
-				  	UserAccount.LoginSources.internal_device_id, false);
+				  	UserAccount.LoginSources.unknown, false);
 			} else {
 				_manager.AccountInfo.SetGenericCredentialsForMobile(SystemInfo.deviceUniqueIdentifier, 0, string.Empty,
 				  	Utilities.GetChannelAquisitionPartnerName(), Utilities.GetPublishChannelName(), Utilities.GetChannelAquisitionPartnerID(),
 				  	Utilities.CreateEncriptedPass(SystemInfo.deviceUniqueIdentifier), Utilities.GetClientPlatformIDForDigitPlatformAPI(),
-				  	UserAccount.LoginSources.internal_device_id, true);
+				  	UserAccount.LoginSources.unknown, true);
 			}
 
 			// Set last, so InnerUpdate reports success only after credentials are stored.

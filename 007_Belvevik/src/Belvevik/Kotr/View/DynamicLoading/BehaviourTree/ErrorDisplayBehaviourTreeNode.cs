@@ -1,4 +1,4 @@
-using Belvevik.Kotr.Events.Startup;
+using static Belvevik.Kotr.Events.Startup;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
 using Belvevik.Kotr.Utility.BehaviourTree;
 

@@ -1,7 +1,7 @@
-using Belvevik.Kotr.Events.Accounts;
+using static Belvevik.Kotr.Events.Accounts;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
 using Belvevik.Kotr.Model.Platform;
-using Belvevik.Kotr.Events.Startup;
+using static Belvevik.Kotr.Events.Startup;
 using Belvevik.Shared.Server;
 
 namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree

@@ -1,5 +1,5 @@
-using Belvevik.Kotr.Events.Accounts;
-using Belvevik.Kotr.Events.Startup;
+using static Belvevik.Kotr.Events.Accounts;
+using static Belvevik.Kotr.Events.Startup;
 using Belvevik.Shared.Server;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
 using Belvevik.Kotr.Utility.BehaviourTree;

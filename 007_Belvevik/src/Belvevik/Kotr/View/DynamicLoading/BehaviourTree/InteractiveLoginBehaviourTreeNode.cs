@@ -20,7 +20,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 
         public BehaviourState Update()
         {
-            if ((bool)_manager.GetValueFromBlackboard("process_social_authentication_updated"))
+            if ((bool)_manager.GetValueFromBlackboard("process_social_authentication_updated", null))
             {
                 _manager.SetTargetUIState(DynamicLoadingNGUI.DynamicLoadingUIState.DLUIS_FINDING_ACCOUNT);
                 _manager.ResetSceneCalled();
@@ -45,13 +45,13 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 
             // Both buttons lead to the same logging-in state; the blackboard keys tell later steps
             // which one was clicked.
-            if ((bool)_manager.GetValueFromBlackboard("load_continue_clicked"))
+            if ((bool)_manager.GetValueFromBlackboard("load_continue_clicked", null))
             {
                 uiState = DynamicLoadingNGUI.DynamicLoadingUIState.DLUIS_LOGGING_IN;
                 _returnSuccess = true;
             }
 
-            else if ((bool)_manager.GetValueFromBlackboard("load_new_clicked"))
+            else if ((bool)_manager.GetValueFromBlackboard("load_new_clicked", null))
             {
                 uiState = DynamicLoadingNGUI.DynamicLoadingUIState.DLUIS_LOGGING_IN;
                 _returnSuccess = true;

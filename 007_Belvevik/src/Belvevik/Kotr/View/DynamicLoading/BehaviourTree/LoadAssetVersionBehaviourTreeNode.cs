@@ -68,7 +68,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
         private void HandleDownloadErrorInfo(Startup.DownloadIssueType issue, string msg)
         {
             // "none" is passed through without an error, but it still unsubscribes the handler.
-            if(issue != Startup.DownloadIssueType.none)
+            if(issue != Startup.DownloadIssueType.no_error)
             {
                 _manager.SetBlackboardValue("load_error_message", null, msg);
                 _manager.NotifyError(DynamicLoadingNGUIMediator.LoadLoginErrorArea.LLEA_VERSION, issue);

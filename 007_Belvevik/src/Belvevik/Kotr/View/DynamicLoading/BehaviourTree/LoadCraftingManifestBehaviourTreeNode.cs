@@ -50,7 +50,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 
         private void HandleDownloadErrorInfo(Startup.DownloadIssueType issue, string msg)
         {
-            if(issue != Startup.DownloadIssueType.none)
+            if(issue != Startup.DownloadIssueType.no_error)
             {
                 _manager.SetBlackboardValue("load_error_message", null, msg);
                 _manager.NotifyError(DynamicLoadingNGUIMediator.LoadLoginErrorArea.LLEA_BUNDLES, issue);

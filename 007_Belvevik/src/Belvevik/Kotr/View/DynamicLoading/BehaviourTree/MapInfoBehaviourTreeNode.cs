@@ -69,7 +69,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
         
         private void clearEvents()
         {
-            this.UnRegisterEvents();
+            this.UnRegisterEvents(null);
             MapEvents.OnMapInfoReceived -= HandleMapInfoResponse;
             MapEvents.OnMapInfoFailed -= HandleErrorResponse;
             CoreEvents.OnGSNetworkError -= HandleNetworkError;

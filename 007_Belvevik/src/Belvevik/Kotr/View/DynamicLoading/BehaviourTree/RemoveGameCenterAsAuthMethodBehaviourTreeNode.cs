@@ -37,11 +37,11 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
             // Only the first Game Center entry is removed.
             for (int i = 0; i < account.AuthenticationMethods.Count; ++i)
             {
-                if (account.AuthenticationMethods[i].Source == UserAccount.LoginSources.GC)
+                if (account.AuthenticationMethods[i].Source == UserAccount.LoginSources.game_center)
                 {
                     hasGC = true;
                     _gcUsername = account.AuthenticationMethods[i].Username;
-                    _manager.GetAccountsService().RemoveAuthenticationMethod(UserAccount.LoginSources.GC.ToString(), account.AuthenticationMethods[i].Username);
+                    _manager.GetAccountsService().RemoveAuthenticationMethod(UserAccount.LoginSources.game_center.ToString(), account.AuthenticationMethods[i].Username);
                     break;
                 }
             }

@@ -1,5 +1,4 @@
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Service.Requests.Accounts;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
 using Belvevik.Server.Api;

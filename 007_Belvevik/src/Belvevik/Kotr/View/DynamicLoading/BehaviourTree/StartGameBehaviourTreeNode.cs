@@ -1,11 +1,7 @@
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Controller.Commands;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Operation.Commands.Outbound;
 using Belvevik.Kotr.Service;
-using Belvevik.Kotr.Service.Requests.Accounts;
-using Belvevik.Kotr.Service.Requests.Battlefield;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;

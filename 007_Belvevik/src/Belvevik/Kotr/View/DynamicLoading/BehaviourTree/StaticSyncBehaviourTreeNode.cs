@@ -1,17 +1,13 @@
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Controller.Commands;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Operation.Commands.Outbound;
 using Belvevik.Kotr.Service;
-using Belvevik.Kotr.Service.Requests.Accounts;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Services.ClientConfig;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Lumberjack;
-using Belvevik.Server.API;
 using Belvevik.Server.Api;
 using Belvevik.Server.Events;
 using Belvevik.Shared.Utility;
@@ -55,7 +51,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
         }
         private void HandleNetworkError(GSError error)
         {
-            UnRegisterEvents();
+            UnRegisterEvents(null);
             _manager.SetBlackboardValue("load_error_area", null, DynamicLoadingNGUIMediator.LoadLoginErrorArea.LLEA_LOGIN);
             _manager.SetBlackboardValue("load_error_type", null, Kotr.Events.Startup.DownloadIssueType.offline);
             _manager.SetBlackboardValue("load_error_subtype", null, 0);
@@ -64,7 +60,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
         }
         private void clearEvents()
         {
-            UnRegisterEvents();
+            UnRegisterEvents(null);
             CoreEvents.OnGSNetworkError -= HandleNetworkError;
         }
         public Belvevik.Kotr.Utility.BehaviourTree.BehaviourState Update()
@@ -85,7 +81,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                     _manager.ReInitialiseGameService();
 
                     SetupServices();
-                    UnRegisterEvents();
+                    UnRegisterEvents(null);
                     CoreEvents.OnGSNetworkError += HandleNetworkError;
                     KotrContext.Instance.ServerContext.Api.Services.GetService<GameService>().LoadStaticModel
                         (new CallbackContainer<int>(item => HandleStaticSyncResponse(), error => HandleErrorResponse(error)));

@@ -71,7 +71,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 
 		private void clearEvents()
 		{
-			this.UnRegisterEvents();
+			this.UnRegisterEvents(null);
 			GameEvents.OnSyncComplete -= HandleSyncResponse;
 			CoreEvents.OnGSNetworkError -= HandleNetworkError;
 		}

@@ -59,12 +59,12 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 					// identifier becomes the login and the old-device flag is set.
 					if(tmp != null)
 					{
-						_manager.AccountInfo.SetGenericCredentialsForMobile( toUse.AdHocID, 0, string.Empty, Utilities.GetChannelAquisitionPartnerName(), Utilities.GetPublishChannelName(), Utilities.GetChannelAquisitionPartnerID(), toUse.AdHocPassword, Utilities.GetClientPlatformIDForDigitPlatformAPI(), UserAccount.LoginSources.Generic_Mobile, false );
+						_manager.AccountInfo.SetGenericCredentialsForMobile( toUse.AdHocID, 0, string.Empty, Utilities.GetChannelAquisitionPartnerName(), Utilities.GetPublishChannelName(), Utilities.GetChannelAquisitionPartnerID(), toUse.AdHocPassword, Utilities.GetClientPlatformIDForDigitPlatformAPI(), UserAccount.LoginSources.unknown, false );
 					}
 					else
 					{
 						_manager.SetBlackboardValue( "load_old_device_id_used", null, true );
-						_manager.AccountInfo.SetGenericCredentialsForMobile( SystemInfo.deviceUniqueIdentifier, 0, string.Empty, Utilities.GetChannelAquisitionPartnerName(), Utilities.GetPublishChannelName(), Utilities.GetChannelAquisitionPartnerID(), Utilities.CreateEncriptedPass( SystemInfo.deviceUniqueIdentifier ), Utilities.GetClientPlatformIDForDigitPlatformAPI(), UserAccount.LoginSources.Generic_Mobile, true );
+						_manager.AccountInfo.SetGenericCredentialsForMobile( SystemInfo.deviceUniqueIdentifier, 0, string.Empty, Utilities.GetChannelAquisitionPartnerName(), Utilities.GetPublishChannelName(), Utilities.GetChannelAquisitionPartnerID(), Utilities.CreateEncriptedPass( SystemInfo.deviceUniqueIdentifier ), Utilities.GetClientPlatformIDForDigitPlatformAPI(), UserAccount.LoginSources.unknown, true );
 					}
 				}
 			}

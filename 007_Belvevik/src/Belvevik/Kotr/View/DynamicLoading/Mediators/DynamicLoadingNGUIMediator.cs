@@ -2,7 +2,7 @@ using Belvevik.AssetBundleManager;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Events.Server;
-using Belvevik.Kotr.Events.Startup;
+using static Belvevik.Kotr.Events.Startup;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Services;
@@ -214,7 +214,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
 			_assetManager = ClientSingleton.Instance.AssetBundleManager;
 			_metricsManager = ClientSingleton.Instance.MetricsManager;
 
-			ClientConfig.GameConfig config = ClientSingleton.Instance.GameConfig;
+			Services.ClientConfig.GameConfig config = ClientSingleton.Instance.GameConfig;
 			_endpointsManager = new EndpointManager(config.EndpointUrl, config.Version);
 
 			_rootNode = CreateTree();
@@ -505,6 +505,11 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
 			{
 				_blackboard.Add(fieldName, new LoginBlackboardInfo(additionalInfo, value));
 			}
+		}
+
+		public void SetBlackboardValue(string fieldName, IComparable value)
+		{
+			SetBlackboardValue(fieldName, null, value);
 		}
 
 		public IComparable GetValueFromBlackboard(string fieldName, IComparable additionalInfo)
@@ -874,7 +879,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
 			_ui.ProgressUpdate(0.025f);
 			_endpointsManager.LoadConfig(delegate(EndpointContainer endpoints)
 				{
-					ClientConfig.GameConfig config = ClientSingleton.Instance.GameConfig;
+					Services.ClientConfig.GameConfig config = ClientSingleton.Instance.GameConfig;
 					if (endpoints != null)
 					{
 						Lumberjack.Logger.LogUi(LogLevel.INFO, "Endpoints loaded, updating game config.");

@@ -1,14 +1,12 @@
 using System;
 using Belvevik.Lumberjack;
-using Belvevik.Shared.Services;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Model.Platform;
-using Belvevik.Kotr.Model.Platform.Data;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Kotr.Events.Startup;
+using static Belvevik.Kotr.Events.Startup;
 using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -96,7 +94,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
             Belvevik.Kotr.Events.Accounts.OnAddAuthenticationToMasterIdCompleted -= HandleOnAddAuthenticationToMasterIdCompleted;
             Events.Accounts.OnGetInstanceAccountsRequestCompleted -= HandleGetInstanceAccountsCompleted;
             Events.Accounts.OnRemoveAuthenticationMethodCompleted -= HandleRemoveAuthenticationMethodResponse;
-            ((AccountsService)AccountsService).SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.NONE);
+            ((AccountsService)AccountsService).SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.LocalAccount);
             base.OnDestroy();
         }
         
@@ -115,7 +113,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
                 // updates off; HandleGetInstanceAccountsCompleted then re-enters
                 // ProcessSocialAuthentication(true).
                 _settingUpDeviceAccount = true;
-                ((AccountsService)AccountsService).SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.NONE);
+                ((AccountsService)AccountsService).SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.LocalAccount);
                 ((AccountsService)AccountsService).CreateMasterSessionEx();
             }
             else
@@ -182,7 +180,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
         {
             username = Social.localUser.id;
             bool success = false;
-            source = UserAccount.LoginSources.Google.ToString();
+            source = UserAccount.LoginSources.google_plus.ToString();
             // After user interaction the retried token is used; otherwise a fresh token is
             // requested. An empty result means failure.
             password = _userInteractionRequired ? CrossComs.GetRetriedToken() : CrossComs.GetAndroidGooglePlusToken(Social.localUser.userName, ((PlayGamesPlatform) Social.Active).GetAPIClient(), false);
@@ -204,7 +202,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
             else
             {
                 var accountsService = (AccountsService)AccountsService;
-                accountsService.SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.COMPLETE);
+                accountsService.SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.DummyAccount);
                 
                 // True when no stored credentials exist for this social id, even though the name
                 // says the opposite.

@@ -1,12 +1,11 @@
 using Belvevik.Lumberjack;
-using Belvevik.Shared.Services;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Kotr.Events.Startup;
+using static Belvevik.Kotr.Events.Startup;
 using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -77,7 +76,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
         {
             Belvevik.Kotr.Events.Accounts.OnMasterSessionExRequestCompleted -= HandleOnMasterSessionExRequestCompleted;
             Events.Accounts.OnGetInstanceAccountsRequestCompleted -= HandleGetInstanceAccountsCompleted;
-            ((AccountsService)AccountsService).SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.NONE);
+            ((AccountsService)AccountsService).SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.LocalAccount);
             base.OnDestroy();
         }
 
@@ -149,7 +148,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
             else
             {
                 var accountsService = (AccountsService)AccountsService;
-                accountsService.SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.COMPLETE);
+                accountsService.SetUpdateBehaviour(Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.DummyAccount);
                 
                 // True when no stored credentials exist for this social id, despite the name.
                 bool credentialsForSocialIdExist = _ui.GetCredentialsItemFromSocialId(Social.localUser.id) == null;

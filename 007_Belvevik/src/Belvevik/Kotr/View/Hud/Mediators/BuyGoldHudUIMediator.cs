@@ -660,7 +660,7 @@ namespace Belvevik.Kotr.View.Hud.Mediators
             //start spinning
             if(_buyGoldScreenUI != null)
             {
-                _buyGoldScreenUI.WaitForBelvevikToApplyGoldResponse();
+                _buyGoldScreenUI.WaitForDigitToApplyGoldResponse();
             }
 
             if(!string.IsNullOrEmpty(signedData))

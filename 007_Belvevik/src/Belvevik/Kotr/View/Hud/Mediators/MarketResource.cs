@@ -1,7 +1,5 @@
 using Belvevik.Kotr.Model;
-using Loading = Belvevik.Kotr.Services.View.LoadingService;
 using Belvevik.Kotr.Events.Server;
-using Belvevik.Kotr.Services.View;
 
 namespace Belvevik.Kotr.View.Hud.Mediators
 {

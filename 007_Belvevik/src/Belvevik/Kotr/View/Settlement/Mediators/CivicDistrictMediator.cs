@@ -1,6 +1,5 @@
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Api;
-using Belvevik.Kotr.Requests;
 using Belvevik.Kotr.Model;
 
 namespace Belvevik.Kotr.View.Settlement.Mediators

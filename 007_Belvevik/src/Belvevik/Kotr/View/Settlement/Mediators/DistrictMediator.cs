@@ -4,12 +4,10 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Api;
-using Belvevik.Kotr.Requests;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.View.Settlement.UI.API;
 using Belvevik.Kotr.Events.Server;
 using Belvevik.Kotr.Events;
-using Boomlagoon.JSON;
 
 namespace Belvevik.Kotr.View.Settlement.Mediators
 {

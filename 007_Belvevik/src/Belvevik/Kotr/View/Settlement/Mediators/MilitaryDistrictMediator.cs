@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Api;
-using Belvevik.Kotr.Requests;
 using Belvevik.Kotr.Model;
 
 namespace Belvevik.Kotr.View.Settlement.Mediators
@@ -27,7 +26,7 @@ namespace Belvevik.Kotr.View.Settlement.Mediators
             int numTroops = 0;
             // Counts troops in unlocked commanders' slots and adds them to the pooled troops.
             // Slots with unit ID 0 are treated as empty.
-            foreach (CommanderData data in CommanderService.GetAllCommanders(CommanderSpec.Platform.MilitaryManagement))
+            foreach (CommanderData data in CommanderService.GetAllCommanders(CommanderSpec.Platform.ALL))
             {             
                 if (!data.IsLocked)
                 {

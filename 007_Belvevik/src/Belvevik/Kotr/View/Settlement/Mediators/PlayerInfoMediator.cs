@@ -3,7 +3,6 @@ using Belvevik.Kotr.Api;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Platform;
-using Belvevik.Kotr.Model.Fabrication;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Events.Server;
 
@@ -60,7 +59,7 @@ namespace Belvevik.Kotr.View.Settlement.Mediators
         {
             // Only the first entry of each list is used, and only when it belongs to the current
             // user.
-            if (!error && userRanking.RequestType == LeaderboardRequestType.USER_RANKING)
+            if (!error && userRanking.RequestType == LeaderboardRequestType.PLAYER)
             {
                 bool update = false;
                 if (userRanking.HasMilitary && SettlementService.GetUserId() == userRanking.Military[0].Id)

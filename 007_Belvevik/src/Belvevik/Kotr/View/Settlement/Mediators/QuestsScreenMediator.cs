@@ -83,10 +83,10 @@ namespace Belvevik.Kotr.View.Settlement.Mediators
                 {
                     string achievementId = null;
 
-                    Service.AchievementEnvironment achievementEnvironment = Service.AchievementEnvironment.Production;
+                    Service.AchievementEnvironment achievementEnvironment = Service.AchievementEnvironment.Live;
                     string achievementIndex = "p001_o" + i.ToString("000");
                     // Quests with no achievement ID are skipped.
-                    achievementId = SettlementService.GetAchievementId(achievementEnvironment, Service.AchievementPlatform.IOS, achievementIndex);
+                    achievementId = SettlementService.GetAchievementId(achievementEnvironment, Service.AchievementPlatform.Ios, achievementIndex);
 
                     if (!String.IsNullOrEmpty(achievementId))
                     {

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Belvevik.Kotr.Events.Server;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.CommandData;
-using Belvevik.Kotr.Model.QueueData;
-using Belvevik.Kotr.Services.Battle;
+using static Belvevik.Kotr.Model.QueueData;
 using Belvevik.Kotr.Services.ClientConfig;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Services;
@@ -92,11 +90,11 @@ namespace Belvevik.Kotr.View.Settlement.Mediators
         }
 
         /// <summary>
-        /// Only BUILD queue tasks refresh the upgrade display; other queue types are ignored.
+        /// Only BUILDER queue tasks refresh the upgrade display; other queue types are ignored.
         /// </summary>
         private void HandleUpgradeStarted(QueueData.QueueType type)
         {
-            if( type == QueueData.QueueType.BUILD )
+            if( type == QueueData.QueueType.BUILDER )
             {
                 _ui.CheckUpgrades( GetCurrentUpgradesInOrder() );
             }

@@ -138,11 +138,11 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 				// Idle and defeated-occupation commanders are recalled through the tile service,
 				// and engaged ones through the commander service. In any other state the call does
 				// nothing.
-				if (commander.Commander.State == CommanderState.HOME_IDLE || commander.Commander.State == CommanderState.OCCUPATION_DEFEATED)
+				if (commander.Commander.State == CommanderState.HOLDING || commander.Commander.State == CommanderState.GATHERING)
 				{
 					ConquerableTileService.RecallCommander(commanderId);
 				}
-				else if (commander.Commander.State == CommanderState.BATTLE_ENGAGED)
+				else if (commander.Commander.State == CommanderState.ATTACKING)
 				{
 					CommanderService.RecallCommander(commanderId);
 				}
@@ -296,10 +296,10 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 			var state = statusData.commanderData.Commander.State;
 			// Injury overrides the reported state, but not while returning or after a defeated
 			// occupation. Healing is checked second, so it wins over injury.
-			if (state != CommanderState.BATTLE_RETURNING && state != CommanderState.OCCUPATION_DEFEATED && statusData.commanderData.Commander.IsInjured)
-				state = CommanderState.BATTLE_INJURED;
+			if (state != CommanderState.RETURNING && state != CommanderState.GATHERING && statusData.commanderData.Commander.IsInjured)
+				state = CommanderState.INJURED;
 			if (statusData.commanderData.Commander.IsHealing)
-				state = CommanderState.BATTLE_HEALING;
+				state = CommanderState.HEALING;
 
 			statusData.totalHealTime = 0;
 
@@ -308,7 +308,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 			
 			// determine target info for raid and occupation
 			var isRaid = false;
-			if (state == CommanderState.BATTLE_ENGAGED || state == CommanderState.BATTLE_DEFEATED)
+			if (state == CommanderState.ATTACKING || state == CommanderState.TRAVELLING)
 			{
 				// Raid targets stay shown when the target is unknown. Raids and held resource
 				// tiles set dontClearForUnknown.
@@ -324,7 +324,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 					statusData.dontClearForUnknown = true;
 				}
 			}
-			else if (state == CommanderState.BATTLE_RETURNING)
+			else if (state == CommanderState.RETURNING)
 			{
 				statusData.report = BattleService.GetBattleReport(statusData.commanderData.Commander.DeploymentData.BattleReportId);
 				isRaid = statusData.report != null && statusData.report.BattleType.Equals("RAID");
@@ -354,7 +354,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 				}
 			}
 
-			if (state == CommanderState.BATTLE_INJURED)
+			if (state == CommanderState.INJURED)
 			{
 				// Heal time is filled in only for injured commanders. Every other state keeps 0.
 				statusData.totalHealTime = CommanderService.GetHealingCost(commanderId).Time;

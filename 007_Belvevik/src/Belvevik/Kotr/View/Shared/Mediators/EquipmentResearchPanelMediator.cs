@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Belvevik.Kotr.Events;
+using Belvevik.Kotr.Events.Server;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Utility;
@@ -105,6 +106,14 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 			return allowed_ids;
 		}
 
+		/// <summary>
+		/// True when the unit has at least one equipment chain to research.
+		/// </summary>
+		private bool HasUnitEquipment(int unitId)
+		{
+			return MilitaryService.GetBaseEquipmentForUnit(unitId).Count > 0;
+		}
+
 		public Resources GetKingdomResources() {
 			return SettlementService.GetCurrentResources();
 		}
@@ -113,7 +122,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 			// The task is looked up by equipment id. What a null item does is up to
 			// SpeedupQueueItem.
 			var item = SettlementService.GetQueueData().GetResearchTaskById(equipmentId);
-			SettlementService.SpeedupQueueItem(QueueData.QueueType.RESEARCH, item);
+			SettlementService.SpeedupQueueItem(QueueData.QueueType.RESEARCHER, item);
 		}
 
 		public void StartResearchingEquipment(int equipmentId)

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Events;
+using Belvevik.Kotr.Events.Server;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Utility;

@@ -5,18 +5,13 @@ using Belvevik.Kotr.View.Mediators;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Services.Tutorial;
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Model.CommandersData;
-using Gladiator;
-using Belvevik.Kotr.Utilities;
 using Belvevik.Lumberjack;
-using Belvevik.Kotr.Components.Shared.View;
-using Belvevik.Kotr.Model.ServerConfig;
+using static Belvevik.Kotr.Model.ServerConfig;
 using Belvevik.Server.Api;
 using Belvevik.Server.Core.Utils;
 using Belvevik.Server.Events;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Alert = Gladiator.Alert;
 
 namespace Belvevik.Kotr.View.Shared.Mediators
 {

@@ -1,25 +1,14 @@
-using System.Runtime.Remoting.Messaging;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Kotr.Components.Shared.View;
 using Belvevik.Kotr.Events.Server;
-using Belvevik.Kotr.Events.View;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.CommandersData;
-using Belvevik.Kotr.Model.MapData;
-using Belvevik.Kotr.Model.Tutorial;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Service;
-using Gladiator;
 using Belvevik.Lumberjack;
-using Belvevik.Kotr.Model.ServerConfig;
 using Belvevik.Kotr.Api;
-using Belvevik.Kotr.Components.MapScreen.View;
 using Belvevik.Shared.Utility;
 using UnityEngine.SceneManagement;
-using RCMData = Belvevik.Kotr.Model.Resource.ResourceConfigManifestData;
-using Belvevik.Kotr.Components.StateMachine;
 
 namespace Belvevik.Kotr.View.Shared.Mediators
 {

@@ -1,9 +1,6 @@
 using Belvevik.Kotr.Events.Server;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.CommandersData;
-using Belvevik.Kotr.Model.Defense;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Kotr.Model.MapData;
 using UnityEngine;
 using System.Collections.Generic;
 using Belvevik.Kotr.Context;
@@ -67,7 +64,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
                     CommanderData commander = CommanderService.GetCommander(commanders[i].CommanderId);
                     // Defending, idle or healing count as at home; any other state means the
                     // commander is away.
-                    if(commander.Commander.State != CommanderState.Defending && commander.Commander.State != CommanderState.Idle && commander.Commander.State != CommanderState.Healing)
+                    if(commander.Commander.State != CommanderState.DEFENDING && commander.Commander.State != CommanderState.IDLE && commander.Commander.State != CommanderState.HEALING)
                     {
                         return true;
                     }
@@ -90,11 +87,11 @@ namespace Belvevik.Kotr.View.Shared.Mediators
                 {
                     // Fighting or occupying commanders are recalled through the tile service,
                     // travelling ones through the commander service; any other state does nothing.
-                    if(commanderToRecall.Commander.State == CommanderState.InFight || commanderToRecall.Commander.State == CommanderState.Occupying)
+                    if(commanderToRecall.Commander.State == CommanderState.GATHERING || commanderToRecall.Commander.State == CommanderState.HOLDING)
                     {
                         ConquerableTileService.RecallCommander(commanderId);
                     }
-                    else if (commanderToRecall.Commander.State == CommanderState.Traveling)
+                    else if (commanderToRecall.Commander.State == CommanderState.TRAVELLING)
                     {
                         CommanderService.RecallCommander(commanderId);
                     }
@@ -128,11 +125,11 @@ namespace Belvevik.Kotr.View.Shared.Mediators
                     }
                     switch (data.Commander.State)
                     {
-                        case CommanderState.Recalling:
-                        case CommanderState.Traveling:
-                        case CommanderState.InFight:
-                        case CommanderState.Returning:
-                        case CommanderState.InAlliance:
+                        case CommanderState.ATTACKING:
+                        case CommanderState.TRAVELLING:
+                        case CommanderState.GATHERING:
+                        case CommanderState.RETURNING:
+                        case CommanderState.HOLDING:
                             requestRefresh = true;
                             break;
                         default:
@@ -201,7 +198,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 		/// <param name="commanderId"></param>
 		public void RemoveFromDefense(int commanderId)
 		{
-			Dictionary<int, CommanderData> defenders = DefenseService.GetDefendingCommanders();
+			Dictionary<string, CommanderData> defenders = DefenseService.GetDefendingCommanders();
 			bool isDefending = false;
 			foreach(CommanderData data in defenders.Values)
 			{

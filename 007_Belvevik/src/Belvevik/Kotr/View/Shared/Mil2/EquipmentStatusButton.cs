@@ -1,8 +1,6 @@
 using UnityEngine;
 using Belvevik.Kotr.Model;
-using Digit.AssetManager;
 using Belvevik.Shared.Utility;
-using Belvevik.Kotr.Scripts.Controller.HUD;
 
 namespace Belvevik.Kotr.View.Shared.Mil2 {
 	/// <summary>

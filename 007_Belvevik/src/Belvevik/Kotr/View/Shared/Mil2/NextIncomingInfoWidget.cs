@@ -1,6 +1,5 @@
 using UnityEngine;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Shared.Command;
 
 namespace Belvevik.Kotr.View.Shared.Mil2 {
 

@@ -1,7 +1,6 @@
 using Belvevik.Kotr.View.Shared.Mil2;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using PureMVC.Patterns;
 using UnityEngine;
 
 namespace Belvevik.Kotr.View.Shared.Mil2

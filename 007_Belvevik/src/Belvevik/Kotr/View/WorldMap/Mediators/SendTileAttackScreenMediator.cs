@@ -66,12 +66,12 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
                 float tileCarryCapacityProgress = 0f;
                 // Carry progress is reported only while gathering with a commanding commander;
                 // otherwise it stays at 0.
-                if (_resTile.ConquerableTileData.State == ConquerableTileState.Gathering)
+                if (_resTile.ConquerableTileData.State == ConquerableTileState.OCCUPIEDBYME)
                 {
                     CommanderData commanderData = CommanderService.GetCommander(_resTile.ConquerableTileData.CommanderId);
                     if (commanderData != null && commanderData.Commander != null)
                     {
-                        if (commanderData.Commander.State == CommanderState.COMMANDING)
+                        if (commanderData.Commander.State == CommanderState.GATHERING)
                         {
                             tileCarryCapacityProgress = commanderData.CarryCapacityProgress;
                         }

@@ -77,10 +77,10 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
 				// The carry bar stays at 0 unless the occupying commander is currently depleting
 				// the tile.
 				float commanderFill = 0f;
-				if (_conqTile.ConquerableTileData.State == ConquerableTileState.Occupied)
+				if (_conqTile.ConquerableTileData.State == ConquerableTileState.OCCUPIEDBYME)
 				{
 					CommanderData commander = CommanderService.GetCommander(_conqTile.ConquerableTileData.CommanderId);
-					if (commander != null && commander.Commander != null && commander.Commander.State == CommanderState.Depleting)
+					if (commander != null && commander.Commander != null && commander.Commander.State == CommanderState.GATHERING)
 					{
 						commanderFill = commander.CarryCapacityProgress;
 					}

@@ -11,9 +11,6 @@ using Belvevik.Kotr.View.WorldMap.UI;
 using System.Collections.Generic;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Shared.Utility;
-using Belvevik.Shared.Utility.Events;
-using Belvevik.Kotr.Service.Detail;
-using Belvevik.Kotr.Service.Internal;
 
 namespace Belvevik.Kotr.View.WorldMap.Mediators
 {
@@ -161,7 +158,7 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
                 {
                     if (SettlementService.GetCurrentResources().PremiumCurrency >= item.GoldCompletionCost)
                     {
-                        SettlementService.SpeedupQueueItem(QueueData.QueueType.Build, GetBuildTaskId(item.ItemId));
+                        SettlementService.SpeedupQueueItem(QueueData.QueueType.BUILDER, GetBuildTaskId(item.ItemId));
                         _speedUpStarted = true;
                     }
 	                else

@@ -1,8 +1,8 @@
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Events.Server;
-using Belvevik.Kotr.Events.Server.GameEvents;
-using Belvevik.Kotr.Events.Server.MapEvents;
-using Belvevik.Kotr.Events.Server.NotificationEvents;
+using static Belvevik.Kotr.Events.Server.GameEvents;
+using static Belvevik.Kotr.Events.Server.MapEvents;
+using static Belvevik.Kotr.Events.Server.NotificationEvents;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Info;
 using Belvevik.Kotr.Model.Pve;
@@ -252,13 +252,13 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
 
                     if (selectedTile != null)
                     {
-                        if (selectedTile.Type == TileType.RESOURCE || selectedTile.Type == TileType.FOOD)
+                        if (selectedTile.Type == TileType.Environment || selectedTile.Type == TileType.Block)
                         {
                             for (int i = 0; i < neighbors.Length; i++)
                             {
                                 Tile selectedTile2 = data.GetTile(neighbors[i].X, neighbors[i].Y);
 
-                                if (selectedTile2 != null && selectedTile2.Type == TileType.HABITABLE_PLAIN)
+                                if (selectedTile2 != null && selectedTile2.Type == TileType.Kingdom)
                                 {
                                     if (TrySelectTile(neighbors[i]))
                                     {
@@ -269,7 +269,7 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
                         }
                     }
 
-                    // This is reached when the tapped tile is null, is not RESOURCE/FOOD, or had
+                    // This is reached when the tapped tile is null, is not Environment/Block, or had
                     // no selectable plain beside it. Its result is ignored because no further
                     // fallback exists.
                     TrySelectTile(location);
@@ -316,14 +316,14 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
                 }
                 else if (tile.IsConquerable())
                 {
-                    if (tile.ConquerableTileData.Type == ConquerableType.RESOURCE)
+                    if (tile.ConquerableTileData.Type == ConquerableType.Resource)
                     {
                         _ui.ShowResourceTileAttackMenu(location, WorldMapService.IsTileInRange(location.X, location.Y), true, tile);
                     }
                     else
                     {
-                        // The last argument is true for every conquerable type except CAMP.
-                        _ui.ShowShrineTileAttackMenu(location, WorldMapService.IsTileInRange(location.X, location.Y), true, tile, !(tile.ConquerableTileData.Type == ConquerableType.CAMP));
+                        // The last argument is true for every conquerable type except Shrine.
+                        _ui.ShowShrineTileAttackMenu(location, WorldMapService.IsTileInRange(location.X, location.Y), true, tile, !(tile.ConquerableTileData.Type == ConquerableType.Shrine));
                     }
                 }
             }
@@ -524,7 +524,7 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
         /// </summary>
         public bool DoesCommanderThinkHolding(Tile tile)
         {
-            List<CommanderData> commanders = CommanderService.GetRosteredCommandersByState(CommanderState.STATIONED);
+            List<CommanderData> commanders = CommanderService.GetRosteredCommandersByState(CommanderState.HOLDING);
 
             if (commanders != null)
             {
@@ -770,7 +770,7 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
 
                     // A report id with no loaded report skips this commander for now. Since no
                     // path is added, a later update tries again.
-                    BattleReport battle = BattleService.GetBattleReport(commanderData.Commander.DeploymentData.BattleReportId);
+                    Model.BattleReport battle = BattleService.GetBattleReport(commanderData.Commander.DeploymentData.BattleReportId);
                     if (!string.IsNullOrEmpty(commanderData.Commander.DeploymentData.BattleReportId))
                     {
                         if (battle == null)

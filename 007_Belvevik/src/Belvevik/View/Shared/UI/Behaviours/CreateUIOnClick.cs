@@ -1,5 +1,4 @@
 using UnityEngine;
-using Extensions = Belvevik.Shared.Utility.Extensions;
 using Utilities = Belvevik.Shared.Utility.Utilities;
 using L10NUtils = Belvevik.Shared.Utility.Locale.L10NUtils;
 using Belvevik.Lumberjack;

@@ -2,10 +2,8 @@ using UnityEngine;
 using Belvevik.Shared.Utility;
 using System.Collections.Generic;
 using System;
-using Belvevik.Kotr.Utils;
 using Belvevik.Kotr.Model;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Kotr.Property;
 namespace Belvevik.Kotr.View.Shared.UI.Queues {
 	/// <summary>
 	/// Column of queue rows for one queue type, separated by padding and dividers; its button
@@ -18,7 +16,7 @@ namespace Belvevik.Kotr.View.Shared.UI.Queues {
 		//END PUBLIC VARIABLES
 		//SERIALIZED FIELDS
 		[SerializeField] private UIImageButton _button;
-		[SerializeField] private BelvevikWidgetContainer _column;
+		[SerializeField] private DigitWidgetContainer _column;
 		[SerializeField] private UISprite _bg;
 		//END SERIALIZED FIELDS
 		//PRIVATE
@@ -72,7 +70,7 @@ namespace Belvevik.Kotr.View.Shared.UI.Queues {
 		GameObject CreateDivider()
 		{
 			Divider divider = Utilities.InstantiatePrefab("DividerWidget").GetComponent<Divider>();
-			divider.SizePixelSize(321, 1, false);
+			divider.SizePixelSize(321, 1, false, 321, Divider.FivePointPivot.Left);
 			return divider.gameObject;
 		}
 

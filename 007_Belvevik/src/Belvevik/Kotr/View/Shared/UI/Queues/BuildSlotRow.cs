@@ -88,11 +88,11 @@ namespace Belvevik.Kotr.View.Shared.UI.Queues {
 			CurrentGoldCost = data.speedupCost;
 				if(_state == SlotRowState.IN_PROGRESS) {
 				
-					_labelOne.text = data.title.ToUpperBelvevik();
+					_labelOne.text = data.title.ToUpperDigit();
 					UpdateSlot(data);
 				}
 				else if(_state == SlotRowState.TO_COLLECT) {
-					_labelOne.text = data.title.ToUpperBelvevik();
+					_labelOne.text = data.title.ToUpperDigit();
 					_labelTwo.text = L10NUtils.Localize(GetCollectKey());
 				}
 				else {

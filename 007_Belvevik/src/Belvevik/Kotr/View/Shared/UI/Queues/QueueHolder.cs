@@ -2,15 +2,11 @@ using UnityEngine;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Animations;
 using System;
-using Belvevik.Shared.Authentication;
-using Belvevik.Kotr.Utils.Model;
 using Belvevik.Kotr.Model;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Kotr.Properties;
 using Belvevik.StateManager.API;
 using Belvevik.Kotr.Services;
-using Belvevik.Shared.Utility.Environment;
 
 namespace Belvevik.Kotr.View.Shared.UI.Queues {
 	/// <summary>

@@ -1,13 +1,9 @@
-using Belvevik.Kotr.Controller.Queues;
 using Belvevik.Kotr.Events.Server;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.Server;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Utils.Model;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Kotr.View.Shared.UI;
-using Belvevik.Kotr.Model.QueueData;
-using Debug = Belvevik.Shared.Utility.Environment.DevelopmentUtilities;
+using static Belvevik.Kotr.Model.QueueData;
 
 namespace Belvevik.Kotr.View.Shared.UI.Queues {
 	/// <summary>
@@ -44,10 +40,10 @@ namespace Belvevik.Kotr.View.Shared.UI.Queues {
 			// Any type other than Builders or Researchers maps to Recruiters.
 			QueueSideBar.QueueType newType = QueueSideBar.QueueType.Recruiters;
 			switch (type) {
-				case QueueType.Builders:
+				case QueueType.BUILDER:
 					newType = QueueSideBar.QueueType.Builders;
 					break;
-				case QueueType.Researchers:
+				case QueueType.RESEARCHER:
 					newType = QueueSideBar.QueueType.Researchers;
 					break;
 			}

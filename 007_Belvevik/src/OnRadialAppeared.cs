@@ -1,0 +1,4 @@
+/// <summary>
+/// Called when a RadialMenu has finished appearing.
+/// </summary>
+public delegate void OnRadialAppeared();

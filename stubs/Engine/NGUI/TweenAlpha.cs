@@ -1,0 +1,53 @@
+// Stand-in for NGUI's TweenAlpha (not the real library): tweens the alpha of the object's widget (or panel) from/to.
+using UnityEngine;
+
+public class TweenAlpha : UITweener
+{
+	public float from = 1f;
+	public float to = 1f;
+
+	UIWidget mWidget;
+	UIPanel mPanel;
+
+	public float alpha
+	{
+		get
+		{
+			Find();
+			if (mWidget != null) return mWidget.alpha;
+			return mPanel != null ? mPanel.alpha : 0f;
+		}
+		set
+		{
+			Find();
+			if (mWidget != null) mWidget.alpha = value;
+			else if (mPanel != null) mPanel.alpha = value;
+		}
+	}
+
+	void Find()
+	{
+		if (mWidget != null || mPanel != null) return;
+		mWidget = GetComponent<UIWidget>();
+		if (mWidget == null) mPanel = GetComponent<UIPanel>();
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		alpha = Mathf.Lerp(from, to, factor);
+	}
+
+	/// <summary>Tweens the alpha from its current value to alpha over duration (at once when duration is 0).</summary>
+	static public TweenAlpha Begin(GameObject go, float duration, float alpha)
+	{
+		TweenAlpha comp = UITweener.Begin<TweenAlpha>(go, duration);
+		comp.from = comp.alpha;
+		comp.to = alpha;
+		if (duration <= 0f)
+		{
+			comp.Sample(1f, true);
+			comp.enabled = false;
+		}
+		return comp;
+	}
+}

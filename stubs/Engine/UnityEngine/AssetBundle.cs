@@ -1,0 +1,82 @@
+// Stand-in for the Unity engine's AssetBundle (not the real engine). The stand-in's own bundle format: a UTF-8 JSON object
+// {"assets": {"name": "text", ...}}. An asset comes back as a TextAsset holding its text, or, when another type is asked
+// (GameObject, Texture2D, a component...), as a blank asset of that type (missing art is blank). Data that is not such JSON is no bundle (null).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public sealed class AssetBundle : Object
+    {
+        readonly Dictionary<string, string> _assets;
+        bool _unloaded;
+
+        AssetBundle(Dictionary<string, string> assets) { _assets = assets; }
+
+        public static AssetBundle LoadFromMemory(byte[] binary)
+        {
+            if (binary == null) return null;
+            try
+            {
+                using (JsonDocument doc = JsonDocument.Parse(binary))
+                {
+                    JsonElement assets;
+                    if (doc.RootElement.ValueKind != JsonValueKind.Object || !doc.RootElement.TryGetProperty("assets", out assets) || assets.ValueKind != JsonValueKind.Object)
+                        return null;
+                    Dictionary<string, string> map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                    foreach (JsonProperty p in assets.EnumerateObject())
+                        map[p.Name] = p.Value.ValueKind == JsonValueKind.String ? p.Value.GetString() : p.Value.GetRawText();
+                    return new AssetBundle(map);
+                }
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
+        }
+
+        public static AssetBundle CreateFromMemoryImmediate(byte[] binary) { return LoadFromMemory(binary); }
+
+        public static AssetBundle LoadFromFile(string path) { return File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path)) : null; }
+
+        public bool Contains(string name) { return !_unloaded && _assets.ContainsKey(name); }
+
+        public string[] GetAllAssetNames() { return _unloaded ? new string[0] : _assets.Keys.ToArray(); }
+
+        public Object Load(string name) { return Load(name, typeof(Object)); }
+
+        public Object Load(string name, Type type)
+        {
+            string text;
+            if (_unloaded || name == null || !_assets.TryGetValue(name, out text)) return null;
+            if (type.IsAssignableFrom(typeof(TextAsset)))
+            {
+                TextAsset asset = new TextAsset(Encoding.UTF8.GetBytes(text));
+                asset.name = name;
+                return asset;
+            }
+            return Resources.BlankAsset(name, type);
+        }
+
+        public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest(Load(name, type)); }
+
+        public Object[] LoadAll() { return _unloaded ? new Object[0] : _assets.Keys.Select(k => Load(k)).ToArray(); }
+
+        public void Unload(bool unloadAllLoadedObjects) { _unloaded = true; }
+    }
+
+    public sealed class AssetBundleRequest : AsyncOperation
+    {
+        internal AssetBundleRequest(Object asset)
+        {
+            this.asset = asset;
+            Complete();
+        }
+
+        public Object asset { get; private set; }
+    }
+}
