@@ -4,11 +4,7 @@
 /// </summary>
 public enum HeuristicFormula
 {
-	/// <summary>dx + dy.</summary>
-	Manhattan,
-	/// <summary>The straight-line distance.</summary>
-	Euclidean,
-	/// <summary>The squared straight-line distance: no square root, and it favours heading
-	/// straight for the end over finding the cheapest path.</summary>
+	/// <summary>The squared straight-line distance, dx * dx + dy * dy: no square root, and it favours
+	/// heading straight for the end over finding the cheapest path.</summary>
 	EuclideanNoSQR
 }

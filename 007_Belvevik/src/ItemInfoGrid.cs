@@ -173,7 +173,7 @@ public class ItemInfoGrid : MonoBehaviour
 	}
 
 	public SlotType SelectedItemInfoSlotType {
-		get { return _selectedItemInfo != null ? _selectedItemInfo.CommanderItemInfo.SlotType : SlotType.None; }
+		get { return _selectedItemInfo != null ? _selectedItemInfo.CommanderItemInfo.SlotType : SlotType.NONE; }
 	}
 
 	public enum ItemInfoType {
@@ -274,7 +274,7 @@ public class ItemInfoGrid : MonoBehaviour
 			currentAmount = _data.Count;
 		} else {
 			FilterDelegate filterFunction = null;
-			if (listType == CraftFilterWidget.ListType.SLOT) {
+			if (listType == CraftFilterWidget.ListType.ITEM) {
 				// Filter By Slot
 				filterFunction = FilterCommanderItem;
 			} else if (listType == CraftFilterWidget.ListType.SET) {
@@ -562,7 +562,7 @@ public class ItemInfoGrid : MonoBehaviour
 		for (int i = 0; i < extraSlots; i++) {
 			// Blanks get level 0 and the type matching this grid so they sort into the right
 			// group.
-			ItemInfo emptySlot = new ItemInfo(BLANK_ITEM_ID, CurrentItemType == ItemInfoType.Materials ? ItemType.CraftingMats : ItemType.Item, 0);
+			ItemInfo emptySlot = new ItemInfo(BLANK_ITEM_ID, CurrentItemType == ItemInfoType.Materials ? ItemType.MATERIAL : ItemType.ITEM, 0);
 			data.Add (emptySlot);
 		}
 	}

@@ -144,7 +144,7 @@ public class ItemInfoWidget : MonoBehaviour {
 			string type = string.Empty;
 			// Weapons are labelled one-handed or two-handed. Other slots use their enum value as a
 			// four-digit key.
-			if (item.CommanderItemInfo.SlotType == CommanderItemInfo.CommanderSlotType.Weapon)
+			if (item.CommanderItemInfo.SlotType == SlotType.HAND)
 			{
 				type = item.CommanderItemInfo.IsTwoHanded ? L10NUtils.Localize(TWO_HANDED_KEY) : L10NUtils.Localize(ONE_HANDED_KEY);
 			}
@@ -156,9 +156,9 @@ public class ItemInfoWidget : MonoBehaviour {
 			
 			BuffInfo buffInfo = item.CommanderItemInfo.Buffs[0];
 			
-			_targetValue.text = buffInfo.CraftingBuffAppliesToLocale(true);
-			_situationValue.text = buffInfo.CraftingBuffScenarioToLocale(true);
-			_buff.text = buffInfo.CraftingBuffValueToLocale(true);
+			_targetValue.text = Utilities.CraftingBuffAppliesToLocale(buffInfo, true);
+			_situationValue.text = Utilities.CraftingBuffScenarioToLocale(buffInfo, true);
+			_buff.text = Utilities.CraftingBuffValueToLocale(buffInfo, true);
 		}
 	}
 

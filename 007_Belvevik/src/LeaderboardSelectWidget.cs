@@ -72,7 +72,7 @@ public class LeaderboardSelectWidget : MonoBehaviour
         // Only the two timed boards report expiry; on other boards the label is updated but
         // hidden.
         if (_timeRemaining == 0 && onNoTimeRemaining != null) {
-            if (_currentLeaderboard == LeaderboardType.LEVEL_RACE || _currentLeaderboard == LeaderboardType.TITAN_KILLS)
+            if (_currentLeaderboard == LeaderboardType.ECONOMY || _currentLeaderboard == LeaderboardType.KILLS)
             {
                 onNoTimeRemaining(gameObject);
             }
@@ -144,7 +144,7 @@ public class LeaderboardSelectWidget : MonoBehaviour
         UpdateDescriptionText();
 
         // The countdown label only appears on the level race and titan kills boards.
-        _timeLabel.gameObject.SetActive(_currentLeaderboard == LeaderboardType.LEVEL_RACE || _currentLeaderboard == LeaderboardType.TITAN_KILLS);
+        _timeLabel.gameObject.SetActive(_currentLeaderboard == LeaderboardType.ECONOMY || _currentLeaderboard == LeaderboardType.KILLS);
         UpdateCurrentTab();
     }
 
@@ -152,7 +152,7 @@ public class LeaderboardSelectWidget : MonoBehaviour
     {
         // The cooldown text replaces the per-board description only on the two timed boards; the
         // colour tags fill the four placeholders in the localized string.
-        if (_coolingDown && (_currentLeaderboard == LeaderboardType.LEVEL_RACE || _currentLeaderboard == LeaderboardType.TITAN_KILLS)) {
+        if (_coolingDown && (_currentLeaderboard == LeaderboardType.ECONOMY || _currentLeaderboard == LeaderboardType.KILLS)) {
             _descriptionLabel.text = string.Format(L10NUtils.Localize("leaderboards_screen_cooldown_description"), Utilities.COLOR_KOTR_Red, Utilities.COLOR_End, Utilities.COLOR_Grey, Utilities.COLOR_End);
         } else
         {
@@ -164,14 +164,14 @@ public class LeaderboardSelectWidget : MonoBehaviour
     }
 
     /// <summary>
-    /// The economy tab stands for LEVEL_RACE and the kills tab for TITAN_KILLS.
+    /// The economy tab stands for ECONOMY and the kills tab for KILLS.
     /// </summary>
     private void UpdateCurrentTab()
     {
         _battleButton.GetComponent<RadioButton>().isChecked = _currentLeaderboard == LeaderboardType.BATTLE_RATING;
-        _militaryButton.GetComponent<RadioButton>().isChecked = _currentLeaderboard == LeaderboardType.MILITARY_RATING;
-        _economyButton.GetComponent<RadioButton>().isChecked = _currentLeaderboard == LeaderboardType.LEVEL_RACE;
-        _killsButton.GetComponent<RadioButton>().isChecked = _currentLeaderboard == LeaderboardType.TITAN_KILLS;
+        _militaryButton.GetComponent<RadioButton>().isChecked = _currentLeaderboard == LeaderboardType.MILITARY;
+        _economyButton.GetComponent<RadioButton>().isChecked = _currentLeaderboard == LeaderboardType.ECONOMY;
+        _killsButton.GetComponent<RadioButton>().isChecked = _currentLeaderboard == LeaderboardType.KILLS;
 
         _realmButton.GetComponent<RadioButton>().isChecked = (_scope == RealmGlobalWidget.Mode.REALM);
         _globalButton.GetComponent<RadioButton>().isChecked = (_scope == RealmGlobalWidget.Mode.GLOBAL);
@@ -199,7 +199,7 @@ public class LeaderboardSelectWidget : MonoBehaviour
             UpdateCurrentTab();
             return;
         }
-        _currentLeaderboard = LeaderboardType.MILITARY_RATING;
+        _currentLeaderboard = LeaderboardType.MILITARY;
         UpdateDescriptionText();
     }
 
@@ -210,7 +210,7 @@ public class LeaderboardSelectWidget : MonoBehaviour
             UpdateCurrentTab();
             return;
         }
-        _currentLeaderboard = LeaderboardType.LEVEL_RACE;
+        _currentLeaderboard = LeaderboardType.ECONOMY;
         UpdateDescriptionText();
     }
 
@@ -221,7 +221,7 @@ public class LeaderboardSelectWidget : MonoBehaviour
             UpdateCurrentTab();
             return;
         }
-        _currentLeaderboard = LeaderboardType.TITAN_KILLS;
+        _currentLeaderboard = LeaderboardType.KILLS;
         UpdateDescriptionText();
     }
     #endregion

@@ -55,7 +55,7 @@ public class LevelupToProvince : MediatedUi, IUIManaged
 
 	private void SetData(int goldAmount, int level)
 	{
-		_goldAmountLabel.text = MyExtensions.ToUpperBelvevik(string.Format("{0} " + L10NUtils.Localize("leaderboards_screen_gold_reward"), L10NUtils.LocalizeNumber(goldAmount)));
+		_goldAmountLabel.text = MyExtensions.ToUpperDigit(string.Format("{0} " + L10NUtils.Localize("leaderboards_screen_gold_reward"), L10NUtils.LocalizeNumber(goldAmount)));
 		_levelLabel.text = L10NUtils.LocalizeNumber(level);
 		
 	}

@@ -84,11 +84,11 @@ public class LocalAndPushNotificationManager : MediatedUi
             QueueItem item = queueData.BuilderQueue[queueData.BuilderQueue.Count - 1];
             string notification = string.Format(
                 Localization_Events.Localize(UserPrefs.NOTIFICATION_UPGRADE_TIME_COMPLETE_KEY_G), "",
-                Localization_Events.Localize(item.Description));
+                Localization_Events.Localize(item.StringIdentifier));
             string actionButtonName = Localization_Events.Localize(UserPrefs.NOTIFICATION_ACTION_TEXT_KEY_G);
             string key = GetBuilderNoteKey();
 
-            long diff = item.DeltaTimeMs + createDelay;
+            long diff = item.TimeRemaining + createDelay;
             ScheduleNotification(notification, CountItems(queueData.BuilderQueue, key), actionButtonName, diff);
         }
 
@@ -97,11 +97,11 @@ public class LocalAndPushNotificationManager : MediatedUi
             QueueItem item = queueData.RecruiterQueue[queueData.RecruiterQueue.Count - 1];
             string notification = string.Format(
                 Localization_Events.Localize(UserPrefs.NOTIFICATION_UPGRADE_TIME_COMPLETE_KEY_G), "",
-                Localization_Events.Localize(item.Description));
+                Localization_Events.Localize(item.StringIdentifier));
             string actionButtonName = Localization_Events.Localize(UserPrefs.NOTIFICATION_ACTION_TEXT_KEY_G);
             string key = GetRecruiterNoteKey();
 
-            long diff = item.DeltaTimeMs + createDelay;
+            long diff = item.TimeRemaining + createDelay;
             ScheduleNotification(notification, CountItems(queueData.RecruiterQueue, key), actionButtonName, diff);
         }
 
@@ -110,11 +110,11 @@ public class LocalAndPushNotificationManager : MediatedUi
             QueueItem item = queueData.ResearcherQueue[queueData.ResearcherQueue.Count - 1];
             string notification = string.Format(
                 Localization_Events.Localize(UserPrefs.NOTIFICATION_UPGRADE_TIME_COMPLETE_KEY_G), "",
-                Localization_Events.Localize(item.Description));
+                Localization_Events.Localize(item.StringIdentifier));
             string actionButtonName = Localization_Events.Localize(UserPrefs.NOTIFICATION_ACTION_TEXT_KEY_G);
             string key = GetResearcherNoteKey();
 
-            long diff = item.DeltaTimeMs + createDelay;
+            long diff = item.TimeRemaining + createDelay;
             ScheduleNotification(notification, CountItems(queueData.ResearcherQueue, key), actionButtonName, diff);
         }
     }

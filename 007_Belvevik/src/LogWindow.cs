@@ -191,7 +191,7 @@ public class LogWindow : MonoBehaviour, IUIManaged
 			totalMemory += size;
 
 			if (showDetailedUsage)
-				sizes.Add(new KeyValuePair<int, string>(size, obj.name + ": " + size.FormatMemoryUsage() + "\n"));
+				sizes.Add(new KeyValuePair<int, string>(size, obj.name + ": " + Utilities.FormatMemoryUsage(size) + "\n"));
 		}
 
 		if (showDetailedUsage)
@@ -306,13 +306,13 @@ public class LogWindow : MonoBehaviour, IUIManaged
 			if (tex == null)
 				continue;
 
-			var size = (int)CalcTextureSizeRuntime(tex).RoundFloatNormal();
+			var size = (int)Utilities.RoundFloatNormal(CalcTextureSizeRuntime(tex));
 
 			totalMemory += size;
 			// Names are cut to 10 characters to keep the string short.
-			sizes.Add(new KeyValuePair<int, string>(size, tex.name.Substring(0, Mathf.Min(10, tex.name.Length)) + ": " + size.FormatMemoryUsage() + "\n"));
+			sizes.Add(new KeyValuePair<int, string>(size, tex.name.Substring(0, Mathf.Min(10, tex.name.Length)) + ": " + Utilities.FormatMemoryUsage(size) + "\n"));
 		}
-		rtnString += "TOTAL tex Memory: " + totalMemory.FormatMemoryUsage() + "\n";
+		rtnString += "TOTAL tex Memory: " + Utilities.FormatMemoryUsage(totalMemory) + "\n";
 
 		// Ascending sort then Reverse gives largest first, so the loop keeps the top aboveCount
 		// entries.
@@ -379,12 +379,12 @@ public class LogWindow : MonoBehaviour, IUIManaged
 				if (tex == null)
 					continue;
 			
-				var size = (int) CalcTextureSizeRuntime(tex).RoundFloatNormal();
+				var size = (int) Utilities.RoundFloatNormal(CalcTextureSizeRuntime(tex));
 
 				totalMemory += size;
-				sizes.Add(new KeyValuePair<int, string>(size, tex.name + ": " + size.FormatMemoryUsage() + "\n"));
+				sizes.Add(new KeyValuePair<int, string>(size, tex.name + ": " + Utilities.FormatMemoryUsage(size) + "\n"));
 			}
-			_output += "TOTAL tex Memory: " + totalMemory.FormatMemoryUsage() + "\n";
+			_output += "TOTAL tex Memory: " + Utilities.FormatMemoryUsage(totalMemory) + "\n";
 
 			sizes.Sort((x, y) =>
 			{

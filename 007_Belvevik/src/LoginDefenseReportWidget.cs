@@ -1,6 +1,5 @@
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model;
-using static Belvevik.Kotr.Model.LoginReportData;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Utility;
@@ -109,7 +108,7 @@ public class LoginDefenseReportWidget : MonoBehaviour
 
     private void OnRevengeDecision(Alert.Action action)
     {
-        if (action == Alert.Action.YES)
+        if (action == Alert.Action.confirmed)
         {
             ClientSingleton.ShowMapPoint(_info.Position);
         }

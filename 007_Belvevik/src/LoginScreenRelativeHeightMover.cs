@@ -51,7 +51,7 @@ public class LoginScreenRelativeHeightMover : MonoBehaviour
 		var percentToMove = Mathf.Clamp(Mathf.Lerp(0, _percentage, heightRatio), -100, 100);
 		// Example: height 810, _percentage 10: ratio 0.5, 5 percent, 810*5/100 = 40.5, rounded,
 		// added to the original y.
-		var heightToMove = (screenHeight*percentToMove/100f).RoundFloatNormal();
+		var heightToMove = Utilities.RoundFloatNormal(screenHeight*percentToMove/100f);
 		_targetTransform.localPosition = new Vector3(_originalPosition.x, _originalPosition.y + heightToMove, _originalPosition.z);
 	}
 }

@@ -209,13 +209,13 @@ public class Materials_Camera : MonoBehaviour
         if (number > 0)
         {
             UIAtlas.Sprite sprite = null;
-            if (itemInfo.Type == ItemType.Material)
+            if (itemInfo.Type == ItemType.MATERIAL)
             {
                 // Materials use their item id and stones their level in the sprite name; any other
                 // item type, or a missing sprite, leaves the slots cleared.
                 sprite = _materialAtlas.GetSprite("crafting_material_" + id);
             }
-            else if (itemInfo.Type == ItemType.Stone)
+            else if (itemInfo.Type == ItemType.CRAFTING_STONE)
             {
                 sprite = _materialAtlas.GetSprite("crafting_stone_1_" + itemInfo.Level);
             }

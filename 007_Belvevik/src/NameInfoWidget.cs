@@ -20,7 +20,7 @@ public class NameInfoWidget : MonoBehaviour {
     /// Shows the name upper-cased and an icon named "icon_16px_" plus the lower-cased type.
     /// </summary>
     public void Init(string name, UnitSpec.UnitType type) {
-        _name.text = name.ToUpperBelvevik();
+        _name.text = name.ToUpperDigit();
 
         _icon.gameObject.SetActive(true);
         // Structure and Great_Hall use the Dragonborn icon.
@@ -44,7 +44,7 @@ public class NameInfoWidget : MonoBehaviour {
     /// Overload without a type hides the icon.
     /// </summary>
     public void Init(string name) {
-        _name.text = name.ToUpperBelvevik();
+        _name.text = name.ToUpperDigit();
         _icon.gameObject.SetActive(false);
     }
 }

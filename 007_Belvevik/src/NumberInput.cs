@@ -110,7 +110,7 @@ public class NumberInput : MonoBehaviour
     /// Sets the text and the buttons directly, because the CurrentValue assignment does nothing
     /// when displayValue equals the current value.
     /// </summary>
-    public void Setup(int displayValue, int maxAvailable, int maxSettable, int minSettable)
+    public void Setup(int displayValue, int maxAvailable, int maxSettable, int minSettable = 0)
     {
         _input.text = L10NUtils.LocalizeNumber(displayValue);
 

@@ -370,7 +370,7 @@ public class OptionsPanel : MediatedUi , IUIManaged
             delegate(InputAlert.Action action, string input) 
             {
                 // If the alert was confirmed successfully... 
-                if (action == InputAlert.Action.CONFIRM)
+                if (action == InputAlert.Action.confirmed)
                 {
                     if (!ClientSingleton.Instance.SwearFilter.ContaintsProfanity(input))
                     {
@@ -521,7 +521,7 @@ public class OptionsPanel : MediatedUi , IUIManaged
                 string.Format(L10NUtils.Localize("profile_language_label") + " {0}", L10NUtils.Localize(language)),
                 delegate(Alert.Action action)
                 {
-                    if (action == Alert.Action.CONFIRM && Localization.instance != null)
+                    if (action == Alert.Action.confirmed && Localization.instance != null)
                     {
                         ClientSingleton.Instance.LanguageManager.SetLanguage(language, true, true);
                     }

@@ -187,19 +187,8 @@ public class PathFinderFast : IPathFinder
 	{
 		int dx = Math.Abs(x - end.X);
 		int dy = Math.Abs(y - end.Y);
-		float h;
-		switch (Formula)
-		{
-			case HeuristicFormula.Manhattan:
-				h = dx + dy;
-				break;
-			case HeuristicFormula.Euclidean:
-				h = (float)Math.Sqrt(dx * dx + dy * dy);
-				break;
-			default:
-				h = dx * dx + dy * dy;
-				break;
-		}
+		// HeuristicFormula.EuclideanNoSQR, the one formula there is.
+		float h = dx * dx + dy * dy;
 		h *= HeuristicEstimate;
 
 		if (TieBreaker)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Belvevik.Kotr;
 using Belvevik.Kotr.Model;
-using static Belvevik.Kotr.Model.Commander;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Model.Info;

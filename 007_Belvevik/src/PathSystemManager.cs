@@ -58,7 +58,7 @@ public class PathSystemManager {
 				Tile tile = realmData.GetTile( topLeftX + columnIndex, topLeftY + lineIndex );
 
                 // A tile is considered outside of the realm id if it's undefined, part of kingdom, or mainly part of sea
-				if ( ( tile == null ) || tile.IsKingdom() || tile.Id.Equals("G") || tile.Type == TileType.Sea ) 
+				if ( ( tile == null ) || tile.IsKingdom() || tile.Id.Equals("G") || tile.Type == TileType.Null ) 
 				{
 					// Set to 1 when there is no tile, or the tile is kingdom, has id "G" or is
 					// sea. Every other cell stays 0.

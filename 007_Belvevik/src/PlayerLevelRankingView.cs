@@ -127,7 +127,7 @@ public class PlayerLevelRankingView : RankingView
 		if(_mediator == null)
 		{
 			_mediator = new PlayerLevelRankingViewMediator(this);
-			_selectWidget.Init(LeaderboardType.PLAYER_BATTLE, RealmGlobalWidget.Mode.REALM);
+			_selectWidget.Init(LeaderboardType.BATTLE_RATING, RealmGlobalWidget.Mode.REALM);
 			_relamGlobalWidget.Init(RealmGlobalWidget.Mode.REALM, (_mediator as PlayerLevelRankingViewMediator).GetOurRealmId());
 		}
 	}
@@ -162,18 +162,18 @@ public class PlayerLevelRankingView : RankingView
 	public LeaderboardType GetSelectedLeaderboardType()
 	{
 		// Battle is the fallback when no other tab reports being selected.
-		LeaderboardType ret = LeaderboardType.PLAYER_BATTLE;
+		LeaderboardType ret = LeaderboardType.BATTLE_RATING;
 		if(_selectWidget.IsEconomyTabSelected)
 		{
-			ret = LeaderboardType.PLAYER_ECONOMY;
+			ret = LeaderboardType.ECONOMY;
 		}
 		else if (_selectWidget.IsMilitaryTabSelected)
 		{
-			ret = LeaderboardType.PLAYER_MILITARY;
+			ret = LeaderboardType.MILITARY;
 		}
 		else if(_selectWidget.IsKillsTabSelected)
 		{
-			ret= LeaderboardType.PLAYER_KILLS;
+			ret= LeaderboardType.KILLS;
 		}
 		
 		return ret;
@@ -210,7 +210,7 @@ public class PlayerLevelRankingView : RankingView
 		
 		// The scope is carried over from the realm/global widget so a tab change keeps the current
 		// scope.
-		_selectWidget.Init(LeaderboardType.PLAYER_BATTLE, _relamGlobalWidget.ScopeMode);
+		_selectWidget.Init(LeaderboardType.BATTLE_RATING, _relamGlobalWidget.ScopeMode);
 		Refresh();
 	}
 	
@@ -219,7 +219,7 @@ public class PlayerLevelRankingView : RankingView
 		if(RefreshInProgress)
 			return;
 		
-		_selectWidget.Init(LeaderboardType.PLAYER_MILITARY, _relamGlobalWidget.ScopeMode);
+		_selectWidget.Init(LeaderboardType.MILITARY, _relamGlobalWidget.ScopeMode);
 		Refresh();
 	}
 	
@@ -228,7 +228,7 @@ public class PlayerLevelRankingView : RankingView
 		if(RefreshInProgress)
 			return;
 		
-		_selectWidget.Init(LeaderboardType.PLAYER_ECONOMY, _relamGlobalWidget.ScopeMode);
+		_selectWidget.Init(LeaderboardType.ECONOMY, _relamGlobalWidget.ScopeMode);
 		Refresh();
 	}
 	
@@ -237,7 +237,7 @@ public class PlayerLevelRankingView : RankingView
 		if(RefreshInProgress)
 			return;
 		
-		_selectWidget.Init(LeaderboardType.PLAYER_KILLS, _relamGlobalWidget.ScopeMode);
+		_selectWidget.Init(LeaderboardType.KILLS, _relamGlobalWidget.ScopeMode);
 		Refresh();
 	}
 	
@@ -310,7 +310,7 @@ public class PlayerLevelRankingView : RankingView
 	{
 		// reset widgets back
 		_relamGlobalWidget.Init(RealmGlobalWidget.Mode.REALM, (_mediator as PlayerLevelRankingViewMediator).GetOurRealmId());
-		_selectWidget.Init(LeaderboardType.PLAYER_BATTLE, RealmGlobalWidget.Mode.REALM);
+		_selectWidget.Init(LeaderboardType.BATTLE_RATING, RealmGlobalWidget.Mode.REALM);
 		
 		// set left widgets alpha 0 for alliance mode - anim will then handle fading back in the widgetss
 		UIPanel panel = _leftColumn.gameObject.GetComponent<UIPanel>();
@@ -332,19 +332,19 @@ public class PlayerLevelRankingView : RankingView
 		if(_selectWidget.IsBattleTabSelected)
 		{
 			// Entries are keyed by the lower-case enum name, for example "player_battle".
-			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.PLAYER_BATTLE.ToString().ToLower()];
+			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.BATTLE_RATING.ToString().ToLower()];
 		}
 		else if(_selectWidget.IsEconomyTabSelected)
 		{
-			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.PLAYER_ECONOMY.ToString().ToLower()];
+			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.ECONOMY.ToString().ToLower()];
 		}
 		else if (_selectWidget.IsMilitaryTabSelected)
 		{
-			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.PLAYER_MILITARY.ToString().ToLower()];
+			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.MILITARY.ToString().ToLower()];
 		}
 		else if (_selectWidget.IsKillsTabSelected)
 		{
-			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.PLAYER_KILLS.ToString().ToLower()];
+			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.KILLS.ToString().ToLower()];
 		}
 		
 		// Returns null when no tab is selected, and OnLeaderboardUpdate would then throw on the
@@ -394,7 +394,7 @@ public class PlayerLevelRankingView : RankingView
 		data.mapPoint = null;
 		data.canAttack = false;
 		
-		data.score = Utilities.Round(row.Score);
+		data.score = (long)Utilities.Round(row.Score);
 		
 		data.width = 565;
 		data.height = 50;
@@ -472,7 +472,7 @@ public class PlayerLevelRankingView : RankingView
 		_userRankingWidget.SetRankingData(	playerName, 
 											playerLevel, 
 											userRanking.BattleRating[0].Position,
-											Utilities.Round(userRanking.BattleRating[0].Score),
+											(long)Utilities.Round(userRanking.BattleRating[0].Score),
 											userRanking.Military[0].Position,
 											userRanking.Economy[0].Position,
 											userRanking.Kills[0].Position);

@@ -58,7 +58,7 @@ public class PlayerLevelRankingViewMediator: RankingViewMediator {
 		{
 			_ui.ResetViewOnError();
 		}
-		else if(userRanking.RequestType == LeaderboardRequestType.GET)
+		else if(userRanking.RequestType == LeaderboardRequestType.PLAYER)
 		{
 			// Alliance info is only requested when the player belongs to an alliance.
 			if(!string.IsNullOrEmpty(SettlementService.GetOurAllianceId()))
@@ -102,7 +102,7 @@ public class PlayerLevelRankingViewMediator: RankingViewMediator {
 	
 	public void RequestUserRankings()
 	{
-		LeaderboardsService.GetUserRankings(_ui.ViewMode == LeaderboardsScreen.CurrentViewMode.MY_LEVEL, _ui.GetSelectWidget().IsRealmSelected ? LeaderboardFilterType.FILTER_REALM : LeaderboardFilterType.FILTER_GLOBAL);
+		LeaderboardsService.GetUserRankings(_ui.ViewMode == LeaderboardsScreen.CurrentViewMode.MY_LEVEL, _ui.GetSelectWidget().IsRealmSelected ? LeaderboardFilterType.REALM : LeaderboardFilterType.INSTANCE);
 	}
 
 	public void RequestLeaderboardBySelectedTab( int position = 0, int count = 50 )
@@ -128,8 +128,8 @@ public class PlayerLevelRankingViewMediator: RankingViewMediator {
 	
 	public override void RequestLeaderboard( List<LeaderboardType> typeList, int position = 0, int count = 50 )
 	{
-		LeaderboardFilterType selectedFilter = _ui.GetSelectWidget().IsRealmSelected ? LeaderboardFilterType.FILTER_REALM : LeaderboardFilterType.FILTER_GLOBAL;
-		LeaderboardsService.GetLeaderboard( typeList, LeaderboardRequestType.GET, RealmIdToServerId(_ui.GetRealmInputId()), selectedFilter, _ui.ViewMode == LeaderboardsScreen.CurrentViewMode.MY_LEVEL, position, count );
+		LeaderboardFilterType selectedFilter = _ui.GetSelectWidget().IsRealmSelected ? LeaderboardFilterType.REALM : LeaderboardFilterType.INSTANCE;
+		LeaderboardsService.GetLeaderboard( typeList, LeaderboardRequestType.PLAYER, RealmIdToServerId(_ui.GetRealmInputId()), selectedFilter, _ui.ViewMode == LeaderboardsScreen.CurrentViewMode.MY_LEVEL, position, count );
 	}
 	
 	protected override void OnLeaderboardsUpdate( LeaderboardData leaderboard, bool error )
@@ -138,7 +138,7 @@ public class PlayerLevelRankingViewMediator: RankingViewMediator {
 		{
 			_ui.ResetViewOnError();
 		}
-		else if(leaderboard.requestType == LeaderboardRequestType.GET) 
+		else if(leaderboard.requestType == LeaderboardRequestType.PLAYER) 
 		{	
 			// Find selected leaderboard from data
 			LeaderboardEntry selectedLeaderboard = null;

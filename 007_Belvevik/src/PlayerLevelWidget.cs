@@ -58,7 +58,7 @@ public class PlayerLevelWidget : MonoBehaviour
 		// A grey pip marks a player who cannot be attacked.
 		Utilities.ChangeSprite(_circle, canAttack ? SPRITENAME_BLUE : SPRITENAME_GREY);
 		PlayerLevel = level;
-		_sigil.SetupSigilOwner(userId);
+		_sigil.SetupSigilOwner(userId, string.Empty);
 	}
 	
 	public void Show()

@@ -431,7 +431,7 @@ public class PremiumButton : MonoBehaviour
 
     protected void OnConfirmClick(Alert.Action action)
     {
-        if (action == Alert.Action.confirm)
+        if (action == Alert.Action.confirmed)
         {
             DoClick();
         }

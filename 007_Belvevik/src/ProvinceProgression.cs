@@ -10,7 +10,6 @@ using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Events.Server;
 using Belvevik.StateManager.Client;
 using Belvevik.Kotr.Model;
-using static Belvevik.Kotr.Model.ServerConfig;
 
 /// <summary>
 /// Shows the player's level, experience and province bands. Start picks one of three entries from

@@ -357,15 +357,15 @@ public class QueueWindowMediator : BaseMediator
         switch (type)
         {
             case QueueWindow.BuildType.BUILD:
-                SettlementService.UnlockQueueSlot(QueueData.QueueType.BUILD);
+                SettlementService.UnlockQueueSlot(QueueData.QueueType.BUILDER);
                 break;
 
             case QueueWindow.BuildType.RECRUIT:
-                SettlementService.UnlockQueueSlot(QueueData.QueueType.RECRUIT);
+                SettlementService.UnlockQueueSlot(QueueData.QueueType.RECRUITER);
                 break;
 
             case QueueWindow.BuildType.RESEARCH:
-                SettlementService.UnlockQueueSlot(QueueData.QueueType.RESEARCH);
+                SettlementService.UnlockQueueSlot(QueueData.QueueType.RESEARCHER);
                 break;
         }
     }
@@ -406,13 +406,13 @@ public class QueueWindowMediator : BaseMediator
         switch (type)
         {
             case QueueWindow.BuildType.BUILD:
-                return QueueData.QueueType.BUILD;
+                return QueueData.QueueType.BUILDER;
 
             case QueueWindow.BuildType.RECRUIT:
-                return QueueData.QueueType.RECRUIT;
+                return QueueData.QueueType.RECRUITER;
 
             case QueueWindow.BuildType.RESEARCH:
-                return QueueData.QueueType.RESEARCH;
+                return QueueData.QueueType.RESEARCHER;
 
             default:
                 throw new ArgumentException("Unknown build type!");

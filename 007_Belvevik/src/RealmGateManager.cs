@@ -32,6 +32,24 @@ public class RealmGateManager : MediatedUi
         GateW2  = 2 << 7
     }
 
+    /// <summary>
+    /// Both gates of the north and of the south side.
+    /// </summary>
+    public static class RealmHGates
+    {
+        public const RealmPortals North = RealmPortals.GateN1 | RealmPortals.GateN2;
+        public const RealmPortals South = RealmPortals.GateS1 | RealmPortals.GateS2;
+    }
+
+    /// <summary>
+    /// Both gates of the east and of the west side.
+    /// </summary>
+    public static class RealmVGates
+    {
+        public const RealmPortals East = RealmPortals.GateE1 | RealmPortals.GateE2;
+        public const RealmPortals West = RealmPortals.GateW1 | RealmPortals.GateW2;
+    }
+
     [SerializeField]
     private UIEventListener _realmGateN1;
     [SerializeField]
@@ -238,7 +256,7 @@ public class RealmGateManager : MediatedUi
     private void ChangeRealmDialogCallback(Alert.Action action)
     {
         _showingDialog = false;
-        if (action == Alert.Action.YES)
+        if (action == Alert.Action.confirmed)
         {
             WorldMapManager worldMapManager;
             // Without a registered WorldMapManager the move is logged and dropped. The yes is not

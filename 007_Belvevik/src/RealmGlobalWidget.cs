@@ -43,7 +43,7 @@ public class RealmGlobalWidget : MonoBehaviour
 		_realmInput.text = text.TrimEnd('|');
 	}
 
-	public void Init(Mode mode, int realmId)
+	public void Init(Mode mode, int realmId = 0)
 	{
 		ScopeMode = mode;
 		// The localization key is built from the enum name, e.g. leaderboards_screen_REALM.

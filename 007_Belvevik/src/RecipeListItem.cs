@@ -119,7 +119,7 @@ public class RecipeListItem : MonoBehaviour, IDigitScrollWidget {
 	private string GetItemClass( CommanderItemInfo info ) {
 		string key = "crafting_item_type_";
 
-		if ( info.SlotType == CommanderItemSlotType.Weapon ) {
+		if ( info.SlotType == SlotType.HAND ) {
 			if ( info.IsTwoHanded ) {
 				key += "two_handed";
 			} else {

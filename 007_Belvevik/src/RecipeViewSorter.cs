@@ -40,16 +40,16 @@ public class RecipeViewSorter
 
 
     /// <summary>
-    /// Lower numbers sort first: necklace 0, cape 1, main hand 2 or 3, off hand 4, ranged 5,
+    /// Lower numbers sort first: trinket 0, body 1, hand 2 (3 when two-handed), helm 4, legs 5,
     /// everything else 6.
     /// </summary>
     private static int GetSlotPriority(SlotType type, bool isTwoHanded)
     {
-        if (type == SlotType.Necklace) return 0;
-        if (type == SlotType.Cape) return 1;
-        if (type == SlotType.MainHand) return isTwoHanded ? 3 : 2;
-        if (type == SlotType.OffHand) return 4;
-        if (type == SlotType.Ranged) return 5;
+        if (type == SlotType.TRINKET) return 0;
+        if (type == SlotType.BODY) return 1;
+        if (type == SlotType.HAND) return isTwoHanded ? 3 : 2;
+        if (type == SlotType.HELM) return 4;
+        if (type == SlotType.LEGS) return 5;
         return 6;
     }
 }

@@ -252,7 +252,7 @@ public class RecruitColumn : MonoBehaviour, IDigitScrollWidget
 		
 		_nameInfoWidget.Init(L10NUtils.Localize("unit_TRINITY_UNIT_short_" + _troopData.UnitSpec.Id), _troopData.UnitSpec.EnumType);
 		
-		_troopStateButton.TroopMode = _troopData.UnitInfo.Unlocked ? TroopStateButton.Mode.RECRUIT : TroopStateButton.Mode.LOCKED;
+		_troopStateButton.TroopMode = _troopData.UnitInfo.Unlocked ? TroopStateButton.Mode.RECRUIT : TroopStateButton.Mode.REQUIRES_BUILDING;
 		
 		_requireCommander.SetRequiredCommanderLevel(_troopData.RequiredCommanderLevel);
 		_assignRequireCommander.SetRequiredCommanderLevel(_troopData.RequiredCommanderLevel);

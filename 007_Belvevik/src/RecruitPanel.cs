@@ -132,7 +132,7 @@ public class RecruitPanel : MediatedUi, IMediatedWidget
 	private void OnScreenViewModeChanged(MilitaryScreen.View viewMode)
 	{
 		// We only need to handle the view modes here
-		if(viewMode == MilitaryScreen.View.RECRUIT || viewMode == MilitaryScreen.View.ASSIGNMENT)
+		if(viewMode == MilitaryScreen.View.RECRUITMENT || viewMode == MilitaryScreen.View.ASSIGNMENT)
 		{
 			foreach(GameObject go in _itemList.GetWidgetGameObjects())
 			{

@@ -78,7 +78,7 @@ public class RecruitPanelMediator : BaseMediator
     /// </summary>
     private void HandleSpawnMilitary(QueueData.QueueType type)
     {
-        if (type == QueueData.QueueType.Military)
+        if (type == QueueData.QueueType.RECRUITER)
         {
             _ui.NotifyNetworkActivityComplete();       
             UpdateContents();
@@ -142,7 +142,7 @@ public class RecruitPanelMediator : BaseMediator
     /// </summary>
     public int GetAssignedCount(int unitId)
     {
-        List<CommanderData> commanders = CommanderService.GetAllCommanders(CommanderSpec.Platform.InstantBattle);
+        List<CommanderData> commanders = CommanderService.GetAllCommanders(CommanderSpec.Platform.ALL);
         int total = 0;
 
         foreach (CommanderData commander in commanders)

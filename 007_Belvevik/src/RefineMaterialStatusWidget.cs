@@ -153,11 +153,11 @@ RefineMaterialStatusWidget : MonoBehaviour {
         CurrentState = state;
 
         // Crafting stones all share the material name key for id 70.
-        if (item.Type == ItemType.Refined_Material)
+        if (item.Type == ItemType.MATERIAL)
         {
             _materialTitle.text = L10NUtils.Localize(string.Format("crafting_mat_name_{0:D4}", item.ItemId));
         }
-        else if (item.Type == ItemType.Crafting_Stone)
+        else if (item.Type == ItemType.CRAFTING_STONE)
         {
             _materialTitle.text = L10NUtils.Localize(string.Format("crafting_mat_name_{0:D4}", 70));
         }
@@ -171,11 +171,11 @@ RefineMaterialStatusWidget : MonoBehaviour {
         if (state == State.Refine)
         {
             int refineCost = 0;
-            if (item.Type == ItemType.Refined_Material)
+            if (item.Type == ItemType.MATERIAL)
             {
                 refineCost = item.MaterialInfo.RefineCost;
             }
-            else if (item.Type == ItemType.Crafting_Stone)
+            else if (item.Type == ItemType.CRAFTING_STONE)
             {
                 refineCost = item.CraftingStoneInfo.RefineCost;
             }
@@ -194,7 +194,7 @@ RefineMaterialStatusWidget : MonoBehaviour {
     private void OnMarketClick(GameObject go)
     {
         ControllerData info = new ControllerData();
-        info.Anchor = (SceneAnchor)BuildingAnchor.LEFT;
+        info.Anchor = SceneAnchor.LEFT;
         info.Animated = true;
         info.AutoCacheAfterHide = true;
         info.CloseOnBgClick = true;
@@ -203,7 +203,7 @@ RefineMaterialStatusWidget : MonoBehaviour {
         info.TypeOfUI = UITypes.PANEL;
 
         // Opens the market on the silver currency.
-        GameObject market = ClientSingleton.Instance.UIStateManager.InstantiateUI("MarketTradeScreen", info, (int)CurrencyType.SILVER);
+        GameObject market = ClientSingleton.Instance.UIStateManager.InstantiateUI("MarketTradeScreen", info, (int)SPEEDUP_CURRENCY.SILVER);
         ClientSingleton.Instance.UIStateManager.ShowUI(market);
     }
 

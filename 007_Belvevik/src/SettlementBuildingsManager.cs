@@ -219,10 +219,10 @@ using Belvevik.Lumberjack;
 				// example, TopLeftX 2048 gives x 0, and TopLeftY 0 with Height 100 gives y 1436.
 				layerGo.transform.localPosition = new Vector3((halfSettlementWidth - asset.TopLeftX) * -1f,
 					(halfSettlementHeight - asset.TopLeftY) - (asset.Height),
-					asset.ZPos);
+					(float)asset.ZPos);
 			} else {
 				// Without the offset, the layer is centred on the holder.
-				layerGo.transform.localPosition = new Vector3(-asset.Width / 2, -asset.Height / 2, asset.ZPos);
+				layerGo.transform.localPosition = new Vector3(-asset.Width / 2, -asset.Height / 2, (float)asset.ZPos);
 			}
 
 			return returnCollider;

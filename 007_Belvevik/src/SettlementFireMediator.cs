@@ -78,7 +78,7 @@ public class SettlementFireMediator : BaseMediator
 		List<Fire> newFires = new List<Fire>();
 		foreach (string districtID in districtIDs)
 		{
-			string[] upgrades = DistrictService.GetDamagedUpgrades(districtID);
+			List<string> upgrades = DistrictService.GetDamagedUpgrades(districtID);
 			foreach(string u in upgrades)
 			{
 				Fire f = new Fire();

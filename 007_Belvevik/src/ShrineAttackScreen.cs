@@ -428,7 +428,7 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
     {
         string text = "buff_shrine_name_" + b.GetBuffLocalizationId2();
         label = label + L10NUtils.Localize(text);
-        if (b.ValueType == BuffValueTypes.STRING)
+        if (b.ValueType == BuffValueTypes.GIVE_SHIELD)
         {
             // String-valued buffs take their text from a "_value" localization key instead of a
             // number.

@@ -189,7 +189,7 @@ public class ShrineWidget : MonoBehaviour, IDigitScrollWidget
         string text = "buff_shrine_name_" + buffInfo.GetBuffLocalizationId2();
         label += text.Localize();
 
-        if (buffInfo.ValueType == BuffValueTypes.Duration)
+        if (buffInfo.ValueType == BuffValueTypes.GIVE_SHIELD)
         {
             label += " [87d700]" + (text + "_value").Localize() + "[-]\n\n";
             return;

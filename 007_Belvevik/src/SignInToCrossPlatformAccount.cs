@@ -108,8 +108,8 @@ public class SignInToCrossPlatformAccount : MediatedUi, IUIManaged
 		// with it, the popup is shown instead.
 		if( !_showConfirmPopup )
 		{
-			_behaviourTreeBlackboard.SetBlackboardValue(DynamicLoadingNGUIMediator.STRING_LOAD_INTERACTIVE_DONE_VALUE, BlackboardEntryType.BLACKBOARD_INTERNAL_CORE, true);
-			_behaviourTreeBlackboard.SetBlackboardValue(DynamicLoadingNGUIMediator.STRING_LOAD_HAS_MASTER_SESSION, BlackboardEntryType.BLACKBOARD_INTERNAL_CORE, true);
+			_behaviourTreeBlackboard.SetBlackboardValue(DynamicLoadingNGUIMediator.INTERACTIVE_STAGE_DONE_KEY, null, true);
+			_behaviourTreeBlackboard.SetBlackboardValue(DynamicLoadingNGUIMediator.HAS_MASTER_SESSION_KEY, null, true);
 
 			// Looks up by the typed email, so for a Google sign-in the lookup may find nothing.
 			_behaviourTreeBlackboard.SetCredentialsItemAsDefault( _behaviourTreeBlackboard.GetCredentialsItemFromCrossplatformId( _emailInput.text ) );
@@ -171,11 +171,11 @@ public class SignInToCrossPlatformAccount : MediatedUi, IUIManaged
 	{
 		// Writes the error into the blackboard for the loading flow and closes the screen; the
 		// error flag is set last, after the details it depends on.
-		_behaviourTreeBlackboard.SetBlackboardValue(DynamicLoadingNGUIMediator.STRING_LOAD_ERROR_AREA, BlackboardEntryType.BLACKBOARD_INTERNAL_CORE, DynamicLoadingNGUIMediator.LoadLoginErrorArea.LLEA_ACCOUNT_DETECTION);
-		_behaviourTreeBlackboard.SetBlackboardValue(DynamicLoadingNGUIMediator.STRING_LOAD_ERROR_TYPE, BlackboardEntryType.BLACKBOARD_INTERNAL_CORE, errorType);
-		_behaviourTreeBlackboard.SetBlackboardValue (DynamicLoadingNGUIMediator.STRING_LOAD_ERROR_SUBTYPE, BlackboardEntryType.BLACKBOARD_INTERNAL_CORE, code);
-		_behaviourTreeBlackboard.SetBlackboardValue (DynamicLoadingNGUIMediator.STRING_LOAD_ERROR_MESSAGE, BlackboardEntryType.BLACKBOARD_INTERNAL_CORE, msg);
-		_behaviourTreeBlackboard.SetBlackboardValue (DynamicLoadingNGUIMediator.STRING_LOAD_ERROR_OCCURED, BlackboardEntryType.BLACKBOARD_INTERNAL_CORE, true);
+		_behaviourTreeBlackboard.SetBlackboardValue(DynamicLoadingNGUIMediator.ERROR_AREA_KEY, null, DynamicLoadingNGUIMediator.LoadLoginErrorArea.LLEA_ACCOUNT_DETECTION);
+		_behaviourTreeBlackboard.SetBlackboardValue(DynamicLoadingNGUIMediator.ERROR_TYPE_KEY, null, errorType);
+		_behaviourTreeBlackboard.SetBlackboardValue (DynamicLoadingNGUIMediator.ERROR_SUBTYPE_KEY, null, code);
+		_behaviourTreeBlackboard.SetBlackboardValue (DynamicLoadingNGUIMediator.ERROR_MESSAGE_KEY, null, msg);
+		_behaviourTreeBlackboard.SetBlackboardValue (DynamicLoadingNGUIMediator.ERROR_OCCURED_KEY, null, true);
 		
 		_stateManager.HideUI (this.gameObject);
 	}

@@ -2,7 +2,7 @@ using System;
 using Belvevik.Kotr.Events;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Service;
-using static Belvevik.Kotr.Model.Platform.UserAccount;
+using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -142,16 +142,16 @@ public class SignInToCrossPlatformAccountMediator : BaseMediator
 		AccountsService service = base.AccountsService as AccountsService;
 		service.SetUpdateBehaviour( Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.DummyAccount );
 		
-		// Any platform not listed below, the editor included, signs in as kCLI.
-		UserAccount.ClientPlatform clientPlatform = UserAccount.ClientPlatform.kCLI;
+		// Any platform not listed below, the editor included, signs in as DesktopBrowser.
+		UserAccount.ClientPlatform clientPlatform = UserAccount.ClientPlatform.DesktopBrowser;
 		if (Application.platform == RuntimePlatform.IPhonePlayer)
-			clientPlatform = UserAccount.ClientPlatform.kiOS;
+			clientPlatform = UserAccount.ClientPlatform.iOS;
 		else if (Application.platform == RuntimePlatform.Android)
-			clientPlatform = UserAccount.ClientPlatform.kAndroid;
+			clientPlatform = UserAccount.ClientPlatform.GooglePlay;
 		else if (Application.platform == RuntimePlatform.WSAPlayerARM || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WP8Player)
-			clientPlatform = UserAccount.ClientPlatform.kGenericClient;
+			clientPlatform = UserAccount.ClientPlatform.WindowsStoreApp;
 		
-		service.GetDummyAccount().SetGenericCredentialsForMobile(username, 0, string.Empty, Belvevik.Shared.Utility.Utilities.GetChannelAquisitionPartnerName(), Belvevik.Shared.Utility.Utilities.GetPublishChannelName(), 0, password, clientPlatform, UserAccount.LoginSources.CACHE_CROSSPLATFORM_DIRECT, requireAdhocCredentials );
+		service.GetDummyAccount().SetGenericCredentialsForMobile(username, 0, string.Empty, Belvevik.Shared.Utility.Utilities.GetChannelAquisitionPartnerName(), Belvevik.Shared.Utility.Utilities.GetPublishChannelName(), 0, password, clientPlatform, UserAccount.LoginSources.login, requireAdhocCredentials );
 		service.CreateMasterSessionEx();
 	}
 	
@@ -188,7 +188,7 @@ public class SignInToCrossPlatformAccountMediator : BaseMediator
 			// added as a non-default stored item.
 			if (!string.IsNullOrEmpty(service.GetDummyAccount().AdHocId) ) 
 			{
-				if ( service.GetDummyAccount().LoginSource.Equals (UserAccount.LoginSources.GPGS_DIRECT.ToString())||
+				if ( service.GetDummyAccount().LoginSource.Equals (UserAccount.LoginSources.google_plus.ToString())||
 				    service.GetDummyAccount().IsLoginMethodCrossplatform() ) 
 				{
 					DynamicLoadingNGUIMediator.AdHocCredentialsItem item = _manager.GetCredentialsItemFromSocialId( service.GetDummyAccount().ExtraUserName );
@@ -235,8 +235,8 @@ public class SignInToCrossPlatformAccountMediator : BaseMediator
 				// With no new ad-hoc id, an existing stored item is found and made the default if
 				// it is not the primary already.
 				DynamicLoadingNGUIMediator.AdHocCredentialsItem item = null;
-				if ( service.GetDummyAccount().LoginSource.Equals(UserAccount.LoginSources.GPGS_DIRECT.ToString()) || 
-				    service.GetDummyAccount().LoginSource.Equals(UserAccount.LoginSources.GAMECENTER_DIRECT.ToString()) || 
+				if ( service.GetDummyAccount().LoginSource.Equals(UserAccount.LoginSources.google_plus.ToString()) || 
+				    service.GetDummyAccount().LoginSource.Equals(UserAccount.LoginSources.game_center.ToString()) || 
 				    service.GetDummyAccount().IsLoginMethodCrossplatform() ) 
 				{
 					item = _manager.GetCredentialsItemFromSocialId( service.GetDummyAccount().ExtraUserName );
@@ -281,7 +281,7 @@ public class SignInToCrossPlatformAccountMediator : BaseMediator
 		}
 		else
 		{
-			_ui.NotifySigninError (code, msg, global::Belvevik.Kotr.Events.Startup.DownloadIssueType.social_master_session_failed);
+			_ui.NotifySigninError (code, msg, global::Belvevik.Kotr.Events.Startup.DownloadIssueType.get_social_master_session_failed);
 		}
 	}
 	
@@ -298,7 +298,7 @@ public class SignInToCrossPlatformAccountMediator : BaseMediator
 		}
 		else
 		{
-			_ui.NotifySigninError (code, msg, global::Belvevik.Kotr.Events.Startup.DownloadIssueType.social_instance_account_failed);
+			_ui.NotifySigninError (code, msg, global::Belvevik.Kotr.Events.Startup.DownloadIssueType.get_social_instance_account_failed);
 		}
 	}
 	
@@ -314,7 +314,7 @@ public class SignInToCrossPlatformAccountMediator : BaseMediator
 		}
 		else
 		{
-			_ui.NotifySigninError (code, msg, global::Belvevik.Kotr.Events.Startup.DownloadIssueType.social_authentication_methods_failed);
+			_ui.NotifySigninError (code, msg, global::Belvevik.Kotr.Events.Startup.DownloadIssueType.get_social_authentication_methods_failed);
 		}
 	}
 	

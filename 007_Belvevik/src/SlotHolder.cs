@@ -40,7 +40,7 @@ public class SlotHolder : MonoBehaviour, ISlotHolder
     {
         var numRows = Mathf.CeilToInt((numSlots/((float) maxSlotsPerRow)));
         // Previous rows are destroyed, so earlier slot references go stale after each call.
-        _rowHolder.gameObject.DestroyChildren();
+        Utilities.DestroyChildren(_rowHolder.gameObject);
         _slotList = new List<ISlot>(numSlots);
         var currSlotNum = 0;
         

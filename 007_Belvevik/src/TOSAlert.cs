@@ -43,7 +43,7 @@ public class TOSAlert : MonoBehaviour, IUIManaged
     private void Awake()
     {
         _stateManager = ClientSingleton.Instance.UIStateManager;
-        _accountService = (AccountsService) KotrContext.Instance.Services.GetService(KotrContext.ServiceType.ACCOUNT);
+        _accountService = (AccountsService) KotrContext.Instance.Services.GetService(KotrContext.ServiceType.ACCOUNTS_SERVICE);
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using Belvevik.Kotr.Api;
+using Belvevik.Kotr.Leaderboards;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Model.Info;
 using Belvevik.Lumberjack;
@@ -147,7 +148,7 @@ public class TournamentRankingView : RankingView
             Belvevik.Kotr.Model.Platform.Tournament tournament = _tournaments.TournamentsDict[tournamentId];
             Belvevik.Kotr.Model.Platform.TournamentSegment segment = tournament.Segments.Segments[GetSegmentIndex(tournament)];
 
-            if (segment.Type == TournamentSegmentType.Banding)
+            if (segment.Type == TournamentSegmentType.BANDING)
             {
                 // A band with a start value and no end value is open above, e.g. "10,000 and
                 // above".
@@ -162,7 +163,7 @@ public class TournamentRankingView : RankingView
                     _tableTitleLabel.text = string.Format(L10NUtils.Localize(BANDING_LOC_KEY), L10NUtils.LocalizeNumber(segment.StartValue.Value), L10NUtils.LocalizeNumber(segment.EndValue.Value));
                 }
             }
-            else if (segment.Type == TournamentSegmentType.Simple)
+            else if (segment.Type == TournamentSegmentType.GLOBAL)
             {
                 _tableTitleLabel.text = L10NUtils.Localize(NO_BANDING_LOC_KEY);
             }
@@ -236,7 +237,7 @@ public class TournamentRankingView : RankingView
         _allianceMilestoneScrollTable.Init("TournamentAllianceMilestoneRow", 450, 315, LeaderboardTable.BackgroundType.NORMAL);
 
         // Default to the player leaderboard table until the first tournament's type is known.
-        SetupForRequestType(LeaderboardRequestType.PLAYER, TournamentPlacementType.Leaderboard);
+        SetupForRequestType(LeaderboardRequestType.PLAYER, TournamentPlacementType.REGULAR);
 
         AddAlphaPanel(_leftGroup);
         AddAlphaPanel(_rightGroup);
@@ -452,7 +453,7 @@ public class TournamentRankingView : RankingView
                     _tabData[dataIndex] = new BelvevikTabData();
                     _tabData[dataIndex].id = tournament.Id;
 
-                    _tabData[dataIndex].label = CreateTabTitle(tournament.Name, segment, tournament.LeaderboardRequestType == LeaderboardRequestType.Alliance);
+                    _tabData[dataIndex].label = CreateTabTitle(tournament.Name, segment, tournament.LeaderboardRequestType == LeaderboardRequestType.ALLIANCE);
 
                     TournamentTabData data = new TournamentTabData();
                     data.runningMode = tournament.TimeInfo.RunningMode;
@@ -526,15 +527,15 @@ public class TournamentRankingView : RankingView
             {
                 titleName = string.Format("{0} ({1})", shortTournamentName, L10NUtils.Localize(ALLIANCE_LOC_KEY));
             }
-            else if (segment.Type == TournamentSegmentType.Simple)
+            else if (segment.Type == TournamentSegmentType.GLOBAL)
             {
                 titleName = string.Format("{0} ({1})", shortTournamentName, L10NUtils.Localize(GLOBAL_LOC_KEY));
             }
-            else if (segment.Type == TournamentSegmentType.Single)
+            else if (segment.Type == TournamentSegmentType.SINGLE)
             {
                 titleName = string.Format("{0} {1}", shortTournamentName, string.Format(L10NUtils.Localize(SINGLE_LOC_KEY), segment.StartValue.Value));
             }
-            else if (segment.Type == TournamentSegmentType.Banding)
+            else if (segment.Type == TournamentSegmentType.BANDING)
             {
                 if (!segment.EndValue.HasValue)
                 {
@@ -577,7 +578,7 @@ public class TournamentRankingView : RankingView
         _longDescription.Text = tournament.LongDescription;
         // Rewards always come from the tournament's first segment tab, and milestone tournaments
         // list their rewards in reverse rank order.
-        _rewardsWidget.SetData(tournament.Segments.Segments[GetSegmentIndex(tournament)].Rewards, tournament.PlacementType == TournamentPlacementType.Milestone);
+        _rewardsWidget.SetData(tournament.Segments.Segments[GetSegmentIndex(tournament)].Rewards, tournament.PlacementType == TournamentPlacementType.MILESTONE);
     }
 
     private void OnTournamentTabClick(GameObject go, string id)
@@ -634,7 +635,7 @@ public class TournamentRankingView : RankingView
                     // is subtracted.
                     UpdateTournamentData(_rankingsData, dataIndex, row, row.Id, row.Position == ourPosition, ((row.Position - 1) == _selectedIndex), OnScrollRowClick);
                 }
-                else if (CurrentLeaderboardType == LeaderboardRequestType.Alliance)
+                else if (CurrentLeaderboardType == LeaderboardRequestType.ALLIANCE)
                 {
                     UpdateTournamentAllianceData(_rankingsData, dataIndex, row, row.Id, row.Position == ourPosition, ((row.Position - 1) == _selectedIndex), OnScrollRowClick);
                 }
@@ -645,7 +646,7 @@ public class TournamentRankingView : RankingView
                 {
                     AddTournamentData(_rankingsData, row, row.Id, row.Position == ourPosition, false, OnScrollRowClick);
                 }
-                else if (CurrentLeaderboardType == LeaderboardRequestType.Alliance)
+                else if (CurrentLeaderboardType == LeaderboardRequestType.ALLIANCE)
                 {
                     AddTournamentAllianceData(_rankingsData, row, row.Id, row.Position == ourPosition, false, OnScrollRowClick);
                 }
@@ -710,13 +711,13 @@ public class TournamentRankingView : RankingView
             RemoveScrollListeners();
         }
 
-        _playerScrollTable.gameObject.SetActive(type == LeaderboardRequestType.PLAYER && placementType == TournamentPlacementType.Leaderboard);
-        _allianceScrollTable.gameObject.SetActive(type == LeaderboardRequestType.Alliance && placementType == TournamentPlacementType.Leaderboard);
+        _playerScrollTable.gameObject.SetActive(type == LeaderboardRequestType.PLAYER && placementType == TournamentPlacementType.REGULAR);
+        _allianceScrollTable.gameObject.SetActive(type == LeaderboardRequestType.ALLIANCE && placementType == TournamentPlacementType.REGULAR);
 
-        _playerMilestoneScrollTable.gameObject.SetActive(type == LeaderboardRequestType.PLAYER && placementType == TournamentPlacementType.Milestone);
-        _allianceMilestoneScrollTable.gameObject.SetActive(type == LeaderboardRequestType.Alliance && placementType == TournamentPlacementType.Milestone);
+        _playerMilestoneScrollTable.gameObject.SetActive(type == LeaderboardRequestType.PLAYER && placementType == TournamentPlacementType.MILESTONE);
+        _allianceMilestoneScrollTable.gameObject.SetActive(type == LeaderboardRequestType.ALLIANCE && placementType == TournamentPlacementType.MILESTONE);
 
-        if (placementType == TournamentPlacementType.Leaderboard) 
+        if (placementType == TournamentPlacementType.REGULAR) 
         {
             _scrollTable = type == LeaderboardRequestType.PLAYER ? _playerScrollTable : _allianceScrollTable;
         }

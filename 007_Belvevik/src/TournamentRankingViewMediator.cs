@@ -199,11 +199,11 @@ public class TournamentRankingViewMediator : RankingViewMediator
 		Int32 ourTournamentRank = -1;
 		Int32 ourTournamentPosition = -1;
 
-		if (leaderboard.tournament.LeaderboardRequestType == LeaderboardRequestType.User)
+		if (leaderboard.tournament.LeaderboardRequestType == LeaderboardRequestType.PLAYER)
 		{
 			FindPositionAndRank( AccountsService.GetUserAccount().InstanceAccountId, leaderboard.tournament.Results, out ourTournamentPosition, out ourTournamentRank );
 		}
-		else if (leaderboard.tournament.LeaderboardRequestType == LeaderboardRequestType.Alliance && SettlementService.HasAlliance())
+		else if (leaderboard.tournament.LeaderboardRequestType == LeaderboardRequestType.ALLIANCE && SettlementService.HasAlliance())
 		{
 			FindPositionAndRank( SettlementService.GetOurAllianceId(), leaderboard.tournament.Results, out ourTournamentPosition, out ourTournamentRank );
 		}
@@ -211,11 +211,11 @@ public class TournamentRankingViewMediator : RankingViewMediator
 		_ui.OnLeaderboardUpdate (leaderboard, ourTournamentPosition);
 		
 		// Make some new requests, if necessary, to fill out the table's results.
-		if (leaderboard.tournament.LeaderboardRequestType == LeaderboardRequestType.User)
+		if (leaderboard.tournament.LeaderboardRequestType == LeaderboardRequestType.PLAYER)
 		{
 			SendKingdomInfoRequests( leaderboard.tournament.Results );
 		}
-		else if (leaderboard.tournament.LeaderboardRequestType == LeaderboardRequestType.Alliance)
+		else if (leaderboard.tournament.LeaderboardRequestType == LeaderboardRequestType.ALLIANCE)
 		{
 			SendAllianceInfoRequests( leaderboard.tournament.Results );
 		}

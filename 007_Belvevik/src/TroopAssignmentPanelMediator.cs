@@ -42,7 +42,7 @@ public class TroopAssignmentPanelMediator : BaseMediator
 
     private void HandleSpawnMilitary(QueueData.QueueType type)
     {
-        if (type == QueueData.QueueType.Military)
+        if (type == QueueData.QueueType.RECRUITER)
         {
             CalculateNewTroopNumbers();
         }
@@ -63,7 +63,7 @@ public class TroopAssignmentPanelMediator : BaseMediator
         int currentMilitaryPoints = 1000;
         Dictionary<int, int> assignedUnitCount = new Dictionary<int, int>();
 
-        List<CommanderData> commanders = CommanderService.GetAllCommanders(CommanderSpec.Platform.InstantBattle);
+        List<CommanderData> commanders = CommanderService.GetAllCommanders(CommanderSpec.Platform.ALL);
 
         foreach (CommanderData commander in commanders)
         {

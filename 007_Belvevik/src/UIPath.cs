@@ -102,7 +102,7 @@ public class UIPath
 			{
 				var marker = _markerComponent.PathMarkerData;
 				CommanderData data = marker.CommanderData;
-				long realTravelTime = data.TravelTimeMiliseconds(_linePoints.Length);
+				long realTravelTime = data.TravelTimeMiliseconds(_linePoints.Length, data.Commander.DeploymentData.DeploymentType, data.ConqueredTile != null ? data.ConqueredTile.Type : ConquerableType.Resource);
 				// Returning markers take progress from the remaining time over the full travel
 				// time for this many nodes; 30000 ms left of 120000 gives 0.75. This runs after
 				// the clamp above.

@@ -698,9 +698,9 @@ public class UIPathManager
 		}
 		
 		ArmyMarkerMainPanel mainPanel = Utilities.InstantiatePrefab("ArmyMarkerMainPanel").GetComponent<ArmyMarkerMainPanel>();
-		mainPanel.SetData(attackerUserId, data.GetCommanderId(), detached, showExtraInfo ? ArmyMarkerMainPanel.ExtraInfoType.NONE : ArmyMarkerMainPanel.ExtraInfoType.SHOW );
+		mainPanel.SetData(attackerUserId, data.GetCommanderId(), detached, showExtraInfo ? ArmyMarkerMainPanel.ExtraInfoType.TARGET : ArmyMarkerMainPanel.ExtraInfoType.INCOMING );
 		args.mainWidget = mainPanel;
-		args.bg = showExtraInfo ? MapBackgroundPanel.BackgroundType.ROUNDED_RECT : MapBackgroundPanel.BackgroundType.NONE;
+		args.bg = showExtraInfo ? MapBackgroundPanel.BackgroundType.NORMAL : MapBackgroundPanel.BackgroundType.WARNING;
 		
 		_pathId = data.PathId;
 		_markerPanel = _stateManager.InstantiateUI( "MapBackgroundPanel", args );

@@ -554,7 +554,7 @@ public class UITileManager
 				_worldMapManager.RequestKingdomInfo(kingTile.UserID, kingTile.KingdomInfoRecievedCallback);
 			}
 			break;
-		case TileType.Target:
+		case TileType.SpawnPoint:
 			DigitBaseTile targetTile = chunk.GetTile(tile.Point);
 			if(targetTile == null)
 			{
@@ -907,7 +907,7 @@ public class UITileManager
 				for(int i = chunk.TopLeft.X; i < chunk.BottomRight.X; ++i)
 				{
 					Tile tile = this._realmData.GetTile(i, j);
-					if(tile != null && tile.Type == TileType.Target)
+					if(tile != null && tile.Type == TileType.SpawnPoint)
 					{
 						DigitPVETile pveTile = chunk.GetTile(tile.Point) as DigitPVETile;
 						if(pveTile == null)

@@ -33,6 +33,11 @@ public static class GameServer
                         AddMapUpdate(w, me, req, resp);
                     }
                     catch (GameError e) { resp = new JsonObject { ["errors"] = Errors(e) }; }
+                    catch (Exception e) when (e is InvalidCastException || e is NullReferenceException || e is FormatException || e is InvalidOperationException || e is ArgumentException)
+                    {
+                        StandInServers.Log("game", "POST /game/" + endpoint + " failed: " + e);
+                        resp = new JsonObject { ["errors"] = Errors(new GameError(500, "server", "The request could not be read: " + e.Message)) };
+                    }
                 }
                 resp["server_time"] = J.Ts(w.Now);
             }
@@ -51,8 +56,9 @@ public static class GameServer
     {
         string region = J.S(req["map_state"]?["region_id"]);
         if (region == null || resp["map_state"] != null) return;
-        string last = J.S(req["map_state"]["last_updated"]);
-        if (last != null && J.Time(req["map_state"]["last_updated"]) >= w.MapChanged) return;
+        DateTime last;
+        if (DateTime.TryParse(J.S(req["map_state"]["last_updated"]), System.Globalization.CultureInfo.InvariantCulture,
+                System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal, out last) && last >= w.MapChanged) return;
         string[] parts = region.Split(':');
         resp["map_state"] = w.DynamicGrid(int.Parse(parts[1]), int.Parse(parts[2]), me.Id);
     }
@@ -83,7 +89,7 @@ public static class GameServer
                 return;
             case "kingdom_info":
                 JsonObject kingdoms = new JsonObject();
-                foreach (JsonNode id in J.Arr(req["ids"])) kingdoms[J.S(id)] = w.PlayerById(J.S(id))?.KingdomInfo();
+                foreach (JsonNode id in J.Arr(req["ids"])) kingdoms[J.S(id) ?? ""] = w.PlayerById(J.S(id))?.KingdomInfo();
                 resp["kingdom_infos"] = kingdoms;
                 return;
             case "get_battles": resp["pending_battles"] = me.PendingBattles(); return;
@@ -101,7 +107,7 @@ public static class GameServer
                 else if (!list) Alliance(w, me, path);
                 JsonObject infos = new JsonObject();
                 string shown = J.S(me.Kingdom["alliance"]) ?? (path.Length == 3 && path[2] == "join" ? path[1] : null);
-                foreach (string id in list ? J.Arr(req["ids"]).Select(J.S) : shown == null ? new string[0] : new[] { shown })
+                foreach (string id in list ? J.Arr(req["ids"]).Select(i => J.S(i) ?? "") : shown == null ? new string[0] : new[] { shown })
                     infos[id] = w.AllianceInfo(id);
                 resp["alliance_infos"] = infos;
                 if (list) return;
@@ -221,7 +227,7 @@ public static class GameServer
         if (mine == null || !w.Alliances.ContainsKey(mine)) throw GameError.State("The kingdom is in no alliance.");
         JsonObject alliance = w.Alliances[mine];
         string who = path.Length > 2 ? path[2] : null;
-        JsonArray pending = (JsonArray)alliance["pending_members"], members = (JsonArray)alliance["members"];
+        JsonArray pending = (JsonArray)alliance["pending_members"];
         switch (path[1])
         {
             case "accept":

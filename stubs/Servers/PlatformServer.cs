@@ -33,6 +33,12 @@ public static class PlatformServer
                 answer = new JsonObject { ["http_code"] = r.Http, ["code"] = r.Code, ["msg"] = r.Message };
                 if (ctx.Request.Headers["X-Suppress-Codes"] != "1") status = r.Http;
             }
+            catch (Exception e) when (e is InvalidCastException || e is NullReferenceException || e is FormatException || e is InvalidOperationException || e is ArgumentException || e is System.Text.Json.JsonException)
+            {
+                StandInServers.Log("platform", method + " /platform/" + rest + " failed: " + e);
+                answer = new JsonObject { ["http_code"] = 500, ["code"] = 500, ["msg"] = "The request could not be read: " + e.Message };
+                if (ctx.Request.Headers["X-Suppress-Codes"] != "1") status = 500;
+            }
             StandInServers.Log("platform", method + " /platform/" + rest + (answer["msg"] != null ? " -> " + J.I(answer["code"]) + " " + J.S(answer["msg"]) : ""));
             await Results.Text(J.Text(answer), "application/json", null, status).ExecuteAsync(ctx);
         });

@@ -57,6 +57,7 @@ public sealed partial class Player
         Kingdom["last_moved"] = J.Ts(W.Now.AddDays(-1));
         Kingdom["last_alliance_join"] = J.Ts(W.Now.AddDays(-1));
         Kingdom["last_harvest_time"] = now;
+        while (!W.IsFreeTile(8 + index % 7 * 8, 8 + index / 7 % 7 * 8)) index++;
         Kingdom["location"] = J.Point(8 + index % 7 * 8, 8 + index / 7 % 7 * 8);
         foreach (KeyValuePair<string, JsonNode> d in Districts)
             if (d.Value["date_modified"] != null) d.Value["date_modified"] = now;

@@ -21,7 +21,8 @@ namespace Belvevik.Kotr.Model
 		TIMBER,
 		STONE,
 		SILVER,
-		KEEP
+		KEEP,
+		UNKNOWN
 	}
 
 }

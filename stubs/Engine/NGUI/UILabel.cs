@@ -114,7 +114,14 @@ public class UILabel : UIWidget
 	/// <summary>The link under this world position, by the label's pivot and its font's line size.</summary>
 	public string GetUrlAtPosition(Vector3 worldPos)
 	{
-		if (string.IsNullOrEmpty(mText)) return null;
+		int index = GetCharacterIndexAtPosition(worldPos, true);
+		return index < 0 ? null : GetUrlAtCharacterIndex(index);
+	}
+
+	/// <summary>The index in the text of the character printed under this world position, or -1.</summary>
+	public int GetCharacterIndexAtPosition(Vector3 worldPos, bool precise)
+	{
+		if (string.IsNullOrEmpty(mText)) return -1;
 		Vector3 local = transform.InverseTransformPoint(worldPos);
 		Vector2 size = CalculatePrintedSize(mText);
 		// The printed block's top-left corner, placed by the pivot around the label's origin.
@@ -125,7 +132,7 @@ public class UILabel : UIWidget
 		else if (mPivot == Pivot.BottomLeft || mPivot == Pivot.Bottom || mPivot == Pivot.BottomRight) top = size.y;
 		int line = Mathf.FloorToInt((top - local.y) / lineSize);
 		int column = Mathf.FloorToInt((local.x - left) / (lineSize * 0.5f));
-		if (line < 0 || column < 0) return null;
+		if (line < 0 || column < 0) return -1;
 
 		// Walks the text as printed (tags skipped) to the character at that line and column.
 		int printedLine = 0, printedColumn = 0;
@@ -138,9 +145,9 @@ public class UILabel : UIWidget
 			}
 			char c = mText[i];
 			if (c == '\n') { ++printedLine; printedColumn = 0; continue; }
-			if (printedLine == line && printedColumn == column) return GetUrlAtCharacterIndex(i);
+			if (printedLine == line && printedColumn == column) return i;
 			++printedColumn;
 		}
-		return null;
+		return -1;
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Resources and TextAsset (not the real engine): text from files under EngineLoop.ResourcesRoot,
-// prefabs from EngineLoop.RegisterPrefab (else a blank GameObject), blank art for the other asset types.
+// prefabs from EngineLoop.RegisterPrefab (else a blank GameObject), a ScriptableObject from a JSON file of its serialized fields, blank art for the other asset types.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -79,11 +79,21 @@ namespace UnityEngine
             }
             if (t.IsAssignableFrom(typeof(GameObject))) return EngineLoop.LoadPrefab(path);
             if (typeof(Component).IsAssignableFrom(t)) return BlankAsset(path, t);
-            // No asset file of a game's own ScriptableObject type exists here.
-            if (typeof(ScriptableObject).IsAssignableFrom(t) || !EngineLoop.IsStandIn(t) || t.IsAbstract) return null;
             string key = path + "|" + t.FullName;
             Object cached;
             if (EngineLoop.s_assetCache.TryGetValue(key, out cached) && !cached._destroyed) return cached;
+            if (typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract)
+            {
+                // A game's settings asset ships as a JSON file of its serialized fields (Unity's own .asset files have no reader here).
+                TextAsset json = LoadTextFile(path);
+                if (json == null) return null;
+                ScriptableObject so = ScriptableObject.CreateInstance(t);
+                so.name = EngineLoop.LastSegment(path);
+                SerializedFields.FromJson(so, json.text);
+                EngineLoop.s_assetCache[key] = so;
+                return so;
+            }
+            if (!EngineLoop.IsStandIn(t) || t.IsAbstract) return null;
             Object blank = BlankAsset(path, t);
             EngineLoop.s_assetCache[key] = blank;
             return blank;

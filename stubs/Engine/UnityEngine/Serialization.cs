@@ -99,6 +99,51 @@ namespace UnityEngine
             return null;
         }
 
+        // Sets the serialized fields named in a JSON object (strings, numbers, booleans, enums by name or number, arrays/lists, nested [Serializable] objects).
+        internal static void FromJson(object target, string json)
+        {
+            using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(json))
+                Populate(target, target.GetType(), doc.RootElement, 0);
+        }
+
+        static void Populate(object target, Type type, System.Text.Json.JsonElement obj, int depth)
+        {
+            if (obj.ValueKind != System.Text.Json.JsonValueKind.Object) return;
+            foreach (FieldInfo f in Of(type))
+            {
+                System.Text.Json.JsonElement value;
+                if (!obj.TryGetProperty(f.Name, out value)) continue;
+                f.SetValue(target, FromJsonValue(value, f.FieldType, depth));
+            }
+        }
+
+        static object FromJsonValue(System.Text.Json.JsonElement v, Type t, int depth)
+        {
+            if (v.ValueKind == System.Text.Json.JsonValueKind.Null) return t.IsValueType ? Activator.CreateInstance(t) : null;
+            if (t == typeof(string)) return v.ValueKind == System.Text.Json.JsonValueKind.String ? v.GetString() : v.GetRawText();
+            if (t == typeof(bool)) return v.GetBoolean();
+            if (t.IsEnum) return v.ValueKind == System.Text.Json.JsonValueKind.String ? Enum.Parse(t, v.GetString()) : Enum.ToObject(t, v.GetInt64());
+            if (t.IsPrimitive) return Convert.ChangeType(v.GetDouble(), t, System.Globalization.CultureInfo.InvariantCulture);
+            if (t.IsArray)
+            {
+                Type e = t.GetElementType();
+                System.Text.Json.JsonElement[] items = v.EnumerateArray().ToArray();
+                Array a = Array.CreateInstance(e, items.Length);
+                for (int i = 0; i < items.Length; i++) a.SetValue(FromJsonValue(items[i], e, depth), i);
+                return a;
+            }
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                IList list = (IList)Activator.CreateInstance(t);
+                foreach (System.Text.Json.JsonElement item in v.EnumerateArray()) list.Add(FromJsonValue(item, t.GetGenericArguments()[0], depth));
+                return list;
+            }
+            if (typeof(Object).IsAssignableFrom(t) || depth >= MaxDepth) return null;
+            object o = Activator.CreateInstance(t, true);
+            Populate(o, t, v, depth + 1);
+            return o;
+        }
+
         static GameObject Child(GameObject owner, string name)
         {
             GameObject child = new GameObject(name);

@@ -203,6 +203,8 @@ namespace Belvevik.Kotr.Services
 
         private void OnApplicationPause(bool paused)
         {
+            ApplicationFlow.TriggerApplicationPause(paused);
+
             // On resume inside settlement or worldmap, state is resynced with the game server. The
             // result and any error are ignored.
             if (!paused)

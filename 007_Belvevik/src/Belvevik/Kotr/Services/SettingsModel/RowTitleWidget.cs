@@ -1,9 +1,10 @@
 using UnityEngine;
+using Belvevik.Kotr.Services.SettingsModel;
 
 /// <summary>
 /// Heading row of the settings; Params carries the heading's localization key.
 /// </summary>
-public class RowTitleWidget : MonoBehaviour
+public class RowTitleWidget : MonoBehaviour, IScrollWidget
 {
 	public class Params
 	{
@@ -13,5 +14,15 @@ public class RowTitleWidget : MonoBehaviour
 		}
 
 		public string TextId { get; private set; }
+	}
+
+	[SerializeField]
+	private UILabel _label;
+
+	public void SetData(object data)
+	{
+		OptionsPanel.WidgetData widgetData = (OptionsPanel.WidgetData)data;
+		TitleSettingsRowItem row = (TitleSettingsRowItem)widgetData.ModelData;
+		_label.text = SettingsRowFunctions.Text(widgetData.CallbackTarget, row, row.Params.TextId);
 	}
 }
