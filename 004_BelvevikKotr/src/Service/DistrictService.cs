@@ -511,10 +511,10 @@ namespace Belvevik.Kotr.Service
                     }
                 }
             }
-            //force sorting by id, because we need for this list to be in order of 1, 2, 3, etc.
+            //force sorting by id, because we need for this list to be in order of 1, 2, 3, etc. (shorter ids first, so lvl_10 follows lvl_9)
             levels.Sort(delegate (IUpgradeQuery q1, IUpgradeQuery q2)
             {
-                return q1.Id.CompareTo(q2.Id);
+                return q1.Id.Length != q2.Id.Length ? q1.Id.Length.CompareTo(q2.Id.Length) : q1.Id.CompareTo(q2.Id);
             });
             return levels;
         }

@@ -70,6 +70,7 @@ namespace Belvevik.Kotr.Service
             // GetTotalRecruitmentTimeRemaining treats a zero count as having no estimate.
             VirtualWorkers = staticModel.DistrictSpecs["KEEP"].VirtualWorkers;
             RaceSpecs = staticModel.RaceSpecs;
+            _currentRace = staticModel.GetTrinitySpec();
             // Defense stays 0 until the max stats are computed, so they are worked out once, on
             // the first static model that arrives. A later static model with changed specs will
             // not recompute them.

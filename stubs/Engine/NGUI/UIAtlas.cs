@@ -1,4 +1,5 @@
-// Stand-in for NGUI's UIAtlas (not the real library): a material and a list of named sprite rectangles; no art.
+// Stand-in for NGUI's UIAtlas (not the real library): a material and a list of named sprite rectangles; no art. A blank atlas (missing art:
+// no sprites listed) has a blank material and every sprite asked of it, blank.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -42,7 +43,7 @@ public class UIAtlas : MonoBehaviour
 
 	public Material spriteMaterial
 	{
-		get { return (mReplacement != null) ? mReplacement.spriteMaterial : material; }
+		get { return (mReplacement != null) ? mReplacement.spriteMaterial : (material ?? BlankMaterial()); }
 		set { if (mReplacement != null) mReplacement.spriteMaterial = value; else material = value; }
 	}
 
@@ -54,7 +55,18 @@ public class UIAtlas : MonoBehaviour
 
 	public Texture texture
 	{
-		get { return (mReplacement != null) ? mReplacement.texture : (material != null ? material.mainTexture : null); }
+		get { return (mReplacement != null) ? mReplacement.texture : (spriteMaterial != null ? spriteMaterial.mainTexture : null); }
+	}
+
+	[System.NonSerialized] Dictionary<string, Sprite> mBlankSprites;
+
+	// A blank atlas's material: blank art.
+	Material BlankMaterial()
+	{
+		if (sprites.Count > 0) return null;
+		material = new Material(Shader.Find("Unlit/Transparent Colored"));
+		material.mainTexture = new Texture2D(1, 1);
+		return material;
 	}
 
 	public Coordinates coordinates
@@ -85,11 +97,18 @@ public class UIAtlas : MonoBehaviour
 		return names;
 	}
 
-	/// <summary>The sprite with this name, or null when the atlas has none.</summary>
+	/// <summary>The sprite with this name, or null when the atlas has none (a blank atlas has them all).</summary>
 	public Sprite GetSprite(string name)
 	{
 		if (mReplacement != null) return mReplacement.GetSprite(name);
 		if (string.IsNullOrEmpty(name)) return null;
+		if (sprites.Count == 0)
+		{
+			if (mBlankSprites == null) mBlankSprites = new Dictionary<string, Sprite>();
+			Sprite blank;
+			if (!mBlankSprites.TryGetValue(name, out blank)) mBlankSprites[name] = blank = new Sprite { name = name };
+			return blank;
+		}
 		for (int i = 0, imax = sprites.Count; i < imax; ++i)
 		{
 			Sprite s = sprites[i];

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's Android Java bridge (not the real engine): there is no Java VM here, so every call does nothing and answers the type's default.
+// Stand-in for the Unity engine's Android Java bridge (not the real engine): there is no Java VM here, so every call does nothing and answers the type's default;
+// a call answering a Java object answers a blank one (whose calls again do nothing), as the native helpers of the Android build exist but do nothing here.
 using System;
 
 namespace UnityEngine
@@ -11,21 +12,18 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) { }
 
-        public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+        public ReturnType Call<ReturnType>(string methodName, params object[] args) { return Answer<ReturnType>(methodName); }
 
         public void CallStatic(string methodName, params object[] args) { }
 
-        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return Answer<ReturnType>(methodName); }
 
-        public FieldType Get<FieldType>(string fieldName) { return default(FieldType); }
-
-        public void Set<FieldType>(string fieldName, FieldType val) { }
+        static T Answer<T>(string methodName)
+        {
+            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(methodName) : default(T);
+        }
 
         public FieldType GetStatic<FieldType>(string fieldName) { return default(FieldType); }
-
-        public void SetStatic<FieldType>(string fieldName, FieldType val) { }
-
-        public IntPtr GetRawObject() { return IntPtr.Zero; }
 
         public void Dispose() { }
     }

@@ -6,21 +6,14 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5, WindowsEditor = 7,
-        IPhonePlayer = 8, PS3 = 9, XBOX360 = 10, Android = 11, NaCl = 12, LinuxPlayer = 13, FlashPlayer = 15, LinuxEditor = 16, WebGLPlayer = 17,
-        MetroPlayerX86 = 18, WSAPlayerX86 = 18, MetroPlayerX64 = 19, WSAPlayerX64 = 19, MetroPlayerARM = 20, WSAPlayerARM = 20,
-        WP8Player = 21, BB10Player = 22, BlackBerryPlayer = 22, TizenPlayer = 23, PSP2 = 24, PS4 = 25, PSM = 26, XboxOne = 27
+        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, WindowsWebPlayer = 5, WindowsEditor = 7, IPhonePlayer = 8, PS3 = 9,
+        XBOX360 = 10, Android = 11, LinuxPlayer = 13, FlashPlayer = 15, MetroPlayerX86 = 18, WSAPlayerX86 = 18, MetroPlayerX64 = 19, WSAPlayerX64 = 19,
+        MetroPlayerARM = 20, WSAPlayerARM = 20, WP8Player = 21, BlackBerryPlayer = 22
     }
 
     public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
-    public enum SystemLanguage
-    {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French,
-        German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese,
-        Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified,
-        ChineseTraditional, Unknown
-    }
+    public enum SystemLanguage { English = 10 }
 
     public static class Application
     {
@@ -67,7 +60,7 @@ namespace UnityEngine
                 switch (platform)
                 {
                     case RuntimePlatform.IPhonePlayer: case RuntimePlatform.Android: case RuntimePlatform.WP8Player: case RuntimePlatform.BlackBerryPlayer:
-                    case RuntimePlatform.TizenPlayer: case RuntimePlatform.MetroPlayerARM:
+                    case RuntimePlatform.MetroPlayerARM:
                         return true;
                 }
                 return false;
@@ -77,15 +70,7 @@ namespace UnityEngine
         /// <summary>Stub-only setter: which player the program pretends to be (LinuxPlayer by default).</summary>
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 
-        /// <summary>Stub-only setter.</summary>
-        public static string version { get; set; } = "1.0.0";
-
-        /// <summary>Stub-only setter.</summary>
-        public static string bundleIdentifier { get; set; } = "com.example.client";
-
         public static string persistentDataPath { get { return EngineLoop.PersistentDataPath; } }
-        public static string temporaryCachePath { get { return Dir("cache"); } }
-        public static string dataPath { get { return Dir("data"); } }
         public static string streamingAssetsPath { get { return Dir("StreamingAssets"); } }
 
         static string Dir(string name)
@@ -97,12 +82,9 @@ namespace UnityEngine
 
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
 
         public static string loadedLevelName { get { return s_loadedLevelName; } }
         public static int loadedLevel { get { return s_loadedLevel; } }
-        public static int levelCount { get { return EngineLoop.SceneCount; } }
 
         internal static void SetLoadedLevel(string name, int index)
         {
@@ -120,8 +102,6 @@ namespace UnityEngine
 
         public static AsyncOperation LoadLevelAdditiveAsync(string levelName) { return EngineLoop.LoadScene(levelName, true); }
 
-        public static void LoadLevelAdditive(string levelName) { EngineLoop.LoadScene(levelName, true); }
-
         public static void Quit() { EngineLoop.ApplicationQuit(); }
 
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
@@ -129,7 +109,7 @@ namespace UnityEngine
         public static void ExternalCall(string functionName, params object[] args) { }
     }
 
-    public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
+    public enum DeviceType { Desktop = 3 }
 
     public static class SystemInfo
     {
@@ -178,5 +158,5 @@ namespace UnityEngine
         public static int maxTextureSize { get { return 4096; } }
     }
 
-    public enum NPOTSupport { None = 0, Restricted = 1, Full = 2 }
+    public enum NPOTSupport { Full = 2 }
 }

@@ -41,12 +41,6 @@ namespace UnityEngine
 
         public static AssetBundle CreateFromMemoryImmediate(byte[] binary) { return LoadFromMemory(binary); }
 
-        public static AssetBundle LoadFromFile(string path) { return File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path)) : null; }
-
-        public bool Contains(string name) { return !_unloaded && _assets.ContainsKey(name); }
-
-        public string[] GetAllAssetNames() { return _unloaded ? new string[0] : _assets.Keys.ToArray(); }
-
         public Object Load(string name) { return Load(name, typeof(Object)); }
 
         public Object Load(string name, Type type)

@@ -17,20 +17,12 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
 
         public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class AddComponentMenu : Attribute
     {
-        public AddComponentMenu(string menuName) { componentMenu = menuName; }
-
-        public AddComponentMenu(string menuName, int order) { componentMenu = menuName; componentOrder = order; }
-
-        public string componentMenu { get; private set; }
-
-        public int componentOrder { get; private set; }
+        public AddComponentMenu(string menuName) { }
     }
 
     public sealed class ExecuteInEditMode : Attribute { }
@@ -54,7 +46,5 @@ namespace UnityEngine.Serialization
         readonly string m_oldName;
 
         public FormerlySerializedAsAttribute(string oldName) { m_oldName = oldName; }
-
-        public string oldName { get { return m_oldName; } }
     }
 }

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3 }
 
     public class Camera : Behaviour
     {
@@ -28,8 +28,6 @@ namespace UnityEngine
         {
             get { return FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray(); }
         }
-
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         public float orthographicSize { get { return _orthographicSize; } set { _orthographicSize = value; } }
         public bool orthographic { get { return _orthographic; } set { _orthographic = value; } }
@@ -59,9 +57,6 @@ namespace UnityEngine
             set { _rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
         }
 
-        public float pixelWidth { get { return pixelRect.width; } }
-        public float pixelHeight { get { return pixelRect.height; } }
-
         public Vector3 WorldToScreenPoint(Vector3 position) { return position; }
 
         public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }
@@ -83,8 +78,6 @@ namespace UnityEngine
         }
 
         public Ray ScreenPointToRay(Vector3 position) { return new Ray(ScreenToWorldPoint(position), Vector3.forward); }
-
-        public Ray ViewportPointToRay(Vector3 position) { return new Ray(ViewportToWorldPoint(position), Vector3.forward); }
 
         public void Render() { }
     }

@@ -40,15 +40,9 @@ namespace UnityEngine
 
     public sealed class WaitForFixedUpdate : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-
-        public object Current { get { return null; } }
-
-        public bool MoveNext() { return keepWaiting; }
-
-        public virtual void Reset() { }
     }
 
     public class AsyncOperation : YieldInstruction
@@ -58,12 +52,6 @@ namespace UnityEngine
         internal AsyncOperation() { }
 
         public bool isDone { get { return _isDone; } }
-
-        public float progress { get { return _isDone ? 1f : 0f; } }
-
-        public int priority { get; set; }
-
-        public bool allowSceneActivation { get; set; } = true;
 
         internal void Complete() { _isDone = true; }
     }
@@ -111,7 +99,7 @@ namespace UnityEngine
                     continue;
                 }
                 object y = top.Current;
-                if (y is IEnumerator && !(y is CustomYieldInstruction))
+                if (y is IEnumerator)
                 {
                     co.Stack.Push((IEnumerator)y);
                     continue;

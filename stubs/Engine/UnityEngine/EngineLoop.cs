@@ -41,7 +41,13 @@ namespace UnityEngine
         }
 
         /// <summary>Folder that Resources.Load reads (files named after the resource path plus an extension).</summary>
-        public static string ResourcesRoot { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+        public static string ResourcesRoot
+        {
+            get { return s_resourcesRoot; }
+            set { s_resourcesRoot = value; s_assetCache.Clear(); }
+        }
+
+        static string s_resourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         /// <summary>Root of Application.persistentDataPath and the other data paths; a folder under the temp dir by default.</summary>
         public static string PersistentDataPath
@@ -197,24 +203,19 @@ namespace UnityEngine
 
         // ---- registry ----
 
+        // Removes that very object: List.Remove goes by Equals, which (as in Unity) holds for any two destroyed objects.
+        internal static void RemoveRef<T>(List<T> list, T item) where T : class
+        {
+            int i = list.FindIndex(x => ReferenceEquals(x, item));
+            if (i >= 0) list.RemoveAt(i);
+        }
+
         internal static IEnumerable<GameObject> AllGameObjects() { return s_gameObjects.ToArray(); }
 
         internal static void Register(GameObject go)
         {
             if (s_assetDepth > 0) { go._isAsset = true; return; }
             s_gameObjects.Add(go);
-        }
-
-        internal static Type FindType(string className)
-        {
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type t;
-                try { t = a.GetTypes().FirstOrDefault(x => (x.Name == className || x.FullName == className) && typeof(Component).IsAssignableFrom(x)); }
-                catch (ReflectionTypeLoadException) { continue; }
-                if (t != null) return t;
-            }
-            return null;
         }
 
         internal static bool IsStandIn(Type t) { return t.Assembly == typeof(Object).Assembly; }
@@ -440,7 +441,7 @@ namespace UnityEngine
             {
                 foreach (Component c in g.ComponentList.ToArray()) Forget(c);
                 g._destroyed = true;
-                s_gameObjects.Remove(g);
+                RemoveRef(s_gameObjects, g);
             }
             go.transform.DetachFromParent();
         }
@@ -465,7 +466,7 @@ namespace UnityEngine
                 }
             }
             Forget(c);
-            if (c.gameObject != null) c.gameObject.ComponentList.Remove(c);
+            if (!ReferenceEquals(c.gameObject, null)) RemoveRef(c.gameObject.ComponentList, c);
         }
 
         static void Forget(Component c)
@@ -473,7 +474,7 @@ namespace UnityEngine
             c._destroyed = true;
             MonoBehaviour mb = c as MonoBehaviour;
             if (mb == null) return;
-            s_behaviours.Remove(mb);
+            RemoveRef(s_behaviours, mb);
             Coroutines.StopAll(mb);
             Invokes.Cancel(mb, null);
         }
@@ -622,8 +623,7 @@ namespace UnityEngine
                     OnDestroy = Find(type, "OnDestroy", 0),
                     OnApplicationQuit = Find(type, "OnApplicationQuit", 0),
                     OnApplicationPause = Find(type, "OnApplicationPause", 1),
-                    OnLevelWasLoaded = Find(type, "OnLevelWasLoaded", 1),
-                };
+                    OnLevelWasLoaded = Find(type, "OnLevelWasLoaded", 1) };
                 s_cache[type] = info;
                 return info;
             }

@@ -40,9 +40,7 @@ namespace UnityEngine
         // Unity 4's shortcuts to a component of this object.
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
         public bool isStatic { get; set; }
 
@@ -68,13 +66,6 @@ namespace UnityEngine
             }
         }
 
-        [Obsolete("GameObject.active is obsolete. Use GameObject.SetActive(), GameObject.activeSelf or GameObject.activeInHierarchy.")]
-        public bool active
-        {
-            get { return activeInHierarchy; }
-            set { SetActive(value); }
-        }
-
         public void SetActive(bool value)
         {
             if (_activeSelf == value || _destroyed) return;
@@ -82,12 +73,6 @@ namespace UnityEngine
             _activeSelf = value;
             bool after = activeInHierarchy;
             if (before != after) EngineLoop.HierarchyActiveChanged(this, after);
-        }
-
-        [Obsolete("gameObject.SetActiveRecursively() is obsolete. Use GameObject.SetActive(), which is now inherited by children.")]
-        public void SetActiveRecursively(bool state)
-        {
-            foreach (Transform t in _transform.SelfAndDescendants().ToList()) t.gameObject.SetActive(state);
         }
 
         // ---- components ----
@@ -106,17 +91,6 @@ namespace UnityEngine
             return EngineLoop.AddComponent(this, componentType);
         }
 
-        public Component AddComponent(string className)
-        {
-            Type t = EngineLoop.FindType(className);
-            if (t == null)
-            {
-                Debug.LogError("AddComponent asking for invalid class name '" + className + "'");
-                return null;
-            }
-            return AddComponent(t);
-        }
-
         public Component GetComponent(Type type)
         {
             foreach (Component c in ComponentList)
@@ -129,13 +103,6 @@ namespace UnityEngine
             return (T)(object)GetComponent(typeof(T));
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in ComponentList)
-                if (!c._destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-            return null;
-        }
-
         public Component[] GetComponents(Type type)
         {
             return ComponentList.Where(c => !c._destroyed && type.IsInstanceOfType(c)).ToArray();
@@ -144,17 +111,6 @@ namespace UnityEngine
         public T[] GetComponents<T>()
         {
             return ComponentList.Where(c => !c._destroyed && c is T).Cast<T>().ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
         }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
@@ -171,11 +127,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>()
         {
             return (T)(object)GetComponentInChildren(typeof(T), false);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
@@ -199,38 +150,9 @@ namespace UnityEngine
             return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
         }
 
-        public Component GetComponentInParent(Type type)
-        {
-            for (Transform t = _transform; t != null; t = t.parent)
-            {
-                if (!t.gameObject.activeInHierarchy) continue;
-                Component c = t.gameObject.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return (T)(object)GetComponentInParent(typeof(T));
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            List<T> found = new List<T>();
-            for (Transform t = _transform; t != null; t = t.parent)
-            {
-                if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-                found.AddRange(t.gameObject.GetComponents<T>());
-            }
-            return found.ToArray();
-        }
-
         // ---- messages ----
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
@@ -239,27 +161,6 @@ namespace UnityEngine
             if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-
-        public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-
-        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            bool any = false;
-            for (Transform t = _transform; t != null; t = t.parent)
-                any |= t.gameObject.Deliver(methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
         {

@@ -12,8 +12,6 @@ namespace UnityEngine
 
         int m_Mask;
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 
         public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
@@ -29,22 +27,6 @@ namespace UnityEngine
                 s_names.Add(layerName);
                 return s_names.Count - 1;
             }
-        }
-
-        public static string LayerToName(int layer)
-        {
-            lock (s_names) return layer >= 0 && layer < s_names.Count ? s_names[layer] : "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int l = NameToLayer(n);
-                if (l >= 0) mask |= 1 << l;
-            }
-            return mask;
         }
     }
 }

@@ -64,15 +64,6 @@ namespace UnityEngine
             return r;
         }
 
-        public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-        {
-            return new Vector4(
-                m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-                m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-                m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-                m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-        }
-
         public Vector3 MultiplyPoint(Vector3 v)
         {
             float x = m00 * v.x + m01 * v.y + m02 * v.z + m03;
@@ -110,13 +101,6 @@ namespace UnityEngine
             m.m02 = c2.x; m.m12 = c2.y; m.m22 = c2.z;
             m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
             m.m33 = 1f;
-            return m;
-        }
-
-        public static Matrix4x4 Scale(Vector3 v)
-        {
-            Matrix4x4 m = new Matrix4x4();
-            m.m00 = v.x; m.m11 = v.y; m.m22 = v.z; m.m33 = 1f;
             return m;
         }
 

@@ -23,7 +23,6 @@ namespace UnityEngine
 
         public UnityException(string message) : base(message) { }
 
-        public UnityException(string message, Exception innerException) : base(message, innerException) { }
     }
 
     public class MissingReferenceException : Exception
@@ -44,7 +43,7 @@ namespace UnityEngine
         public static int GetRuntimeMemorySize(Object o) { return 0; }
     }
 
-    public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
+    public enum TextAnchor { MiddleCenter = 4 }
 
     public class GUIStyleState
     {
@@ -70,7 +69,6 @@ namespace UnityEngine
 
     public class GUISkin : ScriptableObject
     {
-        public GUIStyle label { get; set; } = new GUIStyle();
         public GUIStyle box { get; set; } = new GUIStyle();
         public GUIStyle button { get; set; } = new GUIStyle();
         public GUIStyle textField { get; set; } = new GUIStyle();
@@ -83,7 +81,6 @@ namespace UnityEngine
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
         public static void Label(Rect position, string text) { }
-        public static void Label(Rect position, string text, GUIStyle style) { }
         public static void Box(Rect position, string text) { }
         public static void Box(Rect position, string text, GUIStyle style) { }
         public static void DrawTexture(Rect position, Texture image) { }

@@ -5,16 +5,12 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
     public class Object
     {
         static int s_nextId;
         int _instanceId = System.Threading.Interlocked.Increment(ref s_nextId);
         string _name = "";
         internal bool _destroyed;
-
-        public HideFlags hideFlags { get; set; }
 
         public Object()
         {
@@ -79,8 +75,6 @@ namespace UnityEngine
 
         public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
 
-        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-
         // Overridden by GameObject and Component, which have a life cycle to end.
         internal virtual void DestroyNow()
         {
@@ -110,19 +104,9 @@ namespace UnityEngine
             return clone;
         }
 
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return CloneObject(original, parent);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)CloneObject(original, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)CloneObject(original, parent);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object

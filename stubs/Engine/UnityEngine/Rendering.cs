@@ -5,9 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+    public enum FilterMode { Point = 0, Bilinear = 1 }
 
     public enum TextureFormat
     {
@@ -15,14 +13,13 @@ namespace UnityEngine
         PVRTC_RGB2 = 30, PVRTC_RGBA2 = 31, PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33, ETC_RGB4 = 34
     }
 
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, RGB565 = 4, ARGB4444 = 5, Default = 7 }
+    public enum RenderTextureFormat { ARGB32 = 0 }
 
-    public enum TransparencySortMode { Default = 0, Perspective = 1, Orthographic = 2 }
+    public enum TransparencySortMode { Orthographic = 2 }
 
     public struct CombineInstance
     {
         public Mesh mesh { get; set; }
-        public int subMeshIndex { get; set; }
         public Matrix4x4 transform { get; set; }
     }
 
@@ -40,8 +37,6 @@ namespace UnityEngine
         public bool castShadows { get; set; } = true;
 
         public bool receiveShadows { get; set; } = true;
-
-        public string sortingLayerName { get; set; } = "Default";
 
         // Unity gives each renderer its own copy of a shared material on first use of .material.
         public Material material
@@ -87,8 +82,6 @@ namespace UnityEngine
             }
             set { sharedMaterials = value; }
         }
-
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
     public class MeshRenderer : Renderer { }
@@ -111,16 +104,6 @@ namespace UnityEngine
             Shader s = new Shader();
             s.name = name;
             return s;
-        }
-
-        public static int PropertyToID(string name)
-        {
-            lock (s_ids)
-            {
-                int id;
-                if (!s_ids.TryGetValue(name, out id)) { id = s_ids.Count + 1; s_ids[name] = id; }
-                return id;
-            }
         }
     }
 
@@ -154,8 +137,6 @@ namespace UnityEngine
 
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-
         T Get<T>(string key, T fallback)
         {
             object v;
@@ -167,22 +148,12 @@ namespace UnityEngine
         public void SetColor(string propertyName, Color color) { _properties[propertyName] = color; }
         public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
         public void SetFloat(string propertyName, float value) { _properties[propertyName] = value; }
-        public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
-        public void SetInt(string propertyName, int value) { _properties[propertyName] = (float)value; }
-        public int GetInt(string propertyName) { return (int)Get(propertyName, 0f); }
         public void SetVector(string propertyName, Vector4 vector) { _properties[propertyName] = vector; }
         public Vector4 GetVector(string propertyName) { return Get(propertyName, Vector4.zero); }
         public void SetTexture(string propertyName, Texture texture) { _properties[propertyName] = texture; }
         public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
         public void SetTextureOffset(string propertyName, Vector2 offset) { _properties[propertyName + "_ST_offset"] = offset; }
         public Vector2 GetTextureOffset(string propertyName) { return Get(propertyName + "_ST_offset", Vector2.zero); }
-        public void SetTextureScale(string propertyName, Vector2 scale) { _properties[propertyName + "_ST_scale"] = scale; }
-        public Vector2 GetTextureScale(string propertyName) { return Get(propertyName + "_ST_scale", Vector2.one); }
-
-        public void CopyPropertiesFromMaterial(Material mat)
-        {
-            foreach (KeyValuePair<string, object> kv in mat._properties) _properties[kv.Key] = kv.Value;
-        }
     }
 
     public class Texture : Object
@@ -193,8 +164,6 @@ namespace UnityEngine
         public virtual int width { get { return _width; } set { _width = value; } }
         public virtual int height { get { return _height; } set { _height = value; } }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
     }
 
     public sealed class Texture2D : Texture
@@ -215,91 +184,17 @@ namespace UnityEngine
 
         public TextureFormat format { get; private set; }
 
-        public Color GetPixel(int x, int y)
-        {
-            if (_width == 0 || _height == 0) return Color.clear;
-            x = Mathf.Clamp(x, 0, _width - 1);
-            y = Mathf.Clamp(y, 0, _height - 1);
-            return _pixels[y * _width + x];
-        }
-
         public void SetPixel(int x, int y, Color color)
         {
             if (x < 0 || y < 0 || x >= _width || y >= _height) return;
             _pixels[y * _width + x] = color;
         }
 
-        public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
-
-        public void SetPixels(Color[] colors)
-        {
-            Array.Copy(colors, _pixels, Math.Min(colors.Length, _pixels.Length));
-        }
-
         public void Apply() { }
-
-        public void Apply(bool updateMipmaps) { }
-
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-
-        public bool Resize(int width, int height)
-        {
-            _width = width;
-            _height = height;
-            _pixels = new Color[Math.Max(0, width * height)];
-            return true;
-        }
-
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            this.format = format;
-            return Resize(width, height);
-        }
-
-        // Images are not decoded (missing art is blank); a PNG or JPEG gives its size.
-        public bool LoadImage(byte[] data)
-        {
-            int w, h;
-            if (!ImageSize(data, out w, out h)) return false;
-            Resize(w, h);
-            return true;
-        }
-
-        static bool ImageSize(byte[] d, out int w, out int h)
-        {
-            w = h = 0;
-            if (d == null) return false;
-            if (d.Length >= 24 && d[0] == 0x89 && d[1] == 'P' && d[2] == 'N' && d[3] == 'G')
-            {
-                w = (d[16] << 24) | (d[17] << 16) | (d[18] << 8) | d[19];
-                h = (d[20] << 24) | (d[21] << 16) | (d[22] << 8) | d[23];
-                return true;
-            }
-            if (d.Length >= 4 && d[0] == 0xFF && d[1] == 0xD8)
-            {
-                int i = 2;
-                while (i + 9 < d.Length)
-                {
-                    if (d[i] != 0xFF) return false;
-                    byte marker = d[i + 1];
-                    int len = (d[i + 2] << 8) | d[i + 3];
-                    if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-                    {
-                        h = (d[i + 5] << 8) | d[i + 6];
-                        w = (d[i + 7] << 8) | d[i + 8];
-                        return true;
-                    }
-                    i += 2 + len;
-                }
-            }
-            return false;
-        }
     }
 
     public class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
-
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
             this.format = format;
@@ -311,8 +206,6 @@ namespace UnityEngine
         public int depth { get; set; }
 
         public RenderTextureFormat format { get; set; }
-
-        public static RenderTexture active { get; set; }
 
         public bool Create() { return true; }
 
@@ -432,17 +325,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class Sprite : Object
-    {
-        public Rect rect { get; private set; }
-        public Texture2D texture { get; private set; }
-        public Vector2 pivot { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot };
-        }
-    }
+    public sealed class Sprite : Object { }
 
     public struct CharacterInfo
     {

@@ -12,10 +12,6 @@ namespace UnityEngine
     {
         readonly byte[] _bytes;
 
-        public TextAsset() : this("") { }
-
-        public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text ?? ""); }
-
         internal TextAsset(byte[] bytes) { _bytes = bytes; }
 
         public string text
@@ -122,10 +118,6 @@ namespace UnityEngine
         }
 
         public static ResourceRequest LoadAsync(string path) { return new ResourceRequest(Load(path)); }
-
-        public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest(Load(path, type)); }
-
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest(Load(path, typeof(T))); }
 
         public static AsyncOperation UnloadUnusedAssets()
         {

@@ -11,13 +11,10 @@ namespace UnityEngine
 
         public static float time { get { return s_time; } }
         public static float deltaTime { get { return s_deltaTime; } }
-        public static float unscaledTime { get { return s_unscaledTime; } }
-        public static float unscaledDeltaTime { get { return s_unscaledDeltaTime; } }
         public static float smoothDeltaTime { get { return s_smoothDeltaTime; } }
         public static float timeSinceLevelLoad { get { return s_time - s_levelLoadTime; } }
         public static int frameCount { get { return s_frameCount; } }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float realtimeSinceStartup { get { return (float)s_clock.Elapsed.TotalSeconds; } }
 
         internal static void Advance(float unscaledDelta)

@@ -34,7 +34,7 @@ namespace UnityEngine
             Quaternion rot = rotation;
             Vector3 scale = lossyScale;
             bool wasActive = gameObject.activeInHierarchy;
-            if (_parent != null) _parent._children.Remove(this);
+            if (!ReferenceEquals(_parent, null)) EngineLoop.RemoveRef(_parent._children, this);
             _parent = newParent;
             if (newParent != null) newParent._children.Add(this);
             if (worldPositionStays)
@@ -53,7 +53,7 @@ namespace UnityEngine
         // Removes this transform from its parent without any other change (used when destroying).
         internal void DetachFromParent()
         {
-            if (_parent != null) _parent._children.Remove(this);
+            if (!ReferenceEquals(_parent, null)) EngineLoop.RemoveRef(_parent._children, this);
             _parent = null;
         }
 
@@ -90,13 +90,6 @@ namespace UnityEngine
 
         [Obsolete("FindChild has been deprecated. Use Find instead (UnityUpgradable) -> Find([mscorlib] System.String)", false)]
         public Transform FindChild(string name) { return Find(name); }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t._parent)
-                if (ReferenceEquals(t, parent)) return true;
-            return false;
-        }
 
         internal IEnumerable<Transform> SelfAndDescendants()
         {
@@ -179,26 +172,14 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 position) { return localToWorldMatrix.MultiplyPoint3x4(position); }
 
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-
         public Vector3 InverseTransformPoint(Vector3 position) { return worldToLocalMatrix.MultiplyPoint3x4(position); }
 
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 
         public void Translate(Vector3 translation, Space relativeTo)
         {
             position += relativeTo == Space.World ? translation : TransformDirection(translation);
         }
-
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-
-        public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
 
         public void Rotate(Vector3 eulerAngles, Space relativeTo)
         {
@@ -209,19 +190,11 @@ namespace UnityEngine
 
         public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self); }
 
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) { Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo); }
-
-        public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {
             if (relativeTo == Space.Self) _localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
             else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
         }
-
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 
         public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 

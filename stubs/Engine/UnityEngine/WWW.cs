@@ -28,11 +28,8 @@ namespace UnityEngine
         string _error;
         Dictionary<string, string> _responseHeaders = new Dictionary<string, string>();
         AssetBundle _assetBundle;
-        Texture2D _texture;
 
         public WWW(string url) : this(url, null, (IEnumerable<KeyValuePair<string, string>>)null) { }
-
-        public WWW(string url, byte[] postData) : this(url, postData, (IEnumerable<KeyValuePair<string, string>>)null) { }
 
         public WWW(string url, byte[] postData, Hashtable headers)
             : this(url, postData, headers == null ? null : headers.Cast<DictionaryEntry>().Select(e => new KeyValuePair<string, string>(e.Key.ToString(), e.Value == null ? "" : e.Value.ToString())).ToList())
@@ -53,8 +50,6 @@ namespace UnityEngine
 
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
 
-        public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
-
         public string url { get { return _url; } }
 
         public bool isDone { get { return _isDone; } }
@@ -63,13 +58,9 @@ namespace UnityEngine
 
         public float progress { get { return _isDone ? 1f : 0f; } }
 
-        public float uploadProgress { get { return _isDone ? 1f : 0f; } }
-
         public string error { get { return _isDone ? _error : null; } }
 
         public byte[] bytes { get { return _isDone ? _bytes : new byte[0]; } }
-
-        public int bytesDownloaded { get { return bytes.Length; } }
 
         public string text
         {
@@ -92,20 +83,6 @@ namespace UnityEngine
                 if (!_isDone || _error != null) return null;
                 if (_assetBundle == null) _assetBundle = AssetBundle.LoadFromMemory(_bytes);
                 return _assetBundle;
-            }
-        }
-
-        // Missing art is blank: a blank texture of the image's size when the data is a PNG or JPEG.
-        public Texture2D texture
-        {
-            get
-            {
-                if (_texture == null)
-                {
-                    _texture = new Texture2D(2, 2);
-                    if (_isDone) _texture.LoadImage(_bytes);
-                }
-                return _texture;
             }
         }
 

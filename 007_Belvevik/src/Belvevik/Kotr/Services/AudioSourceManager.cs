@@ -131,11 +131,12 @@ namespace Belvevik.Kotr.Services
         }
 
         /// <summary>
-        /// Only call this with a non-null _source.
+        /// Only call this with a non-null _source. Reads the device-wide value (the one that
+        /// SavePlayerSettings writes), as a source is assigned before any account is known.
         /// </summary>
         private void LoadPlayerSettings()
         {
-            _volume = UserPrefs.GetFloat(_volumeName, DEFAULT_VOLUME);
+            _volume = UserPrefs.GetFloat(_volumeName, DEFAULT_VOLUME, false);
             _source.volume = _volume;
         }
 

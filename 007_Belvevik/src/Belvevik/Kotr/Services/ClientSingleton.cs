@@ -11,6 +11,7 @@ using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Model.WorldMap;
 using static Belvevik.Kotr.Model.GameState;
 using Belvevik.Kotr.Services.ClientConfig;
+using Belvevik.Kotr.Services.Context;
 using Belvevik.Kotr.Services.Tutorial;
 using Belvevik.Kotr.View.Chat.Mediators;
 using Belvevik.AssetBundleManager;
@@ -20,6 +21,7 @@ using Belvevik.Shared.Utility.Locale;
 using Belvevik.Shared.Utility;
 using Belvevik.StateManager.Manager;
 using Belvevik.StateManager.API;
+using Belvevik.StateManager.Client;
 using Belvevik.StateManager.Client.Events;
 
 using Cymetec;
@@ -166,6 +168,69 @@ namespace Belvevik.Kotr.Services
                 }
                 return instance;
             }
+        }
+
+        /// <summary>
+        /// Start-up: the managers that the fields and Update use, the log handlers, and the
+        /// handlers that OnDestroy removes. Runs inside AddComponent, so instance is set first.
+        /// </summary>
+        void Awake()
+        {
+            instance = this;
+            KotrVersion = GameConfig.Version;
+            KotrBundleVersion = GameConfig.BundleVersion;
+            foreach (LogContextType context in Enum.GetValues(typeof(LogContextType)))
+            {
+                LogContext.Instance.LoggerFactory.GetLogger(context).Register(UnityConsoleLogHandler);
+            }
+            LOD = new LevelOfDetail();
+            UnityLogErrors = new Stack<ConsoleData>();
+            ChatLog = new List<ChatAction>();
+            PrivateMessageLog = new List<ChatAction>();
+            AllianceChatLog = new List<ChatAction>();
+            GlobalChatLog = new List<ChatAction>();
+            LanguageSpecificLog = new List<ChatAction>();
+            ChatMuteList = new List<string>();
+
+            _transitionManager = new TransitionManager();
+            _popupPanelsManager = new PopupPanelsManager();
+            _audioManager = new AudioManager();
+            _uiModel = new UiModel();
+            _stateManagerPlugin = new UIStateManagerPlugin();
+            _stateManagerPlugin.InitStateManagerAppHooks();
+            _uiStateManager = (UIStateManager)UIStateManagerContext.Instance.UIStateManager();
+            _tutorialManager = new TutorialManager(GameConfig);
+            _appVersionManager = new AppVersionManager();
+            MaintenanceManager = new MaintenanceManager();
+            LanguageManager = new LanguageManager();
+            GameController = new Belvevik.Kotr.ClientData.GameController();
+            _screenManager = new ScreenManager();
+            _sigilManager = new SigilManager();
+            _sigilLargeManager = new SigilManager(true);
+            _craftItemManager = new CraftItemManager();
+            _craftBundleManager = new CraftingManifestManager();
+            _settlementBuildingManager = new SettlementBuildingsManager();
+            _swearFilter = new SwearFilter();
+            _memoryUsage = new MemoryUsageTool();
+            _textureManager = new TextureManager();
+            _instantiationManager = new InstantiationManager(4, 4);
+            if (!string.IsNullOrEmpty(GameConfig.SentryUrl))
+            {
+                _ravenClient = new RavenClient(GameConfig.SentryUrl);
+            }
+
+            ClientSingletonEvents.ReloadEventTriggered += HandleReloadTriggered;
+            GameEvents.OnGameStateChange += HandleOnGameStateChange;
+            Application.logMessageReceived += HangleUnityLog;
+            _isAwoken = true;
+        }
+
+        /// <summary>
+        /// The game context starts once Instance has put the coroutine starter on this object.
+        /// </summary>
+        void Start()
+        {
+            ContextHandler.Instance.InitialiseContext(new CrossPlatformDateTimeFactory(), new CrossPlatformWWW(), GetComponent<CrossPlatformCoroutineStarter>(), KotrVersion, GameConfig.PlatformApiKey);
         }
 
 
@@ -422,10 +487,12 @@ namespace Belvevik.Kotr.Services
 
 
         /// <summary>
-        /// All three managers must exist before the first frame; none of them is null-checked.
+        /// Runs the game context each frame, then the three managers, which must exist before the
+        /// first frame; none of them is null-checked.
         /// </summary>
         private void Update()
         {
+            ContextHandler.Instance.Update();
             _screenManager.Update();
             _tutorialManager.TickTutorial();
             _instantiationManager.ResetAtFrameEnd();

@@ -48,7 +48,7 @@ namespace Kotr.Notifications.Tasks.Actions
             base.OnUpdate();
 
             // If we sent a HandleState request and nothing has happened in XX seconds, re-send the request.
-            if (_timeOfHandleStateRequest - this.elapsedTime > 15f) // Indefinitely
+            if (this.elapsedTime - _timeOfHandleStateRequest > 15f) // Indefinitely
             {
                 OnKingdomStateChange();
             }
