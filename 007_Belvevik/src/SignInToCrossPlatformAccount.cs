@@ -65,8 +65,6 @@ public class SignInToCrossPlatformAccount : MediatedUi, IUIManaged
 	private void HandleGoogleSignin (GameObject go)
 	{
 		(_mediator as SignInToCrossPlatformAccountMediator).SignIntoGoogleAccount();
-		// Cleared after the sign-in call, so an error reported at once by that call is wiped off
-		// the screen.
 		_errorDisplay.text = string.Empty;
 	}
 	

@@ -1,9 +1,10 @@
 // Stand-in for the game's chat server (not the real server): a web socket relay of the JSON commands that 002's
 // Channel, PrivateMessageChannel, BroadcastChannel and IdentifyMessage build. identify names the connection;
-// join_channel joins a channel and answers its history; channel_message goes to every member of the channel (the
+// join_channel joins a channel; get_channel_history answers its history; channel_message goes to every member of the channel (the
 // sender too); private_message goes to the channels named after the receiver and the sender, which each client joins
 // as its private channel; leave_channel leaves; broadcast goes to everyone. Messages go out as
 // {"call":"channel_message","channel","message","timestamp"} (timestamp in ms), as Channel.AcceptCommand reads them.
+// POST /admin/chat?open=false drops every chat connection and refuses new ones (a chat outage) until open=true.
 using System.Net.WebSockets;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -25,6 +26,7 @@ public sealed class ChatServer
     readonly object _lock = new object();
     readonly List<Client> _clients = new List<Client>();
     readonly Dictionary<string, List<JsonObject>> _history = new Dictionary<string, List<JsonObject>>();
+    bool _open = true;
 
     /// <summary>The client connects to ws://host:port/ (its chat address is "host:port"), so the socket is taken at / and /chat.</summary>
     public void Map(WebApplication app)
@@ -32,9 +34,22 @@ public sealed class ChatServer
         app.Use(async (ctx, next) =>
         {
             if (ctx.WebSockets.IsWebSocketRequest && (ctx.Request.Path == "/" || ctx.Request.Path == "/chat"))
-                await Serve(await ctx.WebSockets.AcceptWebSocketAsync());
+            {
+                if (_open) await Serve(await ctx.WebSockets.AcceptWebSocketAsync());
+                else ctx.Response.StatusCode = StatusCodes.Status503ServiceUnavailable;
+            }
             else
                 await next();
+        });
+        app.MapPost("/admin/chat", (bool open) =>
+        {
+            lock (_lock)
+            {
+                _open = open;
+                if (!open) foreach (Client c in _clients) c.Socket.Abort();
+            }
+            StandInServers.Log("admin", "chat " + (open ? "open" : "dropped and closed"));
+            return Results.Ok();
         });
     }
 
@@ -82,9 +97,10 @@ public sealed class ChatServer
                     client.Name = J.S(command["name"]);
                     break;
                 case "join_channel":
+                    if (!string.IsNullOrEmpty(channel)) client.Channels.Add(channel);
+                    break;
                 case "get_channel_history":
                     if (string.IsNullOrEmpty(channel)) break;
-                    client.Channels.Add(channel);
                     foreach (JsonObject old in History(channel)) outgoing.Add((client, old));
                     break;
                 case "leave_channel":

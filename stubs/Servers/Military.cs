@@ -50,7 +50,7 @@ public sealed partial class Player
         JsonNode spec = J.Arr(Race["commanders"]).FirstOrDefault(c => J.I(c["id"]) == id);
         if (spec == null) throw GameError.Unknown("commander " + id);
         if (Commanders.Any(c => J.I(c["id"]) == id)) throw GameError.State("Commander " + id + " is unlocked.");
-        PayGold(J.I(spec["cost"]));
+        PaySilver(J.I(spec["cost"]));
         JsonObject c = new JsonObject { ["id"] = id, ["exp"] = J.I(Race["commander_levels"][0]["required_xp"]),
             ["army"] = new JsonObject { ["name"] = "army_" + id, ["troops"] = new JsonArray() }, ["state"] = IDLE,
             ["deployment_data"] = null, ["is_injured"] = false, ["is_healing"] = false };
@@ -69,6 +69,9 @@ public sealed partial class Player
         if (J.I(c["state"]) != IDLE && J.I(c["state"]) != DEFENDING) throw GameError.State("Commander " + id + " is away.");
         JsonArray roster = (JsonArray)(defensive ? Military["defences"]["commander_roster"] : Military["commander_roster"]);
         if (slot < 0 || slot >= roster.Count || J.I(roster[slot]) == -1) throw GameError.Unknown("roster slot " + slot);
+        // The commanders screen adds to the roster at slot 0: a taken offensive slot means the first free one.
+        if (!defensive && J.I(roster[slot]) != 0 && J.I(roster[slot]) != id) slot = roster.Select(J.I).ToList().IndexOf(0);
+        if (slot < 0) throw GameError.State("The roster is full.");
         RemoveFromRosters(id);
         roster[slot] = id;
         c["state"] = defensive ? DEFENDING : IDLE;
@@ -342,7 +345,7 @@ public sealed partial class Player
         W.MapChanged = W.Now;
     }
 
-    /// <summary>A lost battle leaves the targeted districts' last upgrade damaged and their walls down.</summary>
+    /// <summary>A lost battle leaves the targeted districts' last upgrade damaged and their built walls down.</summary>
     void Damage(string districts)
     {
         foreach (string id in (string.IsNullOrEmpty(districts) ? "KEEP" : districts).Split(',', StringSplitOptions.RemoveEmptyEntries))
@@ -352,7 +355,7 @@ public sealed partial class Player
             string last = J.S(J.Arr(d["completed_upgrades"]).LastOrDefault());
             JsonArray damaged = (JsonArray)d["damaged_upgrades"];
             if (last != null && !damaged.Any(u => J.S(u) == last)) damaged.Add(last);
-            if (Military["walls"][id] is JsonObject wall) wall["online"] = false;
+            if (Military["walls"][id] is JsonObject wall && J.I(wall["level"]) > 0) wall["online"] = false;
         }
     }
 
@@ -590,11 +593,14 @@ public sealed partial class Player
         int xp = J.I(levelSpec["craft_xp"]);
         Blacksmith["xp"] = J.L(Blacksmith["xp"]) + xp;
         JsonArray levels = J.Arr(W.StaticModel["crafting_config"]["blacksmith"]["levels"]);
+        int oldLevel = J.I(Blacksmith["level"]);
         while (J.I(Blacksmith["level"]) < levels.Count && J.L(Blacksmith["xp"]) >= J.L(levels[J.I(Blacksmith["level"])]["required_xp"]))
         {
             Blacksmith["level"] = J.I(Blacksmith["level"]) + 1;
             Blacksmith["available_sets"] = levels[J.I(Blacksmith["level"]) - 1]["item_sets"].DeepClone();
         }
+        if (J.I(Blacksmith["level"]) > oldLevel)
+            Notify("blacksmith_level_up", "notification_blacksmith_level_up", new JsonObject { ["old_level"] = oldLevel.ToString(), ["new_level"] = J.I(Blacksmith["level"]).ToString() });
         return new JsonObject { ["xp_gained"] = xp, ["resource_id"] = resource, ["cost"] = cost, ["craft_successful"] = true, ["material_lost"] = 0 };
     }
 

@@ -67,6 +67,12 @@ public static class PlatformServer
                     if (!account.TosAccepted) answer["tos_url"] = new JsonArray(w.BaseUrl + "/files/tos.html");
                     return answer;
                 }
+                // The session tracker's keep-alive of a game session under this master session.
+                if (p.Length == 5 && post && Seg(3) == "instances")
+                {
+                    if (!w.InstanceSessions.ContainsKey(Seg(4))) throw new Refusal(404, 16, "Unknown game session.");
+                    w.TrackedSessions[Seg(4)] = w.Now;
+                }
                 return new JsonObject();
             case "accounts":
                 if (p.Length == 2 && post) return CreateAccount(w, form);
@@ -142,7 +148,16 @@ public static class PlatformServer
         if (found.Password != form.GetValueOrDefault("password")) throw new Refusal(401, 11, "Invalid password.");
         string session = w.NewSecret();
         w.MasterSessions[session] = master;
-        return new JsonObject { ["session_id"] = session, ["master_id"] = master.Id };
+        JsonObject answer = new JsonObject { ["session_id"] = session, ["master_id"] = master.Id };
+        // A sign-in that names its device ("android", "apple"...) asks for that device's own credentials: a new sign-in method.
+        string device = form.GetValueOrDefault("auth_device", "");
+        if (device != "")
+        {
+            AuthMethod adhoc = new AuthMethod { Source = device, Username = "device-" + w.NewSecret(), Password = w.NewSecret() };
+            master.Methods.Add(adhoc);
+            answer["extra"] = new JsonObject { ["device_username"] = adhoc.Username, ["device_password"] = adhoc.Password };
+        }
+        return answer;
     }
 
     static JsonObject CreateAccount(World w, Dictionary<string, string> form)
@@ -275,9 +290,9 @@ public static class PlatformServer
             JsonArray rows = Board(w, board, type == "alliance");
             if (userRanking)
             {
-                JsonNode own = rows.FirstOrDefault(r => J.S(r["id"]) == arg);
-                int at = own == null ? 0 : rows.IndexOf(own);
-                rows = new JsonArray(rows.Skip(Math.Max(0, at - 2)).Take(5).Select(r => r.DeepClone()).ToArray());
+                // The asked users' own rows, in the order asked (one id, or a comma list such as an alliance's members): the client
+                // reads entry 0 as its own and sorts a list itself.
+                rows = new JsonArray((arg ?? "").Split(',').Select(id => rows.FirstOrDefault(r => J.S(r["id"]) == id)).Where(r => r != null).Select(r => r.DeepClone()).ToArray());
             }
             else
             {
@@ -290,7 +305,7 @@ public static class PlatformServer
         return new JsonObject { ["type"] = type, ["ranking"] = ranking };
     }
 
-    /// <summary>Tournaments run from a day ago to six days ahead; their results are the board they are scored by.</summary>
+    /// <summary>Tournaments run from a day ago to six days ahead (results displayed from the end); their results are the board they are scored by.</summary>
     static JsonObject Tournaments(World w, string[] args, Dictionary<string, string> form)
     {
         JsonObject all = new JsonObject();
@@ -298,7 +313,7 @@ public static class PlatformServer
         foreach (JsonNode t in J.Arr(w.Load("tournaments.json")["tournaments"]))
         {
             JsonObject copy = (JsonObject)t.DeepClone();
-            copy["schedule"] = new JsonObject { ["announce"] = now - 2 * 86400, ["delay"] = 0, ["display"] = now - 2 * 86400,
+            copy["schedule"] = new JsonObject { ["announce"] = now - 2 * 86400, ["delay"] = 0, ["display"] = now + 6 * 86400,
                 ["start"] = now - 86400, ["end"] = now + 6 * 86400, ["next_start"] = null };
             all[J.S(t["config_id"])] = copy;
         }

@@ -57,6 +57,7 @@ public sealed partial class Player
         Kingdom["last_moved"] = J.Ts(W.Now.AddDays(-1));
         Kingdom["last_alliance_join"] = J.Ts(W.Now.AddDays(-1));
         Kingdom["last_harvest_time"] = now;
+        if (W.NewPlayersPastTutorial) Kingdom["tutorial_stage"] = int.MaxValue;
         while (!W.IsFreeTile(8 + index % 7 * 8, 8 + index / 7 % 7 * 8)) index++;
         Kingdom["location"] = J.Point(8 + index % 7 * 8, 8 + index / 7 % 7 * 8);
         foreach (KeyValuePair<string, JsonNode> d in Districts)
@@ -80,7 +81,7 @@ public sealed partial class Player
     {
         JsonObject resources = (JsonObject)Resources.DeepClone();
         JsonObject purchase = new JsonObject();
-        foreach (string r in new[] { "food", "wood", "stone", "ore" })
+        foreach (string r in new[] { "silver", "food", "wood", "stone", "ore" })
         {
             JsonArray tiers = new JsonArray();
             int cap = J.I(Resources["resource_caps"][r]);
@@ -399,7 +400,7 @@ public sealed partial class Player
         JsonArray damaged = (JsonArray)District(districtId)["damaged_upgrades"];
         JsonNode entry = damaged.FirstOrDefault(u => J.S(u) == upgrade);
         if (entry == null) throw GameError.State(upgrade + " is not damaged.");
-        Pay(W.StaticModel["district_specs"][districtId]["upgrades"][upgrade], 1, 0.5);
+        PaySilver(10);
         damaged.Remove(entry);
     }
 
@@ -409,7 +410,11 @@ public sealed partial class Player
         JsonObject wall = (JsonObject)Military["walls"][districtId];
         if (wall == null) throw GameError.Unknown("wall of " + districtId);
         if (J.B(wall["online"])) throw GameError.State("The wall of " + districtId + " is standing.");
-        Pay(new JsonObject { ["stone_cost"] = 100 * Math.Max(1, J.I(wall["level"])) });
+        // A fortieth of the latest built wall's stone and timber, as the client's repair markers show.
+        string latest = J.Arr(District(districtId)["completed_upgrades"]).Select(u => J.S(u)).Where(u => u.Contains("WALL")).OrderBy(u => u, StringComparer.Ordinal).LastOrDefault();
+        if (latest == null) throw GameError.State("No wall is built in " + districtId + ".");
+        JsonNode spec = W.StaticModel["district_specs"][districtId]["upgrades"][latest];
+        Pay(new JsonObject { ["stone_cost"] = J.I(spec["stone_cost"]) / 40, ["wood_cost"] = J.I(spec["wood_cost"]) / 40 });
         wall["online"] = true;
     }
 

@@ -15,6 +15,7 @@
 //   /admin/maintenance?on=true|false[&message=..]  /admin/versions?allowed=1.4,1.5  /admin/clock?advance=<seconds>
 //   /admin/attack?attacker=<account id>&target=<account id>[&districts=KEEP,FOOD_PRODUCTION]  (POST: a march on target)
 //   /admin/players  /admin/players/<account id>    (GET: the players and one player's state)
+//   /admin/chat?open=false|true                   (POST: a chat outage: connections dropped, new ones refused; and its end)
 // The addresses the client's game-config must hold are in coord/notes/servers.md.
 using StandIn.Servers;
 

@@ -41,10 +41,14 @@ public sealed partial class World
     public string MaintenanceMessage = "";
     public JsonObject Versions;
     public DateTime MapChanged;
+    /// <summary>Kingdoms made from now on start with the tutorial done (as after skip_tutorial), for tests of the free game.</summary>
+    public bool NewPlayersPastTutorial;
 
     public readonly List<MasterAccount> Masters = new List<MasterAccount>();
     public readonly Dictionary<string, MasterAccount> MasterSessions = new Dictionary<string, MasterAccount>();
     public readonly Dictionary<string, InstanceAccount> InstanceSessions = new Dictionary<string, InstanceAccount>();
+    /// <summary>Game sessions by the time of their last keep-alive (the client's session tracker).</summary>
+    public readonly Dictionary<string, DateTime> TrackedSessions = new Dictionary<string, DateTime>();
     public readonly Dictionary<string, InstanceAccount> Accounts = new Dictionary<string, InstanceAccount>();
     public readonly Dictionary<string, Player> Players = new Dictionary<string, Player>();
     public readonly Dictionary<string, JsonObject> Alliances = new Dictionary<string, JsonObject>();

@@ -24,6 +24,7 @@ namespace Belvevik.Kotr.Service
             // For the ServerContext.Models dictionary, we want to make sure to pull the information we need (initialized from the server).
             // We decided to call this in the constructor instead of an initialization command because we don't need any user context to load this information.
             this.Models.RegisterModelListener<StaticModel>(HandleStaticModelUpdate);
+            this.Models.RegisterModelListener<ScoutReportContainer>(HandleScoutReportsUpdate);
         }
 
         private List<ScoutReportData> Reports { get; set; }
@@ -45,6 +46,15 @@ namespace Belvevik.Kotr.Service
             this.DetectionChance = sm.ScoutConfig.DetectionChance;
 
             this._kiSevice = this.Services.GetService<KingdomInfoService>();
+        }
+
+        /// <summary>
+        /// The reports that get_scout_reports answers replace the kept ones, newest first.
+        /// </summary>
+        private void HandleScoutReportsUpdate(GSModel model)
+        {
+            this.Reports = ((ScoutReportContainer)model).Reports.ConvertAll(report => new ScoutReportData(this._kiSevice, report));
+            this.Reports.Sort(new ScoutReportComparer());
         }
 
         public void SendScout(string targetUserId)

@@ -53,6 +53,8 @@ public class WorldMapManager : MediatedUi
 	[SerializeField]
 	private Material _fontMaterial;
 	[SerializeField]
+	private Font _tileFont;
+	[SerializeField]
 	private UIAtlas _tileAtlas;
 	[SerializeField]
 	private UIAtlas _mapAtlas;
@@ -110,6 +112,9 @@ public class WorldMapManager : MediatedUi
 		_stateManager.SceneComponents["WorldMapManager"] = this;
 
 		_mediator = new WorldMapMediator(this);
+		// The tile texts and the kingdom markers' range sprite are drawn with these.
+		TileTextRenderer.dynamicFont = _tileFont;
+		DigitKingdomTile.AttackValidator = BattleService.TargetInLevelBand;
 		TileManager = new UITileManager(this, _dynamicTileMeshRenderers, _fontMaterial, _tileAtlas, _mapAtlas, _sigilAtlas, _terrainMeshFilter, _openTileMeshFilter);
 
 		ClientSingleton.Instance.TutorialManager.RegisterWorldMapManager(this);
@@ -123,10 +128,20 @@ public class WorldMapManager : MediatedUi
 		WorldMap.TriggerOnWorldMapActivated();
 
 		// A track or attack command waits in the scene arguments until its path or grid exists;
-		// the others are done with the first grid setup.
+		// the others are done with the first grid setup. On the first visit the home realm's grids
+		// are loaded first (the login loads only its static grid); the view is set up when they arrive.
 		Belvevik.Kotr.Services.TransitionManager transitionManager = ClientSingleton.Instance.TransitionManager;
 		string command = transitionManager.GetSceneArg("command") as string;
-		Mediator.InitialGridSetup(transitionManager.GetSceneArg("goto") as MapPoint);
+		if (RealmService.RealmIsLoaded)
+		{
+			Mediator.InitialGridSetup(transitionManager.GetSceneArg("goto") as MapPoint);
+		}
+		else
+		{
+			CreatePathManager();
+			Mediator.GetHomeStaticGrid();
+			PathService.LoadPublicPaths(WorldMapService.GetOurRegion());
+		}
 		if (command != TRACK_ON_PATH_CMD && command != OPEN_ATTACK_SCREEN_CMD)
 		{
 			transitionManager.ClearSceneArgs();

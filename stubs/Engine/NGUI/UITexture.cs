@@ -34,9 +34,10 @@ public class UITexture : UIWidget
 		}
 	}
 
+	/// <summary>The widget's shader; one that was never set is NGUI's default, Unlit/Texture.</summary>
 	public Shader shader
 	{
-		get { return mShader; }
+		get { if (mShader == null) mShader = Shader.Find("Unlit/Texture"); return mShader; }
 		set
 		{
 			if (mShader == value) return;

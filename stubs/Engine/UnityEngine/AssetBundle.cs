@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's AssetBundle (not the real engine). The stand-in's own bundle format: a UTF-8 JSON object
-// {"assets": {"name": "text", ...}}. An asset comes back as a TextAsset holding its text, or, when another type is asked
+// {"assets": {"name": "text", ...}}. An asset comes back as a TextAsset holding its text, a Mesh from its JSON (MeshOf), or, when another type is asked
 // (GameObject, Texture2D, a component...), as a blank asset of that type (missing art is blank). Data that is not such JSON is no bundle (null).
 using System;
 using System.Collections.Generic;
@@ -53,7 +53,23 @@ namespace UnityEngine
                 asset.name = name;
                 return asset;
             }
+            if (type == typeof(Mesh)) return MeshOf(name, text);
             return Resources.BlankAsset(name, type);
+        }
+
+        // A mesh asset: {"vertices": [[x, y, z], ...], "uv": [[u, v], ...], "triangles": [i, ...]}.
+        static Mesh MeshOf(string name, string text)
+        {
+            using (JsonDocument doc = JsonDocument.Parse(text))
+            {
+                JsonElement root = doc.RootElement;
+                Mesh mesh = new Mesh();
+                mesh.name = name;
+                mesh.vertices = root.GetProperty("vertices").EnumerateArray().Select(v => new Vector3(v[0].GetSingle(), v[1].GetSingle(), v[2].GetSingle())).ToArray();
+                mesh.uv = root.GetProperty("uv").EnumerateArray().Select(v => new Vector2(v[0].GetSingle(), v[1].GetSingle())).ToArray();
+                mesh.triangles = root.GetProperty("triangles").EnumerateArray().Select(i => i.GetInt32()).ToArray();
+                return mesh;
+            }
         }
 
         public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest(Load(name, type)); }

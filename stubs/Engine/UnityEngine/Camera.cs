@@ -18,6 +18,7 @@ namespace UnityEngine
         [SerializeField] CameraClearFlags _clearFlags = CameraClearFlags.Skybox;
         [SerializeField] Color _backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         [SerializeField] Rect _rect = new Rect(0f, 0f, 1f, 1f);
+        [SerializeField] RenderTexture _targetTexture;
 
         public static Camera main
         {
@@ -39,7 +40,7 @@ namespace UnityEngine
         public CameraClearFlags clearFlags { get { return _clearFlags; } set { _clearFlags = value; } }
         public Color backgroundColor { get { return _backgroundColor; } set { _backgroundColor = value; } }
         public Rect rect { get { return _rect; } set { _rect = value; } }
-        public RenderTexture targetTexture { get; set; }
+        public RenderTexture targetTexture { get { return _targetTexture; } set { _targetTexture = value; } }
         public TransparencySortMode transparencySortMode { get; set; }
 
         float _aspect;

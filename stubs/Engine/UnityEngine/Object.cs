@@ -172,7 +172,10 @@ namespace UnityEngine
                     if (type.IsInstanceOfType(c)) found.Add(c);
                 }
             }
-            return found.ToArray();
+            // As the engine: the array is of the type asked for, so that "FindObjectsOfType(typeof(T)) as T[]" works.
+            Object[] typed = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
+            found.CopyTo(typed);
+            return typed;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object

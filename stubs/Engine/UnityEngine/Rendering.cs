@@ -203,6 +203,8 @@ namespace UnityEngine
             this.depth = depth;
         }
 
+        RenderTexture() { }
+
         public int depth { get; set; }
 
         public RenderTextureFormat format { get; set; }

@@ -62,7 +62,7 @@ namespace Belvevik.Kotr.Model.Items
 				foreach(PendingTask task in researchQueue)
 				{
 					// if it's an item research and the id is the same..
-					if(task.Itemtype == (int)ItemType.ITEM && task.ItemId == itemSpec.Id)
+					if(task.Itemtype == 2 && task.ItemId == itemSpec.Id)
 					{
 						ResearchTask = task;
 					}

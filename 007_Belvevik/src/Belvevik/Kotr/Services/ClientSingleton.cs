@@ -200,6 +200,7 @@ namespace Belvevik.Kotr.Services
             _stateManagerPlugin.InitStateManagerAppHooks();
             _uiStateManager = (UIStateManager)UIStateManagerContext.Instance.UIStateManager();
             _tutorialManager = new TutorialManager(GameConfig);
+            _tutorialManager.SetUIStateManager(_uiStateManager);
             _appVersionManager = new AppVersionManager();
             MaintenanceManager = new MaintenanceManager();
             LanguageManager = new LanguageManager();
@@ -212,7 +213,7 @@ namespace Belvevik.Kotr.Services
             _settlementBuildingManager = new SettlementBuildingsManager();
             _swearFilter = new SwearFilter();
             _memoryUsage = new MemoryUsageTool();
-            _textureManager = new TextureManager();
+            _textureManager = gameObject.AddComponent<TextureManager>();
             _instantiationManager = new InstantiationManager(4, 4);
             if (!string.IsNullOrEmpty(GameConfig.SentryUrl))
             {

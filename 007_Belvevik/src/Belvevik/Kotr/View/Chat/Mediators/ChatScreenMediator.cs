@@ -240,6 +240,8 @@ namespace Belvevik.Kotr.View.Chat.Mediators
                 JoinChannel(_allianceChannel);
                 JoinChannel(GLOBAL_CHANNEL);
                 JoinChannel(_languageChannel);
+                // Private messages to this player arrive on the channel named after the kingdom.
+                JoinChannel(ChatService.PrivateMessageChannelString);
             }
             else
             {
@@ -253,7 +255,7 @@ namespace Belvevik.Kotr.View.Chat.Mediators
             if (string.IsNullOrEmpty(name) || _joinedChannels.Contains(name) || !ChatService.IsConnected())
                 return;
 
-            ChatService.ConnectToChannel(name);
+            // GetChannel joins a new channel; for the private name it makes the private message channel.
             ChatService.GetChannel(name).RequestHistory();
             _joinedChannels.Add(name);
         }

@@ -1,0 +1,192 @@
+using System;
+using System.Linq;
+using Belvevik.Kotr.Model;
+using Belvevik.Kotr.Service;
+using Belvevik.Kotr.Services;
+using UnityEngine;
+using Xunit;
+using JNode = System.Text.Json.Nodes.JsonNode;
+using Resources = Belvevik.Kotr.Model.Resources;
+
+namespace Belvevik.Tests.Settlement
+{
+    // Jobs 4-10 (issue 15) as a player plays them from the start, against the stand-in servers. Each test leaves the
+    // shared game as another could find it (its screens closed), and reads its results as changes from what it saw first.
+    [Collection("Settlement")]
+    public class SettlementJobTests
+    {
+        const string Keep = "Settlement/KEEP", Food = "Settlement/FOOD_PRODUCTION";
+        readonly SettlementGame _game;
+
+        public SettlementJobTests(SettlementGame game) { _game = game; }
+
+        static Resources Stock { get { return SettlementGame.Service<SettlementService>().GetCurrentResources(); } }
+
+        int ServerRes(string name) { lock (_game.World.Lock) return _game.Player.Res(name); }
+
+        JNode District(string id) { lock (_game.World.Lock) return _game.Player.Districts[id].DeepClone(); }
+
+        // The overlay button of the building the district offers next (the card the player taps to build it).
+        static GameObject BuildingButton(string upgradeId)
+        {
+            BuildingOverlayButton button = UnityEngine.Object.FindObjectsOfType<BuildingOverlayButton>().FirstOrDefault(b => b._status != null && b._status.ID == upgradeId && b._button.gameObject.activeInHierarchy);
+            return button != null ? button._button.gameObject : null;
+        }
+
+        // The player closes the screens left open (each screen's own close does the same).
+        void CloseScreens()
+        {
+            var screens = ClientSingleton.Instance.UIStateManager;
+            for (int i = 0; i < 5 && screens.GetUIOverlayCount() > 0; i++)
+            {
+                screens.HideUI(screens.GetFromStack(screens.GetPanelIdOnTop()));
+                _game.Run(() => false, 1);
+            }
+        }
+
+        [Fact]
+        public void Job4_TheSettlementShowsThePlayersKingdomDistrictsAndKeepsItsSessionAlive()
+        {
+            Assert.Equal(_game.Player.Name, SettlementGame.Text("PlayerInfo/_playerName"));
+            Assert.Equal(_game.Player.Level.ToString(), SettlementGame.Text("PlayerInfo/_currentLevelDisplay"));
+
+            // Each district's menu stands over it, with the building it offers next (from get_player_state's districts).
+            Assert.NotNull(SettlementGame.Shown(Keep + "/KeepDistrictMenu(Clone)"));
+            Assert.NotNull(SettlementGame.Shown("Settlement/CIVIC/CivicDistrictMenu(Clone)"));
+            Assert.Contains("KEEP", JsonArrayOf(District("KEEP")["completed_upgrades"]));
+            Assert.NotNull(BuildingButton("KEEP_lvl_2"));
+            string produced = SettlementGame.Text(Food + "/ProducerDistrictMenu(Clone)/_producedTotal");
+            Assert.Matches(@"^\d+ / " + string.Format("{0:N0}", (int)District("FOOD_PRODUCTION")["item_cap"]) + "$", produced);
+            Assert.True(int.Parse(produced.Split(' ')[0]) >= (int)District("FOOD_PRODUCTION")["item_count"], produced);
+
+            // The settlement's session tracker has kept the game session alive with the platform.
+            string session;
+            lock (_game.World.Lock) session = _game.World.InstanceSessions.Last(s => s.Value.Id == _game.Player.Id).Key;
+            _game.Await(() => { lock (_game.World.Lock) return _game.World.TrackedSessions.ContainsKey(session); }, "the keep-alive of " + session);
+        }
+
+        bool ServerTask(string district, int item)
+        {
+            lock (_game.World.Lock) return _game.Player.Tasks.Any(t => (string)t["district_name"] == district && (int)t["item_id"] == item);
+        }
+
+        [Fact]
+        public void Job5_TappingABuildingOffersItsUpgradeAndBuildStartsIt()
+        {
+            _game.FreeBuilders();
+            int stone = ServerRes("stone");
+
+            // The keep offers its next level: the player taps it, sees its costs and build time, and taps build.
+            var dbg = BuildingButton("KEEP_lvl_2"); var l = dbg.GetComponent<UIEventListener>();
+            Console.WriteLine("DBGJ15 " + dbg.transform.parent.name + " listeners: " + (l?.onClick == null ? "none" : string.Join(",", l.onClick.GetInvocationList().Select(d => d.Method.Name + "@" + d.Target))) + " overlay=" + ClientSingleton.Instance.UIStateManager.GetUIOverlayCount() + " top=" + ClientSingleton.Instance.UIStateManager.GetPanelIdOnTop());
+            _game.Tap(BuildingButton("KEEP_lvl_2"));
+            { var sm = ClientSingleton.Instance.UIStateManager; var t = sm.GetType(); var F = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+              Console.WriteLine("DBGJ15b cur=" + t.GetField("_currentNotification", F).GetValue(sm) + " q=" + t.GetField("_notificationQueue", F).GetValue(sm).GetType().GetProperty("Count")?.GetValue(t.GetField("_notificationQueue", F).GetValue(sm)) + " spam=" + string.Join(",", (System.Collections.Generic.IEnumerable<string>)t.GetField("_spamResourceIdList", F).GetValue(sm)) + " busy=" + t.GetProperty("CurrentlyShowingOrHidingResourceId", F).GetValue(sm)); }
+            _game.Await(() => SettlementGame.Shown("PopupWindow(Clone)/BuildingScreen(Clone)") != null, "the building screen");
+            Assert.Equal("2m", SettlementGame.Text("BuildingScreen(Clone)/_timeLeft"));
+            Assert.Contains("320", UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.transform.parent.name == "SingleResource(Clone)").Select(l => l.text));
+            _game.Tap("BuildingScreen(Clone)/_buildButton");
+
+            // start_task: the server builds it and takes its cost, the builder queue holds it, the queue window shows it.
+            _game.Await(() => ServerTask("KEEP", 2) && SettlementGame.Service<SettlementService>().GetQueueData().BuilderQueue.Count == 1, "KEEP_lvl_2 in the queues");
+            Assert.Equal(stone - 320, ServerRes("stone"));
+            Assert.Equal("KEEP_lvl_2", SettlementGame.Service<SettlementService>().GetQueueData().BuilderQueue[0].StringIdentifier);
+            _game.Await(() => SettlementGame.Text("QueueWindow(Clone)/_holder/BuildSlotRow(Clone)/_labelOne") == "TRINITY_KEEP_KEEP_LVL_2", "the queue window's row");
+
+            // With the only builder busy the wall's card offers the queues instead of building (the code's full-queue path).
+            CloseScreens();
+            _game.Tap(BuildingButton("KEEP_WALL"));
+            _game.Await(() => SettlementGame.Shown("BuildingScreen(Clone)/_viewQueuesHolder/ViewQueuesButton(Clone)") != null, "the view-queues button");
+            Assert.Null(SettlementGame.Shown("BuildingScreen(Clone)/_buildButtonGroup"));
+            CloseScreens();
+        }
+
+        [Fact]
+        public void Job6_HarvestingAProducerOrAllOfThemBringsInWhatTheyMade()
+        {
+            _game.Advance(600);
+            int food = ServerRes("food");
+
+            // The food district's collect button: harvest_district, the gain shown over it and added to the stock.
+            _game.Tap(Food + "/ProducerDistrictMenu(Clone)/_collectButton");
+            _game.Await(() => (SettlementGame.Text(Food + "/ProducerDistrictMenu(Clone)/_resourceLabel") ?? "").StartsWith("food +"), "the food gain");
+            int gain = int.Parse(SettlementGame.Text(Food + "/ProducerDistrictMenu(Clone)/_resourceLabel").Substring("food +".Length));
+            Assert.True(gain > 0);
+            Assert.Equal(food + gain, ServerRes("food"));
+            _game.Await(() => Stock.Food == food + gain, "the food in the model");
+
+            // The pull-out panel's collect all harvests every producer holding something.
+            _game.Advance(600);
+            int stone = ServerRes("stone");
+            _game.Tap("SettlementPulloutButton");
+            _game.Tap("SettlementPulloutPanel(Clone)/_collectAllButton");
+            _game.Await(() => ServerRes("stone") > stone && Stock.Stone == ServerRes("stone"), "the stone harvested");
+            CloseScreens();
+        }
+
+        [Fact]
+        public void Job8_TheQueueWindowSpeedsUpCollectsAndUnlocksSlots()
+        {
+            _game.FreeBuilders();
+            SettlementService settlement = SettlementGame.Service<SettlementService>();
+            settlement.GetQueueData();
+            SettlementGame.Service<DistrictService>().UpgradeDistrict("STONE_PRODUCTION", "STONE_PRODUCTION_lvl_2");
+            _game.Await(() => settlement.GetQueueData().BuilderQueue.Count == 1, "a building in the queue");
+
+            // The side bar opens the queue window; the row's free speed-up finishes it (speedup_task).
+            _game.Tap("QueueHolder/_sideBar/_eventListener");
+            const string row = "QueueWindow(Clone)/_holder/BuildSlotRow(Clone)";
+            _game.Await(() => SettlementGame.Text(row + "/_labelOne") == "TRINITY_STONE_PRODUCTION_STONE_PRODUCTION_LVL_2", "the row of the task");
+            _game.Tap(row + "/PremiumbuttonWidget(Clone)/_button/_eventListener");
+            _game.Await(() => settlement.GetQueueData().BuilderQueue.Count == 0, "the task sped up");
+            Assert.Contains("STONE_PRODUCTION_lvl_2", JsonArrayOf(District("STONE_PRODUCTION")["completed_upgrades"]));
+
+            // A task past its time is collected from its row (awk_task).
+            SettlementGame.Service<DistrictService>().UpgradeDistrict("ORE_PRODUCTION", "ORE_PRODUCTION_lvl_2");
+            _game.Await(() => settlement.GetQueueData().BuilderQueue.Count == 1, "a second building in the queue");
+            _game.Advance(3600);
+            _game.Sync();
+            _game.Tap(row + "/CollectGroup/_collectButton");
+            _game.Await(() => settlement.GetQueueData().BuilderQueue.Count == 0, "the task collected");
+            Assert.Contains("ORE_PRODUCTION_lvl_2", JsonArrayOf(District("ORE_PRODUCTION")["completed_upgrades"]));
+
+            // The add button buys a builder at its shown price, after the gold confirmation (unlock_queue_slot).
+            int builders = settlement.GetQueueData().NumBuilders, gold = ServerRes("premium_currency");
+            int price = settlement.GetQueueData().GetNextBuilderCost();
+            _game.Tap("QueueWindow(Clone)/_holder/BuildSlotAdd(Clone)/_expandedHolder/PremiumbuttonWidget(Clone)/_button/_eventListener");
+            _game.Tap("ConfirmGoldScreen(Clone)/_confirmButton");
+            _game.Await(() => settlement.GetQueueData().NumBuilders == builders + 1, "a builder more");
+            Assert.Equal(gold - price, ServerRes("premium_currency"));
+            lock (_game.World.Lock) Assert.Equal(builders + 1, (int)_game.Player.Kingdom["num_builders"]);
+            CloseScreens();
+        }
+
+        [Fact]
+        public void Job9_TheMarketTradesResourcesForSilverAndSellsFillsForGold()
+        {
+            // The civic district's button opens the market on its trade page (mode 0).
+            _game.Tap("Settlement/CIVIC/CivicDistrictMenu(Clone)/_button");
+            _game.Await(() => SettlementGame.Shown("MarketTradeScreen(Clone)/_tradeResourcesGroup") != null, "the market's trade page");
+            Assert.Equal("100", SettlementGame.Text("MarketTradeScreen(Clone)/_tradeQtyLabel"));
+
+            // Trading 100 ore gives the silver its row shows (buy_silver).
+            int ore = ServerRes("ore"), silver = ServerRes("silver");
+            TradeResourcesRow oreRow = UnityEngine.Object.FindObjectsOfType<TradeResourcesRow>().Last(r => r.transform.Find("_resSingleResource/_icon").GetComponent<UISprite>().spriteName == "icon_18px_ore");
+            int shown = int.Parse(oreRow.transform.Find("_qtySilverLabel").GetComponent<UILabel>().text);
+            oreRow.transform.Find("_buyButton/_buyButtonListener").gameObject.SendMessage("OnClick");
+            _game.Await(() => ServerRes("ore") == ore - 100 && Stock.Silver == silver + shown, "the ore sold");
+            Assert.Equal(silver + shown, ServerRes("silver"));
+
+            // The fill page sells the cheapest tier shown first for gold, after the confirmation (buy_res).
+            int gold = ServerRes("premium_currency"), silverNow = ServerRes("silver");
+            _game.Tap("MarketTradeScreen(Clone)/_buyTab");
+            _game.Tap("MarketTradeScreen(Clone)/_column/FillResourcesRow(Clone)/PremiumbuttonWidget(Clone)/_button/_eventListener");
+            _game.Tap("ConfirmGoldScreen(Clone)/_confirmButton");
+            _game.Await(() => ServerRes("premium_currency") < gold, "the fill bought");
+            Assert.True(ServerRes("silver") > silverNow);
+            CloseScreens();
+        }
+
+        static string[] JsonArrayOf(JNode node) { return node.AsArray().Select(n => (string)n).ToArray(); }
+    }
+}

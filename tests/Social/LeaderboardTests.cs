@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Linq;
+using Belvevik.Tests.Start;
+using StandIn.Servers;
+using UnityEngine;
+using Xunit;
+using static Belvevik.Tests.Social.Play;
+
+namespace Belvevik.Tests.Social
+{
+    // Job 33: leaderboards and tournaments, from the HUD's tournament badge: the tournament's results, then the level and player boards.
+    [Collection("Social")]
+    public class LeaderboardTests
+    {
+        readonly Game _game;
+        public LeaderboardTests(Game game) { _game = game; }
+
+        [Fact]
+        public void TheTournamentBadgeOpensTheTournamentResultsAndTheTabsShowTheLevelAndPlayerBoards()
+        {
+            Game g = _game;
+            World world = g.World;
+            List<string> byRating;
+            lock (world.Lock) byRating = world.Players.Values.OrderByDescending(p => p.BattleRating()).ThenBy(p => p.Id).Select(p => p.Name).ToList();
+
+            // The badge shows once the HUD has found a running tournament; the board opens on it, ranked as the server scores it.
+            GameObject badge = g.Until(() => GameObject.Find("_tournamentListener"));
+            Assert.True(badge != null, "no tournament badge");
+            g.Tap(badge, () => Names(Shown<TournamentRankingView>()).Count == byRating.Count);
+            TournamentRankingView tournament = Shown<TournamentRankingView>();
+            Assert.Equal(byRating, Names(tournament));
+            Assert.Contains("tournament_battle_rating", Texts(tournament));
+
+            // The level tab: the player's own ranking on the left, the board beside it.
+            LeaderboardsScreen screen = Shown<LeaderboardsScreen>();
+            g.Run(() => !tournament.RefreshInProgress);
+            g.Tap(Child(screen, "_tabLevelButton"), () => Shown<PlayerLevelRankingView>(v => !v.RefreshInProgress && Names(v).Count == byRating.Count) != null);
+            PlayerLevelRankingView level = Shown<PlayerLevelRankingView>();
+            Assert.Equal(byRating, Names(level));
+            UserRankingWidget mine = Shown<UserRankingWidget>();
+            Assert.Contains(g.Player.Name, Texts(mine));
+            Assert.Contains((byRating.IndexOf(g.Player.Name) + 1).ToString(), Texts(mine));
+
+            // The player tab: the same board, all levels.
+            g.Tap(Child(screen, "_tabPlayerButton"), () => screen.Mode == LeaderboardsScreen.CurrentViewMode.PLAYER && !level.RefreshInProgress && Names(level).Count == byRating.Count);
+            Assert.Equal(byRating, Names(level));
+        }
+
+        // The kingdom names of the rows a ranking view shows, top three table first, each table in its data order.
+        List<string> Names(RankingView view)
+        {
+            if (view == null) return new List<string>();
+            HashSet<string> kingdoms;
+            lock (_game.World.Lock) kingdoms = new HashSet<string>(_game.World.Players.Values.Select(p => p.Name));
+            return view.GetComponentsInChildren<LeaderboardTable>()
+                .SelectMany(t => t.GetComponentsInChildren<LeaderboardRow>().Where(r => r.gameObject.activeInHierarchy && r.Index >= 0).OrderBy(r => r.Index))
+                .Select(r => Texts(r).FirstOrDefault(kingdoms.Contains)).Where(n => n != null).ToList();
+        }
+    }
+}
