@@ -64,8 +64,8 @@ public class SignInToCrossPlatformAccount : MediatedUi, IUIManaged
 	
 	private void HandleGoogleSignin (GameObject go)
 	{
-		(_mediator as SignInToCrossPlatformAccountMediator).SignIntoGoogleAccount();
 		_errorDisplay.text = string.Empty;
+		(_mediator as SignInToCrossPlatformAccountMediator).SignIntoGoogleAccount();
 	}
 	
 	private void HandleForgottenPasswordClick(GameObject go)
