@@ -13,7 +13,7 @@ namespace Belvevik.Tests.Social
     public class LeaderboardTests
     {
         readonly Game _game;
-        public LeaderboardTests(Game game) { _game = game; }
+        public LeaderboardTests(SocialGame game) { _game = game.Game; }
 
         [Fact]
         public void TheTournamentBadgeOpensTheTournamentResultsAndTheTabsShowTheLevelAndPlayerBoards()

@@ -7,9 +7,15 @@ using Xunit;
 
 namespace Belvevik.Tests.Social
 {
-    /// <summary>The social jobs' tests share one started game (a new player in the settlement) of their own.</summary>
+    /// <summary>The social jobs' tests share one started game of their own: a new player past the tutorial (the chat shows then).</summary>
+    public sealed class SocialGame : IDisposable
+    {
+        public Game Game { get; } = new Game(true);
+        public void Dispose() { Game.Dispose(); }
+    }
+
     [CollectionDefinition("Social")]
-    public class SocialCollection : ICollectionFixture<Game> { }
+    public class SocialCollection : ICollectionFixture<SocialGame> { }
 
     /// <summary>What a player sees and does on the running game: shown widgets, and taps as NGUI's camera sends them.</summary>
     static class Play
