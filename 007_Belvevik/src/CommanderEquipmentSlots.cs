@@ -120,7 +120,7 @@ public class CommanderEquipmentSlots : MonoBehaviour {
         {
             if (slot != widget)
             {
-                slot.SetSelected(false);
+                slot.SetSelected(false, false);
             }
         }
 
@@ -134,11 +134,11 @@ public class CommanderEquipmentSlots : MonoBehaviour {
             {
                 if (widget == _secondHandSlot)
                 {
-                    _slots[item.CommanderItemInfo.SlotType].SetSelected(true);
+                    _slots[item.CommanderItemInfo.SlotType].SetSelected(true, false);
                 }
                 else
                 {
-                    _secondHandSlot.SetSelected(true);
+                    _secondHandSlot.SetSelected(true, false);
                 }
             }
         }

@@ -5,7 +5,7 @@ using System.Reflection;
 
 /// <summary>
 /// Calls methods of an object by name, as data-driven settings rows do, through delegates compiled
-/// once per method and kept. Only methods of a registered shape can be called: a shape is the
+/// once per method and kept for methods of a registered shape (others are called through reflection): a shape is the
 /// target type, the parameter types and the return type. Action types return nothing; for function
 /// types the last type argument is the return type, as in Func.
 /// </summary>
@@ -42,7 +42,7 @@ public static class DelegateSupport
 	/// <summary>
 	/// Calls the public instance method functionName of target with the arguments (none when
 	/// null) and returns its result (null for a method returning nothing). Throws when the target
-	/// has no such method taking that many arguments, or when its shape is not registered.
+	/// has no such method taking that many arguments.
 	/// </summary>
 	public static object InvokeStaticCompiledFunction(object target, string functionName, object[] arguments)
 	{
@@ -61,7 +61,8 @@ public static class DelegateSupport
 			Type[] parameterTypes = method.GetParameters().Select(p => p.ParameterType).ToArray();
 			if (!s_shapes.Contains(ShapeKey(method.DeclaringType, method.ReturnType, parameterTypes)))
 			{
-				throw new InvalidOperationException(string.Format("No delegate type is registered for {0}.{1}", targetType.Name, functionName));
+				// A shape not registered is called through reflection, without a compiled delegate.
+				return method.Invoke(target, args);
 			}
 
 			// An open-instance delegate: the target is its first argument.

@@ -115,7 +115,8 @@ public class WorldMapPulloutPanel : MonoBehaviour, IUIManaged
 
 	private void Awake()
 	{
-		_worldManager = GameObject.FindGameObjectWithTag("MapManager").GetComponent<WorldMapManager>();
+		// The login caches this panel before any map exists: the manager is looked up again when the panel is used.
+		_worldManager = GameObject.FindGameObjectWithTag("MapManager")?.GetComponent<WorldMapManager>();
 
 		// The premium button is created at runtime under the move-kingdom holder rather than wired
 		// in the scene, so its position is set by hand.
@@ -353,6 +354,9 @@ public class WorldMapPulloutPanel : MonoBehaviour, IUIManaged
 	/// </summary>
 	public void InitUIFromCache (params object[] args)
 	{
+		if(_worldManager == null) {
+			_worldManager = GameObject.FindGameObjectWithTag("MapManager").GetComponent<WorldMapManager>();
+		}
 		ConfirmActive = false;
 
 		this._worldManager.MapLocationAllowedCallback += this.LocationPermitted;

@@ -41,6 +41,8 @@ public sealed partial class Player
         c["level_up_cost"] = new JsonObject { ["gold_cost"] = Math.Max(1, (nextXp - exp) / 10), ["can_buy"] = next != null && exp >= nextXp * J.D(W.StaticModel["military_config"]["exp_purchase_threshold"]),
             ["next_level_xp"] = nextXp };
         int injured = J.Arr(c["army"]["troops"]).Sum(t => (int)J.D(t["injured_count"]));
+        // The army lists every slot its level opens; an empty one holds unit 0 (the client shows slots past the list as locked).
+        for (int i = J.Arr(c["army"]["troops"]).Count; i < J.I(CommanderLevel(exp)["slots"]); i++) ((JsonArray)c["army"]["troops"]).Add(new JsonObject { ["unit_id"] = 0, ["count"] = 0, ["injured_count"] = 0 });
         c["is_injured"] = injured > 0 && !J.B(c["is_healing"]);
         c["healing_costs"] = new JsonObject { ["food_cost"] = injured * 5, ["wood_cost"] = 0, ["silver_cost"] = injured * 2, ["ore_cost"] = 0, ["time"] = injured * 10 };
     }
@@ -72,7 +74,8 @@ public sealed partial class Player
         // The commanders screen adds to the roster at slot 0: a taken offensive slot means the first free one.
         if (!defensive && J.I(roster[slot]) != 0 && J.I(roster[slot]) != id) slot = roster.Select(J.I).ToList().IndexOf(0);
         if (slot < 0) throw GameError.State("The roster is full.");
-        RemoveFromRosters(id);
+        // A defender stays on the offensive roster (the HUD's commanders bar picks defenders among its roster slots).
+        RemoveFromRosters(id, defensive);
         roster[slot] = id;
         c["state"] = defensive ? DEFENDING : IDLE;
     }
@@ -91,9 +94,9 @@ public sealed partial class Player
         }
     }
 
-    void RemoveFromRosters(int id)
+    void RemoveFromRosters(int id, bool defensiveOnly)
     {
-        foreach (JsonArray roster in new[] { (JsonArray)Military["commander_roster"], (JsonArray)Military["defences"]["commander_roster"] })
+        foreach (JsonArray roster in new[] { (JsonArray)Military["commander_roster"], (JsonArray)Military["defences"]["commander_roster"] }.Skip(defensiveOnly ? 1 : 0))
             for (int i = 0; i < roster.Count; i++)
                 if (J.I(roster[i]) == id) roster[i] = 0;
     }
@@ -106,13 +109,13 @@ public sealed partial class Player
         JsonObject level = CommanderLevel(J.I(c["exp"]));
         Dictionary<int, int> pool = new Dictionary<int, int>();
         foreach (KeyValuePair<string, JsonNode> p in (JsonObject)Military["troop_pool"]) pool[int.Parse(p.Key)] = J.I(p.Value["count"]);
-        foreach (JsonNode t in J.Arr(c["army"]["troops"])) pool[J.I(t["unit_id"])] += J.I(t["count"]);
+        foreach (JsonNode t in Troops(c)) pool[J.I(t["unit_id"])] += J.I(t["count"]);
         JsonArray army = new JsonArray();
         int points = 0;
         foreach (JsonNode t in J.Arr(troops))
         {
             int unit = J.I(t["unit_id"]), count = J.I(t["count"]);
-            if (unit <= 0 || count <= 0) continue;
+            if (unit <= 0 || count <= 0) { army.Add(new JsonObject { ["unit_id"] = 0, ["count"] = 0, ["injured_count"] = 0 }); continue; }
             if (!pool.ContainsKey(unit)) throw GameError.Unknown("unit " + unit);
             if (pool[unit] < count) throw GameError.Resources("troops of unit " + unit);
             pool[unit] -= count;
@@ -189,7 +192,7 @@ public sealed partial class Player
         JsonObject c = Commander(id);
         Dictionary<int, int> byType = new Dictionary<int, int>();
         int size = 0;
-        foreach (JsonNode t in J.Arr(c["army"]["troops"]))
+        foreach (JsonNode t in Troops(c))
         {
             int type = J.I(UnitSpec(J.I(t["unit_id"]))["type"]);
             byType[type] = (byType.TryGetValue(type, out int n) ? n : 0) + J.I(t["count"]);
@@ -206,13 +209,16 @@ public sealed partial class Player
 
     int Strength(JsonObject c)
     {
-        return J.Arr(c["army"]["troops"]).Sum(t => J.I(t["count"]) * J.I(UnitSpec(J.I(t["unit_id"]))["attack"]));
+        return Troops(c).Sum(t => J.I(t["count"]) * J.I(UnitSpec(J.I(t["unit_id"]))["attack"]));
     }
 
     int Carry(JsonObject c)
     {
-        return J.Arr(c["army"]["troops"]).Sum(t => J.I(t["count"]) * J.I(UnitSpec(J.I(t["unit_id"]))["carrying_capacity"]));
+        return Troops(c).Sum(t => J.I(t["count"]) * J.I(UnitSpec(J.I(t["unit_id"]))["carrying_capacity"]));
     }
+
+    // The army's filled slots.
+    static IEnumerable<JsonNode> Troops(JsonObject c) { return J.Arr(c["army"]["troops"]).Where(t => J.I(t["unit_id"]) > 0); }
 
     #endregion
 
@@ -321,7 +327,7 @@ public sealed partial class Player
         _carried[id] = goods;
         double loss = won ? 0.1 : 0.3;
         JsonArray units = new JsonArray();
-        foreach (JsonNode t in J.Arr(c["army"]["troops"]))
+        foreach (JsonNode t in Troops(c))
         {
             int lost = (int)(J.I(t["count"]) * loss);
             t["count"] = J.I(t["count"]) - lost;

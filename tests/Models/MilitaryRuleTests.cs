@@ -18,13 +18,13 @@ namespace Belvevik.Tests.Models
                 return answer;
             }))
             {
-                // Commander 1 leads 20 of unit 1 (1 point) and 10 of unit 2 (2 points); level 1 holds 50 points.
+                // Commander 1 leads 20 of unit 1 (1 point) and 10 of unit 2 (2 points); level 2 holds 100 points.
                 CommanderService commanders = Client.Service<CommanderService>();
                 CommanderData first = commanders.GetCommander(1);
 
                 Assert.Equal(40, commanders.CalcArmyPointsUsed(first.Commander.Army.TroopSlots));
-                Assert.Equal((40, 50), (first.CommanderStats.ArmyPointsUsed, first.Level.ArmyPoints));
-                Assert.Equal(new List<int> { 1, 2, 4, 6, 8 }, first.GetUnlockedLevels());
+                Assert.Equal((40, 100), (first.CommanderStats.ArmyPointsUsed, first.Level.ArmyPoints));
+                Assert.Equal(new List<int> { 1, 2, 3, 4, 5, 6, 7, 8 }, first.GetUnlockedLevels());
                 Assert.Equal(3, commanders.GetRequiredLevelToCommandTroop(4).Id);
             }
         }

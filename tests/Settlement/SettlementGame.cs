@@ -21,6 +21,10 @@ namespace Belvevik.Tests.Settlement
         static readonly HttpClient Http = new HttpClient();
         public Game Game { get; } = new Game(true);
 
+        // The settlement preloads its panels as it opens, and the game's UI refuses a panel made again within a second (its
+        // guard against repeated taps): the player's first tap comes after that second.
+        public SettlementGame() { Run(() => false, 1.5); }
+
         public World World { get { return Game.World; } }
         public Player Player { get { return Game.Player; } }
         public static T Service<T>() where T : Belvevik.Server.Api.GSService { return Start.Game.Service<T>(); }

@@ -77,11 +77,7 @@ namespace Belvevik.Tests.Settlement
             int stone = ServerRes("stone");
 
             // The keep offers its next level: the player taps it, sees its costs and build time, and taps build.
-            var dbg = BuildingButton("KEEP_lvl_2"); var l = dbg.GetComponent<UIEventListener>();
-            Console.WriteLine("DBGJ15 " + dbg.transform.parent.name + " listeners: " + (l?.onClick == null ? "none" : string.Join(",", l.onClick.GetInvocationList().Select(d => d.Method.Name + "@" + d.Target))) + " overlay=" + ClientSingleton.Instance.UIStateManager.GetUIOverlayCount() + " top=" + ClientSingleton.Instance.UIStateManager.GetPanelIdOnTop());
             _game.Tap(BuildingButton("KEEP_lvl_2"));
-            { var sm = ClientSingleton.Instance.UIStateManager; var t = sm.GetType(); var F = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-              Console.WriteLine("DBGJ15b cur=" + t.GetField("_currentNotification", F).GetValue(sm) + " q=" + t.GetField("_notificationQueue", F).GetValue(sm).GetType().GetProperty("Count")?.GetValue(t.GetField("_notificationQueue", F).GetValue(sm)) + " spam=" + string.Join(",", (System.Collections.Generic.IEnumerable<string>)t.GetField("_spamResourceIdList", F).GetValue(sm)) + " busy=" + t.GetProperty("CurrentlyShowingOrHidingResourceId", F).GetValue(sm)); }
             _game.Await(() => SettlementGame.Shown("PopupWindow(Clone)/BuildingScreen(Clone)") != null, "the building screen");
             Assert.Equal("2m", SettlementGame.Text("BuildingScreen(Clone)/_timeLeft"));
             Assert.Contains("320", UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.transform.parent.name == "SingleResource(Clone)").Select(l => l.text));
@@ -122,6 +118,138 @@ namespace Belvevik.Tests.Settlement
             _game.Tap("SettlementPulloutPanel(Clone)/_collectAllButton");
             _game.Await(() => ServerRes("stone") > stone && Stock.Stone == ServerRes("stone"), "the stone harvested");
             CloseScreens();
+        }
+
+        // The repair marker the given fires' UI shows over that building (its upgrade id), once its button answers taps, or null.
+        static Smoke Fire(string ui, string upgradeId)
+        {
+            GameObject holder = SettlementGame.Shown(ui);
+            return holder == null ? null : holder.GetComponentsInChildren<Smoke>().FirstOrDefault(s => s.UpgradeID == upgradeId
+                && s._repairButton.gameObject.activeInHierarchy && s._repairButton.GetComponent<UIEventListener>()?.onClick != null);
+        }
+
+        [Fact]
+        public void Job7_BurningBuildingsAndFallenWallsAreRepairedFromTheirMarkersAndThePulloutPanel()
+        {
+            // The keep's wall built, a neighbour's won attack sets the keep's and the food district's last buildings burning and drops the wall.
+            _game.FreeBuilders();
+            if (!JsonArrayOf(District("KEEP")["completed_upgrades"]).Contains("KEEP_WALL"))
+            {
+                SettlementGame.Service<DistrictService>().UpgradeDistrict("KEEP", "KEEP_WALL");
+                _game.Await(() => ServerTask("KEEP", 21), "the wall's task");
+                _game.FreeBuilders();
+            }
+            _game.Attacked("KEEP,FOOD_PRODUCTION");
+            _game.Sync();
+            string keepFire = (string)District("KEEP")["damaged_upgrades"][0], foodFire = (string)District("FOOD_PRODUCTION")["damaged_upgrades"][0];
+
+            // The keep's fire: its marker's repair button (10 silver) sends repair_district; with less silver it is red and sends nothing.
+            int silver = ServerRes("silver");
+            Smoke fire = null;
+            _game.Await(() => (fire = Fire("SettlementFires", keepFire)) != null, "the fire over " + keepFire);
+            Assert.Equal("10", fire._costLabel.text);
+            lock (_game.World.Lock) _game.Player.Resources["silver"] = 9;
+            _game.Sync();
+            _game.Await(() => fire._costLabel.color == Color.red, "the cost in red");
+            _game.Tap(fire._repairButton.gameObject);
+            _game.Sync();
+            Assert.Single(District("KEEP")["damaged_upgrades"].AsArray());
+            lock (_game.World.Lock) _game.Player.Resources["silver"] = silver;
+            _game.Sync();
+            _game.Tap(fire._repairButton.gameObject);
+            _game.Await(() => District("KEEP")["damaged_upgrades"].AsArray().Count == 0, keepFire + " repaired");
+            Assert.Equal(silver - 10, ServerRes("silver"));
+            _game.Await(() => !fire.gameObject.activeInHierarchy, "the fire's marker gone");
+
+            // The fallen wall's marker shows the larger of its costs (a fortieth of the wall's stone) and sends repair_wall.
+            int stone = ServerRes("stone");
+            Smoke wall = null;
+            _game.Await(() => (wall = Fire("WallFires", "KEEP_WALL")) != null, "the marker of the keep's wall");
+            Assert.Equal("5", wall._costLabel.text);
+            _game.Tap(wall._repairButton.gameObject);
+            _game.Await(() => { lock (_game.World.Lock) return (bool)_game.Player.Military["walls"]["KEEP"]["online"]; }, "the wall standing");
+            Assert.Equal(stone - 5, ServerRes("stone"));
+
+            // The pull-out panel's damage tab repairs every burning building left (the food district's).
+            _game.Tap("SettlementPulloutButton");
+            _game.Tap("SettlementPulloutPanel(Clone)/_repairTab");
+            Assert.NotNull(SettlementGame.Shown("SettlementPulloutPanel(Clone)/_foodBuildingsFire"));
+            _game.Tap("SettlementPulloutPanel(Clone)/_repairBuildingsButton");
+            _game.Await(() => District("FOOD_PRODUCTION")["damaged_upgrades"].AsArray().Count == 0, foodFire + " repaired");
+            _game.Await(() => SettlementGame.Shown("SettlementPulloutPanel(Clone)/_foodBuildingsFire") == null, "the panel's food fire out");
+            CloseScreens();
+        }
+
+        // Rule: the pull-out panel charges 10 silver a burning building, and for each fallen wall a fortieth (rounded down) of the
+        // stone and timber of the district's latest wall level (FOOD_PRODUCTION_WALL_lvl_2: 400, 300; STONE_PRODUCTION_WALL: 200, 150).
+        [Fact]
+        public void RepairCostsAreTenSilverABuildingAndAFortiethOfEachFallenWallsLatestLevel()
+        {
+            string[] districts = { "FOOD_PRODUCTION", "STONE_PRODUCTION", "ORE_PRODUCTION" };
+            JNode[] saved;
+            lock (_game.World.Lock)
+            {
+                saved = districts.Select(d => _game.Player.Districts[d].DeepClone()).Append(_game.Player.Military["walls"].DeepClone()).ToArray();
+                foreach (string d in districts) _game.Player.Districts[d]["damaged_upgrades"] = new System.Text.Json.Nodes.JsonArray(d);
+                foreach (var (d, walls) in new[] { ("FOOD_PRODUCTION", new[] { "_WALL", "_WALL_lvl_2" }), ("STONE_PRODUCTION", new[] { "_WALL" }) })
+                {
+                    foreach (string w in walls) _game.Player.Districts[d]["completed_upgrades"].AsArray().Add(d + w);
+                    _game.Player.Military["walls"][d]["level"] = walls.Length;
+                    _game.Player.Military["walls"][d]["online"] = false;
+                }
+            }
+            try
+            {
+                _game.Sync();
+                _game.Tap("SettlementPulloutButton");
+                _game.Tap("SettlementPulloutPanel(Clone)/_repairTab");
+                ResourcesWidget[] costs = SettlementGame.Shown("SettlementPulloutPanel(Clone)/_repairArea").GetComponentsInChildren<ResourcesWidget>();
+                Func<ResourcesWidget, string> shown = w => string.Join(" ", w.GetComponentsInChildren<UILabel>().Where(l => l.name == "_amountLabel").Select(l => l.text));
+                Assert.Equal("30", shown(costs[0]));
+                Assert.Equal("10 15", shown(costs[1])); // timber, stone
+            }
+            finally
+            {
+                lock (_game.World.Lock)
+                {
+                    for (int i = 0; i < districts.Length; i++) _game.Player.Districts[districts[i]] = saved[i];
+                    _game.Player.Military["walls"] = saved[districts.Length];
+                }
+                _game.Sync();
+                CloseScreens();
+            }
+        }
+
+        // Rule: a producer's stock is the server's last count plus its rate over the time since then (on the server's clock),
+        // rounded down and capped: 100.5 + 10 h x 0.0001 a ms = 3700; 990 + 3600 stops at the cap of 1000.
+        [Fact]
+        public void AProducersStockGrowsByItsRateSinceTheServersLastCountRoundedDownUpToItsCap()
+        {
+            var set = new[] { ("FOOD_PRODUCTION", 100.5, 10000), ("TIMBER_PRODUCTION", 990.0, 1000) };
+            JNode[] saved;
+            lock (_game.World.Lock)
+            {
+                saved = set.Select(d => _game.Player.Districts[d.Item1].DeepClone()).ToArray();
+                foreach (var (d, count, cap) in set)
+                {
+                    _game.Player.Districts[d]["item_count"] = count;
+                    _game.Player.Districts[d]["item_cap"] = cap;
+                    _game.Player.Districts[d]["production_per_ms"] = 0.0001;
+                    _game.Player.Districts[d]["date_modified"] = StandIn.Servers.J.Ts(_game.World.Now.AddHours(-10));
+                }
+            }
+            try
+            {
+                _game.Sync();
+                _game.Await(() => SettlementGame.Text(Food + "/ProducerDistrictMenu(Clone)/_producedTotal") == string.Format("{0:N0} / {1:N0}", 3700, 10000), "the food's stock");
+                _game.Await(() => SettlementGame.Text("Settlement/TIMBER_PRODUCTION/ProducerDistrictMenu(Clone)/_producedTotal") == string.Format("{0:N0} / {0:N0}", 1000), "the timber's stock at its cap");
+            }
+            finally
+            {
+                lock (_game.World.Lock) for (int i = 0; i < set.Length; i++) _game.Player.Districts[set[i].Item1] = saved[i];
+                _game.Sync();
+                _game.Await(() => (SettlementGame.Text(Food + "/ProducerDistrictMenu(Clone)/_producedTotal") ?? "").EndsWith(string.Format(" / {0:N0}", (int)saved[0]["item_cap"])), "the food's stock as before");
+            }
         }
 
         [Fact]
@@ -185,6 +313,28 @@ namespace Belvevik.Tests.Settlement
             _game.Await(() => ServerRes("premium_currency") < gold, "the fill bought");
             Assert.True(ServerRes("silver") > silverNow);
             CloseScreens();
+        }
+
+        [Fact]
+        public void Job10_TheSigilScreenSavesThePlayersNewSigil()
+        {
+            // The player's sigil on the HUD opens the sigil creator, showing the sigil the player has (the default one).
+            _game.Tap("PlayerSigil");
+            _game.Await(() => SettlementGame.Shown("SigilCreatorScreen(Clone)/DragPanelShape") != null, "the sigil screen");
+            GameObject shapes = SettlementGame.Shown("SigilCreatorScreen(Clone)/DragPanelShape");
+            string before = ClientSingleton.Instance.SigilManager.GetPlayerSigilConfig().Shape.SpriteName;
+            int shown = shapes.GetComponent<UIDraggablePanel>().GetCurrentIndex();
+            Assert.Equal(shapes.GetComponent<UIAtlasSpritesGrid>().GetAtlasSpriteIndexByName(before), shown);
+
+            // The next shape, then accept: update_sigil saves the new sigil, the screen closes.
+            _game.Tap("SigilCreatorScreen(Clone)/_nextShapeButton");
+            string picked = shapes.GetComponent<UIAtlasSpritesGrid>().GetAtlasSpriteNameByIndex(shown + 1);
+            _game.Tap("SigilCreatorScreen(Clone)/_acceptButton");
+            _game.Await(() => { lock (_game.World.Lock) return ((string)_game.Player.Kingdom["sigil"] ?? "").Split('#')[1].Split('|').ElementAtOrDefault(2) == picked; }, "the sigil saved");
+            Assert.Equal(picked, ClientSingleton.Instance.SigilManager.GetPlayerSigilConfig().Shape.SpriteName);
+            _game.Await(() => SettlementGame.Shown("SigilCreatorScreen(Clone)") == null, "the sigil screen closed");
+            _game.Sync();
+            Assert.Equal(picked, Belvevik.Kotr.Sigil.SigilConfigConverter.StringToSigilConfig(SettlementGame.Service<SettlementService>().GetOurSigilConfig()).Shape.SpriteName);
         }
 
         static string[] JsonArrayOf(JNode node) { return node.AsArray().Select(n => (string)n).ToArray(); }

@@ -35,6 +35,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree {
 				yield return www;
 				JsonNode optionsData = JsonObject.Parse(www.text);
 				OptionsModelHandler.CurrentData = optionsData;
+				ClientSingleton.Instance.SettingsModel = Belvevik.Kotr.Services.SettingsModel.SettingsModel.FromJson(optionsData);
 				ClientSingleton.Instance.GameController.AccountService.SaveOptionFile(www.text);
 				_state = InnerState.completed_ok;
 			}

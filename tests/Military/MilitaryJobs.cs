@@ -1,0 +1,316 @@
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Belvevik.Kotr.Model;
+using Belvevik.Kotr.Service;
+using Belvevik.Kotr.Services;
+using Belvevik.Kotr.View.Shared.Mil2;
+using Belvevik.Shared.Utility;
+using Belvevik.Shared.Utility.Locale;
+using Belvevik.Tests.Start;
+using StandIn.Servers;
+using UnityEngine;
+using Xunit;
+
+namespace Belvevik.Tests.MilitaryJobs
+{
+    // Jobs 11-16 (troops and commanders) as a player does them: from the settlement's side bar, against the stand-in servers.
+    [Collection("Military")]
+    public class MilitaryJobs
+    {
+        readonly Game _game;
+
+        public MilitaryJobs(MilitaryGame game) { _game = game.Game; }
+
+        [Fact]
+        public void TrainTroops()
+        {
+            // The troops screen, from the side bar; the recruit column of unit 1 (spearmen, unlocked by the keep).
+            RecruitColumn column = Open<RecruitColumn>("02-Troops", "MilitaryScreen", c => c.UnitId == 1);
+            NumberInput amount = column.GetComponentInChildren<NumberInput>();
+            Click(amount, "_plusButton");
+            int count = amount.CurrentValue, silver = Server(p => p.Res("silver")), tasks = Server(p => p.Tasks.Count);
+            Assert.True(count >= 2, "the + button did not raise the amount");
+
+            Click(column.GetComponentInChildren<TimeButton>(), "_button");
+            Assert.True(_game.Run(() => Server(p => p.Tasks.Count) > tasks, 20), "no recruit task was started");
+
+            var task = Server(p => p.Tasks.Last());
+            Assert.Equal((1, 1, count), (J.I(task["queue"]), J.I(task["item_id"]), J.I(task["item_count"])));
+            UnitSpec spec = Game.Service<MilitaryService>().GetUnitSpec(1);
+            Assert.Equal(silver - count * spec.SilverCost, Server(p => p.Res("silver")));
+            Assert.True(_game.Run(() => Game.Service<SettlementService>().GetQueueData().RecruiterQueue.Any(q => q.ItemId == 1 && q.ItemCount == count), 20));
+            Assert.True(_game.Run(() => !Ui.IsShowing("MilitaryScreen"), 5), "the troops screen stayed open");
+        }
+
+        [Fact]
+        public void ResearchEquipment()
+        {
+            // The troops screen's equipment tab opens on unit 1 with its first piece (101, a weapon) chosen.
+            BelvevikTabWidget tab = Open<BelvevikTabWidget>("02-Troops", "MilitaryScreen", t => t.Data.label == "military_screen_equipment".Localize());
+            tab.gameObject.SendMessage("OnClick");
+            EquipmentSelectWidget grid = null;
+            Assert.True(_game.Run(() => (grid = Find<EquipmentSelectWidget>(g => g.SelectedEquipment != null)) != null, 10), "no equipment chosen");
+            Equipment piece = grid.SelectedEquipment;
+            EquipmentInfoColumn info = Find<EquipmentInfoColumn>(c => true);
+            Assert.Equal("eq_" + piece.Id + "_title".Localize(), Label(info, "_name"));
+            int silver = Server(p => p.Res("silver")), tasks = Server(p => p.Tasks.Count);
+
+            Click(info.GetComponentInChildren<TimeButton>(), "_button");
+            Assert.True(_game.Run(() => Server(p => p.Tasks.Count) > tasks, 20), "no research task was started");
+            var task = Server(p => p.Tasks.Last());
+            Assert.Equal((2, piece.Id), (J.I(task["queue"]), J.I(task["item_id"])));
+            Assert.Equal(silver - piece.SilverCost, Server(p => p.Res("silver")));
+            Assert.True(_game.Run(() => Game.Service<MilitaryService>().IsEquipmentResearching(piece.Id) && Active(info, "_inProgressGroup"), 20),
+                "the equipment column does not show the research in progress");
+            Close("MilitaryScreen");
+        }
+
+        [Fact]
+        public void CommanderBuysTheNextLevel()
+        {
+            // Commander 1 (level 2) is back from battles with 500 experience: 80 % of level 3's 600, so the rest may be bought for gold
+            // (the server's state after them); the game sees it at its next sync.
+            lock (_game.World.Lock)
+            {
+                _game.Player.Commander(1)["exp"] = 500;
+                _game.Player.Commander(1)["level_up_cost"] = new JsonObject { ["gold_cost"] = 10, ["can_buy"] = true, ["next_level_xp"] = 600 };
+            }
+            Sync();
+            Assert.Equal(500, Game.Service<CommanderService>().GetCommander(1).Commander.Exp);
+            int gold = Server(p => p.Res("premium_currency"));
+
+            // The card's level panel opens the next-level popup; its gold button, confirmed, buys the level.
+            CommanderVisuals card = Open<CommanderVisuals>("01-Commanders", "CommandersScreen", c => Label(c, "_commanderName") == "commander_name_CMD_1".Localize());
+            Click(card.GetComponentInChildren<CommanderInfo>(), "_nextLevelButton");
+            PremiumButton buy = null;
+            Assert.True(_game.Run(() => (buy = Find<CommanderNextLevelPopup>(p => true)?.GetComponentInChildren<PremiumButton>()) != null, 10), "no next-level popup");
+            Assert.Equal(10, buy.PremiumValue);
+            _game.Run(() => false, 0.2);
+            Click(buy, "_eventListener");
+            ConfirmGoldScreen confirm = null;
+            Assert.True(_game.Run(() => (confirm = Find<ConfirmGoldScreen>(c => true)) != null, 10), "the gold was not to be confirmed");
+            _game.Run(() => false, 0.2);
+            Click(confirm, "_confirmButton");
+
+            Assert.True(_game.Run(() => Game.Service<CommanderService>().GetCommander(1).Level.Id == 3, 20), "commander 1 did not reach level 3");
+            Assert.Equal((600, gold - 10), Server(p => (J.I(p.Commander(1)["exp"]), p.Res("premium_currency"))));
+            Close("CommandersScreen");
+        }
+
+        [Fact]
+        public void CommanderArmyHealAndSpeedUp()
+        {
+            // Commander 1 is back from a lost battle with 4 spearmen injured (the server's state after it); the game sees it at its sync.
+            lock (_game.World.Lock)
+            {
+                JsonObject c = _game.Player.Commander(1);
+                c["army"]["troops"][0]["injured_count"] = 4;
+                c["is_injured"] = true;
+                c["healing_costs"] = new JsonObject { ["food_cost"] = 20, ["wood_cost"] = 0, ["silver_cost"] = 8, ["ore_cost"] = 0, ["time"] = 40 };
+            }
+            Sync();
+            Assert.True(Game.Service<CommanderService>().GetCommander(1).Commander.IsInjured);
+            int silver = Server(p => p.Res("silver")), food = Server(p => p.Res("food")), healthy = Server(p => J.I(p.Commander(1)["army"]["troops"][0]["count"]));
+
+            // The army panel's status offers healing for the resources; then the silver speed-up finishes it.
+            CommanderVisuals card = Open<CommanderVisuals>("01-Commanders", "CommandersScreen", c => Label(c, "_commanderName") == "commander_name_CMD_1".Localize());
+            Click(card, "_pictureListener");
+            TimeButton heal = null;
+            Assert.True(_game.Run(() => (heal = Find<CommanderStatus>(s => true)?.GetComponentInChildren<TimeButton>()) != null, 10), "no heal button");
+            _game.Run(() => false, 0.3);
+            Click(heal, "_button");
+            Assert.True(_game.Run(() => Server(p => J.B(p.Commander(1)["is_healing"])), 20), "the healing did not start");
+            Assert.Equal((silver - 8, food - 20), Server(p => (p.Res("silver"), p.Res("food"))));
+
+            SilverSpeedupButton speedup = null;
+            Assert.True(_game.Run(() => Game.Service<CommanderService>().GetCommander(1).Commander.IsHealing
+                && (speedup = Find<SilverSpeedupButton>(b => b.PremiumValue > 0)) != null, 20), "no silver speed-up for the healing");
+            int cost = speedup.PremiumValue;
+            _game.Run(() => false, 0.3);
+            Click(speedup, "_eventListener");
+            Assert.True(_game.Run(() => Server(p => !J.B(p.Commander(1)["is_healing"])), 20), "the healing was not sped up");
+            Assert.Equal((healthy + 4, silver - 8 - cost), Server(p => (J.I(p.Commander(1)["army"]["troops"][0]["count"]), p.Res("silver"))));
+            Assert.True(_game.Run(() => !Game.Service<CommanderService>().GetCommander(1).Commander.IsHealing, 20), "the game still shows the healing");
+            Close("CommandersScreen");
+        }
+
+        [Fact]
+        public void DisbandTroops()
+        {
+            // No screen of this build holds the troop assignment panel (its only way to the disband popup): it is made from its prefab
+            // and its mediator started, as its screen's mediator manager would.
+            TroopAssignmentPanel panel = Utilities.InstantiatePrefab("TroopAssignmentPanel").GetComponent<TroopAssignmentPanel>();
+            panel.InitWidgetMediator();
+            int pool = Server(p => J.I(p.Military["troop_pool"]["1"]["count"]));
+            TroopInfoGridElement row = null;
+            Assert.True(_game.Run(() => (row = panel.GetComponentsInChildren<TroopInfoGridElement>().FirstOrDefault(r => r.UnitId == 1)) != null, 5), "no row for unit 1");
+            Assert.Equal(L10NUtils.LocalizeNumber(pool), Label(row, "_reserveLabel"));
+
+            // The row's disband button opens the popup on one spearman; the player adds one more and disbands them.
+            Click(row, "_disbandButton");
+            DisbandTroopPopup popup = null;
+            Assert.True(_game.Run(() => Ui.IsShowing("DisbandTroopPopup") && (popup = Find<DisbandTroopPopup>(p => true)) != null, 10), "the disband popup did not show");
+            _game.Run(() => false, 0.2);
+            NumberInput amount = popup.GetComponentInChildren<NumberInput>();
+            Click(amount, "_plusButton");
+            Assert.Equal(2, amount.CurrentValue);
+            Click(popup, "_disbandButton");
+
+            Assert.True(_game.Run(() => Server(p => J.I(p.Military["troop_pool"]["1"]["count"])) == pool - 2, 20), "no troops were disbanded");
+            Assert.True(_game.Run(() => !Ui.IsShowing("DisbandTroopPopup") && Label(row, "_reserveLabel") == L10NUtils.LocalizeNumber(pool - 2), 10),
+                "the popup stayed open or the panel shows the old reserve");
+            Assert.Equal(pool - 2, Game.Service<MilitaryService>().GetNumAvailableUnits(1));
+            UnityEngine.Object.Destroy(panel.gameObject);
+        }
+
+        [Fact]
+        public void CommanderRosterUnlockActivateDeactivate()
+        {
+            // The commanders screen, from the side bar, on its roster; the card of commander 2 (locked, 100 silver).
+            CommanderService commanders = Game.Service<CommanderService>();
+            CommanderVisuals card = Open<CommanderVisuals>("01-Commanders", "CommandersScreen", c => Label(c, "_commanderName") == "commander_name_CMD_2".Localize());
+            int silver = Server(p => p.Res("silver"));
+
+            Click(card, "_enlistButton");
+            Assert.True(_game.Run(() => !commanders.GetCommander(2).IsLocked, 20), "commander 2 was not unlocked");
+            Assert.Equal(silver - 100, Server(p => p.Res("silver")));
+            Assert.True(_game.Run(() => Active(card, "_addButton"), 5), "the card offers no roster slot");
+
+            Click(card, "_addButton");
+            Assert.True(_game.Run(() => commanders.CommanderIsRostered(2) && Active(card, "_removeButton"), 20), "commander 2 was not put on the roster");
+            Assert.Contains(2, Server(p => J.Arr(p.Military["commander_roster"]).Select(J.I).ToList()));
+
+            Click(card, "_removeButton");
+            Assert.True(_game.Run(() => !commanders.CommanderIsRostered(2) && Active(card, "_addButton"), 20), "commander 2 stayed on the roster");
+            Assert.DoesNotContain(2, Server(p => J.Arr(p.Military["commander_roster"]).Select(J.I).ToList()));
+            Close("CommandersScreen");
+        }
+
+        [Fact]
+        public void CommanderArmyEditSquad()
+        {
+            // The commanders screen's card of commander 1 (20 spearmen in slot 0, 10 archers in slot 1): its picture opens the army panel.
+            CommanderVisuals card = Open<CommanderVisuals>("01-Commanders", "CommandersScreen", c => Label(c, "_commanderName") == "commander_name_CMD_1".Localize());
+            Click(card, "_pictureListener");
+            CommanderArmyPanel panel = null;
+            Assert.True(_game.Run(() => (panel = Find<CommanderArmyPanel>(p => p.CurrentCommanderId == 1)) != null, 10), "the army panel did not show commander 1");
+            int pool = Server(p => J.I(p.Military["troop_pool"]["1"]["count"]));
+
+            // The player taps slot 0 of the troop grid, takes one spearman out with "-" and confirms.
+            TroopGridButton slot = null;
+            Assert.True(_game.Run(() => (slot = panel.GetComponentsInChildren<TroopGridButton>().FirstOrDefault()) != null, 10), "no troop grid");
+            Click(slot, "_troopButton");
+            ModifySlotWidget modify = null;
+            Assert.True(_game.Run(() => (modify = Find<ModifySlotWidget>(m => m.GetComponentInChildren<NumberInput>().CurrentValue == 20)) != null, 10), "the slot editor did not show 20 spearmen");
+            Click(modify.GetComponentInChildren<NumberInput>(), "_minusButton");
+            Click(modify, "_confirmButton");
+
+            Assert.True(_game.Run(() => Game.Service<CommanderService>().GetCommander(1).Commander.Army.TroopSlots[0].Count == 19, 20), "the squad was not updated");
+            Assert.Equal(19, Server(p => J.I(p.Commander(1)["army"]["troops"][0]["count"])));
+            Assert.Equal(pool + 1, Server(p => J.I(p.Military["troop_pool"]["1"]["count"])));
+            Assert.True(_game.Run(() => !modify.gameObject.activeInHierarchy && slot.gameObject.activeInHierarchy, 5), "the panel did not go back to its troop grid");
+            Close("CommandersScreen");
+        }
+
+        [Fact]
+        public void DefensesAssignAndRemoveACommander()
+        {
+            // The defenses screen, from the side bar; its commanders bar picks the rostered commander 1 at home.
+            DefensesPlayerScreen screen = Open<DefensesPlayerScreen>("03 - Defences", "DefensesScreen", d => true);
+            DistrictDefenderPad keep = Find<DistrictDefenderPad>(d => d.DistrictId == "KEEP");
+            Assert.Equal(-1, keep.CommanderId);
+
+            // The player taps commander 1 on the screen's commanders bar, then the keep: commander 1 defends it (defensive slot 0).
+            HUDCommanderStatusButton commander = null;
+            Assert.True(_game.Run(() => (commander = screen.GetComponentsInChildren<HUDCommanderStatusButton>().FirstOrDefault(b => b.CommanderId == 1)) != null, 10));
+            Tap(commander.gameObject);
+            Tap(Child(screen, "KEEP_Collider").gameObject);
+            Assert.True(_game.Run(() => keep.CommanderId == 1, 20), "the keep shows no defender");
+            Assert.Equal(1, Server(p => J.I(p.Military["defences"]["commander_roster"][0])));
+            Assert.Equal(1, Game.Service<DefenseService>().GetDefendingCommanders()["KEEP"].Id);
+            Assert.Equal("commander_name_CMD_1".Localize().ToUpperDigit(), Label(Child(screen, "KEEP_Info"), "_commanderName"));
+
+            // The commanders bar's action tab of a defending commander offers "remove from defenses".
+            CommanderActionButton remove = null;
+            Assert.True(_game.Run(() => (remove = Find<CommanderActionButton>(b => b.GetAction() == CommanderActionButton.CommanderActions.RemoveFromDefenses)) != null, 10),
+                "no remove button for the defender " + string.Join(",", screen.GetComponentsInChildren<CommanderActionButton>(true).Select(b => b.GetAction() + ":" + b.gameObject.activeInHierarchy)) + " state=" + Game.Service<CommanderService>().GetCommander(1).Commander.State);
+            remove.gameObject.SendMessage("OnClick");
+            Assert.True(_game.Run(() => keep.CommanderId == -1, 20), "the keep still shows its defender");
+            Assert.Equal(0, Server(p => J.I(p.Military["defences"]["commander_roster"][0])));
+            Assert.Empty(Game.Service<DefenseService>().GetDefendingCommanders());
+            Close("DefensesScreen");
+        }
+
+        // The game's sync with the game server (its periodic one, brought forward).
+        void Sync()
+        {
+            bool synced = false;
+            Game.Service<GameService>().ForceSyncWithGameServer(new Belvevik.Kotr.Utility.CallbackContainer<int>(r => synced = true, e => synced = true));
+            Assert.True(_game.Run(() => synced, 20), "no sync");
+        }
+
+        // Taps the side bar button, then runs until the screen shows a widget of type T that matches.
+        T Open<T>(string button, string screen, Func<T, bool> match) where T : Component
+        {
+            T found = null;
+            // The screens were made at the login (cached); the state manager refuses the same screen within a second.
+            _game.Run(() => false, 1.5);
+            Assert.True(_game.Tap(button, () => Ui.IsShowing(screen) && (found = Find(match)) != null, 30), screen + " did not show");
+            _game.Run(() => false, 0.2);
+            return found;
+        }
+
+        static T Find<T>(Func<T, bool> match) where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy && match(c));
+        }
+
+        // NGUI's click on the named child object of a widget.
+        static void Click(Component widget, string child)
+        {
+            Child(widget, child).gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        }
+
+        // NGUI's press, release and click on the object under the finger.
+        static void Tap(GameObject go)
+        {
+            go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+            go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+            go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        }
+
+        static Transform Child(Component widget, string name)
+        {
+            return widget.GetComponentsInChildren<Transform>(true).First(x => x.name == name);
+        }
+
+        static bool Active(Component widget, string name) { return Child(widget, name).gameObject.activeInHierarchy; }
+
+        static string Label(Component widget, string name) { return Child(widget, name).GetComponent<UILabel>().text; }
+
+        void Close(string screen)
+        {
+            Ui.HideUI(Ui.GetFromStack(screen));
+            Assert.True(_game.Run(() => !Ui.IsShowing(screen), 5), screen + " stayed open");
+        }
+
+        T Server<T>(Func<Player, T> read)
+        {
+            lock (_game.World.Lock) return read(_game.Player);
+        }
+
+        static Belvevik.StateManager.API.IUIStateManager Ui { get { return ClientSingleton.Instance.UIStateManager; } }
+    }
+
+    // One game of a new player past the tutorial, shared by the tests of jobs 11-16.
+    public sealed class MilitaryGame : IDisposable
+    {
+        public Game Game { get; } = new Game(true);
+
+        public void Dispose() { Game.Dispose(); }
+    }
+
+    [CollectionDefinition("Military")]
+    public class MilitaryCollection : ICollectionFixture<MilitaryGame> { }
+}
