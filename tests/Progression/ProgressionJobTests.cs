@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Belvevik.Kotr.Model;
+using Belvevik.Kotr.Service;
+using Belvevik.Kotr.Services;
+using Belvevik.Shared.Utility.Locale;
+using UnityEngine;
+using Xunit;
+
+namespace Belvevik.Tests.Progression
+{
+    // Jobs 34, 36-40 (issue 20) as a player plays them from the start, against the stand-in servers, in one shared game.
+    [Collection("Progression")]
+    public class ProgressionJobTests
+    {
+        readonly ProgressionGame _game;
+
+        public ProgressionJobTests(ProgressionGame game) { _game = game; }
+
+        int ServerRes(string name) { lock (_game.World.Lock) return _game.Player.Res(name); }
+
+        [Fact]
+        public void Job34_TheQuestsScreenShowsTheCompletedQuestAndCollectClaimsItsReward()
+        {
+            // The quest button's bubble tells of the completed quest; the player taps the button and the quests screen opens on it.
+            Assert.True(ProgressionGame.Shown<QuestNotifications>() != null);
+            _game.Tap("QuestsButton");
+            QuestsScreen screen = null;
+            _game.Await(() => (screen = ProgressionGame.Shown<QuestsScreen>()) != null && screen._collectButton.gameObject.activeInHierarchy, "the quests screen with its collect button");
+            Assert.Equal("build_keep", screen._collectButton.gameObject.name);
+            Assert.True(screen._silverGroup.activeSelf);
+            int silver = ServerRes("silver");
+
+            // Collect claims the reward: the server pays it, and the screen shows that no quest is left.
+            _game.Tap(screen._collectButton.gameObject);
+            _game.Await(() => !screen._collectButton.gameObject.activeSelf, "the quest's reward collected");
+            Assert.Equal(silver + 200, ServerRes("silver"));
+            lock (_game.World.Lock) Assert.Empty(_game.Player.Kingdom["current_objectives"]["objectives"].AsObject());
+            Assert.Null(ProgressionGame.Service<SettlementService>().GetCurrentObjective());
+            Assert.True(screen._underwayGroupGO.activeSelf);
+            _game.Tap(screen._closeButton);
+            _game.Await(() => !screen.gameObject.activeInHierarchy, "the quests screen closed");
+        }
+    
+        int ServerNotifications() { lock (_game.World.Lock) return _game.Player.Notifications.Count; }
+
+        [Fact]
+        public void Job37_TheSyncsNotificationsArePoppedByTheSettlementsTreeAndAcknowledged()
+        {
+            // The new kingdom's welcome came with the start's player state: the settlement's notification tree took it and acknowledged it.
+            _game.Await(() => ServerNotifications() == 0, "the welcome acknowledged");
+
+            // A neighbour's attack leaves the player a battle notification; the next sync brings it and the tree takes it the same way.
+            _game.Attacked();
+            _game.Sync();
+            lock (_game.World.Lock) Assert.Contains(_game.Player.Notifications, n => ((string)n["id"]).StartsWith("battle_"));
+            _game.Await(() => ServerNotifications() == 0, "the battle's notification acknowledged");
+            Assert.Null(ProgressionGame.Service<NotificationService>().PeekNotification());
+        }
+    
+        static GameObject Field(Component ui, string name)
+        {
+            object value = ui.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ui);
+            return value as GameObject ?? ((Component)value).gameObject;
+        }
+
+        // The player opens the options from the HUD and one of its categories (by its data's title).
+        OptionsPanel OpenOptions(string category)
+        {
+            _game.Tap("OptionsButton");
+            OptionsPanel options = null;
+            CategoryBadge badge = null;
+            _game.Await(() => (options = ProgressionGame.Shown<OptionsPanel>()) != null
+                && (badge = options.GetComponentsInChildren<CategoryBadge>().FirstOrDefault(b => b.GetComponentsInChildren<UILabel>().Any(l => l.text == L10NUtils.Localize(category)))) != null, "the options' " + category + " badge");
+            _game.Tap(Field(badge, "_button"));
+            return options;
+        }
+
+        void CloseOptions(OptionsPanel options)
+        {
+            _game.Tap(options.closeButton.gameObject);
+            _game.Await(() => !options.gameObject.activeInHierarchy, "the options closed");
+        }
+
+        List<string> ServerTopics() { lock (_game.World.Lock) return _game.World.Accounts.Values.First(a => a.Id == _game.Player.Id).Topics.ToList(); }
+
+        [Fact]
+        public void Job39_ThePushNotificationsCheckboxUnsubscribesAndSubscribesTheDefaultTopic()
+        {
+            // The start subscribed the device to the default topic (the preference is on by default).
+            _game.Await(() => ServerTopics().Count == 1, "the default topic subscribed");
+            OptionsPanel options = OpenOptions("options_settings");
+            RowCheckboxWidget row = null;
+            _game.Await(() => (row = options.GetComponentsInChildren<RowCheckboxWidget>().FirstOrDefault(r => Field(r, "_label").GetComponent<UILabel>().text == L10NUtils.Localize("options_push_notifications"))) != null, "the push notifications row");
+            UIToggle box = Field(row, "_checkbox").GetComponent<UIToggle>();
+            Assert.True(box.isChecked);
+
+            box.isChecked = false;
+            _game.Await(() => ServerTopics().Count == 0, "every topic unsubscribed");
+            Assert.False(UserPrefs.GetBool(UserPrefs.KEY_PUSH_NOTIFICATIONS, true));
+            box.isChecked = true;
+            _game.Await(() => ServerTopics().Count == 1, "the default topic subscribed again");
+            CloseOptions(options);
+        }
+
+        [Fact]
+        public void Job40_ChangeNameInTheOptionsRenamesThePlayersKingdom()
+        {
+            OptionsPanel options = OpenOptions("options_account");
+            RowButtonWidget change = null;
+            _game.Await(() => (change = options.GetComponentsInChildren<RowButtonWidget>().FirstOrDefault(r => Field(r, "_label").GetComponent<UILabel>().text == L10NUtils.Localize("options_change_name"))) != null, "the change name row");
+            _game.Tap(Field(change, "_button"));
+
+            // The name dialog: the player types a new name and confirms; the platform renames the account and the kingdom.
+            InputAlert dialog = null;
+            _game.Await(() => (dialog = ProgressionGame.Shown<InputAlert>()) != null, "the name dialog");
+            Field(dialog, "_input").GetComponent<UIInput>().text = "Ironhold";
+            _game.Tap(Field(dialog, "_confirmButton"));
+            _game.Await(() => { lock (_game.World.Lock) return (string)_game.Player.Kingdom["name"] == "Ironhold"; }, "the kingdom renamed on the server");
+            _game.Await(() => UserPrefs.GetBool(UserPrefs.KEY_SET_NAME, true), "the name recorded as set");
+            ClientSingleton.Instance.UIStateManager.HideUI(ClientSingleton.Instance.UIStateManager.GetFromStack("Dialog"));
+            CloseOptions(options);
+        }
+    }
+}
