@@ -74,7 +74,7 @@ public static class GameServer
                 resp["pending_battles"] = me.PendingBattles();
                 resp["battle_results"] = Slice(me.BattleResults, 0, 20);
                 resp["world_state"] = w.WorldState();
-                if (!me.LoginReportSent) resp["login_report"] = new JsonObject();
+                if (!me.LoginReportSent) resp["login_report"] = me.LoginReport();
                 me.LoginReportSent = true;
                 return;
             case "static_model": resp["static_model"] = w.StaticModel.DeepClone(); return;

@@ -342,7 +342,9 @@ public sealed partial class Player
         BattleResults.Insert(0, result);
         if (defender != null)
         {
-            defender.BattleResults.Insert(0, result);
+            JsonObject defended = (JsonObject)result.DeepClone();
+            defended["is_attacker"] = false;
+            defender.BattleResults.Insert(0, defended);
             defender.Notify(won ? "battle_lost" : "battle_defended", won ? "notification_battle_lost" : "notification_battle_defended",
                 new JsonObject { ["attacker"] = Name, ["battle_id"] = J.S(dd["battle_report"]) });
         }
@@ -401,6 +403,21 @@ public sealed partial class Player
         return new JsonObject { ["_id"] = id, ["battle_time"] = J.Ts(at), ["battle_type"] = type, ["defender_result"] = defending,
             ["attacker_result"] = attacker, ["spoils"] = spoils, ["cross_realm"] = false, ["is_attacker"] = true, ["battle_log"] = new JsonArray(),
             ["targets"] = targets, ["wall_levels"] = new JsonArray(), ["winner"] = won ? Id : defending["user_id"]?.DeepClone() };
+    }
+
+    readonly HashSet<string> _reportedDefences = new HashSet<string>();
+
+    /// <summary>The login's report: the attacks on this kingdom since its last login (attackers, attacked districts).</summary>
+    public JsonObject LoginReport()
+    {
+        JsonObject fought = new JsonObject(), districts = new JsonObject();
+        foreach (JsonObject r in BattleResults.Where(r => !J.B(r["is_attacker"]) && _reportedDefences.Add(J.S(r["_id"]))))
+        {
+            fought[J.S(r["_id"])] = new JsonObject { ["attacker_info"] = W.PlayerById(J.S(r["attacker_result"]["user_id"]))?.KingdomInfo() };
+            foreach (JsonNode d in J.Arr(r["targets"]))
+                districts[J.S(d)] = new JsonObject { ["commander_id"] = 0, ["xp_gained"] = 0, ["was_attacked"] = true };
+        }
+        return fought.Count == 0 ? new JsonObject() : new JsonObject { ["battles_fought"] = fought, ["district_defense_breakdown"] = districts };
     }
 
     /// <summary>The battles this player takes part in that are still marching: its own attacks and those on it.</summary>

@@ -62,7 +62,7 @@ public static class PlatformServer
                     InstanceAccount account = master.Instances.FirstOrDefault(a => a.Id == form.GetValueOrDefault("account_id")) ?? throw new Refusal(404, 15, "Unknown account.");
                     string session = w.NewSecret();
                     w.InstanceSessions[session] = account;
-                    w.PlayerOf(account);
+                    w.PlayerOf(account).LoginReportSent = false; // (a new login gets its login report)
                     JsonObject answer = new JsonObject { ["instance_session_id"] = session };
                     if (!account.TosAccepted) answer["tos_url"] = new JsonArray(w.BaseUrl + "/files/tos.html");
                     return answer;

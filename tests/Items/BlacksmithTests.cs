@@ -1,0 +1,75 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using Belvevik.Kotr.Model.Items;
+using Belvevik.Kotr.Service;
+using Belvevik.Tests.Start;
+using StandIn.Servers;
+using UnityEngine;
+using Xunit;
+
+namespace Belvevik.Tests.Items
+{
+    [Collection("Items")]
+    public class BlacksmithTests
+    {
+        readonly ItemsGame _g;
+        public BlacksmithTests(ItemsGame g) { _g = g; }
+
+        // Job 25: in the blacksmith's yard the player researches a recipe (and speeds it up), then crafts it: the item is shown made.
+        // (The ack of a blacksmith level-up is left out: the game's notification tree pops nothing during the tutorial, and past it the
+        // client's own "item_researched" stays in front of the level-up in the yard.)
+        [Fact]
+        public void ResearchAndCraftARecipe()
+        {
+            lock (_g.World.Lock) ((JsonArray)_g.Player.Districts["CIVIC"]["completed_upgrades"]).Add("CRAFTING_YARD");
+            GameObject crafting = _g.OpenCrafting();
+
+            _g.Tap("_blacksmithButton", crafting);
+            GameObject research = ItemsGame.Shown("ResearchItemGroup(Clone)", crafting);
+            _g.Tap("_startResearchButtonEL", research);
+            Assert.True(_g.Run(() => ItemsGame.Shown("_researchInProgressGroup", research) != null), "the research is not shown in progress");
+            _g.Tap("_eventListener", ItemsGame.Shown("_speedUpButton", research));
+            Assert.True(_g.Run(() => ItemsGame.Shown("ResearchItemGroup(Clone)", crafting) == null), "the recipe is not researched");
+            lock (_g.World.Lock) Assert.Contains(5, J.Arr(_g.Player.Blacksmith["researched_items"]).Select(J.I));
+
+            _g.Tap("_craftButton", ItemsGame.Shown("CraftItemPanel(Clone)", crafting));
+            UIPanel success = ItemsGame.Shown("CreateItemScreen(Clone)").transform.Find("_successHolder").GetComponent<UIPanel>();
+            Assert.True(_g.Run(() => success.alpha >= 1f), "the crafted item is not shown");
+            Assert.Equal(1, _g.Count('I', 5, 1));
+        }
+
+        // Job 25: on the materials tab the player buys more slots (gold), refines three iron ores and sells a leather (silver).
+        [Fact]
+        public void BuySlotsRefineAndSellMaterials()
+        {
+            lock (_g.World.Lock) { _g.Player.AddItem('M', 1, 1, 3 - _g.Count('M', 1, 1)); _g.Player.AddItem('M', 3, 1, 1); }
+            GameObject crafting = _g.OpenCrafting();
+            _g.Tap("_materialsButton", crafting);
+            GameObject grid = ItemsGame.Shown("ItemInfoGrid(Clone)", crafting);
+            int gold = _g.Player.Res("premium_currency"), size = Game.Service<CraftingService>().GetMaterialInventory().InventorySize;
+            _g.Tap("_plusButton", grid);
+            _g.Tap("_eventListener", ItemsGame.Shown("AddInventorySlotsPanel(Clone)"));
+            _g.Tap("_confirmButton", ItemsGame.Shown("ConfirmGoldScreen(Clone)"));
+            Assert.True(_g.Run(() => Game.Service<CraftingService>().GetMaterialInventory().InventorySize == size + 10), "the slots were not bought");
+            Assert.Equal(gold - 50, _g.Player.Res("premium_currency"));
+            Assert.Equal((size + 10).ToString(), grid.transform.Find("_itemTotalCountLabel").GetComponent<UILabel>().text);
+
+            GameObject status = ItemsGame.Shown("RefineMaterialStatusWidget(Clone)", crafting);
+            Assert.True(_g.Run(() => ItemsGame.Cell(grid, ItemType.MATERIAL, 1, 1) != null), "the iron ores are not shown");
+            _g.Tap(ItemsGame.Cell(grid, ItemType.MATERIAL, 1, 1));
+            Assert.NotNull(ItemsGame.Shown("_refineGroup", status));
+            int silver = _g.Player.Res("silver"), leather = _g.Count('M', 3, 1);
+            _g.Tap("_refineButton", status);
+            Assert.True(_g.Run(() => _g.Count('M', 1, 2) == 1), "the iron ores were not refined");
+            Assert.Equal(0, _g.Count('M', 1, 1));
+            Assert.True(_g.Run(() => ItemsGame.Cell(grid, ItemType.MATERIAL, 1, 2) != null), "the refined ore is not shown");
+            Assert.Equal(silver - 20, _g.Player.Res("silver"));
+
+            _g.Tap("_sellButton", grid);
+            _g.Tap(ItemsGame.Cell(grid, ItemType.MATERIAL, 3, 1));
+            _g.Tap("_sellButton", ItemsGame.Shown("CraftingSellWidget(Clone)", crafting));
+            Assert.True(_g.Run(() => _g.Count('M', 3, 1) == leather - 1), "the leather was not sold");
+            Assert.Equal(silver - 20 + 5, _g.Player.Res("silver"));
+        }
+    }
+}

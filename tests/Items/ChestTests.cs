@@ -1,0 +1,62 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using StandIn.Servers;
+using Belvevik.Tests.Start;
+using UnityEngine;
+using Xunit;
+
+namespace Belvevik.Tests.Items
+{
+    [Collection("Items")]
+    public class ChestTests
+    {
+        readonly ItemsGame _g;
+        public ChestTests(ItemsGame g) { _g = g; }
+
+        // Job 28: the player owns a wooden chest; on the chests tab it is shown (first, selected) and the player opens it: its
+        // materials go to the inventory and the tab shows no chest.
+        [Fact]
+        public void OpenAChest()
+        {
+            lock (_g.World.Lock)
+                _g.Player.Inventory["chests"]["chest-28"] = new JsonObject { ["version"] = 1, ["def_id"] = 1,
+                    ["items"] = new JsonArray(new JsonObject { ["type"] = "M", ["ref_id"] = 2, ["level"] = 1, ["count"] = 2 }) };
+            int ores = _g.Count('M', 2, 1);
+            GameObject crafting = _g.OpenCrafting();
+
+            _g.Tap("_chestsButton", crafting);
+            GameObject tab = ItemsGame.Shown("CraftChestsTab(Clone)", crafting);
+            UILabel title = ItemsGame.Shown("_chestTitleLabel", tab).GetComponent<UILabel>();
+            Assert.True(_g.Run(() => title.text == "chest_wood_title"), "the chest is not shown");
+            Assert.NotNull(ItemsGame.Shown("_openChestButton", tab));
+            _g.Tap("_openChestEventListener", tab);
+
+            Assert.True(_g.Run(() => _g.Count('M', 2, 1) == ores + 2), "the chest was not opened");
+            lock (_g.World.Lock) Assert.False(_g.Player.Inventory["chests"].AsObject().ContainsKey("chest-28"));
+            Assert.True(_g.Run(() => ItemsGame.Shown("_emptyView", tab) != null), "the opened chest is still shown");
+        }
+
+        // Job 29: from the chests tab the player opens the chest store (its special chests first) and buys the golden chest for gold:
+        // after the gold confirmation the purchased popup names it, and the server holds the chest and the gold paid.
+        [Fact]
+        public void BuyAChest()
+        {
+            int gold = _g.Player.Res("premium_currency");
+            GameObject crafting = _g.OpenCrafting();
+            _g.Tap("_chestsButton", crafting);
+            _g.Tap("_getMoreChestsButton", ItemsGame.Shown("CraftChestsTab(Clone)", crafting));
+            ChestRow row = null;
+            Assert.True(_g.Run(() => (row = ItemsGame.Shown("ChestsScreen(Clone)")?.GetComponentsInChildren<ChestRow>().FirstOrDefault()) != null),
+                "the chest store shows no chest");
+            Assert.Equal(3, row.ChestId);
+            _g.Tap("_eventListener", row.gameObject);
+            _g.Tap("_confirmButton", ItemsGame.Shown("ConfirmGoldScreen(Clone)"));
+
+            GameObject popup = null;
+            Assert.True(_g.Run(() => (popup = ItemsGame.Shown("ChestPurchasedPopup(Clone)")) != null), "the purchase is not shown");
+            Assert.Equal("[e1be47]chest_gold_title[-]", popup.transform.Find("_chestName").GetComponent<UILabel>().text);
+            Assert.Equal(gold - 150, _g.Player.Res("premium_currency"));
+            lock (_g.World.Lock) Assert.Contains(_g.Player.Inventory["chests"].AsObject(), c => J.I(c.Value["def_id"]) == 3);
+        }
+    }
+}
