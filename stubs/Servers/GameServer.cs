@@ -137,7 +137,7 @@ public static class GameServer
             case "update_sigil": me.Kingdom["sigil"] = J.S(req["sigil"]); break;
             case "claim_reward": me.ClaimReward(J.S(req["reward_id"]), J.S(req["reward_choice"]), J.S(req["notification_id"])); break;
             case "skip_tutorial": me.Kingdom["tutorial_stage"] = int.MaxValue; break;
-            case "acknowledge_state": me.Kingdom["state"] = 0; break;
+            case "acknowledge_state": me.Kingdom["state"] = J.I(me.Kingdom["state"]) == 1 ? 2 : 0; break; // required -> pending -> none
             case "acknowledge_notifications": me.AcknowledgeNotifications(req["notifications"] as JsonArray); resp["notifications"] = me.NotificationList(); break;
             case "relocate_kingdom_position":
                 me.Relocate(J.I(req["tile_x"]), J.I(req["tile_y"]));
@@ -175,6 +175,7 @@ public static class GameServer
                 int x = J.I(points[points.Count - 1]["x"]), y = J.I(points[points.Count - 1]["y"]);
                 if (w.TileKind(x, y) == 0) throw GameError.Unknown("resource tile or shrine at " + x + ":" + y);
                 me.Deploy(J.I(req["squad_id"]), Player.RESOURCE_TILE, req["path"], new JsonObject { ["target_id"] = x + ":" + y, ["x"] = x.ToString(), ["y"] = y.ToString() });
+                resp["pending_battles"] = me.PendingBattles();
                 break;
             case "initiate_scout":
                 Player scouted = w.PlayerById(J.S(req["target_user_id"])) ?? throw GameError.Unknown("kingdom " + J.S(req["target_user_id"]));

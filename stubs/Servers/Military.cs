@@ -260,6 +260,7 @@ public sealed partial class Player
             W.LeaveTile(this, id, _carried);
             dd["recalled"] = true;
         }
+        dd["battle_report"] = ""; // no battle: the client draws the way home only for a report id it has, or for none
         dd["travel_start"] = J.Ts(W.Now);
         c["state"] = RETURNING;
         W.MapChanged = W.Now;
@@ -428,7 +429,7 @@ public sealed partial class Player
             foreach (JsonObject c in attacker.Commanders.Cast<JsonObject>())
             {
                 JsonObject dd = c["deployment_data"] as JsonObject;
-                if (dd == null || J.I(c["state"]) != TRAVELLING || J.I(dd["deployment_type"]) == RESOURCE_TILE) continue;
+                if (dd == null || J.I(c["state"]) != TRAVELLING) continue;
                 string defender = J.S(dd["target_data"]["target_id"]);
                 if (attacker != this && defender != Id) continue;
                 battles.Add(new JsonObject { ["_id"] = J.S(dd["battle_report"]), ["attacker_id"] = attacker.Id, ["defender_id"] = defender,

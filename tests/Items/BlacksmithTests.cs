@@ -16,8 +16,6 @@ namespace Belvevik.Tests.Items
         public BlacksmithTests(ItemsGame g) { _g = g; }
 
         // Job 25: in the blacksmith's yard the player researches a recipe (and speeds it up), then crafts it: the item is shown made.
-        // (The ack of a blacksmith level-up is left out: the game's notification tree pops nothing during the tutorial, and past it the
-        // client's own "item_researched" stays in front of the level-up in the yard.)
         [Fact]
         public void ResearchAndCraftARecipe()
         {
@@ -32,10 +30,42 @@ namespace Belvevik.Tests.Items
             Assert.True(_g.Run(() => ItemsGame.Shown("ResearchItemGroup(Clone)", crafting) == null), "the recipe is not researched");
             lock (_g.World.Lock) Assert.Contains(5, J.Arr(_g.Player.Blacksmith["researched_items"]).Select(J.I));
 
+            int made = _g.Count('I', 5, 1);
             _g.Tap("_craftButton", ItemsGame.Shown("CraftItemPanel(Clone)", crafting));
             UIPanel success = ItemsGame.Shown("CreateItemScreen(Clone)").transform.Find("_successHolder").GetComponent<UIPanel>();
             Assert.True(_g.Run(() => success.alpha >= 1f), "the crafted item is not shown");
-            Assert.Equal(1, _g.Count('I', 5, 1));
+            Assert.Equal(made + 1, _g.Count('I', 5, 1));
+        }
+
+        // Job 25: a craft that levels the blacksmith up: the yard's notification tree pops the server's level-up notice, the crafting
+        // screen acknowledges it (acknowledge_notifications) and shows the new level.
+        [Fact]
+        public void CraftThatLevelsTheBlacksmithUp()
+        {
+            JsonArray researched = (JsonArray)_g.Player.Blacksmith["researched_items"];
+            bool added;
+            lock (_g.World.Lock)
+            {
+                JsonArray yard = (JsonArray)_g.Player.Districts["CIVIC"]["completed_upgrades"];
+                if (!yard.Select(J.S).Contains("CRAFTING_YARD")) yard.Add("CRAFTING_YARD");
+                if (added = !researched.Select(J.I).Contains(5)) researched.Add(5);
+                _g.Player.Blacksmith["xp"] = 95; _g.Player.AddItem('M', 1, 1, 1); _g.Player.AddItem('M', 3, 1, 1);
+            }
+            Game.Service<GameService>().ScheduleSync();
+            Assert.True(_g.Run(() => Game.Service<CraftingService>().GetBlackSmithXP() == 95, 10), "the game did not sync");
+            GameObject crafting = _g.OpenCrafting();
+            _g.Tap("_blacksmithButton", crafting);
+            _g.Tap("_craftButton", ItemsGame.Shown("CraftItemPanel(Clone)", crafting));
+            GameObject screen = ItemsGame.Shown("CreateItemScreen(Clone)");
+            BlackSmithLevelUpGroup levelUp = screen.GetComponentInChildren<BlackSmithLevelUpGroup>();
+            Assert.True(_g.Run(() => levelUp.NewLevel == 2, 20), "the level-up is not shown");
+            Assert.True(_g.Run(() => { lock (_g.World.Lock) return !_g.Player.Notifications.Any(n => J.S(n["id"]) == "blacksmith_level_up"); }, 10), "the level-up is not acknowledged");
+            Assert.Equal(2, J.I(_g.Player.Blacksmith["level"]));
+            // The recipe is unresearched again if this test researched it (ResearchAndCraftARecipe researches it, whichever runs first).
+            if (!added) return;
+            lock (_g.World.Lock) researched.RemoveAt(researched.Count - 1);
+            Game.Service<GameService>().ScheduleSync();
+            _g.Run(() => false, 1);
         }
 
         // Job 25: on the materials tab the player buys more slots (gold), refines three iron ores and sells a leather (silver).

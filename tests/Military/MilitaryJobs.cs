@@ -242,6 +242,37 @@ namespace Belvevik.Tests.MilitaryJobs
             Close("DefensesScreen");
         }
 
+        [Fact]
+        public void RecallACommanderOnTheMarch()
+        {
+            // The world map (HUD button); commander 1 sent on a camp with its attack screen: his march's marker offers his recall.
+            _game.Run(() => Time.time > TransitionManager._lastTransitionTime + TransitionManager._cooldown + 1.5);
+            Assert.True(_game.Tap("_worldMapImageButton", () => Find<WorldMapManager>(m => m.PathManager != null && m.PathManager.PathFinderReady) != null, 30), "no world map");
+            Belvevik.Kotr.Model.Pve.Target camp = Game.Service<PveService>().GetCurrentTargets()[0];
+            typeof(WorldMapManager).Assembly.GetType("Belvevik.Kotr.Events.MapControl").GetMethod("TriggerOnTileTapped")
+                .Invoke(null, new object[] { new Belvevik.Kotr.Model.WorldMap.MapPoint(camp.Position.X, camp.Position.Y) });
+            Assert.True(_game.Run(() => Find<SendPVEAttackScreen>(s => Active(s, "_attackButtonGroup")) != null, 20), "no camp attack screen with the commander");
+            Assert.True(_game.Tap("_attackButton", () => Server(p => p.Commander(1)["deployment_data"] != null), 20), "no march");
+
+            Func<bool, UIPathMarker> marker = back => Find<UIPathMarker>(m => m.PathMarkerData?.CommanderData?.Id == 1 && m.PathMarkerData.IsReturning() == back);
+            Assert.True(_game.Run(() => marker(false) != null, 20), "no marker for the march");
+            _game.Run(() => false, 3); // (some way into the march: he takes as long to come back)
+            marker(false).gameObject.SendMessage("OnClick");
+            ArmyMarkerMainPanel panel = null;
+            Assert.True(_game.Run(() => (panel = Find<ArmyMarkerMainPanel>(p => p.IsInfoGotYet())) != null, 20), "no army panel");
+            Click(panel.GetComponentsInChildren<MapCommanderInfo>().First(), "_recallButton");
+
+            Assert.True(_game.Run(() => Server(p => J.I(p.Commander(1)["state"]) == Player.RETURNING && J.B(p.Commander(1)["deployment_data"]["recalled"])), 20), "no recall");
+            Assert.True(_game.Run(() => Game.Service<CommanderService>().GetCommander(1).Commander.State == CommanderState.RETURNING && marker(true) != null, 20),
+                "the game does not show the commander coming home");
+
+            // Back in the settlement, as the other tests need it, once he is home.
+            _game.Run(() => Time.time > TransitionManager._lastTransitionTime + TransitionManager._cooldown);
+            Assert.True(_game.Tap("_settlementImageButton", () => Application.loadedLevelName == "settlement" && Find<WorldMapManager>(m => true) == null, 30), "no settlement");
+            for (int i = 0; i < 30 && Game.Service<CommanderService>().GetCommander(1).Commander.State != CommanderState.IDLE; i++) { _game.Run(() => false, 1); Sync(); }
+            Assert.Null(Server(p => p.Commander(1)["deployment_data"]));
+        }
+
         // The game's sync with the game server (its periodic one, brought forward).
         void Sync()
         {

@@ -109,18 +109,47 @@ namespace Belvevik.Tests.Progression
         public void Job40_ChangeNameInTheOptionsRenamesThePlayersKingdom()
         {
             OptionsPanel options = OpenOptions("options_account");
-            RowButtonWidget change = null;
-            _game.Await(() => (change = options.GetComponentsInChildren<RowButtonWidget>().FirstOrDefault(r => Field(r, "_label").GetComponent<UILabel>().text == L10NUtils.Localize("options_change_name"))) != null, "the change name row");
-            _game.Tap(Field(change, "_button"));
-
-            // The name dialog: the player types a new name and confirms; the platform renames the account and the kingdom.
             InputAlert dialog = null;
-            _game.Await(() => (dialog = ProgressionGame.Shown<InputAlert>()) != null, "the name dialog");
+            void OpenNameDialog()
+            {
+                RowButtonWidget change = null;
+                _game.Await(() => (change = options.GetComponentsInChildren<RowButtonWidget>().FirstOrDefault(r => Field(r, "_label").GetComponent<UILabel>().text == L10NUtils.Localize("options_change_name"))) != null, "the change name row");
+                _game.Tap(Field(change, "_button"));
+                _game.Await(() => (dialog = ProgressionGame.Shown<InputAlert>()) != null, "the name dialog");
+            }
+
+            // The player confirms an empty name: the platform refuses it, the code's error path tells the name is invalid, and
+            // closing that alert closes the dialog.
+            OpenNameDialog();
+            _game.Tap(Field(dialog, "_confirmButton"));
+            Alert alert = null;
+            _game.Await(() => (alert = ProgressionGame.Shown<Alert>()) != null && alert.BodyText == L10NUtils.Localize("player_change_name_result_error_body_invalid"), "the invalid name alert");
+            lock (_game.World.Lock) Assert.Equal(_game.Player.Name, (string)_game.Player.Kingdom["name"]);
+            _game.Tap(Field(alert, "_confirmButtonCenter"));
+            _game.Await(() => !dialog.gameObject.activeInHierarchy, "the name dialog closed");
+
+            // The player types a new name and confirms; the platform renames the account and the kingdom.
+            OpenNameDialog();
             Field(dialog, "_input").GetComponent<UIInput>().text = "Ironhold";
             _game.Tap(Field(dialog, "_confirmButton"));
             _game.Await(() => { lock (_game.World.Lock) return (string)_game.Player.Kingdom["name"] == "Ironhold"; }, "the kingdom renamed on the server");
             _game.Await(() => UserPrefs.GetBool(UserPrefs.KEY_SET_NAME, true), "the name recorded as set");
             ClientSingleton.Instance.UIStateManager.HideUI(ClientSingleton.Instance.UIStateManager.GetFromStack("Dialog"));
+            CloseOptions(options);
+
+            // The settings' language row: the player picks French and confirms; the game loads the files server's French file, and the
+            // options, opened again, show in French.
+            options = OpenOptions("options_settings");
+            RowRadioOptionsWidget language = null;
+            _game.Await(() => (language = options.GetComponentsInChildren<RowRadioOptionsWidget>().FirstOrDefault()) != null, "the language row");
+            _game.Tap(Field(language, "_optionsHolder").transform.Find("French").gameObject);
+            Alert confirm = null;
+            _game.Await(() => (confirm = ProgressionGame.Shown<Alert>()) != null, "the language's confirm alert");
+            _game.Tap(Field(confirm, "_confirmButton"));
+            _game.Await(() => Localization.instance.GetCurrentLanguage() == "French", "French loaded");
+            options = OpenOptions("options_settings");
+            _game.Await(() => (language = options.GetComponentsInChildren<RowRadioOptionsWidget>().FirstOrDefault()) != null, "the language row");
+            Assert.Equal("Langue (Français)", Field(language, "_label").GetComponent<UILabel>().text);
             CloseOptions(options);
         }
     }

@@ -13,7 +13,7 @@ namespace Belvevik.Tests.Progression
     public class ProvinceTests
     {
         [Fact]
-        public void Job36_AProvinceUpShowsTheLevelUpToProvinceScreenAndItsButtonAcknowledgesTheState()
+        public void Job36_AProvinceUpShowsTheLevelUpToProvinceScreenAndItsButtonRunsTheMoveThroughToTheWorldMap()
         {
             using (Game game = new Game(true))
             {
@@ -34,9 +34,20 @@ namespace Belvevik.Tests.Progression
                 player.Await(() => synced && (screen = ProgressionGame.Shown<LevelupToProvince>()) != null, "the level-up-to-province screen", 30);
                 Assert.Equal("5", Game.Label("_levelLabel"));
 
-                // Its button: HandleState sends acknowledge_state for the required province move.
+                // Its button: HandleState acknowledges the required move (the server makes it pending), the province monitor
+                // acknowledges the pending one (the server clears it): the province is moved up, the screen closes, the scene's
+                // animation runs and the game goes on to the world map.
+                bool moved = false;
+                Belvevik.Kotr.Events.Server.MapEvents.OnMovedUpProvince += () => moved = true;
                 player.Tap(((Component)typeof(LevelupToProvince).GetField("_button", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen)).gameObject);
-                player.Await(() => { lock (game.World.Lock) return (int)game.Player.Kingdom["state"] == 0; }, "acknowledge_state on the server", 5);
+                player.Await(() => moved, "the province moved up", 20);
+                player.Await(() => ProgressionGame.Shown<LevelupToProvince>() == null, "the screen closed", 20);
+                player.Await(() => ClientSingleton.Instance.TransitionManager.GetCurrentSceneName() == "worldmap" && ProgressionGame.Shown<ProvinceProgression>() == null, "the world map after the province scene", 30);
+                player.Await(() => { lock (game.World.Lock) return !game.Player.Notifications.Exists(n => (string)n["id"] == "province_up"); }, "the province_up notification taken", 5);
+                lock (game.World.Lock) Assert.Equal(0, (int)game.Player.Kingdom["state"]);
+                Assert.Equal(KingdomState.NoState, Game.Service<SettlementService>().GetKingdomState());
+                // The stand-in's map has one open world: the kingdom stays in the first province (its place is the server's).
+                Assert.Equal(0, Game.Service<WorldMapService>().GetOurWorldId());
             }
         }
     }

@@ -84,6 +84,7 @@ namespace Belvevik.Tests.WorldMap
 
         // Job 23: an NPC's army marches on our kingdom (the operator's attack): the map asks for the battles under way and draws the
         // incoming army with its marker; a tap on the marker opens the army panel with the attacker's commander (commander_breakdown).
+        // Job 17: our own march's marker opens the panel with its target column (the kingdom attacked, its districts).
         [Fact]
         public void AnIncomingArmyIsDrawnAndItsMarkerShowsTheAttackersCommander()
         {
@@ -98,6 +99,18 @@ namespace Belvevik.Tests.WorldMap
             Assert.True(_game.Run(() => panel.IsInfoGotYet()), "no commander info");
             Assert.Equal(commander, ((CommanderMapData)panel.GetData()).Commander.CommanderId);
             Assert.True(MapGame.Field<MapCommanderInfo>(panel, "_enemyComanderInfo").gameObject.activeSelf);
+
+            // Our own march's marker opens the panel with its target column: the kingdom attacked and its districts.
+            _game.ReadyCommander(); // (the attack on us is over: its panel closes with its path)
+            Assert.True(_game.Run(() => !panel.MapPanel.gameObject.activeInHierarchy, 40), "the incoming army's panel stayed open");
+            int ours = _game.Server(() => { _game.Me.Attack(npc, "KEEP"); return J.I(_game.Me.Commanders.First(c => c["deployment_data"] != null)["id"]); });
+            Assert.True(_game.Run(() => (marker = Object.FindObjectsOfType<UIPathMarker>().FirstOrDefault(m => m.PathMarkerData.Type == PathMarkerData.PathMarkerType.Travelling)) != null, 40),
+                "no march of ours on the map");
+            MapGame.Click(marker);
+            ArmyMarkerTargetPanel target = _game.Screen<ArmyMarkerTargetPanel>();
+            Assert.True(_game.Run(() => MapGame.Field<UILabel>(MapGame.Field<MapPlayerInfo>(target, "_playerInfo"), "_playerName").text == npc.Name), "the target is not shown");
+            Assert.True(MapGame.Field<UISprite>(MapGame.Field<AttackTargetsWidget>(target, "_targetsWidget"), "_keepTarget").gameObject.activeSelf);
+            _game.Server(() => { _game.Me.Recall(ours); return 0; }); // (the commander turns back, for the other tests)
         }
 
         // Job 19: the kingdom menu's attack segment opens the attack screen; the player picks districts and attacks: the march

@@ -1,0 +1,83 @@
+using System.Linq;
+using Belvevik.Kotr.Model;
+using Belvevik.Kotr.Model.WorldMap;
+using Belvevik.Kotr.Service;
+using StandIn.Servers;
+using UnityEngine;
+using Xunit;
+
+namespace Belvevik.Tests.WorldMap
+{
+    [Collection("Map")]
+    public class ReportTests
+    {
+        readonly MapGame _game;
+
+        public ReportTests(MapGame game) { _game = game; }
+
+        // Job 24: a neighbour attacks while we are away (we scouted it before): at the next login the defence report counts the
+        // attack; its "view all" opens the reports list (battle results and scout reports loaded at the settlement's start) with
+        // the battle and the scout report; a tap on the battle shows its report against that neighbour.
+        [Fact]
+        public void TheLoginDefenceReportOpensTheReportsListAndABattlesReport()
+        {
+            Player npc = _game.World.PlayerByName("Southfold");
+            _game.Advance(3600);
+            _game.Server(() => { npc.Advance(); _game.Me.Resources["silver"] = _game.Me.Res("silver") + 1000; _game.Me.Scout(npc); npc.Attack(_game.Me, "KEEP"); return 0; });
+            _game.Advance(3600);
+            string battle = _game.Server(() => { npc.Advance(); return J.S(_game.Me.BattleResults[0]["_id"]); });
+
+            _game.Game.Restart("_mainInteractionButton"); // (the loading screen's continue)
+            LoginDefenseReportScreen login = _game.Screen<LoginDefenseReportScreen>(90);
+            CommandersAndReportListWidget summary = login.GetComponentsInChildren<CommandersAndReportListWidget>(true).Single();
+            UIEventListener viewAll = MapGame.Field<UIEventListener>(summary, "_viewAllButton");
+            Assert.True(_game.Run(() => viewAll.gameObject.activeInHierarchy), "no attack in the login report");
+            MapGame.Click(viewAll);
+
+            ReportsList list = _game.Screen<ReportsList>();
+            BattleScoutReportView view = list.GetComponentInChildren<BattleScoutReportView>();
+            BattleReportListItem item = null;
+            Assert.True(_game.Run(() => (item = view.GetComponentsInChildren<BattleReportListItem>().FirstOrDefault(i => i.ReportId == battle)) != null),
+                "the battle is not listed");
+            Assert.Contains(view.GetComponentsInChildren<ScoutReportListItem>(), s => s.ScoutReportData.TargetId == npc.Id);
+            MapGame.Click(item);
+            BattleReportUI report = _game.Screen<BattleReportUI>();
+            Assert.True(_game.Run(() => MapGame.Field<UILabel>(report, "_opponentName").text == npc.Name), "the report does not show " + npc.Name);
+
+            MapGame.Click(MapGame.Field<UIEventListener>(report, "_closeButton"));
+            MapGame.Click(MapGame.Field<UIImageButton>(list, "_closeButton"));
+            MapGame.Click(MapGame.Field<UIEventListener>(summary, "_confirmButton"));
+            Assert.True(_game.Run(() => !login.gameObject.activeInHierarchy && !list.gameObject.activeInHierarchy), "the reports stayed open");
+        }
+        // Job 22 (shrines): a tap on a free shrine near our kingdom opens its screen with the commander chosen; its attack button
+        // sends him to take it (conquer_tile); its "view shrines" opens the shrine window listing the realm's shrines (get_shrine_tiles).
+        [Fact]
+        public void AShrineIsAttackedAndTheShrineWindowListsTheRealmsShrines()
+        {
+            _game.ReadyCommander();
+            _game.OpenMap();
+            RealmData realm = _game.Service<RealmService>().GetRealmData();
+            Tile tile = Enumerable.Range(-30, 61).SelectMany(dx => Enumerable.Range(-30, 61).Select(dy => realm.GetTile(_game.Me.X + dx, _game.Me.Y + dy)))
+                .Where(t => t != null && t.IsConquerable() && t.ConquerableTileData.Type == ConquerableType.Shrine && t.ConquerableTileData.State == ConquerableTileState.UNOCCUPIED)
+                .OrderBy(t => System.Math.Abs(t.Point.X - _game.Me.X) + System.Math.Abs(t.Point.Y - _game.Me.Y)).First();
+            _game.TapTile(tile.Point.X, tile.Point.Y);
+            ShrineAttackScreen screen = _game.Screen<ShrineAttackScreen>();
+            UINetworkImageButton attack = MapGame.Field<UINetworkImageButton>(screen, "_tileAttackButton");
+            Assert.True(_game.Run(() => attack.GetState() == UINetworkImageButton.State.kNormal), "no commander chosen");
+            MapGame.Click(attack);
+            Assert.True(_game.Run(() => _game.Server(() => _game.Me.Commander(1)["deployment_data"] != null)), "no march");
+            Assert.Equal(tile.Point.X + ":" + tile.Point.Y, _game.Server(() => (string)_game.Me.Commander(1)["deployment_data"]["target_data"]["target_id"]));
+
+            MapGame.Click(MapGame.Field<UIEventListener>(screen, "_viewShrinesButton"));
+            ShrineWindow window = _game.Screen<ShrineWindow>();
+            Assert.True(_game.Run(() => window.GetComponentsInChildren<ShrineWidget>().Length > 0), "no list"); // (our shrines: their buffs' row)
+            MapGame.Click(MapGame.Field<RadioButton>(window, "_attackReportsButton")); // (the realm's shrines)
+            Assert.True(_game.Run(() => window.GetComponentsInChildren<ShrineWidget>().Any(w => MapGame.Field<Tile>(w, "_shrineTile")?.Point == tile.Point)),
+                "the shrine is not listed");
+
+            MapGame.Click(MapGame.Field<UIImageButton>(window, "_closeButton"));
+            Assert.True(_game.Run(() => !window.gameObject.activeInHierarchy), "the shrine window stayed open");
+            _game.Server(() => { _game.Me.Recall(1); return 0; }); // (the commander turns back, for the other tests)
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System.Linq;
+using Belvevik.Kotr.Model.WorldMap;
+using UnityEngine;
+using Xunit;
+
+namespace Belvevik.Tests.WorldMap
+{
+    [Collection("Map")]
+    public class WatchTowerTests
+    {
+        readonly MapGame _game;
+
+        public WatchTowerTests(MapGame game) { _game = game; }
+
+        // Jobs 5 and 23: a tap on our own kingdom shows its menu; its watchtower segment opens the watchtower screen (level and
+        // detection range, the next level's cost); its upgrade button starts the tower's next level on the server (start_task), and
+        // the screen then shows the upgrade under way.
+        [Fact]
+        public void OurKingdomsMenuOpensTheWatchTowerAndUpgradesIt()
+        {
+            _game.OpenMap();
+            MapPoint empty = _game.EmptyTile();
+            _game.TapTile(empty.X, empty.Y);
+            Assert.True(_game.Run(() => Object.FindObjectsOfType<RadialMenu>().All(m => m.GetState() == RadialState.kDismissed)), "a menu stayed open");
+            _game.TapTile(_game.Me.X, _game.Me.Y);
+            UserKingdomRadialMenu menu = _game.Screen<UserKingdomRadialMenu>();
+            Assert.True(_game.Run(() => menu.GetState() == RadialState.kAppearedNoSegmentSelected), "no menu for our kingdom");
+            _game.Tap("UserWatchTowerSegment", () => Object.FindObjectOfType<WatchTowerScreen>() != null);
+            WatchTowerScreen screen = _game.Screen<WatchTowerScreen>();
+            UIImageButton upgrade = MapGame.Field<UIImageButton>(screen, "_upgradeButton");
+            Assert.True(_game.Run(() => upgrade.gameObject.activeInHierarchy && upgrade.enabled), "no upgrade offered");
+
+            MapGame.Click(upgrade);
+            Assert.True(_game.Run(() => _game.Server(() => _game.Me.Tasks.Any(t => (string)t["district_name"] == "WATCHTOWER"))), "the upgrade did not start");
+            Assert.True(_game.Run(() => MapGame.Field<UILabel>(screen, "_upgradeTimeRemainingLabel").gameObject.activeInHierarchy), "the upgrade is not shown");
+            QueueWindow queue = _game.Screen<QueueWindow>(); // (the upgrade button also shows the builders' queue)
+            MapGame.Click(MapGame.Field<UIEventListener>(queue, "_eventListener"));
+            MapGame.Click(MapGame.Field<UIImageButton>(screen, "_closeButton"));
+            Assert.True(_game.Run(() => !screen.gameObject.activeInHierarchy && !queue.gameObject.activeInHierarchy), "the screens stayed open");
+        }
+    }
+}
