@@ -46,13 +46,7 @@ namespace Belvevik.Tests.Items
             return Tap(go);
         }
 
-        public GameObject Tap(GameObject go)
-        {
-            Assert.True(go != null && go.activeInHierarchy, "nothing shown to tap");
-            go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-            Run(() => false, 1);
-            return go;
-        }
+        public GameObject Tap(GameObject go) { return Game.Tap(go); }
 
         /// <summary>The cell of an inventory grid under root that shows this item (type, id, level); rows of the scroll list not bound to
         /// data (index -1, outside the view) don't count.</summary>

@@ -59,13 +59,7 @@ namespace Belvevik.Tests.Settlement
             return Tap(go);
         }
 
-        public GameObject Tap(GameObject go)
-        {
-            Assert.True(go != null && go.activeInHierarchy, "nothing shown to tap");
-            go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-            Run(() => false, 1);
-            return go;
-        }
+        public GameObject Tap(GameObject go) { return Game.Tap(go); }
 
         /// <summary>Runs frames until the condition holds, else fails with what was awaited.</summary>
         public void Await(Func<bool> done, string what, double seconds = 20)

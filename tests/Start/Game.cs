@@ -76,6 +76,15 @@ namespace Belvevik.Tests.Start
             return Run(done, seconds);
         }
 
+        /// <summary>The player taps the shown object (NGUI sends it OnClick), then a second of frames passes.</summary>
+        public GameObject Tap(GameObject go)
+        {
+            Assert.True(go != null && go.activeInHierarchy, "nothing shown to tap");
+            go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            Run(() => false, 1);
+            return go;
+        }
+
         /// <summary>A game service (SettlementService, GameService, ...) of the running game.</summary>
         public static T Service<T>() where T : Belvevik.Server.Api.GSService { return KotrContext.Instance.ServerContext.Api.Services.GetService<T>(); }
 
