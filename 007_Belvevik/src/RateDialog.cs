@@ -27,7 +27,7 @@ public class RateDialog : MonoBehaviour, IUIManaged
         ClientConfig.GameConfig config = ClientSingleton.Instance.GameConfig;
         // Saving the bundle version records that this version was rated. The value is flushed to
         // disk before the store opens.
-        PlayerPrefs.SetString("ratedVersion", config.BundleVersion);
+        UserPrefs.SetString("ratedVersion", config.BundleVersion, true);
         PlayerPrefs.Save();
         CrossComs.RateApp();
 

@@ -348,10 +348,22 @@ public sealed partial class Player
             defender.BattleResults.Insert(0, defended);
             defender.Notify(won ? "battle_lost" : "battle_defended", won ? "notification_battle_lost" : "notification_battle_defended",
                 new JsonObject { ["attacker"] = Name, ["battle_id"] = J.S(dd["battle_report"]) });
+            if (won && SignsIn && defender.SignsIn && (string.IsNullOrEmpty(J.S(target["districts"])) || J.S(target["districts"]).Split(',').Contains("KEEP")))
+                defender.GriefShield(J.S(dd["battle_report"]), at);
         }
         c["state"] = RETURNING;
         dd["travel_start"] = J.Ts(at);
         W.MapChanged = W.Now;
+    }
+
+    /// <summary>Kingdoms of accounts that sign in; the NPC kingdoms (nobody's) neither get nor cause a grief shield.</summary>
+    bool SignsIn { get { return W.Accounts.TryGetValue(Id, out InstanceAccount a) && a.MasterId != null; } }
+
+    /// <summary>A player whose keep another player took is shielded for the shield level's active duration and told so (grief_shield names the battle).</summary>
+    void GriefShield(string battle, DateTime at)
+    {
+        Kingdom["shield_expiry"] = J.Ts(at.AddSeconds(J.I(Config["shield_config"]["levels"][0]["active_duration"])));
+        Notify("grief_shield", "notification_grief_shield", new JsonObject { ["battle_id"] = battle });
     }
 
     /// <summary>A lost battle leaves the targeted districts' last upgrade damaged and their built walls down.</summary>

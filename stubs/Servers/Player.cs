@@ -164,6 +164,7 @@ public sealed partial class Player
             Kingdom["level"] = Level + 1;
             Kingdom["level_start_xp"] = end;
             Kingdom["level_end_xp"] = end * 2;
+            Notify("level_up", "notification_level_up", new JsonObject { ["level"] = Level.ToString(), ["premium_currency"] = "0" });
         }
     }
 

@@ -5,6 +5,7 @@ using System.Reflection;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Context;
+using Belvevik.Shared.Utility.Locale;
 using Belvevik.Tests.Start;
 using StandIn.Servers;
 using UnityEngine;
@@ -95,6 +96,33 @@ namespace Belvevik.Tests.Progression
                 Await(() => (go = Shown(name)) != null, name + " shown", 10);
                 return Tap(go);
             }
+
+            /// <summary>The player opens the options from the HUD and taps one of its categories (by its data's title).</summary>
+            public OptionsPanel OpenOptions(string category)
+            {
+                Tap("OptionsButton");
+                OptionsPanel options = null;
+                CategoryBadge badge = null;
+                Await(() => (options = Shown<OptionsPanel>()) != null && (badge = options.GetComponentsInChildren<CategoryBadge>()
+                    .FirstOrDefault(b => b.GetComponentsInChildren<UILabel>().Any(l => l.text == L10NUtils.Localize(category)))) != null, "the options' " + category + " badge");
+                Tap(Field(badge, "_button"));
+                return options;
+            }
+
+            /// <summary>The shown row of that kind whose label reads the text key, once the category has built it.</summary>
+            public T Row<T>(OptionsPanel options, string text) where T : Component
+            {
+                T row = null;
+                Await(() => (row = options.GetComponentsInChildren<T>().FirstOrDefault(r => Field(r, "_label").GetComponent<UILabel>().text == L10NUtils.Localize(text))) != null, "the " + text + " row");
+                return row;
+            }
+        }
+
+        /// <summary>The object of a script's serialized field (a GameObject or a component's).</summary>
+        public static GameObject Field(Component ui, string name)
+        {
+            object value = ui.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ui);
+            return value as GameObject ?? ((Component)value).gameObject;
         }
     }
 

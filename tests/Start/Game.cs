@@ -131,6 +131,8 @@ namespace Belvevik.Tests.Start
         {
             Application.platform = RuntimePlatform.Android;
             EngineLoop.Reset();
+            // NGUI's Localization made anew by a script's OnDisable during that teardown lives on in its own static: gone too.
+            if (Localization.isActive) UnityEngine.Object.DestroyImmediate(Localization.instance.gameObject);
             SynchronizationContext.SetSynchronizationContext(null);
             foreach (KeyValuePair<FieldInfo, object> s in s_statics)
             {

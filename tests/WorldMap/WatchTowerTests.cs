@@ -33,6 +33,16 @@ namespace Belvevik.Tests.WorldMap
             MapGame.Click(upgrade);
             Assert.True(_game.Run(() => _game.Server(() => _game.Me.Tasks.Any(t => (string)t["district_name"] == "WATCHTOWER"))), "the upgrade did not start");
             Assert.True(_game.Run(() => MapGame.Field<UILabel>(screen, "_upgradeTimeRemainingLabel").gameObject.activeInHierarchy), "the upgrade is not shown");
+
+            // The map draws the tower's detection circle around our kingdom (WatchTowerManager and its own mediator); the free
+            // finish-now completes the upgrade (speedup_task) and the circle grows to the new level's range.
+            WatchTowerManager tower = Object.FindObjectOfType<WatchTowerManager>();
+            Transform circle = MapGame.Field<GameObject>(tower, "_watchTowerR1").transform;
+            float range = tower.R1, scale = circle.localScale.x;
+            Assert.Equal(new MapPoint(_game.Me.X, _game.Me.Y), tower.KingdomLocation);
+            Assert.True(range > 0 && scale > 0, "no circle drawn");
+            MapGame.Click(MapGame.Field<UIEventListener>(MapGame.Field<PremiumButton>(screen, "_finishNowButton"), "_eventListener"));
+            Assert.True(_game.Run(() => tower.R1 > range && circle.localScale.x > scale), "the map's circle did not grow");
             QueueWindow queue = _game.Screen<QueueWindow>(); // (the upgrade button also shows the builders' queue)
             MapGame.Click(MapGame.Field<UIEventListener>(queue, "_eventListener"));
             MapGame.Click(MapGame.Field<UIImageButton>(screen, "_closeButton"));

@@ -104,7 +104,10 @@ namespace UnityEngine
 
         public static void Quit() { EngineLoop.ApplicationQuit(); }
 
-        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+        /// <summary>The addresses the game asked the device to open, in order (no browser here).</summary>
+        public static System.Collections.Generic.List<string> OpenedURLs { get; } = new System.Collections.Generic.List<string>();
+
+        public static void OpenURL(string url) { OpenedURLs.Add(url); Debug.Log("Application.OpenURL: " + url); }
 
         public static void ExternalCall(string functionName, params object[] args) { }
     }
