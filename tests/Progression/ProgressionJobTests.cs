@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Services;
@@ -60,23 +59,9 @@ namespace Belvevik.Tests.Progression
             Assert.Null(ProgressionGame.Service<NotificationService>().PeekNotification());
         }
     
-        static GameObject Field(Component ui, string name)
-        {
-            object value = ui.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ui);
-            return value as GameObject ?? ((Component)value).gameObject;
-        }
+        static GameObject Field(Component ui, string name) { return ProgressionGame.Field(ui, name); }
 
-        // The player opens the options from the HUD and one of its categories (by its data's title).
-        OptionsPanel OpenOptions(string category)
-        {
-            _game.Tap("OptionsButton");
-            OptionsPanel options = null;
-            CategoryBadge badge = null;
-            _game.Await(() => (options = ProgressionGame.Shown<OptionsPanel>()) != null
-                && (badge = options.GetComponentsInChildren<CategoryBadge>().FirstOrDefault(b => b.GetComponentsInChildren<UILabel>().Any(l => l.text == L10NUtils.Localize(category)))) != null, "the options' " + category + " badge");
-            _game.Tap(Field(badge, "_button"));
-            return options;
-        }
+        OptionsPanel OpenOptions(string category) { return new ProgressionGame.Taps(_game.Game).OpenOptions(category); }
 
         void CloseOptions(OptionsPanel options)
         {
@@ -92,8 +77,7 @@ namespace Belvevik.Tests.Progression
             // The start subscribed the device to the default topic (the preference is on by default).
             _game.Await(() => ServerTopics().Count == 1, "the default topic subscribed");
             OptionsPanel options = OpenOptions("options_settings");
-            RowCheckboxWidget row = null;
-            _game.Await(() => (row = options.GetComponentsInChildren<RowCheckboxWidget>().FirstOrDefault(r => Field(r, "_label").GetComponent<UILabel>().text == L10NUtils.Localize("options_push_notifications"))) != null, "the push notifications row");
+            RowCheckboxWidget row = new ProgressionGame.Taps(_game.Game).Row<RowCheckboxWidget>(options, "options_push_notifications");
             UIToggle box = Field(row, "_checkbox").GetComponent<UIToggle>();
             Assert.True(box.isChecked);
 
@@ -112,8 +96,7 @@ namespace Belvevik.Tests.Progression
             InputAlert dialog = null;
             void OpenNameDialog()
             {
-                RowButtonWidget change = null;
-                _game.Await(() => (change = options.GetComponentsInChildren<RowButtonWidget>().FirstOrDefault(r => Field(r, "_label").GetComponent<UILabel>().text == L10NUtils.Localize("options_change_name"))) != null, "the change name row");
+                RowButtonWidget change = new ProgressionGame.Taps(_game.Game).Row<RowButtonWidget>(options, "options_change_name");
                 _game.Tap(Field(change, "_button"));
                 _game.Await(() => (dialog = ProgressionGame.Shown<InputAlert>()) != null, "the name dialog");
             }

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using Belvevik.Kotr.Context;
 using Belvevik.Gripeclient.Service;
 using Belvevik.Kotr.Events.Server;
@@ -16,52 +13,28 @@ using UnityEngine;
 
 namespace Belvevik.Tests.Requests
 {
-    // Test plumbing: a tiny HTTP server on 127.0.0.1 that answers each request with what the test's function returns
-    // ((status, body) from the path and body) and keeps what it was sent.
+    // Test plumbing: the local server of tests/Behaviour answering each request with what the test's function returns
+    // ((status, body) from the path and body), keeping what it was sent.
     public sealed class Listener : IDisposable
     {
         public readonly List<(string Path, WebHeaderCollection Headers, string Body)> Requests = new List<(string, WebHeaderCollection, string)>();
-        readonly HttpListener _http = new HttpListener();
-        readonly Func<string, string, (int, string)> _answer;
+        readonly Belvevik.Tests.Behaviour.LocalServer _server;
 
         public Listener(Func<string, string, (int, string)> answer)
         {
-            _answer = answer;
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            _http.Prefixes.Add(Url + "/");
-            _http.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
+            _server = new Belvevik.Tests.Behaviour.LocalServer(r =>
+            {
+                string body = System.Text.Encoding.UTF8.GetString(r.Body);
+                lock (Requests) Requests.Add((r.Path, r.Headers, body));
+                return answer(r.Path, body);
+            });
         }
 
-        public string Url { get; }
+        public string Url { get { return _server.Url; } }
 
         public int Count(string path) { lock (Requests) return Requests.FindAll(r => r.Path == path).Count; }
 
-        void Serve()
-        {
-            while (_http.IsListening)
-            {
-                HttpListenerContext ctx;
-                try { ctx = _http.GetContext(); } catch (HttpListenerException) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Answer(ctx));
-            }
-        }
-
-        void Answer(HttpListenerContext ctx)
-        {
-            string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-            string path = ctx.Request.Url.AbsolutePath;
-            lock (Requests) Requests.Add((path, (WebHeaderCollection)ctx.Request.Headers, body));
-            (int status, string reply) = _answer(path, body);
-            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(reply ?? "");
-            try { ctx.Response.StatusCode = status; ctx.Response.OutputStream.Write(bytes, 0, bytes.Length); ctx.Response.Close(); }
-            catch (Exception) { } // the client gave up or the test ended
-        }
-
-        public void Dispose() { _http.Close(); }
+        public void Dispose() { _server.Dispose(); }
     }
 
     public static class Client
