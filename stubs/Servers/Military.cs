@@ -42,7 +42,7 @@ public sealed partial class Player
             ["next_level_xp"] = nextXp };
         int injured = J.Arr(c["army"]["troops"]).Sum(t => (int)J.D(t["injured_count"]));
         // The army lists every slot its level opens; an empty one holds unit 0 (the client shows slots past the list as locked).
-        for (int i = J.Arr(c["army"]["troops"]).Count; i < J.I(CommanderLevel(exp)["slots"]); i++) ((JsonArray)c["army"]["troops"]).Add(new JsonObject { ["unit_id"] = 0, ["count"] = 0, ["injured_count"] = 0 });
+        for (int i = J.Arr(c["army"]["troops"]).Count; i < J.I(CommanderLevel(exp)["slots"]); i++) ((JsonArray)c["army"]["troops"]).Add(EmptySlot());
         c["is_injured"] = injured > 0 && !J.B(c["is_healing"]);
         c["healing_costs"] = new JsonObject { ["food_cost"] = injured * 5, ["wood_cost"] = 0, ["silver_cost"] = injured * 2, ["ore_cost"] = 0, ["time"] = injured * 10 };
     }
@@ -115,7 +115,7 @@ public sealed partial class Player
         foreach (JsonNode t in J.Arr(troops))
         {
             int unit = J.I(t["unit_id"]), count = J.I(t["count"]);
-            if (unit <= 0 || count <= 0) { army.Add(new JsonObject { ["unit_id"] = 0, ["count"] = 0, ["injured_count"] = 0 }); continue; }
+            if (unit <= 0 || count <= 0) { army.Add(EmptySlot()); continue; }
             if (!pool.ContainsKey(unit)) throw GameError.Unknown("unit " + unit);
             if (pool[unit] < count) throw GameError.Resources("troops of unit " + unit);
             pool[unit] -= count;
@@ -219,6 +219,9 @@ public sealed partial class Player
 
     // The army's filled slots.
     static IEnumerable<JsonNode> Troops(JsonObject c) { return J.Arr(c["army"]["troops"]).Where(t => J.I(t["unit_id"]) > 0); }
+
+    // An army slot holding no troops (unit 0).
+    static JsonObject EmptySlot() { return new JsonObject { ["unit_id"] = 0, ["count"] = 0, ["injured_count"] = 0 }; }
 
     #endregion
 

@@ -86,7 +86,7 @@ namespace Belvevik.Tests.Progression
             {
                 ReportsList news = null;
                 Await(() => (news = Shown<ReportsList>()) != null, "the welcome news");
-                Tap(((Component)typeof(ReportsList).GetField("_confirmButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(news)).gameObject);
+                Tap(Field(news, "_confirmButton"));
                 Await(() => Shown<ReportsList>() == null, "the welcome news closed");
             }
 

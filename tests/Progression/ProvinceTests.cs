@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Text.Json.Nodes;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Service;
@@ -39,7 +38,7 @@ namespace Belvevik.Tests.Progression
                 // animation runs and the game goes on to the world map.
                 bool moved = false;
                 Belvevik.Kotr.Events.Server.MapEvents.OnMovedUpProvince += () => moved = true;
-                player.Tap(((Component)typeof(LevelupToProvince).GetField("_button", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen)).gameObject);
+                player.Tap(ProgressionGame.Field(screen, "_button"));
                 player.Await(() => moved, "the province moved up", 20);
                 player.Await(() => ProgressionGame.Shown<LevelupToProvince>() == null, "the screen closed", 20);
                 player.Await(() => ClientSingleton.Instance.TransitionManager.GetCurrentSceneName() == "worldmap" && ProgressionGame.Shown<ProvinceProgression>() == null, "the world map after the province scene", 30);

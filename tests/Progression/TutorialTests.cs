@@ -11,11 +11,6 @@ namespace Belvevik.Tests.Progression
     // Job 35 (issue 20): a new player's tutorial from the kingdom's tutorial_stage, and its skip.
     public class TutorialTests
     {
-        static GameObject Control(Component ui, string field)
-        {
-            return ((Component)ui.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ui)).gameObject;
-        }
-
         [Fact]
         public void Job35_ANewPlayersTutorialRunsItsFirstStepsAndTheSkipButtonEndsIt()
         {
@@ -29,7 +24,7 @@ namespace Belvevik.Tests.Progression
                 TutorialIntro intro = null;
                 player.Await(() => (intro = ProgressionGame.Shown<TutorialIntro>()) != null && TransitionManager.CurrentScene == "LevelProgression", "the tutorial's intro in the province scene");
                 Assert.Equal(1, tutorial.TutorialState);
-                player.Tap(Control(intro, "_button"));
+                player.Tap(ProgressionGame.Field(intro, "_button"));
 
                 // A debug build's config (its game-config's "debug"), the one whose tutorial offers the skip button.
                 typeof(GameConfig).GetProperty("IsDebug").SetValue(ClientSingleton.Instance.GameConfig, true);
@@ -37,8 +32,8 @@ namespace Belvevik.Tests.Progression
                 // Back in the settlement the advisor welcomes the player; tapping the window goes on (a debug build then offers the skip).
                 TutorialHolder holder = null;
                 player.Await(() => TransitionManager.CurrentScene == "settlement" && (holder = ProgressionGame.Shown<TutorialHolder>()) != null && holder.IsCinematicOpen, "the advisor's welcome", 30);
-                player.Tap(Control((Component)typeof(TutorialHolder).GetField("_advisorWindow", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(holder), "_listener"));
-                GameObject skip = Control(holder, "_skipButton");
+                player.Tap(ProgressionGame.Field((Component)typeof(TutorialHolder).GetField("_advisorWindow", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(holder), "_listener"));
+                GameObject skip = ProgressionGame.Field(holder, "_skipButton");
                 player.Await(() => !holder.IsCinematicOpen && skip.activeInHierarchy, "the welcome closed and the skip button shown");
 
                 // Skip: skip_tutorial is sent, the server's kingdom is past the tutorial and the client's tutorial is complete.
