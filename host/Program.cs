@@ -1,6 +1,7 @@
 // The engine's part of the start (what Unity does, here; not the game): it registers the scenes and prefabs, loads the first scene
 // and runs frames in real time until the game calls Application.Quit. A player's tap on a named object comes from the
-// command line (--tap NAME, done once when that object is shown) or from standard input ("tap NAME").
+// command line (--tap NAME, done once when that object is shown) or from standard input ("tap NAME"); the lines "pause" and
+// "resume" send the app to the background and back, as a phone does.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -17,6 +18,8 @@ namespace Belvevik.Host
         public const float FrameTime = 1f / 30f;
 
         static readonly Queue<string> s_taps = new Queue<string>();
+        static volatile bool s_pause;
+        static bool s_paused;
 
         /// <summary>dotnet run --project host [-- [--data DIR] [--resources DIR] [--tap NAME]...]: the device's data folder (player prefs, caches),
         /// the folder Resources.Load reads (default: Resources beside the program) and the player's taps.</summary>
@@ -57,6 +60,8 @@ namespace Belvevik.Host
             {
                 if (done()) return true;
                 if (clock.Elapsed.TotalSeconds > timeoutSeconds) return false;
+                if (s_pause != s_paused) EngineLoop.ApplicationPause(s_paused = s_pause);
+                if (s_paused) { Thread.Sleep(10); frames = (long)(clock.Elapsed.TotalSeconds / FrameTime); continue; }
                 EngineLoop.Frame(FrameTime);
                 if (Application.loadedLevelName != s_scene) Console.WriteLine("[host] scene " + (s_scene = Application.loadedLevelName));
                 Tap();
@@ -71,6 +76,12 @@ namespace Belvevik.Host
         public static void QueueTap(string name)
         {
             lock (s_taps) s_taps.Enqueue(name);
+        }
+
+        /// <summary>The app goes to the background (true: no frames run) or comes back (false), before the next frame.</summary>
+        public static void Pause(bool paused)
+        {
+            s_pause = paused;
         }
 
         static string s_scene = "";
@@ -102,6 +113,7 @@ namespace Belvevik.Host
             {
                 string[] words = line.Trim().Split(' ', 2);
                 if (words.Length == 2 && words[0] == "tap") QueueTap(words[1].Trim());
+                else if (words[0] == "pause" || words[0] == "resume") Pause(words[0] == "pause");
             }
         }
     }

@@ -5,13 +5,15 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Cymetec;
 using Cymetec.Platform.MessagePack;
+using Belvevik.Tests.Start;
 using UnityEngine;
 using Xunit;
+using HostProgram = Belvevik.Host.Program;
 
 namespace Belvevik.Tests.Behaviour
 {
     // Job 47: events tracked through CymetecPlatform are batched by AnalyticsService and posted to the collector that the
-    // platform config's TitanUrl names (here a local receiver), after the device registers there.
+    // platform config's TitanUrl names (here a local receiver in place of the stand-in collector), after the device registers there.
     public class AnalyticsTests : IDisposable
     {
         readonly List<LocalServer.Request> _posts = new List<LocalServer.Request>();
@@ -36,10 +38,15 @@ namespace Belvevik.Tests.Behaviour
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));
                 File.Copy(file, copy);
             }
-            string config = Path.Combine(_dir, "CymetecPlatformConfig.json");
-            File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "\"_titanUrl\":\\s*\"[^\"]*\"", "\"_titanUrl\": \"" + _collector.Url + "/analytics\""));
+            PointAtCollector(_dir);
             EngineLoop.ResourcesRoot = _dir;
             EngineLoop.PersistentDataPath = Path.Combine(_dir, "data");
+        }
+
+        void PointAtCollector(string resources)
+        {
+            string config = Path.Combine(resources, "CymetecPlatformConfig.json");
+            File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "\"_titanUrl\":\\s*\"[^\"]*\"", "\"_titanUrl\": \"" + _collector.Url + "/analytics\""));
         }
 
         public void Dispose()
@@ -63,23 +70,23 @@ namespace Belvevik.Tests.Behaviour
 
         int PostCount { get { lock (_posts) return _posts.Count; } }
 
+        // From the start: the engine's OnApplicationPause(false) has ClientSingleton track the app's open; the batch waits for the
+        // flush period, but the player's sending the game to the background (the host's "pause") posts it with the device token.
         [Fact]
-        public void ATrackedEventWaitsForTheFlushPeriodAndGoesOutInOneBatchWithTheDeviceToken()
+        public void TheStartTracksTheAppOpenWhichThePauseSendsWithTheDeviceToken()
         {
-            CymetecPlatform platform = Registered();
-            platform.TrackCustomEvent("Quest_Done", "Quest", 7);
-
-            EngineLoop.RunUntil(() => Time.time > 100, 20, 1f);
+            using Game game = new Game(g => PointAtCollector(g.ResourcesRoot));
+            Assert.True(game.Run(() => AnalyticsService.Instance.DeviceToken != null, 20));
             Assert.Equal(0, PostCount);
-            Assert.True(EngineLoop.RunUntil(() => PostCount > 0, 20, 1f));
+            HostProgram.Pause(true);
+            Assert.True(game.Run(() => PostCount > 0, 20));
 
             EventBatch batch = Posted(0);
-            Assert.Equal("device-1", batch.DeviceToken);
-            Assert.Equal(1, batch.Sequence);
-            Assert.Equal(7L, batch.Events.Single(e => e.Name == "quest_done").Parameters["quest"]);
-            Assert.Contains(batch.Events, e => e.Name == "sys.install");
+            Assert.Equal(("device-1", 1), (batch.DeviceToken, batch.Sequence));
+            Assert.Equal(false, batch.Events.Single(e => e.Name == "sys.app_open").Parameters["is_warm_start"]);
             Assert.Equal(("/analytics/event", "standin-titan-key"), (_posts[0].Path, _posts[0].Headers["x-cymetec-titan-auth"]));
-            Assert.Equal(1, PostCount);
+            HostProgram.Pause(false);
+            Assert.True(game.Run(() => AnalyticsService.Instance.NumPendingEvents > 0, 5));
         }
 
         [Fact]

@@ -300,12 +300,14 @@ namespace UnityEngine
 
         internal static void EndAsset() { s_assetDepth--; }
 
-        // Awake (once) and OnEnable (when enabled) for a script whose object is active in the hierarchy.
+        // Awake (once) and OnEnable (when enabled) for a script whose object is active in the hierarchy; after its first Awake
+        // (and OnEnable) the script gets OnApplicationPause(false), as Unity sends it to each script as its object starts.
         static void Awaken(MonoBehaviour mb)
         {
             if (mb._destroyed || mb._deferred || mb.gameObject._isAsset) return;
             ScriptInfo info = ScriptInfo.Of(mb.GetType());
-            if (!mb._awoken)
+            bool first = !mb._awoken;
+            if (first)
             {
                 mb._awoken = true;
                 if (info.Awake != null) Invoke(mb, info.Awake, null);
@@ -315,6 +317,7 @@ namespace UnityEngine
                 mb._onEnableCalled = true;
                 if (info.OnEnable != null) Invoke(mb, info.OnEnable, null);
             }
+            if (first && info.OnApplicationPause != null && !mb._destroyed) Invoke(mb, info.OnApplicationPause, new object[] { false });
         }
 
         static void Disable(MonoBehaviour mb)
@@ -634,6 +637,17 @@ namespace UnityEngine
                     foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (m.Name == name && m.GetParameters().Length == parameters && !m.IsGenericMethodDefinition && !m.IsAbstract) return m;
                 return null;
+            }
+        }
+
+        /// <summary>The app goes to the background (true) or comes back (false): OnApplicationPause to every awoken script, as Unity sends it.</summary>
+        public static void ApplicationPause(bool paused)
+        {
+            foreach (MonoBehaviour mb in s_behaviours.ToArray())
+            {
+                if (mb._destroyed || !mb._awoken) continue;
+                MethodInfo m = ScriptInfo.Of(mb.GetType()).OnApplicationPause;
+                if (m != null) Invoke(mb, m, new object[] { paused });
             }
         }
 
