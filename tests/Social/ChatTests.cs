@@ -36,9 +36,12 @@ namespace Belvevik.Tests.Social
             ChatScreen chat = g.Until(() => Shown<ChatScreen>());
             Assert.True(g.Tap(Child(chat, "_regionalChatButton"), () => Said(chat, "Wanderer", "hello from before"), 60), "the realm's history is not shown");
 
-            // The player writes on the realm; the other client reads it, from the player's kingdom.
+            // The player writes on the realm (Return on the still empty input first sends nothing); the other client reads it, from
+            // the player's kingdom.
+            Type(chat, "");
             Type(chat, "hi realm");
             Assert.True(g.Run(() => wanderer.Heard(realm, me, "hi realm")), "the realm message did not arrive");
+            Assert.Equal(new[] { "hi realm" }, wanderer.Messages.Where(m => m.Sender == me).Select(m => m.Text));
             Assert.Equal(g.Player.Id, wanderer.Messages.Last(m => m.Text == "hi realm").CrestId);
 
             // Private messages both ways: the player's own channel gets the other's, "@name@ text" goes to the other's.

@@ -118,7 +118,7 @@ public class UIInput : MonoBehaviour
 		}
 	}
 
-	/// <summary>Typed text: '\b' deletes the last character, Return submits, any other character goes through the validator and maxChars.</summary>
+	/// <summary>Typed text: '\b' deletes the last character, Return submits (an empty field its default text), any other character goes through the validator and maxChars.</summary>
 	void OnInput(string input)
 	{
 		Init();
@@ -133,7 +133,8 @@ public class UIInput : MonoBehaviour
 			else if (c == '\r' || c == '\n')
 			{
 				UpdateLabel();
-				if (onSubmit != null) onSubmit(mText);
+				// As NGUI's input, an empty field submits the default text that its label shows.
+				if (onSubmit != null) onSubmit(string.IsNullOrEmpty(mText) ? mDefaultText : mText);
 			}
 			else if (c >= ' ')
 			{
