@@ -326,6 +326,14 @@ namespace Belvevik.Tests.Settlement
             int shown = shapes.GetComponent<UIDraggablePanel>().GetCurrentIndex();
             Assert.Equal(shapes.GetComponent<UIAtlasSpritesGrid>().GetAtlasSpriteIndexByName(before), shown);
 
+            // The player drags the shape's colours a colour on: the picker settles on the colour the drag ends nearest.
+            UIDraggablePanel colours = SettlementGame.Shown("SigilCreatorScreen(Clone)/DragPanelShapeColor").GetComponent<UIDraggablePanel>();
+            int colour = colours.GetCurrentIndex();
+            colours.Press(true);
+            colours.Drag(new Vector2(-230f, 0f));
+            colours.Press(false);
+            Assert.Equal(colour + 1, colours.GetCurrentIndex());
+
             // The next shape, then accept: update_sigil saves the new sigil, the screen closes.
             _game.Tap("SigilCreatorScreen(Clone)/_nextShapeButton");
             string picked = shapes.GetComponent<UIAtlasSpritesGrid>().GetAtlasSpriteNameByIndex(shown + 1);

@@ -14,8 +14,8 @@ public class UIDraggablePanel : MonoBehaviour
 	public delegate void OnClickWithoutDrag();
 	public delegate void OnHoverStateChanged(bool state);
 
-	/// <summary>The axes the contents move along (x horizontal, y vertical).</summary>
-	public Vector3 scale = new Vector3(0f, 1f, 0f);
+	/// <summary>The axes the contents move along (x horizontal, y vertical): both unless set, as in NGUI.</summary>
+	public Vector3 scale = Vector3.one;
 	public float scrollWheelFactor = 0.25f;
 	public float momentumAmount = 35f;
 	/// <summary>Where ResetPosition puts the view: 0 left/top, 1 right/bottom.</summary>
@@ -231,8 +231,29 @@ public class UIDraggablePanel : MonoBehaviour
 		else
 		{
 			if (!mDragged && onClickWithoutDrag != null) onClickWithoutDrag();
-			RestrictWithinBounds(false);
+			// A picker (the grid on the panel itself) settles on the cell that the drag left nearest the view's centre.
+			if (mDragged && GetComponent<UIGrid>() != null) SnapToGridIndex(NearestCell());
+			else RestrictWithinBounds(false);
 		}
+	}
+
+	/// <summary>The index (among the grid's active children) of the cell nearest the view's centre along the moving axes.</summary>
+	int NearestCell()
+	{
+		Transform gt = GetComponent<UIGrid>().transform;
+		Vector4 clip = panel != null ? panel.clipRange : Vector4.zero;
+		int nearest = 0;
+		float best = float.MaxValue;
+		for (int i = 0, n = 0; i < gt.childCount; ++i)
+		{
+			Transform child = gt.GetChild(i);
+			if (!child.gameObject.activeSelf) continue;
+			Vector3 d = transform.InverseTransformPoint(child.position) - new Vector3(clip.x, clip.y, 0f);
+			float distance = Mathf.Abs(d.x * scale.x) + Mathf.Abs(d.y * scale.y);
+			if (distance < best) { best = distance; nearest = n; }
+			n++;
+		}
+		return nearest;
 	}
 
 	/// <summary>A drag on the contents: they follow it along the moving axes.</summary>
