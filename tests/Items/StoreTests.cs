@@ -1,4 +1,5 @@
 using System.Linq;
+using Belvevik.Tests.Start;
 using UnityEngine;
 using Xunit;
 
@@ -10,15 +11,19 @@ namespace Belvevik.Tests.Items
         readonly ItemsGame _g;
         public StoreTests(ItemsGame g) { _g = g; }
 
-        // Job 30: the HUD's gold chest opens the store, which lists the store's gold packs. A purchase ends unpaid (the store answers
-        // so) and the screen says so; a purchase this test sets in the store sends its receipt, which the platform refuses.
+        // Job 30: the HUD's gold chest opens the store, which lists the store's gold packs at the store's prices. A purchase ends
+        // unpaid (the store answers so) and the screen says so; a purchase this test sets in the store sends its receipt, which the
+        // platform refuses.
         [Fact]
         public void TheStoreListsGoldAndPurchasesEndUnpaid()
         {
-            _g.BackToSettlement();
+            // The player starts the game again (continue) and opens the store at once, in the game's first seconds.
+            _g.Game.Restart("_mainInteractionButton");
+            Assert.True(_g.Run(() => Application.loadedLevelName == "settlement" && Game.Label("_playerName") != "", 90));
             int gold = _g.Player.Res("premium_currency");
             GameObject store = OpenStore();
-            Assert.Equal(new[] { "100", "550", "1,200" }, store.GetComponentsInChildren<BuyGoldRow>().Select(r => r.transform.Find("_qtyLabel").GetComponent<UILabel>().text));
+            Assert.Equal(new[] { "100", "550", "1,200" }, Row(store, "_qtyLabel"));
+            Assert.Equal(new[] { "0.99 USD", "4.99 USD", "9.99 USD" }, Row(store, "_priceLabel"));
 
             _g.Tap("_buyButtonListener", store.GetComponentInChildren<BuyGoldRow>().gameObject);
             GameObject alert = Alert("transaction_error");
@@ -33,6 +38,11 @@ namespace Belvevik.Tests.Items
             Assert.Equal("general error", alert.transform.Find("_body").GetComponent<UILabel>().text);
             _g.Tap("_confirmButtonCenter", alert);
             Assert.Equal(gold, _g.Player.Res("premium_currency"));
+        }
+
+        static string[] Row(GameObject store, string label)
+        {
+            return store.GetComponentsInChildren<BuyGoldRow>().Select(r => r.transform.Find(label).GetComponent<UILabel>().text).ToArray();
         }
 
         GameObject OpenStore()

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using Newtonsoft.Json.Linq;
 using SimpleJSON;
 using UnityEngine;
 
@@ -35,15 +36,20 @@ public static class Unibiller
 	public static PurchasableItem[] AllPurchasableItems { get { return _items; } }
 
 	/// <summary>
-	/// Every defined product is available, with the currency and country of the device's region.
+	/// Every defined product is available, with the country of the device's region, priced as the store's catalogue (the
+	/// resource "unibillStore": {"currency", "prices": {product id: price}}) sets it; a product it doesn't price has none.
 	/// </summary>
 	public static void Initialise(List<ProductDefinition> definitions)
 	{
 		RegionInfo region = RegionInfo.CurrentRegion;
+		TextAsset file = Resources.Load("unibillStore", typeof(TextAsset)) as TextAsset;
+		JObject catalogue = file != null ? JObject.Parse(file.text) : new JObject();
+		string currency = (string)catalogue["currency"] ?? region.ISOCurrencySymbol;
 		List<PurchasableItem> items = new List<PurchasableItem>();
 		foreach (ProductDefinition definition in definitions)
 		{
-			items.Add(new PurchasableItem(definition.PlatformSpecificId, region.ISOCurrencySymbol, region.TwoLetterISORegionName));
+			decimal? price = (decimal?)catalogue["prices"]?[definition.PlatformSpecificId];
+			items.Add(new PurchasableItem(definition.PlatformSpecificId, currency, region.TwoLetterISORegionName, price));
 		}
 		_items = items.ToArray();
 		if (onBillerReady != null)

@@ -26,7 +26,8 @@ namespace Belvevik.Kotr.View.Hud.Mediators
         private float               _lastTimeNotifyUnityOfAllPendingTransactions = 0.0f;
         private float               _timeToWaitForNotify = 8.0f;
         private float               _timeToWaitForRetryNotify = 25.0f;
-        private float               _lastTimeRequestedFreshPremiumItems;
+        // Never requested yet, so the first request goes out even in the app's first 10 seconds.
+        private float               _lastTimeRequestedFreshPremiumItems = float.NegativeInfinity;
         private float               _lastTimeGotFreshPremiumItems;
 
         private InprogressPurchase  _inprogressPurchase;
