@@ -167,6 +167,7 @@ public static class GameServer
                     ?? throw GameError.Unknown("camp at " + J.I(req["x"]) + ":" + J.I(req["y"]));
                 me.Deploy(J.I(req["squad_id"]), Player.PVE, req["path"], new JsonObject { ["target_id"] = J.S(camp["id"]),
                     ["level"] = J.I(camp["level"]).ToString(), ["type"] = J.S(camp["resource_type"]) });
+                me.TutorialStep(4);
                 resp["pending_battles"] = me.PendingBattles();
                 break;
             case "conquer_tile":

@@ -164,7 +164,12 @@ public sealed partial class Player
             Kingdom["level"] = Level + 1;
             Kingdom["level_start_xp"] = end;
             Kingdom["level_end_xp"] = end * 2;
-            Notify("level_up", "notification_level_up", new JsonObject { ["level"] = Level.ToString(), ["premium_currency"] = "0" });
+            // A level that starts the static model's next province (its world band) makes the province move due.
+            bool province = J.Arr(Config["map_config"]["world_bands"]).Skip(1).Any(b => J.I(b["0000"]) == Level);
+            int world = J.I(W.StaticModel["map_data"]["world_size"]);
+            if (province) Kingdom["state"] = 1;
+            Notify(province ? "province_up" : "level_up", province ? "notification_province_up" : "notification_level_up", new JsonObject { ["level"] = Level.ToString(),
+                ["premium_currency"] = "0", ["world_x"] = (X / world).ToString(), ["world_y"] = (Y / world).ToString() });
         }
     }
 
@@ -184,6 +189,7 @@ public sealed partial class Player
             d["item_count"] = made - taken;
             d["date_modified"] = J.Ts(W.Now);
             harvested[entry.Key] = new JsonObject { ["harvest_amount"] = taken };
+            if (entry.Key == "TIMBER_PRODUCTION") TutorialStep(0);
         }
         Kingdom["last_harvest_time"] = J.Ts(W.Now);
         return harvested;
@@ -299,6 +305,7 @@ public sealed partial class Player
         }
         Tasks.Add(new JsonObject { ["queue"] = queue, ["task_id"] = ++_taskId, ["item_id"] = item, ["item_type"] = itemType,
             ["item_count"] = amount, ["district_name"] = districtId, ["duration"] = duration, ["start_time"] = J.Ts(W.Now) });
+        if (queue != RESEARCHER) TutorialStep(queue == BUILDER ? 1 : 3);
     }
 
     JsonObject Task(int queue, int taskId)
@@ -324,6 +331,7 @@ public sealed partial class Player
             JsonObject s = (JsonObject)Config["speedup_config"];
             double rate = J.D(s[queue == RECRUITER ? "spawn_cost" : queue == RESEARCHER ? "equipment_cost" : "tier_1_upgrade_cost"]);
             PayGold((int)Math.Ceiling(remaining * rate));
+            if (queue == BUILDER) TutorialStep(2);
         }
         Tasks.Remove(task);
         int item = J.I(task["item_id"]);
@@ -370,6 +378,13 @@ public sealed partial class Player
             d["production_per_ms"] = J.D(d["production_per_ms"]) * 1.25;
             if (SpecMod(spec, "item_cap") > 0) d["item_cap"] = (int)SpecMod(spec, "item_cap");
             if (SpecMod(spec, "worker_cap") > 0) d["worker_cap"] = (int)SpecMod(spec, "worker_cap");
+        }
+        // An objective named for building in this district ("build_keep") is completed: its reward can be claimed.
+        JsonObject objective = Kingdom["current_objectives"]?["objectives"]?["build_" + districtId.ToLowerInvariant()] as JsonObject;
+        if (objective != null && objective["reward_id"] == null)
+        {
+            objective["reward_id"] = J.S(objective["objective_id"]);
+            Notify("objective_complete", "notification_objective_complete", new JsonObject { ["objective_id"] = J.S(objective["objective_id"]) });
         }
         foreach (JsonNode unit in J.Arr(spec["abilities"]))
         {
@@ -437,7 +452,7 @@ public sealed partial class Player
         }
         else if (objectives != null)
         {
-            KeyValuePair<string, JsonNode> o = objectives.FirstOrDefault(x => J.S(x.Value["reward_id"]) == rewardId || x.Key == rewardId);
+            KeyValuePair<string, JsonNode> o = objectives.FirstOrDefault(x => J.S(x.Value["reward_id"]) == rewardId);
             if (o.Value == null) throw GameError.Unknown("reward " + rewardId);
             reward = o.Value["reward"].DeepClone();
             objectives.Remove(o.Key);
@@ -447,6 +462,16 @@ public sealed partial class Player
         foreach (string r in ResourceNames) AddRes(r, J.I(reward[r + "_amount"]));
         AddXp(J.I(reward["xp_amount"]));
         if (notification != null) Notifications.RemoveAll(n => J.S(n["uuid"]) == notification);
+    }
+
+    /// <summary>
+    /// The player has done what a stage of the tutorial (TutorialManager.CreateTree) waits for: harvested timber (0), started a
+    /// building (1), sped it up (2), started recruits (3), sent an army on a camp (4). The next stage's bit of tutorial_stage is
+    /// set; the last step ends the tutorial (all bits, as skip_tutorial).
+    /// </summary>
+    public void TutorialStep(int step)
+    {
+        if (J.I(Kingdom["tutorial_stage"]) == (1 << step) - 1) Kingdom["tutorial_stage"] = step == 4 ? int.MaxValue : (1 << (step + 1)) - 1;
     }
 
     public void AcknowledgeNotifications(JsonArray uuids)
