@@ -90,6 +90,15 @@ namespace Belvevik.Tests.Progression
                 Await(() => Shown<ReportsList>() == null, "the welcome news closed");
             }
 
+            /// <summary>The settlement's notification tree tells of a finished building in a popup; the player closes it.</summary>
+            public void CloseBuildingReady()
+            {
+                PopupWindow popup = null;
+                Await(() => (popup = Shown<PopupWindow>()) != null, "the building's popup");
+                Tap(Field(popup, "_listener"));
+                Await(() => !popup.gameObject.activeInHierarchy, "the building's popup closed");
+            }
+
             public GameObject Tap(string name)
             {
                 GameObject go = null;

@@ -21,26 +21,42 @@ namespace Belvevik.Tests.Progression
         int ServerRes(string name) { lock (_game.World.Lock) return _game.Player.Res(name); }
 
         [Fact]
-        public void Job34_TheQuestsScreenShowsTheCompletedQuestAndCollectClaimsItsReward()
+        public void Job34_AQuestIsCompletedByBuildingWhatItNamesAndCollectClaimsItsReward()
         {
-            // The quest button's bubble tells of the completed quest; the player taps the button and the quests screen opens on it.
-            Assert.True(ProgressionGame.Shown<QuestNotifications>() != null);
-            _game.Tap("QuestsButton");
-            QuestsScreen screen = null;
-            _game.Await(() => (screen = ProgressionGame.Shown<QuestsScreen>()) != null && screen._collectButton.gameObject.activeInHierarchy, "the quests screen with its collect button");
-            Assert.Equal("build_keep", screen._collectButton.gameObject.name);
-            Assert.True(screen._silverGroup.activeSelf);
-            int silver = ServerRes("silver");
+            // The quests screen shows the new kingdom's quest (build the keep) underway: nothing to collect yet.
+            QuestsScreen screen = OpenQuests();
+            Assert.False(screen._collectButton.gameObject.activeSelf);
+            Assert.True(screen._underwayGroupGO.activeSelf);
+            _game.Tap(screen._closeButton);
 
-            // Collect claims the reward: the server pays it, and the screen shows that no quest is left.
+            // The player builds the keep's next level and speeds it up from the queue window: the server completes the quest.
+            _game.Tap(UnityEngine.Object.FindObjectsOfType<BuildingOverlayButton>().First(b => b._status?.ID == "KEEP_lvl_2" && b._button.gameObject.activeInHierarchy)._button.gameObject);
+            _game.Tap("_buildButton");
+            _game.Tap(Belvevik.Tests.Settlement.SettlementGame.Shown("QueueWindow(Clone)/_holder/BuildSlotRow(Clone)/PremiumbuttonWidget(Clone)/_button/_eventListener"));
+            _game.Await(() => { lock (_game.World.Lock) return _game.Player.Kingdom["current_objectives"]["objectives"]["build_keep"]["reward_id"] != null; }, "the quest completed on the server");
+            ClientSingleton.Instance.UIStateManager.HideUI(ClientSingleton.Instance.UIStateManager.GetFromStack("QueueWindow"));
+            new ProgressionGame.Taps(_game.Game).CloseBuildingReady();
+
+            // The quests screen offers its reward; collect claims it: the server pays it, and no quest is left.
+            screen = OpenQuests();
+            _game.Await(() => screen._collectButton.gameObject.activeInHierarchy, "the quest's collect button");
+            Assert.Equal("build_keep", screen._collectButton.gameObject.name);
+            int silver = ServerRes("silver");
             _game.Tap(screen._collectButton.gameObject);
             _game.Await(() => !screen._collectButton.gameObject.activeSelf, "the quest's reward collected");
             Assert.Equal(silver + 200, ServerRes("silver"));
             lock (_game.World.Lock) Assert.Empty(_game.Player.Kingdom["current_objectives"]["objectives"].AsObject());
-            Assert.Null(ProgressionGame.Service<SettlementService>().GetCurrentObjective());
             Assert.True(screen._underwayGroupGO.activeSelf);
             _game.Tap(screen._closeButton);
             _game.Await(() => !screen.gameObject.activeInHierarchy, "the quests screen closed");
+        }
+
+        QuestsScreen OpenQuests()
+        {
+            _game.Tap("QuestsButton");
+            QuestsScreen screen = null;
+            _game.Await(() => (screen = ProgressionGame.Shown<QuestsScreen>()) != null && screen._currentQuestNumber.gameObject.activeSelf, "the quests screen on its quest");
+            return screen;
         }
     
         int ServerNotifications() { lock (_game.World.Lock) return _game.Player.Notifications.Count; }

@@ -1,4 +1,4 @@
-using System.Text.Json.Nodes;
+using System.Linq;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Services;
@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Belvevik.Tests.Progression
 {
-    // Job 36 (issue 20): a level that takes the kingdom to the next province, in a game of its own.
+    // Job 36 (issues 20, 25): a level that takes the kingdom to the next province, in a game of its own.
     public class ProvinceTests
     {
         [Fact]
@@ -19,18 +19,20 @@ namespace Belvevik.Tests.Progression
                 var player = new ProgressionGame.Taps(game);
                 player.CloseWelcomeNews();
 
-                // The game server finds the kingdom ready for the next province: its state and a province_up notification.
-                lock (game.World.Lock)
-                {
-                    game.Player.Kingdom["state"] = (int)KingdomState.ProvinceUpRequired;
-                    game.Player.Notify("province_up", "notification_province_up", new JsonObject { ["world_x"] = "0", ["world_y"] = "0", ["level"] = "5", ["premium_currency"] = "50" });
-                }
-                bool synced = false;
-                Game.Service<GameService>().ForceSyncWithGameServer(new Belvevik.Kotr.Utility.CallbackContainer<int>(r => synced = true, e => synced = true));
+                // The kingdom a few points short of level 5, where the static model's second province starts (the XP of the levels
+                // before it is more than a test plays for); the player builds the keep's next level and speeds it up: its XP takes the
+                // kingdom there, and the server makes the province move due (its state and a province_up notification).
+                lock (game.World.Lock) { game.Player.Kingdom["level"] = 4; game.Player.Kingdom["xp"] = (long)game.Player.Kingdom["level_end_xp"] - 1; }
+                player.Tap(Object.FindObjectsOfType<BuildingOverlayButton>().First(b => b._status?.ID == "KEEP_lvl_2" && b._button.gameObject.activeInHierarchy)._button.gameObject);
+                player.Tap("_buildButton");
+                player.Tap(Belvevik.Tests.Settlement.SettlementGame.Shown("QueueWindow(Clone)/_holder/BuildSlotRow(Clone)/PremiumbuttonWidget(Clone)/_button/_eventListener"));
+                lock (game.World.Lock) Assert.Equal((int)KingdomState.ProvinceUpRequired, (int)game.Player.Kingdom["state"]);
+                ClientSingleton.Instance.UIStateManager.HideUI(ClientSingleton.Instance.UIStateManager.GetFromStack("QueueWindow"));
+                player.CloseBuildingReady();
 
-                // The settlement's notification tree opens the province scene with the level-up screen.
+                // The game's periodic sync brings the notification; the settlement's notification tree opens the province scene with the level-up screen.
                 LevelupToProvince screen = null;
-                player.Await(() => synced && (screen = ProgressionGame.Shown<LevelupToProvince>()) != null, "the level-up-to-province screen", 30);
+                player.Await(() => (screen = ProgressionGame.Shown<LevelupToProvince>()) != null, "the level-up-to-province screen", 30);
                 Assert.Equal("5", Game.Label("_levelLabel"));
 
                 // Its button: HandleState acknowledges the required move (the server makes it pending), the province monitor
