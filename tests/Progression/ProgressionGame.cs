@@ -90,9 +90,16 @@ namespace Belvevik.Tests.Progression
                 Await(() => Shown<ReportsList>() == null, "the welcome news closed");
             }
 
-            /// <summary>The settlement's notification tree tells of a finished building in a popup; the player closes it.</summary>
-            public void CloseBuildingReady()
+            /// <summary>
+            /// The player builds the keep's next level, speeds it up from the queue window that opens on it and closes that window, then
+            /// the popup in which the settlement's notification tree tells of the finished building.
+            /// </summary>
+            public void BuildKeepsNextLevel()
             {
+                Tap(UnityEngine.Object.FindObjectsOfType<BuildingOverlayButton>().First(b => b._status?.ID == "KEEP_lvl_2" && b._button.gameObject.activeInHierarchy)._button.gameObject);
+                Tap("_buildButton");
+                Tap(Belvevik.Tests.Settlement.SettlementGame.Shown("QueueWindow(Clone)/_holder/BuildSlotRow(Clone)/PremiumbuttonWidget(Clone)/_button/_eventListener"));
+                Belvevik.Kotr.Services.ClientSingleton.Instance.UIStateManager.HideUI(Belvevik.Kotr.Services.ClientSingleton.Instance.UIStateManager.GetFromStack("QueueWindow"));
                 PopupWindow popup = null;
                 Await(() => (popup = Shown<PopupWindow>()) != null, "the building's popup");
                 Tap(Field(popup, "_listener"));

@@ -29,13 +29,9 @@ namespace Belvevik.Tests.Progression
             Assert.True(screen._underwayGroupGO.activeSelf);
             _game.Tap(screen._closeButton);
 
-            // The player builds the keep's next level and speeds it up from the queue window: the server completes the quest.
-            _game.Tap(UnityEngine.Object.FindObjectsOfType<BuildingOverlayButton>().First(b => b._status?.ID == "KEEP_lvl_2" && b._button.gameObject.activeInHierarchy)._button.gameObject);
-            _game.Tap("_buildButton");
-            _game.Tap(Belvevik.Tests.Settlement.SettlementGame.Shown("QueueWindow(Clone)/_holder/BuildSlotRow(Clone)/PremiumbuttonWidget(Clone)/_button/_eventListener"));
-            _game.Await(() => { lock (_game.World.Lock) return _game.Player.Kingdom["current_objectives"]["objectives"]["build_keep"]["reward_id"] != null; }, "the quest completed on the server");
-            ClientSingleton.Instance.UIStateManager.HideUI(ClientSingleton.Instance.UIStateManager.GetFromStack("QueueWindow"));
-            new ProgressionGame.Taps(_game.Game).CloseBuildingReady();
+            // The player builds the keep's next level (and speeds it up): the server completes the quest.
+            new ProgressionGame.Taps(_game.Game).BuildKeepsNextLevel();
+            lock (_game.World.Lock) Assert.Equal("build_keep", (string)_game.Player.Kingdom["current_objectives"]["objectives"]["build_keep"]["reward_id"]);
 
             // The quests screen offers its reward; collect claims it: the server pays it, and no quest is left.
             screen = OpenQuests();

@@ -1,4 +1,3 @@
-using System.Linq;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Services;
@@ -23,12 +22,8 @@ namespace Belvevik.Tests.Progression
                 // before it is more than a test plays for); the player builds the keep's next level and speeds it up: its XP takes the
                 // kingdom there, and the server makes the province move due (its state and a province_up notification).
                 lock (game.World.Lock) { game.Player.Kingdom["level"] = 4; game.Player.Kingdom["xp"] = (long)game.Player.Kingdom["level_end_xp"] - 1; }
-                player.Tap(Object.FindObjectsOfType<BuildingOverlayButton>().First(b => b._status?.ID == "KEEP_lvl_2" && b._button.gameObject.activeInHierarchy)._button.gameObject);
-                player.Tap("_buildButton");
-                player.Tap(Belvevik.Tests.Settlement.SettlementGame.Shown("QueueWindow(Clone)/_holder/BuildSlotRow(Clone)/PremiumbuttonWidget(Clone)/_button/_eventListener"));
+                player.BuildKeepsNextLevel();
                 lock (game.World.Lock) Assert.Equal((int)KingdomState.ProvinceUpRequired, (int)game.Player.Kingdom["state"]);
-                ClientSingleton.Instance.UIStateManager.HideUI(ClientSingleton.Instance.UIStateManager.GetFromStack("QueueWindow"));
-                player.CloseBuildingReady();
 
                 // The game's periodic sync brings the notification; the settlement's notification tree opens the province scene with the level-up screen.
                 LevelupToProvince screen = null;
