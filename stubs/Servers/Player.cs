@@ -331,9 +331,9 @@ public sealed partial class Player
             JsonObject s = (JsonObject)Config["speedup_config"];
             double rate = J.D(s[queue == RECRUITER ? "spawn_cost" : queue == RESEARCHER ? "equipment_cost" : "tier_1_upgrade_cost"]);
             PayGold((int)Math.Ceiling(remaining * rate));
-            if (queue == BUILDER) TutorialStep(2);
         }
         Tasks.Remove(task);
+        if (speedup && queue == BUILDER) TutorialStep(2);
         int item = J.I(task["item_id"]);
         string districtId = J.S(task["district_name"]);
         if (queue == BUILDER) CompleteUpgrade(districtId, item);
