@@ -27,7 +27,7 @@ namespace Belvevik.Tests.Progression
             QuestsScreen screen = OpenQuests();
             Assert.False(screen._collectButton.gameObject.activeSelf);
             Assert.True(screen._underwayGroupGO.activeSelf);
-            _game.Tap(screen._closeButton);
+            CloseQuests(screen);
 
             // The player builds the keep's next level (and speeds it up): the server completes the quest.
             new ProgressionGame.Taps(_game.Game).BuildKeepsNextLevel();
@@ -43,6 +43,11 @@ namespace Belvevik.Tests.Progression
             Assert.Equal(silver + 200, ServerRes("silver"));
             lock (_game.World.Lock) Assert.Empty(_game.Player.Kingdom["current_objectives"]["objectives"].AsObject());
             Assert.True(screen._underwayGroupGO.activeSelf);
+            CloseQuests(screen);
+        }
+
+        void CloseQuests(QuestsScreen screen)
+        {
             _game.Tap(screen._closeButton);
             _game.Await(() => !screen.gameObject.activeInHierarchy, "the quests screen closed");
         }
