@@ -187,11 +187,11 @@ public class CommanderActionTab : MonoBehaviour
 				_numberActions++;
 			}
 
-			// Recall is offered for a subset of the map states; RETURNING and TRAVELLING
+			// Recall is offered for a subset of the map states; RETURNING and ATTACKING
 			// get no recall.
 			if( data.Commander.State == CommanderState.GATHERING ||
 				data.Commander.State == CommanderState.HOLDING ||
-				data.Commander.State == CommanderState.ATTACKING)
+				data.Commander.State == CommanderState.TRAVELLING)
 			{
 				AddDivider(rowItems);
 				

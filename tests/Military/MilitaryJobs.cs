@@ -181,6 +181,10 @@ namespace Belvevik.Tests.MilitaryJobs
             Assert.True(_game.Run(() => commanders.CommanderIsRostered(2) && Active(card, "_removeButton"), 20), "commander 2 was not put on the roster");
             Assert.Contains(2, Server(p => J.Arr(p.Military["commander_roster"]).Select(J.I).ToList()));
 
+            // Closed, the screen leaves the HUD's commanders bar showing commander 2; opened again, its card takes him off the roster.
+            Close("CommandersScreen");
+            Assert.True(_game.Run(() => Find<HUDCommanderStatusButton>(b => b.CommanderId == 2) != null, 10), "the HUD bar does not show commander 2");
+            card = Open<CommanderVisuals>("01-Commanders", "CommandersScreen", c => Label(c, "_commanderName") == "commander_name_CMD_2".Localize());
             Click(card, "_removeButton");
             Assert.True(_game.Run(() => !commanders.CommanderIsRostered(2) && Active(card, "_addButton"), 20), "commander 2 stayed on the roster");
             Assert.DoesNotContain(2, Server(p => J.Arr(p.Military["commander_roster"]).Select(J.I).ToList()));
@@ -262,13 +266,40 @@ namespace Belvevik.Tests.MilitaryJobs
             Assert.True(_game.Run(() => (panel = Find<ArmyMarkerMainPanel>(p => p.IsInfoGotYet())) != null, 20), "no army panel");
             Click(panel.GetComponentsInChildren<MapCommanderInfo>().First(), "_recallButton");
 
-            Assert.True(_game.Run(() => Server(p => J.I(p.Commander(1)["state"]) == Player.RETURNING && J.B(p.Commander(1)["deployment_data"]["recalled"])), 20), "no recall");
+            Assert.True(_game.Run(Recalled, 20), "no recall");
             Assert.True(_game.Run(() => Game.Service<CommanderService>().GetCommander(1).Commander.State == CommanderState.RETURNING && marker(true) != null, 20),
                 "the game does not show the commander coming home");
 
             // Back in the settlement, as the other tests need it, once he is home.
             _game.Run(() => Time.time > TransitionManager._lastTransitionTime + TransitionManager._cooldown);
             Assert.True(_game.Tap("_settlementImageButton", () => Application.loadedLevelName == "settlement" && Find<WorldMapManager>(m => true) == null, 30), "no settlement");
+            Home();
+
+            // Sent on a neighbour twice more, he is recalled from the commanders screen's army panel, then from the HUD bar's action tab.
+            Player npc = _game.World.PlayerByName("Southfold");
+            Server(p => { p.Attack(npc, "KEEP"); return 0; }); Sync();
+            CommanderVisuals card = Open<CommanderVisuals>("01-Commanders", "CommandersScreen", c => Label(c, "_commanderName") == "commander_name_CMD_1".Localize());
+            Click(card, "_pictureListener");
+            CommanderTargetInfo target = null;
+            Assert.True(_game.Run(() => (target = Find<CommanderTargetInfo>(t => Active(t, "_recallButton"))) != null, 10), "no recall on the army panel");
+            Click(target, "_recallButton");
+            Assert.True(_game.Run(Recalled, 20), "no recall from the army panel");
+            Close("CommandersScreen");
+            Home();
+            Server(p => { p.Attack(npc, "KEEP"); return 0; }); Sync();
+            Tap(Find<HUDCommanderStatusButton>(b => b.CommanderId == 1).gameObject);
+            CommanderActionButton recall = null;
+            Assert.True(_game.Run(() => (recall = Find<CommanderActionButton>(b => b.GetAction() == CommanderActionButton.CommanderActions.Recall)) != null, 10), "no recall on the HUD bar");
+            recall.gameObject.SendMessage("OnClick");
+            Assert.True(_game.Run(Recalled, 20), "no recall from the HUD bar");
+            Home();
+        }
+
+        bool Recalled() { return Server(p => J.I(p.Commander(1)["state"]) == Player.RETURNING && J.B(p.Commander(1)["deployment_data"]["recalled"])); }
+
+        // Runs until commander 1 is home (the game's syncs see it).
+        void Home()
+        {
             for (int i = 0; i < 30 && Game.Service<CommanderService>().GetCommander(1).Commander.State != CommanderState.IDLE; i++) { _game.Run(() => false, 1); Sync(); }
             Assert.Null(Server(p => p.Commander(1)["deployment_data"]));
         }

@@ -12,8 +12,8 @@ public class UIRoot : MonoBehaviour
 	/// <summary>The height the UI is laid out at: the screen's, or minimumHeight on a smaller screen.</summary>
 	int activeHeight { get { return Mathf.Max(Screen.height, minimumHeight); } }
 
-	/// <summary>The scale the root gives its transform, so that activeHeight fills the view (2 units high).</summary>
-	public float activeScale { get { return 2f / activeHeight; } }
+	/// <summary>UI units per screen pixel, as the game's callers read it (a screen size times activeScale is its size in UI units).</summary>
+	public float activeScale { get { return pixelSizeAdjustment; } }
 
 	/// <summary>UI pixels per screen pixel.</summary>
 	public float pixelSizeAdjustment { get { return Screen.height > 0 ? (float)activeHeight / Screen.height : 1f; } }

@@ -142,7 +142,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 				{
 					ConquerableTileService.RecallCommander(commanderId);
 				}
-				else if (commander.Commander.State == CommanderState.ATTACKING)
+				else if (commander.Commander.State == CommanderState.TRAVELLING)
 				{
 					CommanderService.RecallCommander(commanderId);
 				}
