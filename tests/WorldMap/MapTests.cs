@@ -31,6 +31,11 @@ namespace Belvevik.Tests.WorldMap
                 "no menu for the kingdom");
             Assert.Equal(npc.Name + " (level " + npc.Level + ")", footer._kingdomName.text);
             Assert.True(footer.gameObject.activeInHierarchy);
+
+            // Back in the settlement, its map button opens the map again.
+            _game.Run(() => Time.time > Belvevik.Kotr.Services.TransitionManager._lastTransitionTime + Belvevik.Kotr.Services.TransitionManager._cooldown);
+            _game.Tap("_settlementImageButton", () => !map.gameObject.activeInHierarchy);
+            Assert.Same(map, _game.OpenMap());
         }
     
 
