@@ -41,10 +41,14 @@ namespace Belvevik.Tests.AccountJobs
                 lock (game.World.Lock) Assert.Contains(saved.Methods, m => m.Source == "login" && m.Username == Email && m.Password == Password);
                 Assert.True(game.Tap("_okButton", AtSettlement));
 
-                // The next start knows the game is saved: "sign out" removes this device's sign-in method and offers a new game.
+                // The next start knows the game is saved and continues as this kingdom; the settings' "sign out" removes this device's
+                // sign-in method and the loading screen offers a new game.
                 game.Restart();
-                Assert.True(game.Run(() => Game.Label("_accountButtonLabel") == "sign_out_button".Localize()));
-                Assert.True(game.Tap("_accountButton", () => Game.Label("_mainInteractionButtonLabel") == "adhoc_start_new_button".Localize()));
+                Assert.True(game.Run(() => Game.Label("_accountButtonLabel") == "sign_out_button".Localize() && Game.Label("_usernameLabel") == name));
+                Assert.True(game.Tap("_mainInteractionButton", AtSettlement));
+                var player = new Belvevik.Tests.Progression.ProgressionGame.Taps(game);
+                player.Tap(Belvevik.Tests.Progression.ProgressionGame.Field(player.Row<RowButtonWidget>(player.OpenOptions("options_account"), "options_sign_out"), "_button"));
+                Assert.True(game.Run(() => Game.Label("_mainInteractionButtonLabel") == "adhoc_start_new_button".Localize()));
                 Assert.Equal(new[] { "login" }, Methods());
                 HostProgram.QueueTap("_mainInteractionButton");
                 Assert.True(game.Tap("_confirmButton", AtSettlement));
