@@ -35,7 +35,9 @@ namespace Belvevik.Tests.WorldMap
             MapGame.Click(viewAll);
 
             ReportsList list = _game.Screen<ReportsList>();
+            _game.Run(() => false, 1); // (its tabs start: it stays on the reports)
             BattleScoutReportView view = list.GetComponentInChildren<BattleScoutReportView>();
+            Assert.True(view != null, "the list shows its news");
             BattleReportListItem item = null;
             Assert.True(_game.Run(() => (item = view.GetComponentsInChildren<BattleReportListItem>().FirstOrDefault(i => i.ReportId == battle)) != null),
                 "the battle is not listed");
