@@ -8,6 +8,7 @@ namespace StandIn.Servers;
 public sealed partial class Player
 {
     readonly Dictionary<int, Dictionary<string, int>> _carried = new Dictionary<int, Dictionary<string, int>>();
+    double _craftLuck;
 
     #region Commanders
 
@@ -244,6 +245,8 @@ public sealed partial class Player
         c["deployment_data"] = new JsonObject { ["travel_time"] = travel, ["travel_start"] = J.Ts(W.Now),
             ["travel_path"] = new JsonObject { ["points"] = points.DeepClone() }, ["battle_report"] = W.NewId("battle"),
             ["deployment_type"] = type, ["recalled"] = false, ["target_data"] = targetData };
+        if (type == RAID) W.PlayerById(J.S(targetData["target_id"]))?.Notify("incoming_attack", "notification_incoming_attack",
+            new JsonObject { ["attacker_id"] = Id, ["battle_id"] = J.S(c["deployment_data"]["battle_report"]) });
         W.MapChanged = W.Now;
     }
 
@@ -262,6 +265,7 @@ public sealed partial class Player
         {
             W.LeaveTile(this, id, _carried);
             dd["recalled"] = true;
+            Notify("leave_tile", "notification_leave_tile", new JsonObject { ["commander_id"] = id.ToString(), ["x"] = J.S(dd["target_data"]["x"]), ["y"] = J.S(dd["target_data"]["y"]) });
         }
         dd["battle_report"] = ""; // no battle: the client draws the way home only for a report id it has, or for none
         dd["travel_start"] = J.Ts(W.Now);
@@ -286,8 +290,10 @@ public sealed partial class Player
                 if (_carried.TryGetValue(id, out Dictionary<string, int> goods))
                     foreach (KeyValuePair<string, int> g in goods) AddRes(g.Key, g.Value);
                 _carried.Remove(id);
-                c["state"] = IDLE;
+                // Home with loot from a camp, the commander waits for the player to collect it (the client offers it only then).
+                c["state"] = J.Arr(Inventory["commander_loot_slots"][id.ToString()]?["slots"]).Any(s => s?["loot_item"] != null) ? LOOT_IDLE : IDLE;
                 c["deployment_data"] = null;
+                Notify("army_returned", "notification_army_returned", new JsonObject { ["commander_id"] = id.ToString() });
                 W.MapChanged = W.Now;
             }
         }
@@ -300,6 +306,7 @@ public sealed partial class Player
         if (type == RESOURCE_TILE && W.OccupyTile(this, id, J.I(target["x"]), J.I(target["y"]), at))
         {
             c["state"] = W.TileKind(J.I(target["x"]), J.I(target["y"])) == 1 ? GATHERING : HOLDING;
+            Notify("occupy_tile", "notification_occupy_tile", new JsonObject { ["commander_id"] = id.ToString(), ["x"] = J.S(target["x"]), ["y"] = J.S(target["y"]) });
             return;
         }
         int attack = Strength(c);
@@ -344,13 +351,13 @@ public sealed partial class Player
         RefreshCommander(c);
         JsonObject result = BattleResult(J.S(dd["battle_report"]), at, type, defender, target, won, id, units, goods);
         BattleResults.Insert(0, result);
+        Notify("battle_complete", "notification_battle_complete", new JsonObject { ["battle_id"] = J.S(dd["battle_report"]) });
         if (defender != null)
         {
             JsonObject defended = (JsonObject)result.DeepClone();
             defended["is_attacker"] = false;
             defender.BattleResults.Insert(0, defended);
-            defender.Notify(won ? "battle_lost" : "battle_defended", won ? "notification_battle_lost" : "notification_battle_defended",
-                new JsonObject { ["attacker"] = Name, ["battle_id"] = J.S(dd["battle_report"]) });
+            defender.Notify("battle_complete", "notification_battle_complete", new JsonObject { ["attacker"] = Name, ["battle_id"] = J.S(dd["battle_report"]) });
             if (won && SignsIn && defender.SignsIn && (string.IsNullOrEmpty(J.S(target["districts"])) || J.S(target["districts"]).Split(',').Contains("KEEP")))
                 defender.GriefShield(J.S(dd["battle_report"]), at);
         }
@@ -488,6 +495,7 @@ public sealed partial class Player
         JsonObject report = new JsonObject { ["target_id"] = target.Id, ["districts"] = districts, ["scout_time"] = J.Ts(W.Now),
             ["spotted"] = false, ["target_level"] = target.Level };
         ScoutReports.Insert(0, report);
+        Notify("new_scout_report", "notification_new_scout_report", new JsonObject { ["name"] = target.Name, ["x"] = target.X.ToString(), ["y"] = target.Y.ToString() });
         return report;
     }
 
@@ -544,6 +552,9 @@ public sealed partial class Player
             AddItem(J.S(loot["item_type"])[0], J.I(loot["item_id"]), J.I(loot["item_level"]), 1);
             slots[i]["loot_item"] = null;
         }
+        // What the player did not collect is left behind; the commander is free again.
+        foreach (JsonNode slot in slots) if (slot != null) slot["loot_item"] = null;
+        if (J.I(Commander(commander)["state"]) == LOOT_IDLE) Commander(commander)["state"] = IDLE;
     }
 
     public void RentLootSlot(int commander, int index)
@@ -628,7 +639,18 @@ public sealed partial class Player
         foreach (JsonNode m in J.Arr(spec["material_ids"])) AddItem('M', J.I(m), level, -1);
         if (stoneLevel > 0) AddItem('C', 1, stoneLevel, -1);
         Resources[resource == "timber" ? "wood" : resource] = Res(resource) - cost;
-        AddItem('I', item, level, 1);
+        // The chance is the level's success_chance plus the stone's chance_increase (as the client shows it). Each craft adds its
+        // chance to the player's luck, and a craft succeeds when that reaches one: of five crafts at 80 %, four succeed.
+        _craftLuck += J.D(levelSpec["success_chance"]) + J.D(J.At(W.CraftingModel["crafting_stone_specs"]["1"]["levels"], stoneLevel - 1)?["chance_increase"]);
+        bool made = _craftLuck >= 1;
+        int lost = 0;
+        if (made) { _craftLuck -= 1; AddItem('I', item, level, 1); }
+        else
+        {
+            // A failed craft loses the first of the recipe's materials; the others come back.
+            lost = J.I(J.Arr(spec["material_ids"]).FirstOrDefault());
+            foreach (JsonNode m in J.Arr(spec["material_ids"]).Skip(1)) AddItem('M', J.I(m), level, 1);
+        }
         int xp = J.I(levelSpec["craft_xp"]);
         Blacksmith["xp"] = J.L(Blacksmith["xp"]) + xp;
         JsonArray levels = J.Arr(W.StaticModel["crafting_config"]["blacksmith"]["levels"]);
@@ -640,7 +662,7 @@ public sealed partial class Player
         }
         if (J.I(Blacksmith["level"]) > oldLevel)
             Notify("blacksmith_level_up", "notification_blacksmith_level_up", new JsonObject { ["old_level"] = oldLevel.ToString(), ["new_level"] = J.I(Blacksmith["level"]).ToString() });
-        return new JsonObject { ["xp_gained"] = xp, ["resource_id"] = resource, ["cost"] = cost, ["craft_successful"] = true, ["material_lost"] = 0 };
+        return new JsonObject { ["xp_gained"] = xp, ["resource_id"] = resource, ["cost"] = cost, ["craft_successful"] = made, ["material_lost"] = lost };
     }
 
     public void ExtendInventory(char type)

@@ -21,7 +21,7 @@ public sealed class GameError : Exception
 
 public sealed partial class Player
 {
-    public const int IDLE = 0, TRAVELLING = 1, GATHERING = 3, RETURNING = 4, DEFENDING = 5, HOLDING = 6;
+    public const int IDLE = 0, TRAVELLING = 1, GATHERING = 3, RETURNING = 4, DEFENDING = 5, HOLDING = 6, LOOT_IDLE = 7;
     public const int RAID = 0, PVE = 1, RESOURCE_TILE = 2;
     public const int RECRUITER = 1, RESEARCHER = 2, BUILDER = 3;
     static readonly string[] ResourceNames = { "food", "wood", "stone", "ore", "silver" };
@@ -323,7 +323,8 @@ public sealed partial class Player
         {
             JsonObject s = (JsonObject)Config["speedup_config"];
             double rate = J.D(s[queue == RECRUITER ? "spawn_cost" : queue == RESEARCHER ? "equipment_cost" : "tier_1_upgrade_cost"]);
-            PayGold((int)Math.Ceiling(remaining * rate));
+            // The first payment_time_limit seconds are free; only the rest is charged (as the client shows the cost).
+            PayGold((int)Math.Ceiling(Math.Max(0, remaining - J.D(Config["payment_time_limit"])) * rate));
         }
         Tasks.Remove(task);
         int item = J.I(task["item_id"]);
@@ -478,7 +479,7 @@ public sealed partial class Player
         int[][] offsets = { new[] { 3, 1 }, new[] { -2, 3 }, new[] { 1, -3 } };
         for (int i = 0; i < offsets.Length; i++)
             PveTargets.Add(new JsonObject { ["id"] = W.NewId("camp"), ["position"] = J.Point(X + offsets[i][0], Y + offsets[i][1]),
-                ["level"] = i + 1, ["resource_type"] = kinds[(X + Y + i) % kinds.Length], ["loot_tier"] = 1, ["chance_loot_level"] = 1 });
+                ["level"] = i + 1, ["resource_type"] = kinds[(X + Y + i) % kinds.Length], ["loot_tier"] = 1, ["chance_loot_level"] = 1, ["loot_time"] = J.Ts(W.Now) });
     }
 
     public JsonObject KingdomInfo()
