@@ -534,11 +534,13 @@ public sealed partial class Player
         else items.Add(new JsonObject { ["ref_id"] = id, ["type"] = type.ToString(), ["level"] = level, ["count"] = count });
     }
 
+    // A won camp fills each empty loot slot, the locked ones too (the client's loot collection reads every slot's loot and offers
+    // a locked one's for rent).
     void DropLoot(int commander)
     {
-        JsonObject slots = Inventory["commander_loot_slots"][commander.ToString()] as JsonObject;
-        JsonNode free = J.Arr(slots?["slots"]).FirstOrDefault(s => s != null && !J.B(s["is_locked"]) && s["loot_item"] == null);
-        if (free != null) free["loot_item"] = new JsonObject { ["item_id"] = 1 + commander % 2, ["item_type"] = "M", ["item_level"] = 1 };
+        JsonArray slots = J.Arr(Inventory["commander_loot_slots"][commander.ToString()]?["slots"]);
+        for (int i = 0; i < slots.Count; i++)
+            if (slots[i] != null && slots[i]["loot_item"] == null) slots[i]["loot_item"] = new JsonObject { ["item_id"] = 1 + (commander + i) % 4, ["item_type"] = "M", ["item_level"] = 1 };
     }
 
     public void CollectLoot(int commander, JsonArray slotIndices)
@@ -651,7 +653,7 @@ public sealed partial class Player
             lost = J.I(J.Arr(spec["material_ids"]).FirstOrDefault());
             foreach (JsonNode m in J.Arr(spec["material_ids"]).Skip(1)) AddItem('M', J.I(m), level, 1);
         }
-        int xp = J.I(levelSpec["craft_xp"]);
+        int xp = made ? J.I(levelSpec["craft_xp"]) : 0; // (the client shows the experience of a made item only)
         Blacksmith["xp"] = J.L(Blacksmith["xp"]) + xp;
         JsonArray levels = J.Arr(W.StaticModel["crafting_config"]["blacksmith"]["levels"]);
         int oldLevel = J.I(Blacksmith["level"]);

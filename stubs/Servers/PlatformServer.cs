@@ -238,8 +238,18 @@ public static class PlatformServer
                 foreach (JsonNode choice in J.Arr(chest["content"]["dynamic"])) items.Add(choice[0].DeepClone());
                 string uuid = w.NewSecret();
                 player.Inventory["chests"][uuid] = new JsonObject { ["version"] = 1, ["def_id"] = J.I(chest["chest_id"]), ["items"] = items };
+                // The gifts go to the buyer's alliance (the client lists them as the alliance's share): each member, the buyer too (or
+                // the buyer alone outside an alliance), is given them at once, as an opened chest of them.
+                JsonArray gifts = (JsonArray)chest["content"]["gifts"]?.DeepClone() ?? new JsonArray();
+                string alliance = J.S(player.Kingdom["alliance"]);
+                foreach (Player member in gifts.Count == 0 ? new List<Player>() : w.Players.Values.Where(m => m == player || (alliance != null && J.S(m.Kingdom["alliance"]) == alliance)).ToList())
+                {
+                    string gift = w.NewSecret();
+                    member.Inventory["chests"][gift] = new JsonObject { ["version"] = 1, ["def_id"] = J.I(chest["chest_id"]), ["items"] = gifts.DeepClone() };
+                    member.OpenChest(gift);
+                }
                 return new JsonObject { ["order"] = new JsonObject { ["chest_id"] = J.I(chest["chest_id"]), ["chest_order_id"] = uuid,
-                    ["content"] = new JsonArray(new JsonObject { ["type"] = "U", ["contents"] = items.DeepClone() }) } };
+                    ["content"] = new JsonArray(new JsonObject { ["type"] = "U", ["contents"] = items.DeepClone() }, new JsonObject { ["type"] = "A", ["contents"] = gifts }) } };
             }
             case "hardware":
                 return new JsonObject();

@@ -15,7 +15,9 @@ namespace Belvevik.Tests.Items
         readonly ItemsGame _g;
         public BlacksmithTests(ItemsGame g) { _g = g; }
 
-        // Job 25: in the blacksmith's yard the player researches a recipe (and speeds it up), then crafts it: the item is shown made.
+        // Job 25: in the blacksmith's yard the player researches a recipe (and speeds it up: its minute is within the free time, as
+        // the button shows), then crafts it: the player's first craft at 80 % fails, losing the recipe's first material; the next
+        // one is shown made.
         [Fact]
         public void ResearchAndCraftARecipe()
         {
@@ -26,15 +28,32 @@ namespace Belvevik.Tests.Items
             GameObject research = ItemsGame.Shown("ResearchItemGroup(Clone)", crafting);
             _g.Tap("_startResearchButtonEL", research);
             Assert.True(_g.Run(() => ItemsGame.Shown("_researchInProgressGroup", research) != null), "the research is not shown in progress");
+            int gold = _g.Player.Res("premium_currency");
+            Assert.Equal(0, ItemsGame.Shown("_speedUpButton", research).GetComponent<PremiumButton>().PremiumValue);
             _g.Tap("_eventListener", ItemsGame.Shown("_speedUpButton", research));
             Assert.True(_g.Run(() => ItemsGame.Shown("ResearchItemGroup(Clone)", crafting) == null), "the recipe is not researched");
             lock (_g.World.Lock) Assert.Contains(5, J.Arr(_g.Player.Blacksmith["researched_items"]).Select(J.I));
+            Assert.Equal(gold, _g.Player.Res("premium_currency"));
 
-            int made = _g.Count('I', 5, 1);
-            _g.Tap("_craftButton", ItemsGame.Shown("CraftItemPanel(Clone)", crafting));
-            UIPanel success = ItemsGame.Shown("CreateItemScreen(Clone)").transform.Find("_successHolder").GetComponent<UIPanel>();
-            Assert.True(_g.Run(() => success.alpha >= 1f), "the crafted item is not shown");
+            int made = _g.Count('I', 5, 1), iron = _g.Count('M', 1, 1), leather = _g.Count('M', 3, 1);
+            if (!Craft(crafting))
+            {
+                Assert.Equal((made, iron - 1, leather), (_g.Count('I', 5, 1), _g.Count('M', 1, 1), _g.Count('M', 3, 1)));
+                _g.Tap("_returnToCrafting2", ItemsGame.Shown("CreateItemScreen(Clone)"));
+                Assert.True(_g.Run(() => (crafting = ItemsGame.Shown("CraftingScreen(Clone)")) != null), "the yard did not come back");
+                Assert.True(Craft(crafting), "the second craft failed");
+            }
             Assert.Equal(made + 1, _g.Count('I', 5, 1));
+        }
+
+        // The player taps the recipe's craft button: true when the made item is shown, false when the failure is.
+        bool Craft(GameObject crafting)
+        {
+            _g.Tap("_craftButton", ItemsGame.Shown("CraftItemPanel(Clone)", crafting));
+            Transform screen = ItemsGame.Shown("CreateItemScreen(Clone)").transform;
+            UIPanel success = screen.Find("_successHolder").GetComponent<UIPanel>(), fail = screen.Find("_failHolder").GetComponent<UIPanel>();
+            Assert.True(_g.Run(() => success.alpha >= 1f || fail.alpha >= 1f), "the craft's outcome is not shown");
+            return success.alpha >= 1f;
         }
 
         // Job 25: a craft that levels the blacksmith up: the yard's notification tree pops the server's level-up notice, the crafting
@@ -55,7 +74,11 @@ namespace Belvevik.Tests.Items
             Assert.True(_g.Run(() => Game.Service<CraftingService>().GetBlackSmithXP() == 95, 10), "the game did not sync");
             GameObject crafting = _g.OpenCrafting();
             _g.Tap("_blacksmithButton", crafting);
-            _g.Tap("_craftButton", ItemsGame.Shown("CraftItemPanel(Clone)", crafting));
+            if (!Craft(crafting)) // (the player's first craft fails, whichever test makes it)
+            {
+                _g.Tap("_returnToCrafting2", ItemsGame.Shown("CreateItemScreen(Clone)"));
+                Assert.True(_g.Run(() => (crafting = ItemsGame.Shown("CraftingScreen(Clone)")) != null) && Craft(crafting), "the second craft failed");
+            }
             GameObject screen = ItemsGame.Shown("CreateItemScreen(Clone)");
             BlackSmithLevelUpGroup levelUp = screen.GetComponentInChildren<BlackSmithLevelUpGroup>();
             Assert.True(_g.Run(() => levelUp.NewLevel == 2, 20), "the level-up is not shown");

@@ -36,8 +36,9 @@ namespace Belvevik.Tests.Items
             Assert.True(_g.Run(() => ItemsGame.Shown("_emptyView", tab) != null), "the opened chest is still shown");
         }
 
-        // Job 29: from the chests tab the player opens the chest store (its special chests first) and buys the golden chest for gold:
-        // after the gold confirmation the purchased popup names it, and the server holds the chest and the gold paid.
+        // Jobs 29 and 28: from the chests tab the player opens the chest store (its special chests first), turns to its regular chests
+        // and buys the iron chest for gold: after the gold confirmation the purchased popup names it, its gift for the alliance (gold)
+        // is given (the buyer is in no alliance: to the buyer), and the server holds the chest.
         [Fact]
         public void BuyAChest()
         {
@@ -49,14 +50,17 @@ namespace Belvevik.Tests.Items
             Assert.True(_g.Run(() => (row = ItemsGame.Shown("ChestsScreen(Clone)")?.GetComponentsInChildren<ChestRow>().FirstOrDefault()) != null),
                 "the chest store shows no chest");
             Assert.Equal(3, row.ChestId);
+            _g.Tap("_generalButton", ItemsGame.Shown("ChestsScreen(Clone)"));
+            Assert.True(_g.Run(() => (row = ItemsGame.Shown("ChestsScreen(Clone)").GetComponentsInChildren<ChestRow>().FirstOrDefault(r => r.ChestId == 2)) != null),
+                "the store shows no iron chest");
             _g.Tap("_eventListener", row.gameObject);
             _g.Tap("_confirmButton", ItemsGame.Shown("ConfirmGoldScreen(Clone)"));
 
             GameObject popup = null;
             Assert.True(_g.Run(() => (popup = ItemsGame.Shown("ChestPurchasedPopup(Clone)")) != null), "the purchase is not shown");
-            Assert.Equal("[e1be47]chest_gold_title[-]", popup.transform.Find("_chestName").GetComponent<UILabel>().text);
-            Assert.Equal(gold - 150, _g.Player.Res("premium_currency"));
-            lock (_g.World.Lock) Assert.Contains(_g.Player.Inventory["chests"].AsObject(), c => J.I(c.Value["def_id"]) == 3);
+            Assert.Equal("[67cdff]chest_iron_title[-]", popup.transform.Find("_chestName").GetComponent<UILabel>().text);
+            Assert.Equal(gold - 60 + 5, _g.Player.Res("premium_currency"));
+            lock (_g.World.Lock) Assert.Contains(_g.Player.Inventory["chests"].AsObject(), c => J.I(c.Value["def_id"]) == 2);
         }
     }
 }

@@ -1,60 +1,62 @@
 using System.Linq;
-using System.Text.Json.Nodes;
+using Belvevik.Kotr.Model;
+using Belvevik.Tests.Start;
 using StandIn.Servers;
 using UnityEngine;
 using Xunit;
 
 namespace Belvevik.Tests.Items
 {
-    [Collection("Items")]
     public class LootTests
     {
-        readonly ItemsGame _g;
-        public LootTests(ItemsGame g) { _g = g; }
-
-        // Job 27: commander 1 is back with loot in his two open slots and in his locked third one. On the commanders screen his
-        // army panel offers the loot chest; it opens the loot collection, where the player rents the locked slot for gold and
-        // collects all three.
+        // Job 27, in a game of its own past the tutorial (the HUD shows the world map's button): from the world map the player sends
+        // commander 1 on the nearest camp; he wins it and comes home with its loot (loot idle). The map's commanders bar offers his
+        // loot chest; it opens the loot collection, where the player rents the locked slot for gold and collects the loot of all three.
         [Fact]
-        public void RentALootSlotAndCollectTheLoot()
+        public void ACampsLootIsCollected()
         {
-            lock (_g.World.Lock)
+            using (Game g = new Game(true))
             {
-                _g.Player.Commander(1)["state"] = 7; // LOOT_IDLE
-                JsonArray slots = (JsonArray)_g.Player.Inventory["commander_loot_slots"]["1"]["slots"];
-                for (int i = 0; i < 3; i++) slots[i]["loot_item"] = new JsonObject { ["item_id"] = 2 + i, ["item_type"] = "M", ["item_level"] = 1 };
+                ReportsList news = null; // (the welcome news, once the login shows them: the game waits for them)
+                if (g.Run(() => (news = Object.FindObjectOfType<ReportsList>()) != null && !news.GetComponent<Belvevik.StateManager.Client.UIController>().Showing, 5)) g.Tap(ItemsGame.Shown("_closeButton", news.gameObject));
+                g.Run(() => false, 1.5);
+                Assert.True(g.Tap("_worldMapImageButton", () => Object.FindObjectOfType<WorldMapManager>()?.PathManager?.PathFinderReady == true), "no world map");
+                Belvevik.Kotr.Model.Pve.Target camp = Game.Service<Belvevik.Kotr.Service.PveService>().GetCurrentTargets().OrderBy(t => t.Level).First();
+                typeof(WorldMapManager).Assembly.GetType("Belvevik.Kotr.Events.MapControl").GetMethod("TriggerOnTileTapped")
+                    .Invoke(null, new object[] { new Belvevik.Kotr.Model.WorldMap.MapPoint(camp.Position.X, camp.Position.Y) });
+                Assert.True(g.Run(() => ItemsGame.Shown("_attackButtonGroup") != null), "no camp attack screen with the commander");
+                Assert.True(g.Tap("_attackButton", () => { lock (g.World.Lock) return g.Player.Commander(1)["deployment_data"] != null; }), "no march");
+                lock (g.World.Lock) g.World.ClockOffset += System.TimeSpan.FromHours(1); // (the march there and back)
+                Assert.True(g.Run(() => Game.Service<Belvevik.Kotr.Service.CommanderService>().GetCommander(1).Commander.State == CommanderState.LOOT_IDLE, 60),
+                    "commander 1 did not come home with loot");
+                int loot = Count(g);
+                HUDCommanderStatusButton button = null; // (the map's commanders bar shows his loot chest)
+                Assert.True(g.Run(() => (button = Object.FindObjectsOfType<HUDCommanderStatusButton>().FirstOrDefault(b => b.CommanderId == 1
+                    && Belvevik.Tests.WorldMap.MapGame.Field<GameObject>(b, "_lootChestGroup").activeSelf)) != null), "the commanders bar does not offer the loot");
+                g.Tap(Belvevik.Tests.WorldMap.MapGame.Field<UIEventListener>(button, "_lootButton").gameObject);
+
+                GameObject screen = null;
+                Assert.True(g.Run(() => (screen = ItemsGame.Shown("CollectLootScreen(Clone)")) != null), "the loot collection did not open");
+                CollectLootWidget locked = screen.GetComponentsInChildren<CollectLootWidget>().Single(w => w.CurrentState == CollectLootWidget.State.PremiumLocked);
+                Assert.Equal(2, locked.Index);
+                int gold = g.Player.Res("premium_currency");
+                g.Tap(ItemsGame.Shown("_eventListener", locked.gameObject));
+                g.Tap(ItemsGame.Shown("_confirmButton", ItemsGame.Shown("ConfirmGoldScreen(Clone)")));
+                Assert.True(g.Run(() => locked.CurrentState == CollectLootWidget.State.Accepted), "the rented slot's loot is not kept");
+                Assert.True(g.Player.Res("premium_currency") < gold);
+                g.Tap(ItemsGame.Shown("_collectButton", screen));
+                Assert.True(g.Run(() => Count(g) == loot + 3), "the loot was not collected");
+                Assert.True(g.Run(() => ItemsGame.Shown("CollectLootScreen(Clone)") == null), "the loot collection did not close");
+                lock (g.World.Lock) Assert.Equal(Player.IDLE, J.I(g.Player.Commander(1)["state"]));
             }
-            int gold = _g.Player.Res("premium_currency"), ores = _g.Count('M', 2, 1);
-            _g.BackToSettlement();
-            _g.Run(() => false, 1.5);
-            _g.Tap("01-Commanders");
-            CommanderVisuals card = null;
-            Assert.True(_g.Run(() => (card = Object.FindObjectsOfType<CommanderVisuals>().FirstOrDefault(c => c.gameObject.activeInHierarchy
-                && c.transform.Find("_commanderName")?.GetComponent<UILabel>().text == "commander_name_CMD_1")) != null), "commander 1 is not shown");
-            _g.Tap("_pictureListener", card.gameObject);
-            ForceCollectLootWidget chest = null;
-            Assert.True(_g.Run(() => (chest = Object.FindObjectsOfType<ForceCollectLootWidget>().FirstOrDefault(w => w.gameObject.activeInHierarchy)) != null),
-                "the army panel does not offer the loot");
-            _g.Tap("_openButton", chest.gameObject);
+        }
 
-            GameObject screen = null;
-            Assert.True(_g.Run(() => (screen = ItemsGame.Shown("CollectLootScreen(Clone)")) != null), "the loot collection did not open");
-            CollectLootWidget locked = screen.GetComponentsInChildren<CollectLootWidget>().Single(w => w.CurrentState == CollectLootWidget.State.PremiumLocked);
-            Assert.Equal(2, locked.Index);
-            _g.Tap("_eventListener", locked.gameObject);
-            _g.Tap("_confirmButton", ItemsGame.Shown("ConfirmGoldScreen(Clone)"));
-            Assert.True(_g.Run(() => { lock (_g.World.Lock) return !J.B(_g.Player.Inventory["commander_loot_slots"]["1"]["slots"][2]["is_locked"]); }),
-                "the slot was not rented");
-            Assert.True(_g.Player.Res("premium_currency") < gold);
-            Assert.True(_g.Run(() => locked.CurrentState == CollectLootWidget.State.Accepted), "the rented slot's loot is not kept");
-
-            _g.Tap("_collectButton", screen);
-            Assert.True(_g.Run(() => _g.Count('M', 2, 1) == ores + 1 && _g.Count('M', 4, 1) >= 1), "the loot was not collected");
-            Assert.True(_g.Run(() => ItemsGame.Shown("CollectLootScreen(Clone)") == null), "the loot collection did not close");
-            // The yard's scene exits to the commanders screen; the player closes it.
-            GameObject commanders = null;
-            Assert.True(_g.Run(() => (commanders = ItemsGame.Shown("CommandersScreen(Clone)")) != null), "the commanders screen did not come back");
-            _g.Tap(commanders.transform.Find("_closeButton").gameObject);
+        // The server's count of the materials a camp drops (level 1).
+        static int Count(Game g)
+        {
+            lock (g.World.Lock)
+                return J.Arr(g.Player.Inventory["item_inventories"]).SelectMany(i => J.Arr(i["items"]))
+                    .Where(i => J.S(i["type"]) == "M" && J.I(i["level"]) == 1).Sum(i => J.I(i["count"]));
         }
     }
 }

@@ -54,6 +54,7 @@ namespace Belvevik.Tests.MilitaryJobs
             Equipment piece = grid.SelectedEquipment;
             EquipmentInfoColumn info = Find<EquipmentInfoColumn>(c => true);
             Assert.Equal("eq_" + piece.Id + "_title".Localize(), Label(info, "_name"));
+            Assert.NotNull(Find<BelvevikTabWidget>(t => t.Data.label == "unit_TRINITY_UNIT_short_1".Localize())); // (its troop tab: first pieces need none, -1)
             int silver = Server(p => p.Res("silver")), tasks = Server(p => p.Tasks.Count);
 
             Click(info.GetComponentInChildren<TimeButton>(), "_button");

@@ -261,13 +261,15 @@ namespace Belvevik.Tests.Settlement
             SettlementGame.Service<DistrictService>().UpgradeDistrict("STONE_PRODUCTION", "STONE_PRODUCTION_lvl_2");
             _game.Await(() => settlement.GetQueueData().BuilderQueue.Count == 1, "a building in the queue");
 
-            // The side bar opens the queue window; the row's free speed-up finishes it (speedup_task).
+            // The side bar opens the queue window; the row's free speed-up (within payment_time_limit) finishes it for no gold (speedup_task).
             _game.Tap("QueueHolder/_sideBar/_eventListener");
             const string row = "QueueWindow(Clone)/_holder/BuildSlotRow(Clone)";
             _game.Await(() => SettlementGame.Text(row + "/_labelOne") == "TRINITY_STONE_PRODUCTION_STONE_PRODUCTION_LVL_2", "the row of the task");
+            int goldBefore = ServerRes("premium_currency");
             _game.Tap(row + "/PremiumbuttonWidget(Clone)/_button/_eventListener");
             _game.Await(() => settlement.GetQueueData().BuilderQueue.Count == 0, "the task sped up");
             Assert.Contains("STONE_PRODUCTION_lvl_2", JsonArrayOf(District("STONE_PRODUCTION")["completed_upgrades"]));
+            Assert.Equal(goldBefore, ServerRes("premium_currency"));
 
             // A task past its time is collected from its row (awk_task).
             SettlementGame.Service<DistrictService>().UpgradeDistrict("ORE_PRODUCTION", "ORE_PRODUCTION_lvl_2");
@@ -335,6 +337,19 @@ namespace Belvevik.Tests.Settlement
             _game.Await(() => SettlementGame.Shown("SigilCreatorScreen(Clone)") == null, "the sigil screen closed");
             _game.Sync();
             Assert.Equal(picked, Belvevik.Kotr.Sigil.SigilConfigConverter.StringToSigilConfig(SettlementGame.Service<SettlementService>().GetOurSigilConfig()).Shape.SpriteName);
+        }
+
+        [Fact]
+        public void Job23_TheHudShowsAnArmyMarchingOnTheKingdom()
+        {
+            // A neighbour's army marches on the kingdom (the operator's attack): the HUD's incoming label counts down to it while it
+            // marches (within the watchtower's warning time).
+            StandIn.Servers.Player npc = _game.World.PlayerByName("Eastmere");
+            lock (_game.World.Lock) npc.Attack(_game.Player, "KEEP");
+            UILabel incoming = (UILabel)typeof(StatusDisplayHolder).GetField("_incomingLabel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .GetValue(UnityEngine.Object.FindObjectOfType<StatusDisplayHolder>());
+            _game.Await(() => { lock (_game.World.Lock) return incoming.text != "" && npc.Commanders.Any(c => (int)c["state"] == StandIn.Servers.Player.TRAVELLING); },
+                "the incoming army on the HUD", 40);
         }
 
         static string[] JsonArrayOf(JNode node) { return node.AsArray().Select(n => (string)n).ToArray(); }

@@ -8,7 +8,8 @@ using static Belvevik.Tests.Social.Play;
 
 namespace Belvevik.Tests.Social
 {
-    // Job 33: leaderboards and tournaments, from the HUD's tournament badge: the tournament's results, then the level and player boards.
+    // Job 33: leaderboards and tournaments, from the HUD's tournament badge: the tournament's results, then the level and player boards;
+    // the HUD's battle rating after a battle.
     [Collection("Social")]
     public class LeaderboardTests
     {
@@ -44,6 +45,22 @@ namespace Belvevik.Tests.Social
             // The player tab: the same board, all levels.
             g.Tap(Child(screen, "_tabPlayerButton"), () => screen.Mode == LeaderboardsScreen.CurrentViewMode.PLAYER && !level.RefreshInProgress && Names(level).Count == byRating.Count);
             Assert.Equal(byRating, Names(level));
+
+            // The HUD's battle rating follows a battle: with the board closed, a neighbour's attack on us is fought (the server's clock
+            // moved on); its battle_complete notification has the HUD ask for the player's rating again.
+            g.Tap(Child(screen, "_closeButton"), () => Shown<LeaderboardsScreen>() == null);
+            ReportsList news = g.Until(() => Shown<ReportsList>(), 5); // (the welcome news, if the login showed them: the game waits for them)
+            if (news != null) g.Tap(Child(news, "_closeButton"), () => Shown<ReportsList>() == null);
+            int rating;
+            lock (world.Lock)
+            {
+                Player npc = world.PlayerByName("Southfold");
+                npc.Attack(g.Player, "KEEP");
+                world.ClockOffset += System.TimeSpan.FromHours(1);
+                npc.Advance();
+                rating = g.Player.BattleRating();
+            }
+            Assert.True(g.Run(() => Game.Label("_leaderboardValue") == Belvevik.Shared.Utility.Locale.L10NUtils.LocalizeNumber(rating), 60), "the HUD's rating did not follow the battle");
         }
 
         // The kingdom names of the rows a ranking view shows, top three table first, each table in its data order.

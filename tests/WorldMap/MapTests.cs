@@ -165,7 +165,8 @@ namespace Belvevik.Tests.WorldMap
         }
     
 
-        // Job 21: a tap on a camp opens the camp attack screen with the commander chosen; its attack button sends him there.
+        // Job 21: a tap on a camp opens the camp attack screen with the commander chosen and its loot ready (the camp's loot_time
+        // passed, on the server's clock moved on); its attack button sends him there.
         [Fact]
         public void AnAttackOnACampSendsTheCommanderThere()
         {
@@ -175,10 +176,12 @@ namespace Belvevik.Tests.WorldMap
             _game.TapTile(camp.Position.X, camp.Position.Y);
             SendPVEAttackScreen screen = _game.Screen<SendPVEAttackScreen>();
             Assert.True(_game.Run(() => MapGame.Field<GameObject>(screen, "_attackButtonGroup").activeSelf), "no commander chosen");
+            Assert.True(MapGame.Field<GameObject>(screen, "_lootDropReadyGroup").activeSelf, "the camp's loot is not shown ready");
             _game.Tap("_attackButton", () => _game.Server(() => _game.Me.Commander(1)["deployment_data"] != null));
 
             Assert.Equal(camp.Id, _game.Server(() => (string)_game.Me.Commander(1)["deployment_data"]["target_data"]["target_id"]));
             Assert.True(_game.Run(() => !screen.gameObject.activeInHierarchy), "the camp screen stayed open");
+            _game.Server(() => { _game.Me.Recall(1); return 0; }); // (the commander turns back, for the other tests)
         }
     }
 }
