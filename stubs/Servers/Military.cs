@@ -1,6 +1,7 @@
 // Stand-in for the game server's military and items (not the real server): commanders, squads, marches, battles,
 // scouting, loot and the blacksmith's inventory, as bookkeeping on the player's JSON state. A battle is decided by
-// comparing summed troop attack; its report is a plain record of that.
+// comparing summed troop attack; its report is a plain record of that. A craft succeeds by its recipe's chance, spread evenly
+// over the player's crafts.
 using System.Text.Json.Nodes;
 
 namespace StandIn.Servers;
