@@ -350,6 +350,7 @@ namespace Belvevik.Tests.Settlement
                 .GetValue(UnityEngine.Object.FindObjectOfType<StatusDisplayHolder>());
             _game.Await(() => { lock (_game.World.Lock) return incoming.text != "" && npc.Commanders.Any(c => (int)c["state"] == StandIn.Servers.Player.TRAVELLING); },
                 "the incoming army on the HUD", 40);
+            lock (_game.World.Lock) npc.Recall((int)npc.Commanders.First(c => (int)c["state"] == StandIn.Servers.Player.TRAVELLING)["id"]); // (it turns back, for the other tests)
         }
 
         static string[] JsonArrayOf(JNode node) { return node.AsArray().Select(n => (string)n).ToArray(); }
