@@ -38,6 +38,7 @@ namespace Belvevik.Tests.AccountJobs
                 Assert.Equal(new[] { "android" }, Methods());
                 Type("_confirmPasswordInput", "\b1");
                 Assert.True(game.Tap("_submitButton", () => Game.Label("_emailLabel") == Email));
+                Assert.False(game.Run(() => !Shown("_okButton"), 2)); // the popup stays while the screen under it closes
                 lock (game.World.Lock) Assert.Contains(saved.Methods, m => m.Source == "login" && m.Username == Email && m.Password == Password);
                 Assert.True(game.Tap("_okButton", AtSettlement));
 
@@ -60,6 +61,7 @@ namespace Belvevik.Tests.AccountJobs
                 Assert.True(game.Tap("_signinButton", () => Game.Label("_errorDisplay") == "PasswordIncorrect".Localize()));
                 Type("_passwordInput", "\b1");
                 Assert.True(game.Tap("_signinButton", () => Shown("_cancelButton")));
+                Assert.False(game.Run(() => !Shown("_cancelButton"), 2));
                 Assert.True(game.Tap("_okButton", AtSettlement));
 
                 Assert.Equal(name, Game.Label("_playerName"));
