@@ -286,7 +286,15 @@ namespace Belvevik.Tests.Settlement
             _game.Await(() => settlement.GetQueueData().NumBuilders == builders + 1, "a builder more");
             Assert.Equal(gold - price, ServerRes("premium_currency"));
             lock (_game.World.Lock) Assert.Equal(builders + 1, (int)_game.Player.Kingdom["num_builders"]);
-            CloseScreens();
+            // The player closes the screens; with none open, a popup tells of each building done (the ore's the last): he closes
+            // each by its button.
+            const string popup = "PopupWindow(Clone)/BuildingReadyPopup(Clone)/_buildingName", ore = "TRINITY_ORE_PRODUCTION_ORE_PRODUCTION_lvl_2";
+            var screens = ClientSingleton.Instance.UIStateManager;
+            string shown = null;
+            for (int i = 0; i < 8 && shown != ore; i++)
+                if (_game.Run(() => (shown = SettlementGame.Text(popup)) != null, 2)) _game.Tap("PopupWindow(Clone)/_listener");
+                else screens.HideUI(screens.GetFromStack(screens.GetPanelIdOnTop()));
+            Assert.Equal(ore, shown);
         }
 
         [Fact]
