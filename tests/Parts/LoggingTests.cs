@@ -1,29 +1,27 @@
-using System.Collections.Generic;
-using Belvevik.Lumberjack;
+using System.Linq;
+using Belvevik.Tests.Start;
+using UnityEngine;
 using Xunit;
+using static Belvevik.Tests.Social.Play;
 
 namespace Belvevik.Tests.Parts
 {
-    // Job 41: logging through 001's LogContext, as every part logs.
+    // Job 41: logging through 001's LogContext, as every part logs, read where the game shows its log: the chat's console command.
     public class LoggingTests
     {
         [Fact]
-        public void HandlerForAContextReceivesItsMessagesAndVerboseAddsLevelContextAndCaller()
+        public void TheChatsConsoleCommandOpensTheLogWindowListingTheGamesLoggedWarnings()
         {
-            var context = LogContext.Instance;
-            var got = new List<(string, LogLevel, LogContextType)>();
-            context.LoggerFactory.GetLogger(LogContextType.CHAT).Register((m, l, c) => got.Add((m, l, c)));
-
-            context.VerboseLogging = false;
-            Logger.LogChat(LogLevel.WARN, "plain");
-            Logger.LogCommand(LogLevel.ERROR, "dropped: no handler for COMMAND");
-            context.VerboseLogging = true;
-            Logger.LogChat(LogLevel.INFO, "verbose");
-
-            Assert.Equal(2, got.Count);
-            Assert.Equal(("plain", LogLevel.WARN, LogContextType.CHAT), got[0]);
-            Assert.StartsWith("[INFO:CHAT] verbose [in ", got[1].Item1);
-            Assert.Contains(nameof(HandlerForAContextReceivesItsMessagesAndVerboseAddsLevelContextAndCaller), got[1].Item1);
+            using (Game game = new Game(true))
+            {
+                ChatScreen chat = game.Until(() => Shown<ChatScreen>());
+                game.Run(() => false, 1);
+                chat._input.gameObject.SendMessage("OnSelect", true, SendMessageOptions.DontRequireReceiver);
+                chat._input.gameObject.SendMessage("OnInput", "//console\n", SendMessageOptions.DontRequireReceiver);
+                LogWindow log = game.Until(() => Shown<LogWindow>());
+                // The list starts with the first warning that a part logged (001 adds its level and context), in yellow.
+                Assert.Contains(Texts(log), t => t.StartsWith("#0 [FFEB04][WARN:UI] "));
+            }
         }
     }
 }
