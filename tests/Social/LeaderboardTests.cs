@@ -44,6 +44,12 @@ namespace Belvevik.Tests.Social
             // The player tab: the same board, all levels.
             g.Tap(Child(screen, "_tabPlayerButton"), () => screen.Mode == LeaderboardsScreen.CurrentViewMode.PLAYER && !level.RefreshInProgress && Names(level).Count == byRating.Count);
             Assert.Equal(byRating, Names(level));
+
+            // The military board: its tab alone is selected, and it ranks every player.
+            LeaderboardSelectWidget boards = Shown<LeaderboardSelectWidget>();
+            g.Tap(Child(boards, "_militaryButton"), () => boards.IsMilitaryTabSelected && !level.RefreshInProgress && Names(level).Count == byRating.Count);
+            Assert.False(boards.IsBattleTabSelected);
+            Assert.Equal(byRating.Count, Names(level).Count);
         }
 
         // The kingdom names of the rows a ranking view shows, top three table first, each table in its data order.
