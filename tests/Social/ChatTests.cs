@@ -35,16 +35,21 @@ namespace Belvevik.Tests.Social
             // The chat shows to players past the tutorial (this one); its realm tab brings the realm's history.
             ChatScreen chat = g.Until(() => Shown<ChatScreen>());
             Assert.True(g.Tap(Child(chat, "_regionalChatButton"), () => Said(chat, "Wanderer", "hello from before"), 60), "the realm's history is not shown");
+            Assert.False(Has(chat, "_chatOffMessage"), "the connected chat says it is off");
 
             // The player writes on the realm; the other client reads it, from the player's kingdom.
             Type(chat, "hi realm");
             Assert.True(g.Run(() => wanderer.Heard(realm, me, "hi realm")), "the realm message did not arrive");
             Assert.Equal(g.Player.Id, wanderer.Messages.Last(m => m.Text == "hi realm").CrestId);
 
-            // Private messages both ways: the player's own channel gets the other's, "@name@ text" goes to the other's.
+            // Private messages both ways: the player's own channel gets the other's; a tap on its line opens the sender's options,
+            // whose private message button starts the answer "@name@ ", which goes to the other's.
             wanderer.Whisper(me, "psst");
             Assert.True(g.Run(() => Said(chat, "Wanderer", "psst")), "the private message is not shown");
-            Type(chat, "@Wanderer@ hush");
+            g.Tap(chat.ChatEntries.First(e => e.gameObject.activeInHierarchy && Texts(e).Contains("psst")).gameObject, () => Has(chat, "_userWindow"));
+            Assert.Contains("Wanderer", Texts(Child(chat, "_userWindow").transform));
+            g.Tap(Child(chat, "_userWindowPrivateMessageButton"), () => chat._input.text == "@Wanderer@ ");
+            Type(chat, "hush");
             Assert.True(g.Run(() => wanderer.Heard("Wanderer", me, "hush")), "the private answer did not arrive");
 
             // The chat server drops everyone and refuses them: the screen says it is reconnecting, the attempts run out, and then it
