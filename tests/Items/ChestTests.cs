@@ -36,8 +36,9 @@ namespace Belvevik.Tests.Items
             Assert.True(_g.Run(() => ItemsGame.Shown("_emptyView", tab) != null), "the opened chest is still shown");
         }
 
-        // Job 29: from the chests tab the player opens the chest store (its special chests first) and buys the golden chest for gold:
-        // after the gold confirmation the purchased popup names it, and the server holds the chest and the gold paid.
+        // Job 29: from the chests tab the player opens the chest store (its special chests first: the golden one), then its general
+        // tab, which lists the iron and wooden chests, and buys the wooden chest for gold: after the gold confirmation the purchased
+        // popup names it, and the server holds the chest and the gold paid.
         [Fact]
         public void BuyAChest()
         {
@@ -45,18 +46,18 @@ namespace Belvevik.Tests.Items
             GameObject crafting = _g.OpenCrafting();
             _g.Tap("_chestsButton", crafting);
             _g.Tap("_getMoreChestsButton", ItemsGame.Shown("CraftChestsTab(Clone)", crafting));
-            ChestRow row = null;
-            Assert.True(_g.Run(() => (row = ItemsGame.Shown("ChestsScreen(Clone)")?.GetComponentsInChildren<ChestRow>().FirstOrDefault()) != null),
-                "the chest store shows no chest");
-            Assert.Equal(3, row.ChestId);
-            _g.Tap("_eventListener", row.gameObject);
+            int[] Rows() { return ItemsGame.Shown("ChestsScreen(Clone)")?.GetComponentsInChildren<ChestRow>().Select(r => r.ChestId).ToArray() ?? new int[0]; }
+            Assert.True(_g.Run(() => Rows().SequenceEqual(new[] { 3 })), "the chest store shows no golden chest");
+            _g.Tap("_generalButton", ItemsGame.Shown("ChestsScreen(Clone)"));
+            Assert.True(_g.Run(() => Rows().SequenceEqual(new[] { 2, 1 })), "the general tab shows " + string.Join(",", Rows()));
+            _g.Tap("_eventListener", ItemsGame.Shown("ChestsScreen(Clone)").GetComponentsInChildren<ChestRow>()[1].gameObject);
             _g.Tap("_confirmButton", ItemsGame.Shown("ConfirmGoldScreen(Clone)"));
 
             GameObject popup = null;
             Assert.True(_g.Run(() => (popup = ItemsGame.Shown("ChestPurchasedPopup(Clone)")) != null), "the purchase is not shown");
-            Assert.Equal("[e1be47]chest_gold_title[-]", popup.transform.Find("_chestName").GetComponent<UILabel>().text);
-            Assert.Equal(gold - 150, _g.Player.Res("premium_currency"));
-            lock (_g.World.Lock) Assert.Contains(_g.Player.Inventory["chests"].AsObject(), c => J.I(c.Value["def_id"]) == 3);
+            Assert.Equal("[bbbbbb]chest_wood_title[-]", popup.transform.Find("_chestName").GetComponent<UILabel>().text);
+            Assert.Equal(gold - 20, _g.Player.Res("premium_currency"));
+            lock (_g.World.Lock) Assert.Contains(_g.Player.Inventory["chests"].AsObject(), c => J.I(c.Value["def_id"]) == 1);
         }
     }
 }
