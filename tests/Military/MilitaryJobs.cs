@@ -138,13 +138,9 @@ namespace Belvevik.Tests.MilitaryJobs
         [Fact]
         public void DisbandTroops()
         {
-            // No screen of this build holds the troop assignment panel (its only way to the disband popup): it is made from its prefab
-            // and its mediator started, as its screen's mediator manager would.
-            TroopAssignmentPanel panel = Utilities.InstantiatePrefab("TroopAssignmentPanel").GetComponent<TroopAssignmentPanel>();
-            panel.InitWidgetMediator();
+            // The troops screen, from the side bar, holds the troop assignment panel beside the recruit columns: its row of unit 1.
+            TroopInfoGridElement row = Open<TroopInfoGridElement>("02-Troops", "MilitaryScreen", r => r.UnitId == 1);
             int pool = Server(p => J.I(p.Military["troop_pool"]["1"]["count"]));
-            TroopInfoGridElement row = null;
-            Assert.True(_game.Run(() => (row = panel.GetComponentsInChildren<TroopInfoGridElement>().FirstOrDefault(r => r.UnitId == 1)) != null, 5), "no row for unit 1");
             Assert.Equal(L10NUtils.LocalizeNumber(pool), Label(row, "_reserveLabel"));
 
             // The row's disband button opens the popup on one spearman; the player adds one more and disbands them.
@@ -161,7 +157,7 @@ namespace Belvevik.Tests.MilitaryJobs
             Assert.True(_game.Run(() => !Ui.IsShowing("DisbandTroopPopup") && Label(row, "_reserveLabel") == L10NUtils.LocalizeNumber(pool - 2), 10),
                 "the popup stayed open or the panel shows the old reserve");
             Assert.Equal(pool - 2, Game.Service<MilitaryService>().GetNumAvailableUnits(1));
-            UnityEngine.Object.Destroy(panel.gameObject);
+            Close("MilitaryScreen");
         }
 
         [Fact]
