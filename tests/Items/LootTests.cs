@@ -12,9 +12,8 @@ namespace Belvevik.Tests.Items
         readonly ItemsGame _g;
         public LootTests(ItemsGame g) { _g = g; }
 
-        // Job 27: commander 1 is back with loot in his two open slots and in his locked third one. On the commanders screen his
-        // army panel offers the loot chest; it opens the loot collection, where the player rents the locked slot for gold and
-        // collects all three.
+        // Job 27: commander 1 is back with loot in his two open slots and in his locked third one. His HUD button offers the loot
+        // chest; it opens the loot collection, where the player rents the locked slot for gold and collects all three.
         [Fact]
         public void RentALootSlotAndCollectTheLoot()
         {
@@ -26,16 +25,13 @@ namespace Belvevik.Tests.Items
             }
             int gold = _g.Player.Res("premium_currency"), ores = _g.Count('M', 2, 1);
             _g.BackToSettlement();
-            _g.Run(() => false, 1.5);
-            _g.Tap("01-Commanders");
-            CommanderVisuals card = null;
-            Assert.True(_g.Run(() => (card = Object.FindObjectsOfType<CommanderVisuals>().FirstOrDefault(c => c.gameObject.activeInHierarchy
-                && c.transform.Find("_commanderName")?.GetComponent<UILabel>().text == "commander_name_CMD_1")) != null), "commander 1 is not shown");
-            _g.Tap("_pictureListener", card.gameObject);
-            ForceCollectLootWidget chest = null;
-            Assert.True(_g.Run(() => (chest = Object.FindObjectsOfType<ForceCollectLootWidget>().FirstOrDefault(w => w.gameObject.activeInHierarchy)) != null),
-                "the army panel does not offer the loot");
-            _g.Tap("_openButton", chest.gameObject);
+            // At the next sync the HUD's button of commander 1 (his alone) shows the loot chest; its loot button opens the collection.
+            GameObject Loot(HUDCommanderStatusButton b) { return ItemsGame.Shown("_lootButton", b.gameObject); }
+            HUDCommanderStatusButton hud = null;
+            Assert.True(_g.Run(() => (hud = Object.FindObjectsOfType<HUDCommanderStatusButton>().FirstOrDefault(b => Loot(b) != null)) != null), "the HUD offers no loot");
+            Assert.Equal(1, hud.CommanderId);
+            Assert.Single(Object.FindObjectsOfType<HUDCommanderStatusButton>(), b => Loot(b) != null);
+            _g.Tap(Loot(hud));
 
             GameObject screen = null;
             Assert.True(_g.Run(() => (screen = ItemsGame.Shown("CollectLootScreen(Clone)")) != null), "the loot collection did not open");
