@@ -68,22 +68,25 @@ namespace Belvevik.Tests.Items
             _g.Run(() => false, 1);
         }
 
-        // Job 25: on the materials tab the player buys more slots (gold), refines three iron ores and sells a leather (silver).
+        // Job 25: on the items tab the player buys more slots (gold), whose count counts up; on the materials tab he refines three
+        // iron ores and sells a leather (silver).
         [Fact]
         public void BuySlotsRefineAndSellMaterials()
         {
             lock (_g.World.Lock) { _g.Player.AddItem('M', 1, 1, 3 - _g.Count('M', 1, 1)); _g.Player.AddItem('M', 3, 1, 1); }
             GameObject crafting = _g.OpenCrafting();
-            _g.Tap("_materialsButton", crafting);
+            _g.Tap("_itemsButton", crafting);
             GameObject grid = ItemsGame.Shown("ItemInfoGrid(Clone)", crafting);
-            int gold = _g.Player.Res("premium_currency"), size = Game.Service<CraftingService>().GetMaterialInventory().InventorySize;
+            int gold = _g.Player.Res("premium_currency"), size = Game.Service<CraftingService>().GetItemInventory().InventorySize;
             _g.Tap("_plusButton", grid);
             _g.Tap("_eventListener", ItemsGame.Shown("AddInventorySlotsPanel(Clone)"));
             _g.Tap("_confirmButton", ItemsGame.Shown("ConfirmGoldScreen(Clone)"));
-            Assert.True(_g.Run(() => Game.Service<CraftingService>().GetMaterialInventory().InventorySize == size + 10), "the slots were not bought");
+            Assert.True(_g.Run(() => Game.Service<CraftingService>().GetItemInventory().InventorySize == size + 10), "the slots were not bought");
             Assert.Equal(gold - 50, _g.Player.Res("premium_currency"));
-            Assert.Equal((size + 10).ToString(), grid.transform.Find("_itemTotalCountLabel").GetComponent<UILabel>().text);
+            Assert.True(_g.Run(() => grid.transform.Find("_itemTotalCountLabel").GetComponent<UILabel>().text == (size + 10).ToString(), 5), "the slot count stays");
 
+            _g.Tap("_materialsButton", crafting);
+            grid = ItemsGame.Shown("ItemInfoGrid(Clone)", crafting);
             GameObject status = ItemsGame.Shown("RefineMaterialStatusWidget(Clone)", crafting);
             Assert.True(_g.Run(() => ItemsGame.Cell(grid, ItemType.MATERIAL, 1, 1) != null), "the iron ores are not shown");
             _g.Tap(ItemsGame.Cell(grid, ItemType.MATERIAL, 1, 1));
