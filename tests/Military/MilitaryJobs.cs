@@ -5,7 +5,6 @@ using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.View.Shared.Mil2;
-using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Tests.Start;
 using StandIn.Servers;
