@@ -36,9 +36,10 @@ namespace Belvevik.Tests.Items
             Assert.True(_g.Run(() => ItemsGame.Shown("_emptyView", tab) != null), "the opened chest is still shown");
         }
 
-        // Jobs 29 and 28: from the chests tab the player opens the chest store (its special chests first), turns to its regular chests
-        // and buys the iron chest for gold: after the gold confirmation the purchased popup names it, its gift for the alliance (gold)
-        // is given (the buyer is in no alliance: to the buyer), and the server holds the chest.
+        // Jobs 29 and 28: from the chests tab the player opens the chest store (its special chests first: the golden one), then its
+        // general tab, which lists the iron and wooden chests, and buys the iron chest for gold: after the gold confirmation the
+        // purchased popup names it, its gift for the alliance (gold) is given (the buyer is in no alliance: to the buyer), and the
+        // server holds the chest.
         [Fact]
         public void BuyAChest()
         {
@@ -46,14 +47,11 @@ namespace Belvevik.Tests.Items
             GameObject crafting = _g.OpenCrafting();
             _g.Tap("_chestsButton", crafting);
             _g.Tap("_getMoreChestsButton", ItemsGame.Shown("CraftChestsTab(Clone)", crafting));
-            ChestRow row = null;
-            Assert.True(_g.Run(() => (row = ItemsGame.Shown("ChestsScreen(Clone)")?.GetComponentsInChildren<ChestRow>().FirstOrDefault()) != null),
-                "the chest store shows no chest");
-            Assert.Equal(3, row.ChestId);
+            int[] Rows() { return ItemsGame.Shown("ChestsScreen(Clone)")?.GetComponentsInChildren<ChestRow>().Select(r => r.ChestId).ToArray() ?? new int[0]; }
+            Assert.True(_g.Run(() => Rows().SequenceEqual(new[] { 3 })), "the chest store shows no golden chest");
             _g.Tap("_generalButton", ItemsGame.Shown("ChestsScreen(Clone)"));
-            Assert.True(_g.Run(() => (row = ItemsGame.Shown("ChestsScreen(Clone)").GetComponentsInChildren<ChestRow>().FirstOrDefault(r => r.ChestId == 2)) != null),
-                "the store shows no iron chest");
-            _g.Tap("_eventListener", row.gameObject);
+            Assert.True(_g.Run(() => Rows().SequenceEqual(new[] { 2, 1 })), "the general tab shows " + string.Join(",", Rows()));
+            _g.Tap("_eventListener", ItemsGame.Shown("ChestsScreen(Clone)").GetComponentsInChildren<ChestRow>()[0].gameObject);
             _g.Tap("_confirmButton", ItemsGame.Shown("ConfirmGoldScreen(Clone)"));
 
             GameObject popup = null;

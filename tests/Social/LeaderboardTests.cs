@@ -46,6 +46,12 @@ namespace Belvevik.Tests.Social
             g.Tap(Child(screen, "_tabPlayerButton"), () => screen.Mode == LeaderboardsScreen.CurrentViewMode.PLAYER && !level.RefreshInProgress && Names(level).Count == byRating.Count);
             Assert.Equal(byRating, Names(level));
 
+            // The military board: its tab alone is selected, and it ranks every player.
+            LeaderboardSelectWidget boards = Shown<LeaderboardSelectWidget>();
+            g.Tap(Child(boards, "_militaryButton"), () => boards.IsMilitaryTabSelected && !level.RefreshInProgress && Names(level).Count == byRating.Count);
+            Assert.False(boards.IsBattleTabSelected);
+            Assert.Equal(byRating.Count, Names(level).Count);
+
             // The HUD's battle rating follows a battle: with the board closed, a neighbour's attack on us is fought (the server's clock
             // moved on); its battle_complete notification has the HUD ask for the player's rating again.
             g.Tap(Child(screen, "_closeButton"), () => Shown<LeaderboardsScreen>() == null);
