@@ -343,6 +343,7 @@ namespace Belvevik.Tests.Settlement
             colours.Drag(new Vector2(-230f, 0f));
             colours.Press(false);
             Assert.Equal(colour + 1, colours.GetCurrentIndex());
+            Color want = colours.transform.GetChild(colour + 1).GetComponent<UISprite>().color;
 
             // The next shape, then accept: update_sigil saves the new sigil, the screen closes.
             _game.Tap("SigilCreatorScreen(Clone)/_nextShapeButton");
@@ -350,6 +351,8 @@ namespace Belvevik.Tests.Settlement
             _game.Tap("SigilCreatorScreen(Clone)/_acceptButton");
             _game.Await(() => { lock (_game.World.Lock) return ((string)_game.Player.Kingdom["sigil"] ?? "").Split('#')[1].Split('|').ElementAtOrDefault(2) == picked; }, "the sigil saved");
             Assert.Equal(picked, ClientSingleton.Instance.SigilManager.GetPlayerSigilConfig().Shape.SpriteName);
+            Color saved = ClientSingleton.Instance.SigilManager.GetPlayerSigilConfig().Shape.Color; // (the colour dragged to, saved with it)
+            Assert.Equal((want.r, want.g, want.b), (saved.r, saved.g, saved.b));
             _game.Await(() => SettlementGame.Shown("SigilCreatorScreen(Clone)") == null, "the sigil screen closed");
             _game.Sync();
             Assert.Equal(picked, Belvevik.Kotr.Sigil.SigilConfigConverter.StringToSigilConfig(SettlementGame.Service<SettlementService>().GetOurSigilConfig()).Shape.SpriteName);
