@@ -1,7 +1,8 @@
 // The engine's part of the start (what Unity does, here; not the game): it registers the scenes and prefabs, loads the first scene
 // and runs frames in real time until the game calls Application.Quit. A player's tap on a named object comes from the
-// command line (--tap NAME, done once when that object is shown) or from standard input ("tap NAME"); the lines "pause" and
-// "resume" send the app to the background and back, as a phone does.
+// command line (--tap NAME, done once when that object is shown) or from standard input ("tap NAME"); "type NAME TEXT" selects
+// that shown input, types the text into it and leaves it ("\\n" in it presses Return); the lines "pause" and "resume" send the app to the
+// background and back, as a phone does.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -17,7 +18,7 @@ namespace Belvevik.Host
     {
         public const float FrameTime = 1f / 30f;
 
-        static readonly Queue<string> s_taps = new Queue<string>();
+        static readonly Queue<KeyValuePair<string, string>> s_taps = new Queue<KeyValuePair<string, string>>();
         static volatile bool s_pause;
         static bool s_paused;
 
@@ -75,7 +76,13 @@ namespace Belvevik.Host
         /// <summary>Queues a player's tap on the active object of that name (done when such an object is shown).</summary>
         public static void QueueTap(string name)
         {
-            lock (s_taps) s_taps.Enqueue(name);
+            lock (s_taps) s_taps.Enqueue(new KeyValuePair<string, string>(name, null));
+        }
+
+        /// <summary>Queues the player's typing of text into the active input of that name (selected first, as a tap on it does).</summary>
+        public static void QueueType(string name, string text)
+        {
+            lock (s_taps) s_taps.Enqueue(new KeyValuePair<string, string>(name, text));
         }
 
         /// <summary>The app goes to the background (true: no frames run) or comes back (false), before the next frame.</summary>
@@ -91,10 +98,10 @@ namespace Belvevik.Host
         // sends it the click.
         static void Tap()
         {
-            string name;
+            string name, text;
             lock (s_taps)
                 if (s_taps.Count == 0) return;
-                else name = s_taps.Peek();
+                else (name, text) = s_taps.Peek();
             GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
                 .FirstOrDefault(go => go.name == name && go.activeInHierarchy);
             bool ready = target != null && ReferenceEquals(target, s_seen);
@@ -102,8 +109,14 @@ namespace Belvevik.Host
             if (!ready) return;
             lock (s_taps) s_taps.Dequeue();
             s_seen = null;
-            Console.WriteLine("[host] tap " + name);
-            target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            Console.WriteLine("[host] " + (text == null ? "tap " : "type ") + name);
+            if (text == null) target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            else
+            {
+                UICamera.selectedObject = target;
+                target.SendMessage("OnInput", text.Replace("\\n", "\n"), SendMessageOptions.DontRequireReceiver);
+                UICamera.selectedObject = null;
+            }
         }
 
         static void ReadInput()
@@ -113,6 +126,7 @@ namespace Belvevik.Host
             {
                 string[] words = line.Trim().Split(' ', 2);
                 if (words.Length == 2 && words[0] == "tap") QueueTap(words[1].Trim());
+                else if (words.Length == 2 && words[0] == "type" && words[1].Contains(' ')) QueueType(words[1].Split(' ', 2)[0], words[1].Split(' ', 2)[1]);
                 else if (words[0] == "pause" || words[0] == "resume") Pause(words[0] == "pause");
             }
         }
