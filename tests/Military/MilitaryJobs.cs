@@ -46,15 +46,17 @@ namespace Belvevik.Tests.MilitaryJobs
         [Fact]
         public void ResearchEquipment()
         {
-            // The troops screen's equipment tab opens on unit 1 with its first piece (101, a weapon) chosen.
+            // The troops screen's equipment tab opens on unit 1, whose first pieces (prerequisite -1) a new player owns;
+            // the player taps the piece that follows 101 (a weapon) and the column offers its research.
             BelvevikTabWidget tab = Open<BelvevikTabWidget>("02-Troops", "MilitaryScreen", t => t.Data.label == "military_screen_equipment".Localize());
             tab.gameObject.SendMessage("OnClick");
-            EquipmentSelectWidget grid = null;
-            Assert.True(_game.Run(() => (grid = Find<EquipmentSelectWidget>(g => g.SelectedEquipment != null)) != null, 10), "no equipment chosen");
-            Equipment piece = grid.SelectedEquipment;
+            EquipmentStatusButton next = null;
+            Assert.True(_game.Run(() => (next = Find<EquipmentStatusButton>(b => b.Upgradeable)) != null, 10), "no piece to research");
+            Equipment piece = next.Equipment;
+            Assert.Equal(101, piece.PreReqId);
+            Click(next, "_touchEventListener");
             EquipmentInfoColumn info = Find<EquipmentInfoColumn>(c => true);
-            Assert.Equal("eq_" + piece.Id + "_title".Localize(), Label(info, "_name"));
-            Assert.NotNull(Find<BelvevikTabWidget>(t => t.Data.label == "unit_TRINITY_UNIT_short_1".Localize())); // (its troop tab: first pieces need none, -1)
+            Assert.True(_game.Run(() => Label(info, "_name") == ("eq_" + piece.Id + "_title").Localize() && Active(info, "_purchaseGroup"), 5), "the column does not offer its research");
             int silver = Server(p => p.Res("silver")), tasks = Server(p => p.Tasks.Count);
 
             Click(info.GetComponentInChildren<TimeButton>(), "_button");

@@ -64,7 +64,7 @@ namespace Belvevik.Tests.Models
             {
                 Client.Service<DistrictService>().UpgradeDistrict("KEEP", "KEEP_lvl_2");
                 Client.Service<MilitaryService>().RecruitUnits(1, 2);
-                Client.Service<MilitaryService>().ResearchEquipment(101);
+                Client.Service<MilitaryService>().ResearchEquipment(102);
                 Assert.True(Client.Run(() => Client.Model<TaskQueue>().Research.Count == 1));
                 game.Sync();
 
@@ -72,7 +72,7 @@ namespace Belvevik.Tests.Models
                 Assert.Equal(("KEEP", 2), (tasks.Upgrades[0].DistrictId, tasks.Upgrades[0].ItemId));
                 Assert.Equal(2, tasks.MilitaryRecruitment[0].ItemCount);
                 Assert.Same(tasks.Recruitment[0], tasks.MilitaryRecruitment[0]);
-                Assert.Equal(101, tasks.Research[0].ItemId);
+                Assert.Equal(102, tasks.Research[0].ItemId);
             }
         }
 
