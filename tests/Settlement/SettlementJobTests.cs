@@ -351,13 +351,18 @@ namespace Belvevik.Tests.Settlement
         public void Job23_TheHudShowsAnArmyMarchingOnTheKingdom()
         {
             // A neighbour's army marches on the kingdom (the operator's attack): the HUD's incoming label counts down to it while it
-            // marches (within the watchtower's warning time).
+            // marches (within the watchtower's warning time), on its incoming button, whose tap opens the defences.
             StandIn.Servers.Player npc = _game.World.PlayerByName("Eastmere");
+            Assert.Null(SettlementGame.Shown("_incomingButton"));
             lock (_game.World.Lock) npc.Attack(_game.Player, "KEEP");
             UILabel incoming = (UILabel)typeof(StatusDisplayHolder).GetField("_incomingLabel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .GetValue(UnityEngine.Object.FindObjectOfType<StatusDisplayHolder>());
             _game.Await(() => { lock (_game.World.Lock) return incoming.text != "" && npc.Commanders.Any(c => (int)c["state"] == StandIn.Servers.Player.TRAVELLING); },
                 "the incoming army on the HUD", 40);
+            _game.Await(() => SettlementGame.Shown("_incomingButton") != null, "the HUD's incoming button");
+            _game.Tap("_incomingButton/_incomingListener");
+            _game.Await(() => ClientSingleton.Instance.UIStateManager.IsShowing("DefensesScreen"), "the defences opened from the incoming button");
+            CloseScreens();
             lock (_game.World.Lock) npc.Recall((int)npc.Commanders.First(c => (int)c["state"] == StandIn.Servers.Player.TRAVELLING)["id"]); // (it turns back, for the other tests)
         }
 
