@@ -56,7 +56,8 @@ namespace Belvevik.Tests.MilitaryJobs
             Assert.Equal(101, piece.PreReqId);
             Click(next, "_touchEventListener");
             EquipmentInfoColumn info = Find<EquipmentInfoColumn>(c => true);
-            Assert.True(_game.Run(() => Label(info, "_name") == ("eq_" + piece.Id + "_title").Localize() && Active(info, "_purchaseGroup"), 5), "the column does not offer its research");
+            Assert.True(_game.Run(() => Label(info, "_name") == ("eq_" + piece.Id + "_title").Localize() && info.GetComponentInChildren<TimeButton>().gameObject.activeInHierarchy, 5),
+                "the column does not offer its research");
             int silver = Server(p => p.Res("silver")), tasks = Server(p => p.Tasks.Count);
 
             Click(info.GetComponentInChildren<TimeButton>(), "_button");
