@@ -17,7 +17,8 @@ namespace Belvevik.Tests.WorldMap
 
         // Job 24: a neighbour attacks while we are away (we scouted it before): at the next login the defence report counts the
         // attack; its "view all" opens the reports list (battle results and scout reports loaded at the settlement's start) with
-        // the battle and the scout report; a tap on the battle shows its report against that neighbour.
+        // the battle and the scout report; a tap on the battle shows its report against that neighbour. Once the login's screens
+        // close, the battle's notification (battle_complete) opens its report by itself.
         [Fact]
         public void TheLoginDefenceReportOpensTheReportsListAndABattlesReport()
         {
@@ -50,6 +51,15 @@ namespace Belvevik.Tests.WorldMap
             MapGame.Click(MapGame.Field<UIImageButton>(list, "_closeButton"));
             MapGame.Click(MapGame.Field<UIEventListener>(summary, "_confirmButton"));
             Assert.True(_game.Run(() => !login.gameObject.activeInHierarchy && !list.gameObject.activeInHierarchy), "the reports stayed open");
+
+            // Then (after the welcome news, where unread) the battle's notification opens its report by itself; its close button
+            // acknowledges the notification.
+            if (_game.Run(() => list.gameObject.activeInHierarchy, 5)) MapGame.Click(MapGame.Field<UIImageButton>(list, "_closeButton"));
+            Assert.True(_game.Run(() => (report = Object.FindObjectOfType<BattleReportUI>()) != null && MapGame.Field<string>(report, "_battleReportId") == battle,
+                30), "the battle's report did not open");
+            MapGame.Click(MapGame.Field<UIEventListener>(report, "_closeButton"));
+            Assert.True(_game.Run(() => !report.gameObject.activeInHierarchy && _game.Server(() => !_game.Me.Notifications.Any(n => J.S(n["attributes"]["battle_id"]) == battle))),
+                "the report stayed or the notification was not acknowledged");
         }
         // Job 22 (shrines): a tap on a free shrine near our kingdom opens its screen with the commander chosen; its attack button
         // sends him to take it (conquer_tile); its "view shrines" opens the shrine window listing the realm's shrines (get_shrine_tiles).
