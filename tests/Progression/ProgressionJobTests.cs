@@ -68,10 +68,14 @@ namespace Belvevik.Tests.Progression
             // The new kingdom's welcome came with the start's player state: the settlement's notification tree took it and acknowledged it.
             _game.Await(() => ServerNotifications() == 0, "the welcome acknowledged");
 
-            // A neighbour's attack leaves the player a battle notification; the next sync brings it and the tree takes it the same way.
+            // A neighbour's attack leaves the player a battle notification; the next sync brings it and the tree shows its report,
+            // acknowledged when the player closes it.
             _game.Attacked();
             _game.Sync();
             lock (_game.World.Lock) Assert.Contains(_game.Player.Notifications, n => ((string)n["id"]).StartsWith("battle_"));
+            BattleReportUI report = null; // (the tree opens the battle's report: the player closes it)
+            _game.Await(() => (report = ProgressionGame.Shown<BattleReportUI>()) != null, "the battle's report", 30);
+            _game.Tap(Field(report, "_closeButton"));
             _game.Await(() => ServerNotifications() == 0, "the battle's notification acknowledged");
             Assert.Null(ProgressionGame.Service<NotificationService>().PeekNotification());
         }

@@ -47,7 +47,7 @@ namespace Belvevik.Tests.Social
             Assert.Equal(byRating, Names(level));
 
             // The HUD's battle rating follows a battle: with the board closed, a neighbour's attack on us is fought (the server's clock
-            // moved on); its battle_complete notification has the HUD ask for the player's rating again.
+            // moved on); its battle_complete notification (once its report is closed) has the HUD ask for the player's rating again.
             g.Tap(Child(screen, "_closeButton"), () => Shown<LeaderboardsScreen>() == null);
             ReportsList news = g.Until(() => Shown<ReportsList>(), 5); // (the welcome news, if the login showed them: the game waits for them)
             if (news != null) g.Tap(Child(news, "_closeButton"), () => Shown<ReportsList>() == null);
@@ -60,6 +60,8 @@ namespace Belvevik.Tests.Social
                 npc.Advance();
                 rating = g.Player.BattleRating();
             }
+            BattleReportUI report = g.Until(() => Shown<BattleReportUI>(), 60); // (the battle's report opens by itself: the player closes it)
+            g.Tap(Child(report, "_closeButton"), () => Shown<BattleReportUI>() == null);
             Assert.True(g.Run(() => Game.Label("_leaderboardValue") == Belvevik.Shared.Utility.Locale.L10NUtils.LocalizeNumber(rating), 60), "the HUD's rating did not follow the battle");
         }
 
