@@ -42,7 +42,18 @@ namespace Belvevik.Tests.WorldMap
             _game.Advance(3600);
             _game.Server(() => { griever.Advance(); return 0; });
 
-            GriefShieldPopup popup = _game.Screen<GriefShieldPopup>(60);
+            string battle = _game.Server(() => J.S(_game.Me.BattleResults[0]["_id"])); // (its report loaded with the sync, then:)
+            Assert.True(_game.Run(() => _game.Service<Belvevik.Kotr.Service.BattleService>().GetBattleReport(battle) != null, 60), "no report of the battle");
+            foreach (SendTileAttackScreen s in UnityEngine.Object.FindObjectsOfType<SendTileAttackScreen>()) MapGame.Click(MapGame.Field<UIImageButton>(s, "_closeButton"));
+            foreach (WorldMapPulloutPanel p in UnityEngine.Object.FindObjectsOfType<WorldMapPulloutPanel>()) MapGame.Click(MapGame.Field<UIEventListener>(p, "_eventListener"));
+            GriefShieldPopup popup = null; // (the player closes the map's screens that earlier tests left
+            // open, then the reports of the battles before it, which open first, ours with Griever last)
+            Assert.True(_game.Run(() =>
+            {
+                BattleReportUI shown = UnityEngine.Object.FindObjectOfType<BattleReportUI>();
+                if (shown != null) MapGame.Click(MapGame.Field<UIEventListener>(shown, "_closeButton"));
+                return (popup = UnityEngine.Object.FindObjectOfType<GriefShieldPopup>()) != null;
+            }, 90), "no GriefShieldPopup");
             Assert.True(_game.Run(() => MapGame.Field<UILabel>(popup, "_attackerName").text == "Griever"), "the attacker is not shown");
             Assert.InRange(MapGame.Field<long>(popup, "_shieldTimeLeft"), 1, 8 * 3600 * 1000L);
             Assert.True(_game.Model<Kingdom>().ShieldTimeLeft > 0);
