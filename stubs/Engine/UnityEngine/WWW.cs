@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's WWW (not the real engine): an HTTP GET/POST over System.Net.Http.HttpClient on the thread pool (or a file:// read);
-// isDone turns true when it ends, error is null on 2xx, else like Unity's ("404 Not Found", "Couldn't connect to server").
+// isDone turns true when it ends, never in the frame that made it (as Unity's), error is null on 2xx, else like Unity's ("404 Not Found", "Couldn't connect to server").
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,6 +24,7 @@ namespace UnityEngine
         readonly string _url;
         readonly CancellationTokenSource _cancel = new CancellationTokenSource();
         volatile bool _isDone;
+        readonly int _frame = Time.frameCount;
         byte[] _bytes = new byte[0];
         string _error;
         Dictionary<string, string> _responseHeaders = new Dictionary<string, string>();
@@ -52,9 +53,9 @@ namespace UnityEngine
 
         public string url { get { return _url; } }
 
-        public bool isDone { get { return _isDone; } }
+        public bool isDone { get { return _isDone && Time.frameCount != _frame; } }
 
-        public override bool keepWaiting { get { return !_isDone; } }
+        public override bool keepWaiting { get { return !isDone; } }
 
         public float progress { get { return _isDone ? 1f : 0f; } }
 
