@@ -300,6 +300,8 @@ public class UIDraggablePanel : MonoBehaviour
 		int count = grid.ActiveDirectChildrenCount();
 		if (count == 0) return;
 		index = Mathf.Clamp(index, 0, count - 1);
+		// A layout asked for this frame (Reposition(false)) is done first, so that the cell is where the player will see it.
+		if (grid.repositionNow) { grid.repositionNow = false; grid.Reposition(); }
 
 		Transform cell = null;
 		for (int i = 0, n = 0; i < gt.childCount; ++i)
