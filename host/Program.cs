@@ -126,7 +126,7 @@ namespace Belvevik.Host
             {
                 string[] words = line.Trim().Split(' ', 2);
                 if (words.Length == 2 && words[0] == "tap") QueueTap(words[1].Trim());
-                else if (words.Length == 2 && words[0] == "type" && words[1].Contains(' ')) QueueType(words[1].Split(' ', 2)[0], words[1].Split(' ', 2)[1]);
+                else if (words.Length == 2 && words[0] == "type" && words[1].Split(' ', 2) is [string name, string text]) QueueType(name, text);
                 else if (words[0] == "pause" || words[0] == "resume") Pause(words[0] == "pause");
             }
         }
