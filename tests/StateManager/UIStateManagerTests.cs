@@ -93,6 +93,20 @@ namespace Belvevik.Tests.StateManager
             Assert.False(((UICache)manager.UICacheManager).CacheDict["ExB"].InUse);
         }
 
+        // A scene load (SetupSceneCache) ends a show that had not finished: the next scene's screens still show.
+        [Fact]
+        public void AShowCutShortByASceneLoadDoesNotHoldBackTheNextScenesScreens()
+        {
+            UIStateManager manager = Setup("Sliding", "Terms");
+            GameObject sliding = manager.InstantiateUI("Sliding");
+            manager.ShowUI(sliding);
+            manager.ProcessShowHideList();
+            Object.DestroyImmediate(sliding);
+            manager.SetupSceneCache(new GameObject("next").transform);
+
+            Shown(manager, "Terms");
+        }
+
         [Fact]
         public void EqualPriorityNotificationsComeOutFirstComeFirstServed()
         {

@@ -46,6 +46,7 @@ namespace Belvevik.Tests.WorldMap
             MapGame.Click(item);
             BattleReportUI report = _game.Screen<BattleReportUI>();
             Assert.True(_game.Run(() => MapGame.Field<UILabel>(report, "_opponentName").text == npc.Name), "the report does not show " + npc.Name);
+            Assert.Equal(_game.Me.Name, MapGame.Field<UILabel>(report, "_playerName").text);
 
             MapGame.Click(MapGame.Field<UIEventListener>(report, "_closeButton"));
             MapGame.Click(MapGame.Field<UIImageButton>(list, "_closeButton"));

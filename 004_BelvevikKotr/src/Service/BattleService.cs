@@ -74,8 +74,8 @@ namespace Belvevik.Kotr.Service {
       BattleResults = model as BattleResults;
       IInfoService<KingdomInfo> kingdomInfoService = Services.GetService<KingdomInfoService>();
 
-      // For a PvP result two lookups run, and each callback adds the report; the Contains check in
-      // AddBattleReport keeps the second call from adding a duplicate.
+      // For a PvP result two lookups run, and the report is added by whichever answers second, as the
+      // report copies both names when it is made.
       for (int i = 0; i < BattleResults.Results.Count; i++) {
         BattleResult battleResult = BattleResults.Results[i];
 
@@ -83,13 +83,15 @@ namespace Belvevik.Kotr.Service {
         // report only appears once that lookup answers.
         kingdomInfoService.Request(battleResult.AttackerResult.UserId, delegate(string userId, KingdomInfo kingdomInfo) {
           battleResult.AttackerResult.Update(kingdomInfo, kingdomInfo.Name, string.Empty, kingdomInfo.Sigil);
-          AddBattleReport(battleResult);
+          if (battleResult.IsPve || battleResult.DefenderResult.Info != null)
+            AddBattleReport(battleResult);
         }, false);
 
         if (!battleResult.IsPve) {
           kingdomInfoService.Request(battleResult.DefenderResult.UserId, delegate(string userId, KingdomInfo kingdomInfo) {
             battleResult.DefenderResult.Update(kingdomInfo, kingdomInfo.Name, string.Empty, kingdomInfo.Sigil);
-            AddBattleReport(battleResult);
+            if (battleResult.AttackerResult.Info != null)
+              AddBattleReport(battleResult);
           }, false);
         }
       }

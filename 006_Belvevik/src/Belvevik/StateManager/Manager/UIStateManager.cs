@@ -183,6 +183,7 @@ namespace Belvevik.StateManager.Manager
 			HudObjects.Clear ();
 			_hudActive = true;
 			BackButtonEnabled = true;
+			CurrentlyShowingOrHidingResourceId = string.Empty;
 		}
 
 		/// <summary>
