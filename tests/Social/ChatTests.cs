@@ -15,8 +15,8 @@ using static Belvevik.Tests.Social.Play;
 namespace Belvevik.Tests.Social
 {
     // Job 32: chat. The player's chat (ChatScreen, its mediator, KotrContext's connection, the web socket chat service) against another
-    // chat client made of 002's own channels: history on join, realm and private messages both ways, and a dropped connection retried
-    // up to KotrContext's limit, then reconnected by the player.
+    // chat client made of 002's own channels: history on join, no input on the alliance tab out of an alliance, realm and private
+    // messages both ways, and a dropped connection retried up to KotrContext's limit, then reconnected by the player.
     [Collection("Social")]
     public class ChatTests
     {
@@ -36,6 +36,11 @@ namespace Belvevik.Tests.Social
             ChatScreen chat = g.Until(() => Shown<ChatScreen>());
             Assert.True(g.Tap(Child(chat, "_regionalChatButton"), () => Said(chat, "Wanderer", "hello from before"), 60), "the realm's history is not shown");
             Assert.False(Has(chat, "_chatOffMessage"), "the connected chat says it is off");
+
+            // The alliance tab of a player in no alliance says so and hides the input (a line typed there would go nowhere).
+            Assert.True(g.Tap(Child(chat, "_allianceChatButton"), () => Has(chat, "_noAllianceHolder")), "no alliance is not told");
+            Assert.False(chat._input.gameObject.activeInHierarchy, "the input shows on the alliance tab");
+            g.Tap(Child(chat, "_regionalChatButton"), () => chat._input.gameObject.activeInHierarchy);
 
             // The player writes on the realm (Return on the still empty input first sends nothing); the other client reads it, from
             // the player's kingdom.
