@@ -15,16 +15,25 @@ namespace Belvevik.Tests.WorldMap
 
         public ReportTests(MapGame game) { _game = game; }
 
-        // Job 24: a neighbour attacks while we are away (we scouted it before): at the next login the defence report counts the
-        // attack; its "view all" opens the reports list (battle results and scout reports loaded at the settlement's start) with
-        // the battle and the scout report; a tap on the battle shows its report against that neighbour. Once the login's screens
-        // close, the battle's notification (battle_complete) opens its report by itself.
+        // Job 24: a neighbour attacks while we are away (we scouted it from the map before): at the next login the defence report
+        // counts the attack; its "view all" opens the reports list (battle results and scout reports loaded at the settlement's
+        // start) with the battle and the scout report; a tap on the battle shows its report against that neighbour, a tap on the
+        // scout report the scouting screen with its target and what was seen. Once the login's screens close, the battle's
+        // notification (battle_complete) opens its report by itself.
         [Fact]
         public void TheLoginDefenceReportOpensTheReportsListAndABattlesReport()
         {
             Player npc = _game.World.PlayerByName("Southfold");
+            _game.ShowKingdomMenu(npc);
+            _game.Tap("RemoteScoutSegment", () => Object.FindObjectOfType<AttackPlayerScreen>() != null);
+            AttackPlayerScreen attack = _game.Screen<AttackPlayerScreen>();
+            ScoutingPrefabHolder scouting = attack.GetComponentsInChildren<ScoutingPrefabHolder>(true).Single();
+            Assert.True(_game.Run(() => scouting.SendScoutButton.GetState() == UINetworkImageButton.State.kNormal), "no scout offered");
+            int food = _game.Server(() => npc.Res("food")) / 5;
+            _game.Tap("SendScoutButton", () => scouting.WasDetectedLabel.gameObject.activeInHierarchy);
+            _game.Close(attack);
             _game.Advance(3600);
-            _game.Server(() => { npc.Advance(); _game.Me.Resources["silver"] = _game.Me.Res("silver") + 1000; _game.Me.Scout(npc); npc.Attack(_game.Me, "KEEP"); return 0; });
+            _game.Server(() => { npc.Advance(); npc.Attack(_game.Me, "KEEP"); return 0; });
             _game.Advance(3600);
             string battle = _game.Server(() => { npc.Advance(); return J.S(_game.Me.BattleResults[0]["_id"]); });
 
@@ -42,12 +51,17 @@ namespace Belvevik.Tests.WorldMap
             BattleReportListItem item = null;
             Assert.True(_game.Run(() => (item = view.GetComponentsInChildren<BattleReportListItem>().FirstOrDefault(i => i.ReportId == battle)) != null),
                 "the battle is not listed");
-            Assert.Contains(view.GetComponentsInChildren<ScoutReportListItem>(), s => s.ScoutReportData.TargetId == npc.Id);
             MapGame.Click(item);
             BattleReportUI report = _game.Screen<BattleReportUI>();
             Assert.True(_game.Run(() => MapGame.Field<UILabel>(report, "_opponentName").text == npc.Name), "the report does not show " + npc.Name);
-
             MapGame.Click(MapGame.Field<UIEventListener>(report, "_closeButton"));
+
+            MapGame.Click(view.GetComponentsInChildren<ScoutReportListItem>().Single(s => s.ScoutReportData.TargetId == npc.Id));
+            ScoutingScreen scout = _game.Screen<ScoutingScreen>();
+            Assert.Equal(npc.Name, MapGame.Field<UILabel>(scout, "_targetKingdomName").text);
+            ScoutedDistrictUI farms = MapGame.Field<System.Collections.Generic.List<ScoutedDistrictUI>>(scout, "_scoutedDisticts")[3];
+            Assert.EndsWith(": " + Belvevik.Shared.Utility.Locale.L10NUtils.LocalizeNumber(food), MapGame.Field<UILabel>(farms, "_districtNameAndQTY").text);
+            MapGame.Click(MapGame.Field<UIImageButton>(scout, "_closeButton"));
             MapGame.Click(MapGame.Field<UIImageButton>(list, "_closeButton"));
             MapGame.Click(MapGame.Field<UIEventListener>(summary, "_confirmButton"));
             Assert.True(_game.Run(() => !login.gameObject.activeInHierarchy && !list.gameObject.activeInHierarchy), "the reports stayed open");
