@@ -1,6 +1,6 @@
 // Stand-in for the game server's world map (not the real server): four open regions of 64x64 tiles, a fixed pattern of
-// scenery, a few resource tiles and a shrine in each region, and the players' kingdoms, in the tile shapes the client's
-// tile parsers read (tiles, world_state; see coord/notes/k004b.md).
+// scenery, a few resource tiles, a shrine and the realm's king's tower (no king) in each region, and the players' kingdoms,
+// in the tile shapes the client's tile parsers read (tiles, world_state; see coord/notes/k004b.md).
 using System.Text.Json.Nodes;
 
 namespace StandIn.Servers;
@@ -8,7 +8,7 @@ namespace StandIn.Servers;
 public sealed partial class World
 {
     public const int RegionSize = 64, ChunkSize = 16;
-    static readonly int[][] RegionTiles = { new[] { 12, 30, 1, 1 }, new[] { 30, 12, 1, 2 }, new[] { 44, 52, 1, 3 }, new[] { 52, 44, 1, 0 }, new[] { 30, 30, 2, 0 } };
+    static readonly int[][] RegionTiles = { new[] { 12, 30, 1, 1 }, new[] { 30, 12, 1, 2 }, new[] { 44, 52, 1, 3 }, new[] { 52, 44, 1, 0 }, new[] { 30, 30, 2, 0 }, new[] { 36, 36, 4, 0 } };
     public static readonly int[][] OpenRegions = { new[] { 0, 0 }, new[] { 1, 0 }, new[] { 0, 1 }, new[] { 1, 1 } };
     readonly Dictionary<(int, int), JsonObject> _conquerables = new Dictionary<(int, int), JsonObject>();
 
@@ -113,7 +113,7 @@ public sealed partial class World
         int kind = J.I(t["kind"]);
         JsonObject data = kind == 1
             ? new JsonObject { ["count"] = J.I(t["count"]), ["res"] = J.I(t["res"]), ["rate"] = J.I(t["rate"]), ["level"] = J.I(t["level"]) }
-            : new JsonObject { ["type"] = (x + y) % 7, ["buff_id"] = 1 };
+            : new JsonObject { ["type"] = kind == 4 ? 7 : (x + y) % 7, ["buff_id"] = 1 }; // (a tower: ShrineTypes.TOWER)
         JsonObject meta = kind == 1 ? new JsonObject { ["collectable"] = 0 } : new JsonObject { ["cmd_lvl"] = 0, ["cmd_ap"] = 0 };
         if (owner != null && kind == 1)
             meta["collectable"] = (int)Math.Min(J.D(t["count"]), (Now - J.Time(t["active_time"])).TotalHours * J.D(t["rate"]));
@@ -122,7 +122,7 @@ public sealed partial class World
             ["active_time"] = t["active_time"]?.DeepClone(), ["tile_data"] = data, ["meta_data"] = meta } };
     }
 
-    /// <summary>The tiles that change: kingdoms and the resource tiles and shrines, as the viewer sees them.</summary>
+    /// <summary>The tiles that change: kingdoms and the resource tiles, shrines and tower, as the viewer sees them.</summary>
     public JsonObject DynamicGrid(int rx, int ry, string viewer)
     {
         JsonArray tiles = new JsonArray();

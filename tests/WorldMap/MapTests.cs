@@ -88,7 +88,8 @@ namespace Belvevik.Tests.WorldMap
         }
 
         // Job 23: an NPC's army marches on our kingdom (the operator's attack): the map asks for the battles under way and draws the
-        // incoming army with its marker; a tap on the marker opens the army panel with the attacker's commander (commander_breakdown).
+        // incoming army with its marker, and the HUD (past the map's visit: the realm's tower known) shows its incoming button; a
+        // tap on the marker opens the army panel with the attacker's commander (commander_breakdown).
         // Job 17: our own march's marker opens the panel with its target column (the kingdom attacked, its districts).
         [Fact]
         public void AnIncomingArmyIsDrawnAndItsMarkerShowsTheAttackersCommander()
@@ -104,6 +105,8 @@ namespace Belvevik.Tests.WorldMap
             Assert.True(_game.Run(() => panel.IsInfoGotYet()), "no commander info");
             Assert.Equal(commander, ((CommanderMapData)panel.GetData()).Commander.CommanderId);
             Assert.True(MapGame.Field<MapCommanderInfo>(panel, "_enemyComanderInfo").gameObject.activeSelf);
+            GameObject incoming = MapGame.Field<GameObject>(Object.FindObjectOfType<StatusDisplayHolder>(), "_incomingButton");
+            Assert.True(_game.Run(() => incoming.activeInHierarchy), "the HUD shows no incoming attack");
 
             // Our own march's marker opens the panel with its target column: the kingdom attacked and its districts.
             _game.ReadyCommander(); // (the attack on us is over: its panel closes with its path)
