@@ -431,17 +431,30 @@ public sealed partial class Player
 
     readonly HashSet<string> _reportedDefences = new HashSet<string>();
 
-    /// <summary>The login's report: the attacks on this kingdom since its last login (attackers, attacked districts).</summary>
+    /// <summary>
+    /// The login's report: the attacks on this kingdom since its last login (attackers, attacked districts) and, when one of
+    /// them took the keep (won with the keep among its targets), the latest such attacker and the shield it left (keep_defeat).
+    /// </summary>
     public JsonObject LoginReport()
     {
         JsonObject fought = new JsonObject(), districts = new JsonObject();
-        foreach (JsonObject r in BattleResults.Where(r => !J.B(r["is_attacker"]) && _reportedDefences.Add(J.S(r["_id"]))))
+        List<JsonObject> battles = BattleResults.Where(r => !J.B(r["is_attacker"]) && _reportedDefences.Add(J.S(r["_id"]))).ToList();
+        foreach (JsonObject r in battles)
         {
             fought[J.S(r["_id"])] = new JsonObject { ["attacker_info"] = W.PlayerById(J.S(r["attacker_result"]["user_id"]))?.KingdomInfo() };
             foreach (JsonNode d in J.Arr(r["targets"]))
                 districts[J.S(d)] = new JsonObject { ["commander_id"] = 0, ["xp_gained"] = 0, ["was_attacked"] = true };
         }
-        return fought.Count == 0 ? new JsonObject() : new JsonObject { ["battles_fought"] = fought, ["district_defense_breakdown"] = districts };
+        if (fought.Count == 0) return new JsonObject();
+        JsonObject report = new JsonObject { ["battles_fought"] = fought, ["district_defense_breakdown"] = districts };
+        JsonObject taken = battles.FirstOrDefault(r => J.S(r["winner"]) == J.S(r["attacker_result"]["user_id"]) && J.Arr(r["targets"]).Any(t => J.S(t) == "KEEP"));
+        Player attacker = W.PlayerById(J.S(taken?["attacker_result"]["user_id"]));
+        if (attacker != null)
+            report["keep_defeat"] = new JsonObject { ["attacker_id"] = attacker.Id, ["attacker_info"] = attacker.KingdomInfo(),
+                ["alliance_name"] = W.Alliances.TryGetValue(J.S(attacker.Kingdom["alliance"]) ?? "", out JsonObject a) ? J.S(a["name"]) : null,
+                ["battle_id"] = J.S(taken["_id"]), ["shield_expiry"] = J.S(Kingdom["shield_expiry"]),
+                ["shield_duration"] = (int)Math.Max(0, (J.Time(Kingdom["shield_expiry"]) - J.Time(taken["battle_time"])).TotalSeconds) };
+        return report;
     }
 
     /// <summary>The battles this player takes part in that are still marching: its own attacks and those on it.</summary>

@@ -15,8 +15,8 @@ namespace Belvevik.Tests.WorldMap
 
         public ReportTests(MapGame game) { _game = game; }
 
-        // Job 24: a neighbour attacks while we are away (we scouted it before): at the next login the defence report counts the
-        // attack; its "view all" opens the reports list (battle results and scout reports loaded at the settlement's start) with
+        // Job 24: a neighbour attacks while we are away (we scouted it before): at the next login the defence report (job 37) counts
+        // the attack and its title tells of the keep lost (the neighbour won it); its "view all" opens the reports list (battle results and scout reports loaded at the settlement's start) with
         // the battle and the scout report; a tap on the battle shows its report against that neighbour. Once the login's screens
         // close, the battle's notification (battle_complete) opens its report by itself.
         [Fact]
@@ -30,6 +30,8 @@ namespace Belvevik.Tests.WorldMap
 
             _game.Game.Restart("_mainInteractionButton"); // (the loading screen's continue)
             LoginDefenseReportScreen login = _game.Screen<LoginDefenseReportScreen>(90);
+            UILabel title = MapGame.Field<UILabel>(login.GetComponentsInChildren<DefenseReportTitle>(true).Single(), "_title");
+            Assert.True(_game.Run(() => title.text == Belvevik.Shared.Utility.Locale.L10NUtils.Localize("login_report_keep_lost")), "the title: " + title.text);
             CommandersAndReportListWidget summary = login.GetComponentsInChildren<CommandersAndReportListWidget>(true).Single();
             UIEventListener viewAll = MapGame.Field<UIEventListener>(summary, "_viewAllButton");
             Assert.True(_game.Run(() => viewAll.gameObject.activeInHierarchy), "no attack in the login report");
