@@ -11,7 +11,8 @@ namespace Belvevik.Tests.Items
     {
         // Job 27, in a game of its own past the tutorial (the HUD shows the world map's button): from the world map the player sends
         // commander 1 on the nearest camp; he wins it and comes home with its loot (loot idle). The map's commanders bar offers his
-        // loot chest; it opens the loot collection, where the player rents the locked slot for gold and collects the loot of all three.
+        // loot chest; it opens the loot collection, where the player rents the locked slot for the gold its button shows and collects
+        // the loot of all three.
         [Fact]
         public void ACampsLootIsCollected()
         {
@@ -39,11 +40,11 @@ namespace Belvevik.Tests.Items
                 Assert.True(g.Run(() => (screen = ItemsGame.Shown("CollectLootScreen(Clone)")) != null), "the loot collection did not open");
                 CollectLootWidget locked = screen.GetComponentsInChildren<CollectLootWidget>().Single(w => w.CurrentState == CollectLootWidget.State.PremiumLocked);
                 Assert.Equal(2, locked.Index);
-                int gold = g.Player.Res("premium_currency");
+                int gold = g.Player.Res("premium_currency"), shown = int.Parse(Belvevik.Tests.WorldMap.MapGame.Field<UILabel>(locked.PremiumButton, "_ammountLabel").text);
                 g.Tap(ItemsGame.Shown("_eventListener", locked.gameObject));
                 g.Tap(ItemsGame.Shown("_confirmButton", ItemsGame.Shown("ConfirmGoldScreen(Clone)")));
                 Assert.True(g.Run(() => locked.CurrentState == CollectLootWidget.State.Accepted), "the rented slot's loot is not kept");
-                Assert.True(g.Player.Res("premium_currency") < gold);
+                Assert.Equal(gold - shown, g.Player.Res("premium_currency"));
                 g.Tap(ItemsGame.Shown("_collectButton", screen));
                 Assert.True(g.Run(() => Count(g) == loot + 3), "the loot was not collected");
                 Assert.True(g.Run(() => ItemsGame.Shown("CollectLootScreen(Clone)") == null), "the loot collection did not close");
