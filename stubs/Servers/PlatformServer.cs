@@ -295,6 +295,8 @@ public static class PlatformServer
         string type = userRanking ? kind : form.GetValueOrDefault("type", "player");
         string boards = userRanking ? form.GetValueOrDefault("leaderboards", "battle_rating,military,economy,kills") : arg ?? "";
         JsonArray ranking = new JsonArray();
+        // Every board is refreshed on the hour of the server's clock: each answers the seconds to its next refresh.
+        long refresh = 3600 - (long)w.Now.TimeOfDay.TotalSeconds % 3600;
         foreach (string board in boards.Split(',', StringSplitOptions.RemoveEmptyEntries))
         {
             JsonArray rows = Board(w, board, type == "alliance");
@@ -310,7 +312,7 @@ public static class PlatformServer
                 int count = int.TryParse(form.GetValueOrDefault("count"), out int c) && c > 0 ? c : 50;
                 rows = new JsonArray(rows.Skip(start).Take(count).Select(r => r.DeepClone()).ToArray());
             }
-            ranking.Add(new JsonObject { ["name"] = board, ["entries"] = rows, ["time_remaining"] = 0, ["cooldown"] = false });
+            ranking.Add(new JsonObject { ["name"] = board, ["entries"] = rows, ["time_remaining"] = refresh, ["cooldown"] = false });
         }
         return new JsonObject { ["type"] = type, ["ranking"] = ranking };
     }

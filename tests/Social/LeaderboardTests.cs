@@ -52,6 +52,19 @@ namespace Belvevik.Tests.Social
             Assert.False(boards.IsBattleTabSelected);
             Assert.Equal(byRating.Count, Names(level).Count);
 
+            // The economy board counts down to the boards' next refresh, on the hour of the server's clock (moved on to a few seconds
+            // before it: the waiting): it loads once, and again when its time runs out, to count down the next hour.
+            lock (world.Lock) world.ClockOffset += System.TimeSpan.FromSeconds(3594 - world.Now.TimeOfDay.TotalSeconds % 3600);
+            int loads = 0;
+            bool loading = false;
+            bool Loaded(int n) { loads += level.RefreshInProgress && !loading ? 1 : 0; loading = level.RefreshInProgress; return loads == n && !loading; }
+            g.Tap(Child(boards, "_economyButton"), () => Loaded(1) && boards.IsEconomyTabSelected);
+            g.Run(() => Loaded(2), 2);
+            Assert.Equal(1, loads);
+            Assert.True(g.Run(() => Loaded(2), 15), "the economy board did not refresh when its time ran out");
+            g.Run(() => !Loaded(2), 3);
+            Assert.Equal(2, loads);
+
             // The HUD's battle rating follows a battle: with the board closed, a neighbour's attack on us is fought (the server's clock
             // moved on); its battle_complete notification (once its report is closed) has the HUD ask for the player's rating again.
             g.Tap(Child(screen, "_closeButton"), () => Shown<LeaderboardsScreen>() == null);
