@@ -58,6 +58,7 @@ public sealed partial class Player
         Kingdom["last_alliance_join"] = J.Ts(W.Now.AddDays(-1));
         Kingdom["last_harvest_time"] = now;
         if (W.NewPlayersPastTutorial) Kingdom["tutorial_stage"] = int.MaxValue;
+        OfferObjective(1, false);
         while (!W.IsFreeTile(8 + index % 7 * 8, 8 + index / 7 % 7 * 8)) index++;
         Kingdom["location"] = J.Point(8 + index % 7 * 8, 8 + index / 7 % 7 * 8);
         foreach (KeyValuePair<string, JsonNode> d in Districts)
@@ -380,13 +381,7 @@ public sealed partial class Player
             if (SpecMod(spec, "item_cap") > 0) d["item_cap"] = (int)SpecMod(spec, "item_cap");
             if (SpecMod(spec, "worker_cap") > 0) d["worker_cap"] = (int)SpecMod(spec, "worker_cap");
         }
-        // An objective named for building in this district ("build_keep") is completed: its reward can be claimed.
-        JsonObject objective = Kingdom["current_objectives"]?["objectives"]?["build_" + districtId.ToLowerInvariant()] as JsonObject;
-        if (objective != null && objective["reward_id"] == null)
-        {
-            objective["reward_id"] = J.S(objective["objective_id"]);
-            Notify("objective_complete", "notification_objective_complete", new JsonObject { ["objective_id"] = J.S(objective["objective_id"]) });
-        }
+        CompleteObjectives(name);
         foreach (JsonNode unit in J.Arr(spec["abilities"]))
         {
             JsonObject pool = Military["troop_pool"][J.I(unit).ToString()] as JsonObject;
@@ -457,12 +452,39 @@ public sealed partial class Player
             if (o.Value == null) throw GameError.Unknown("reward " + rewardId);
             reward = o.Value["reward"].DeepClone();
             objectives.Remove(o.Key);
+            OfferObjective(J.I(o.Value["qid"]) + 1, true);
         }
         else throw GameError.Unknown("reward " + rewardId);
         AddRes("premium_currency", J.I(reward["premium_amount"]));
         foreach (string r in ResourceNames) AddRes(r, J.I(reward[r + "_amount"]));
         AddXp(J.I(reward["xp_amount"]));
         if (notification != null) Notifications.RemoveAll(n => J.S(n["uuid"]) == notification);
+    }
+
+    /// <summary>
+    /// The static model's objective of that qid (objective_spec: the stand-in's quests in their order, each naming the upgrade that
+    /// completes it) becomes a current objective, told by new_objectives when asked; one whose upgrade is built already is completed.
+    /// </summary>
+    void OfferObjective(int qid, bool notify)
+    {
+        KeyValuePair<string, JsonNode> spec = ((JsonObject)W.StaticModel["objective_spec"]).FirstOrDefault(o => J.I(o.Value["qid"]) == qid);
+        if (spec.Value == null) return;
+        Kingdom["current_objectives"]["objectives"][spec.Key] = new JsonObject { ["objective_id"] = spec.Key, ["qid"] = qid,
+            ["character"] = J.S(spec.Value["character"]), ["reward_id"] = null, ["reward"] = spec.Value["reward"].DeepClone() };
+        if (notify) Notify("new_objectives", "notification_new_objectives", new JsonObject { ["objective_id"] = spec.Key });
+        string upgrade = J.S(spec.Value["upgrade"]);
+        if (Districts.Any(d => J.Arr(d.Value["completed_upgrades"]).Any(u => J.S(u) == upgrade))) CompleteObjectives(upgrade);
+    }
+
+    /// <summary>The current objectives that name this upgrade are completed: their rewards can be claimed.</summary>
+    void CompleteObjectives(string upgrade)
+    {
+        foreach (KeyValuePair<string, JsonNode> o in (JsonObject)Kingdom["current_objectives"]["objectives"])
+            if (o.Value["reward_id"] == null && J.S(W.StaticModel["objective_spec"][o.Key]?["upgrade"]) == upgrade)
+            {
+                o.Value["reward_id"] = o.Key;
+                Notify("objective_complete", "notification_objective_complete", new JsonObject { ["objective_id"] = o.Key });
+            }
     }
 
     /// <summary>

@@ -91,12 +91,12 @@ namespace Belvevik.Tests.Progression
             }
 
             /// <summary>
-            /// The player builds the keep's next level, speeds it up from the queue window that opens on it and closes that window, then
-            /// the popup in which the settlement's notification tree tells of the finished building.
+            /// The player builds that upgrade (the keep's next level by default) from its card, speeds it up from the queue window that opens
+            /// on it and closes that window, then the popup in which the settlement's notification tree tells of the finished building.
             /// </summary>
-            public void BuildKeepsNextLevel()
+            public void BuildKeepsNextLevel(string upgrade = "KEEP_lvl_2")
             {
-                Tap(UnityEngine.Object.FindObjectsOfType<BuildingOverlayButton>().First(b => b._status?.ID == "KEEP_lvl_2" && b._button.gameObject.activeInHierarchy)._button.gameObject);
+                Tap(UnityEngine.Object.FindObjectsOfType<BuildingOverlayButton>().First(b => b._status?.ID == upgrade && b._button.gameObject.activeInHierarchy)._button.gameObject);
                 Tap("_buildButton");
                 Tap(Belvevik.Tests.Settlement.SettlementGame.Shown("QueueWindow(Clone)/_holder/BuildSlotRow(Clone)/PremiumbuttonWidget(Clone)/_button/_eventListener"));
                 Belvevik.Kotr.Services.ClientSingleton.Instance.UIStateManager.HideUI(Belvevik.Kotr.Services.ClientSingleton.Instance.UIStateManager.GetFromStack("QueueWindow"));

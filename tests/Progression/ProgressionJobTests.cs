@@ -29,20 +29,24 @@ namespace Belvevik.Tests.Progression
             Assert.True(screen._underwayGroupGO.activeSelf);
             CloseQuests(screen);
 
-            // The player builds the keep's next level (and speeds it up): the server completes the quest.
+            // The player builds the keep's wall: not what the quest names. Then the keep's next level: the server completes the quest.
+            string Reward(string quest) { lock (_game.World.Lock) return (string)_game.Player.Kingdom["current_objectives"]["objectives"][quest]?["reward_id"]; }
+            new ProgressionGame.Taps(_game.Game).BuildKeepsNextLevel("KEEP_WALL");
+            Assert.Null(Reward("build_keep"));
             new ProgressionGame.Taps(_game.Game).BuildKeepsNextLevel();
-            lock (_game.World.Lock) Assert.Equal("build_keep", (string)_game.Player.Kingdom["current_objectives"]["objectives"]["build_keep"]["reward_id"]);
+            Assert.Equal("build_keep", Reward("build_keep"));
 
-            // The quests screen offers its reward; collect claims it: the server pays it, and no quest is left.
+            // The quests screen offers its reward; collect claims it: the server pays it and offers the next quest (new_objectives),
+            // building the keep's wall, which the player has done: the screen offers its reward at once.
             screen = OpenQuests();
             _game.Await(() => screen._collectButton.gameObject.activeInHierarchy, "the quest's collect button");
             Assert.Equal("build_keep", screen._collectButton.gameObject.name);
             int silver = ServerRes("silver");
             _game.Tap(screen._collectButton.gameObject);
-            _game.Await(() => !screen._collectButton.gameObject.activeSelf, "the quest's reward collected");
+            _game.Await(() => screen._collectButton.gameObject.name == "build_keep_wall" && screen._collectButton.gameObject.activeSelf, "the next quest offered");
             Assert.Equal(silver + 200, ServerRes("silver"));
-            lock (_game.World.Lock) Assert.Empty(_game.Player.Kingdom["current_objectives"]["objectives"].AsObject());
-            Assert.True(screen._underwayGroupGO.activeSelf);
+            Assert.Equal("objectives_build_keep_wall_title", screen._currentQuestTitle.text);
+            lock (_game.World.Lock) Assert.Contains(_game.Player.Notifications, n => (string)n["id"] == "new_objectives");
             CloseQuests(screen);
         }
 
