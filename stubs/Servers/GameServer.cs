@@ -137,7 +137,10 @@ public static class GameServer
             case "update_sigil": me.Kingdom["sigil"] = J.S(req["sigil"]); break;
             case "claim_reward": me.ClaimReward(J.S(req["reward_id"]), J.S(req["reward_choice"]), J.S(req["notification_id"])); break;
             case "skip_tutorial": me.Kingdom["tutorial_stage"] = int.MaxValue; break;
-            case "acknowledge_state": me.Kingdom["state"] = J.I(me.Kingdom["state"]) == 1 ? 2 : 0; break; // required -> pending -> none
+            case "acknowledge_state": // required -> pending -> none: the move runs
+                if (J.I(me.Kingdom["state"]) == 2) me.MoveUpProvince();
+                me.Kingdom["state"] = J.I(me.Kingdom["state"]) == 1 ? 2 : 0;
+                break;
             case "acknowledge_notifications": me.AcknowledgeNotifications(req["notifications"] as JsonArray); resp["notifications"] = me.NotificationList(); break;
             case "relocate_kingdom_position":
                 me.Relocate(J.I(req["tile_x"]), J.I(req["tile_y"]));

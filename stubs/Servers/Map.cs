@@ -1,4 +1,4 @@
-// Stand-in for the game server's world map (not the real server): four open regions of 64x64 tiles, a fixed pattern of
+// Stand-in for the game server's world map (not the real server): four open regions of 64x64 tiles in each province's world, a fixed pattern of
 // scenery, a few resource tiles and a shrine in each region, and the players' kingdoms, in the tile shapes the client's
 // tile parsers read (tiles, world_state; see coord/notes/k004b.md).
 using System.Text.Json.Nodes;
@@ -12,15 +12,24 @@ public sealed partial class World
     public static readonly int[][] OpenRegions = { new[] { 0, 0 }, new[] { 1, 0 }, new[] { 0, 1 }, new[] { 1, 1 } };
     readonly Dictionary<(int, int), JsonObject> _conquerables = new Dictionary<(int, int), JsonObject>();
 
-    public static bool IsOpenRegion(int rx, int ry) { return OpenRegions.Any(r => r[0] == rx && r[1] == ry); }
+    /// <summary>The provinces' worlds side by side along x (world i at i:0), one for each band of levels of the static model; each opens OpenRegions.</summary>
+    public int Worlds { get { return J.Arr(StaticModel["config"]["map_config"]["world_bands"]).Count; } }
+
+    int RegionsPerWorld { get { return J.I(StaticModel["map_data"]["world_size"]) / RegionSize; } }
+
+    public bool IsOpenRegion(int rx, int ry) { return rx >= 0 && rx / RegionsPerWorld < Worlds && OpenRegions.Any(r => r[0] == rx % RegionsPerWorld && r[1] == ry); }
 
     static int Region(int tile) { return tile >= 0 ? tile / RegionSize : (tile - RegionSize + 1) / RegionSize; }
 
     public JsonObject WorldState()
     {
-        JsonArray regions = new JsonArray(OpenRegions.Select(r => (JsonNode)J.Point(r[0], r[1])).ToArray());
-        return new JsonObject { ["open_worlds"] = new JsonArray(J.Point(0, 0)),
-            ["open_regions"] = new JsonArray(new JsonObject { ["world"] = J.Point(0, 0), ["regions"] = regions }) };
+        JsonArray worlds = new JsonArray(), open = new JsonArray();
+        for (int i = 0; i < Worlds; i++)
+        {
+            worlds.Add(J.Point(i, 0));
+            open.Add(new JsonObject { ["world"] = J.Point(i, 0), ["regions"] = new JsonArray(OpenRegions.Select(r => (JsonNode)J.Point(i * RegionsPerWorld + r[0], r[1])).ToArray()) });
+        }
+        return new JsonObject { ["open_worlds"] = worlds, ["open_regions"] = open };
     }
 
     /// <summary>Scenery: trees and rocks on a fixed pattern, away from the kingdom grid (multiples of 8) and the special tiles.</summary>

@@ -165,13 +165,29 @@ public sealed partial class Player
             Kingdom["level"] = Level + 1;
             Kingdom["level_start_xp"] = end;
             Kingdom["level_end_xp"] = end * 2;
-            // A level that starts the static model's next province (its world band) makes the province move due.
+            // The level's entry in the static model gives its gold. A level that starts the static model's next province (its world band)
+            // makes the province move due, to that band's world.
+            int gold = J.I(J.Arr(W.StaticModel["levels"]).FirstOrDefault(l => J.I(l["level"]) == Level)?["premium_currency"]);
+            AddRes("premium_currency", gold);
             bool province = J.Arr(Config["map_config"]["world_bands"]).Skip(1).Any(b => J.I(b["0000"]) == Level);
-            int world = J.I(W.StaticModel["map_data"]["world_size"]);
             if (province) Kingdom["state"] = 1;
             Notify(province ? "province_up" : "level_up", province ? "notification_province_up" : "notification_level_up", new JsonObject { ["level"] = Level.ToString(),
-                ["premium_currency"] = "0", ["world_x"] = (X / world).ToString(), ["world_y"] = (Y / world).ToString() });
+                ["premium_currency"] = gold.ToString(), ["world_x"] = Band().ToString(), ["world_y"] = "0" });
         }
+    }
+
+    /// <summary>The index of the static model's world band (province) that the kingdom's level is in: its world is the map's world at that x.</summary>
+    int Band() { return Math.Max(0, J.Arr(Config["map_config"]["world_bands"]).Count(b => J.I(b["0000"]) <= Level) - 1); }
+
+    /// <summary>The province move runs: the kingdom goes to the first free tile of the kingdom grid in its band's world.</summary>
+    public void MoveUpProvince()
+    {
+        int size = J.I(W.StaticModel["map_data"]["world_size"]), x0 = Band() * size, i = 0;
+        if (X / size == Band()) return;
+        while (!W.IsFreeTile(x0 + 8 + i % 7 * 8, 8 + i / 7 % 7 * 8)) i++;
+        Kingdom["location"] = J.Point(x0 + 8 + i % 7 * 8, 8 + i / 7 % 7 * 8);
+        W.MapChanged = W.Now;
+        NewPveTargets();
     }
 
     /// <summary>Harvests every named producer district: what it made since it was last emptied goes to the stock.</summary>

@@ -25,10 +25,12 @@ namespace Belvevik.Tests.Progression
                 player.BuildKeepsNextLevel();
                 lock (game.World.Lock) Assert.Equal((int)KingdomState.ProvinceUpRequired, (int)game.Player.Kingdom["state"]);
 
-                // The game's periodic sync brings the notification; the settlement's notification tree opens the province scene with the level-up screen.
+                // The game's periodic sync brings the notification; the settlement's notification tree opens the province scene with the
+                // level-up screen: the level and its reward, the gold of the level's entry in the static model.
                 LevelupToProvince screen = null;
                 player.Await(() => (screen = ProgressionGame.Shown<LevelupToProvince>()) != null, "the level-up-to-province screen", 30);
                 Assert.Equal("5", Game.Label("_levelLabel"));
+                Assert.StartsWith("25 ", Game.Label("_goldAmountLabel"));
 
                 // Its button: HandleState acknowledges the required move (the server makes it pending), the province monitor
                 // acknowledges the pending one (the server clears it): the province is moved up, the screen closes, the scene's
@@ -42,8 +44,9 @@ namespace Belvevik.Tests.Progression
                 player.Await(() => { lock (game.World.Lock) return !game.Player.Notifications.Exists(n => (string)n["id"] == "province_up"); }, "the province_up notification taken", 5);
                 lock (game.World.Lock) Assert.Equal(0, (int)game.Player.Kingdom["state"]);
                 Assert.Equal(KingdomState.NoState, Game.Service<SettlementService>().GetKingdomState());
-                // The stand-in's map has one open world: the kingdom stays in the first province (its place is the server's).
-                Assert.Equal(0, Game.Service<WorldMapService>().GetOurWorldId());
+                // The move placed the kingdom in the second province's world (the second band of levels).
+                Assert.Equal(1, Game.Service<WorldMapService>().GetOurWorldId());
+                lock (game.World.Lock) Assert.Equal(1, game.Player.X / 256);
             }
         }
     }
