@@ -58,6 +58,7 @@ public sealed partial class Player
         Kingdom["last_alliance_join"] = J.Ts(W.Now.AddDays(-1));
         Kingdom["last_harvest_time"] = now;
         if (W.NewPlayersPastTutorial) Kingdom["tutorial_stage"] = int.MaxValue;
+        OfferObjective(1, false);
         while (!W.IsFreeTile(8 + index % 7 * 8, 8 + index / 7 % 7 * 8)) index++;
         Kingdom["location"] = J.Point(8 + index % 7 * 8, 8 + index / 7 % 7 * 8);
         foreach (KeyValuePair<string, JsonNode> d in Districts)
@@ -164,13 +165,29 @@ public sealed partial class Player
             Kingdom["level"] = Level + 1;
             Kingdom["level_start_xp"] = end;
             Kingdom["level_end_xp"] = end * 2;
-            // A level that starts the static model's next province (its world band) makes the province move due.
+            // The level's entry in the static model gives its gold. A level that starts the static model's next province (its world band)
+            // makes the province move due, to that band's world.
+            int gold = J.I(J.Arr(W.StaticModel["levels"]).FirstOrDefault(l => J.I(l["level"]) == Level)?["premium_currency"]);
+            AddRes("premium_currency", gold);
             bool province = J.Arr(Config["map_config"]["world_bands"]).Skip(1).Any(b => J.I(b["0000"]) == Level);
-            int world = J.I(W.StaticModel["map_data"]["world_size"]);
             if (province) Kingdom["state"] = 1;
             Notify(province ? "province_up" : "level_up", province ? "notification_province_up" : "notification_level_up", new JsonObject { ["level"] = Level.ToString(),
-                ["premium_currency"] = "0", ["world_x"] = (X / world).ToString(), ["world_y"] = (Y / world).ToString() });
+                ["premium_currency"] = gold.ToString(), ["world_x"] = Band().ToString(), ["world_y"] = "0" });
         }
+    }
+
+    /// <summary>The index of the static model's world band (province) that the kingdom's level is in: its world is the map's world at that x.</summary>
+    int Band() { return Math.Max(0, J.Arr(Config["map_config"]["world_bands"]).Count(b => J.I(b["0000"]) <= Level) - 1); }
+
+    /// <summary>The province move runs: the kingdom goes to the first free tile of the kingdom grid in its band's world.</summary>
+    public void MoveUpProvince()
+    {
+        int size = J.I(W.StaticModel["map_data"]["world_size"]), x0 = Band() * size, i = 0;
+        if (X / size == Band()) return;
+        while (!W.IsFreeTile(x0 + 8 + i % 7 * 8, 8 + i / 7 % 7 * 8)) i++;
+        Kingdom["location"] = J.Point(x0 + 8 + i % 7 * 8, 8 + i / 7 % 7 * 8);
+        W.MapChanged = W.Now;
+        NewPveTargets();
     }
 
     /// <summary>Harvests every named producer district: what it made since it was last emptied goes to the stock.</summary>
@@ -380,13 +397,7 @@ public sealed partial class Player
             if (SpecMod(spec, "item_cap") > 0) d["item_cap"] = (int)SpecMod(spec, "item_cap");
             if (SpecMod(spec, "worker_cap") > 0) d["worker_cap"] = (int)SpecMod(spec, "worker_cap");
         }
-        // An objective named for building in this district ("build_keep") is completed: its reward can be claimed.
-        JsonObject objective = Kingdom["current_objectives"]?["objectives"]?["build_" + districtId.ToLowerInvariant()] as JsonObject;
-        if (objective != null && objective["reward_id"] == null)
-        {
-            objective["reward_id"] = J.S(objective["objective_id"]);
-            Notify("objective_complete", "notification_objective_complete", new JsonObject { ["objective_id"] = J.S(objective["objective_id"]) });
-        }
+        CompleteObjectives(name);
         foreach (JsonNode unit in J.Arr(spec["abilities"]))
         {
             JsonObject pool = Military["troop_pool"][J.I(unit).ToString()] as JsonObject;
@@ -457,12 +468,39 @@ public sealed partial class Player
             if (o.Value == null) throw GameError.Unknown("reward " + rewardId);
             reward = o.Value["reward"].DeepClone();
             objectives.Remove(o.Key);
+            OfferObjective(J.I(o.Value["qid"]) + 1, true);
         }
         else throw GameError.Unknown("reward " + rewardId);
         AddRes("premium_currency", J.I(reward["premium_amount"]));
         foreach (string r in ResourceNames) AddRes(r, J.I(reward[r + "_amount"]));
         AddXp(J.I(reward["xp_amount"]));
         if (notification != null) Notifications.RemoveAll(n => J.S(n["uuid"]) == notification);
+    }
+
+    /// <summary>
+    /// The static model's objective of that qid (objective_spec: the stand-in's quests in their order, each naming the upgrade that
+    /// completes it) becomes a current objective, told by new_objectives when asked; one whose upgrade is built already is completed.
+    /// </summary>
+    void OfferObjective(int qid, bool notify)
+    {
+        KeyValuePair<string, JsonNode> spec = ((JsonObject)W.StaticModel["objective_spec"]).FirstOrDefault(o => J.I(o.Value["qid"]) == qid);
+        if (spec.Value == null) return;
+        Kingdom["current_objectives"]["objectives"][spec.Key] = new JsonObject { ["objective_id"] = spec.Key, ["qid"] = qid,
+            ["character"] = J.S(spec.Value["character"]), ["reward_id"] = null, ["reward"] = spec.Value["reward"].DeepClone() };
+        if (notify) Notify("new_objectives", "notification_new_objectives", new JsonObject { ["objective_id"] = spec.Key });
+        string upgrade = J.S(spec.Value["upgrade"]);
+        if (Districts.Any(d => J.Arr(d.Value["completed_upgrades"]).Any(u => J.S(u) == upgrade))) CompleteObjectives(upgrade);
+    }
+
+    /// <summary>The current objectives that name this upgrade are completed: their rewards can be claimed.</summary>
+    void CompleteObjectives(string upgrade)
+    {
+        foreach (KeyValuePair<string, JsonNode> o in (JsonObject)Kingdom["current_objectives"]["objectives"])
+            if (o.Value["reward_id"] == null && J.S(W.StaticModel["objective_spec"][o.Key]?["upgrade"]) == upgrade)
+            {
+                o.Value["reward_id"] = o.Key;
+                Notify("objective_complete", "notification_objective_complete", new JsonObject { ["objective_id"] = o.Key });
+            }
     }
 
     /// <summary>
