@@ -1,6 +1,6 @@
 // Stand-in for the game server's world map (not the real server): four open regions of 64x64 tiles in each province's world,
 // a fixed pattern of scenery, a few resource tiles, a shrine and the realm's king's tower (no king) in each region, and the
-// players' kingdoms, in the tile shapes the client's tile parsers read (tiles, world_state; see coord/notes/k004b.md).
+// players' kingdoms, in the tile shapes the client's tile parsers read (tiles, world_state).
 using System.Text.Json.Nodes;
 
 namespace StandIn.Servers;
