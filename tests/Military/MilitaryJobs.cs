@@ -55,7 +55,7 @@ namespace Belvevik.Tests.MilitaryJobs
             Assert.Equal(101, piece.PreReqId);
             Click(next, "_touchEventListener");
             EquipmentInfoColumn info = Find<EquipmentInfoColumn>(c => true);
-            Assert.True(_game.Run(() => Label(info, "_name") == ("eq_" + piece.Id + "_title").Localize() && info.GetComponentInChildren<TimeButton>().gameObject.activeInHierarchy, 5),
+            Assert.True(_game.Run(() => Label(info, "_name") == ("eq_" + piece.Id + "_title").Localize() && info.GetComponentInChildren<TimeButton>() != null, 5),
                 "the column does not offer its research");
             int silver = Server(p => p.Res("silver")), tasks = Server(p => p.Tasks.Count);
 
@@ -66,6 +66,14 @@ namespace Belvevik.Tests.MilitaryJobs
             Assert.Equal(silver - piece.SilverCost, Server(p => p.Res("silver")));
             Assert.True(_game.Run(() => Game.Service<MilitaryService>().IsEquipmentResearching(piece.Id) && Active(info, "_inProgressGroup"), 20),
                 "the equipment column does not show the research in progress");
+
+            // On the archers' tab, 203 follows 202, which the player does not own: the column offers no research, queues or buying.
+            Find<BelvevikTabWidget>(t => t.Data.label == "unit_TRINITY_UNIT_short_2".Localize()).gameObject.SendMessage("OnClick");
+            EquipmentStatusButton locked = null;
+            Assert.True(_game.Run(() => (locked = Find<EquipmentStatusButton>(b => b.Equipment?.Id == 203)) != null, 10), "no archers' piece 203");
+            Click(locked, "_touchEventListener");
+            Assert.True(_game.Run(() => Label(info, "_name") == "eq_203_title".Localize() && Active(info, "_cannotResearchGroup"), 5), "the column does not show 203");
+            Assert.Equal((null, null, null), (info.GetComponentInChildren<TimeButton>(), info.GetComponentInChildren<ViewQueuesButton>(), info.GetComponentInChildren<BuyResourcesButton>()));
             Close("MilitaryScreen");
         }
 
