@@ -16,8 +16,8 @@ namespace Belvevik.Tests.Items
         public BlacksmithTests(ItemsGame g) { _g = g; }
 
         // Job 25: in the blacksmith's yard the player researches a recipe (and speeds it up: its minute is within the free time, as
-        // the button shows), then crafts it: the player's first craft at 80 % fails, losing the recipe's first material; the next
-        // one is shown made.
+        // the button shows), then crafts it with a crafting stone: the player's first craft at 90 % fails, losing the recipe's first
+        // material (the stone is used either way); the next one is shown made.
         [Fact]
         public void ResearchAndCraftARecipe()
         {
@@ -35,8 +35,18 @@ namespace Belvevik.Tests.Items
             lock (_g.World.Lock) Assert.Contains(5, J.Arr(_g.Player.Blacksmith["researched_items"]).Select(J.I));
             Assert.Equal(gold, _g.Player.Res("premium_currency"));
 
-            int made = _g.Count('I', 5, 1), iron = _g.Count('M', 1, 1), leather = _g.Count('M', 3, 1);
-            if (!Craft(crafting))
+            // The recipe row's stone slot lists the player's stones; he picks his stone of level 1: the shown chance goes up by 10 %.
+            GameObject panel = ItemsGame.Shown("CraftItemPanel(Clone)", crafting);
+            UILabel chance = panel.GetComponentInChildren<CraftSuccessPanel>().transform.Find("_chanceLabel").GetComponent<UILabel>();
+            Assert.Equal("80%", chance.text);
+            _g.Tap(panel.GetComponentInChildren<CraftStoneWidget>().gameObject);
+            _g.Tap(panel.GetComponentInChildren<CraftingStoneRows>().GetComponentsInChildren<BookMaterialWidget>().First(w => w.GetId() == 1).gameObject);
+            Assert.Equal("90%", chance.text);
+
+            int made = _g.Count('I', 5, 1), iron = _g.Count('M', 1, 1), leather = _g.Count('M', 3, 1), stones = _g.Count('C', 1, 1);
+            bool first = Craft(crafting);
+            Assert.Equal(stones - 1, _g.Count('C', 1, 1));
+            if (!first)
             {
                 Assert.Equal((made, iron - 1, leather), (_g.Count('I', 5, 1), _g.Count('M', 1, 1), _g.Count('M', 3, 1)));
                 _g.Tap("_returnToCrafting2", ItemsGame.Shown("CreateItemScreen(Clone)"));
