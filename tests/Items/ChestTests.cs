@@ -14,7 +14,7 @@ namespace Belvevik.Tests.Items
         public ChestTests(ItemsGame g) { _g = g; }
 
         // Job 28: the player owns a wooden chest; on the chests tab it is shown (first, selected) and the player opens it: its
-        // materials go to the inventory and the tab shows no chest.
+        // materials go to the inventory and the tab shows no chest, and no open button.
         [Fact]
         public void OpenAChest()
         {
@@ -28,12 +28,12 @@ namespace Belvevik.Tests.Items
             GameObject tab = ItemsGame.Shown("CraftChestsTab(Clone)", crafting);
             UILabel title = ItemsGame.Shown("_chestTitleLabel", tab).GetComponent<UILabel>();
             Assert.True(_g.Run(() => title.text == "chest_wood_title"), "the chest is not shown");
-            Assert.NotNull(ItemsGame.Shown("_openChestButton", tab));
-            _g.Tap("_openChestEventListener", tab);
+            _g.Tap("_openChestButton", tab);
 
             Assert.True(_g.Run(() => _g.Count('M', 2, 1) == ores + 2), "the chest was not opened");
             lock (_g.World.Lock) Assert.False(_g.Player.Inventory["chests"].AsObject().ContainsKey("chest-28"));
             Assert.True(_g.Run(() => ItemsGame.Shown("_emptyView", tab) != null), "the opened chest is still shown");
+            Assert.Null(ItemsGame.Shown("_openChestButton", tab));
         }
 
         // Jobs 29 and 28: from the chests tab the player opens the chest store (its special chests first: the golden one), then its
