@@ -143,6 +143,8 @@ namespace Belvevik.Tests.MilitaryJobs
             Assert.True(_game.Run(() => Server(p => !J.B(p.Commander(1)["is_healing"])), 20), "the healing was not sped up");
             Assert.Equal((healthy + 4, silver - 8 - cost), Server(p => (J.I(p.Commander(1)["army"]["troops"][0]["count"]), p.Res("silver"))));
             Assert.True(_game.Run(() => !Game.Service<CommanderService>().GetCommander(1).Commander.IsHealing, 20), "the game still shows the healing");
+            CommanderStatus status = Find<CommanderStatus>(s => true);
+            Assert.True(_game.Run(() => !Active(status, "_healProgressBar") && !Active(status, "_healProgressBarLabel"), 10), "the healed commander's status keeps its healing bar");
             Close("CommandersScreen");
         }
 
@@ -289,6 +291,9 @@ namespace Belvevik.Tests.MilitaryJobs
             Click(card, "_pictureListener");
             CommanderTargetInfo target = null;
             Assert.True(_game.Run(() => (target = Find<CommanderTargetInfo>(t => Active(t, "_recallButton"))) != null, 10), "no recall on the army panel");
+            // His status there shows the march alone: no idle title, no heal button.
+            CommanderStatus status = Find<CommanderStatus>(s => s.GetComponentsInChildren<CommanderTargetInfo>().Contains(target));
+            Assert.False(Active(status, "_rosterTitle") || status.GetComponentInChildren<TimeButton>() != null, "the marching commander's status shows the idle title or the heal button");
             Click(target, "_recallButton");
             Assert.True(_game.Run(Recalled, 20), "no recall from the army panel");
             Close("CommandersScreen");
