@@ -6,7 +6,8 @@ using UnityEngine;
 /// Component that puts its game object on the tutorial blackboard. The owner sets FieldName,
 /// AdditionalInfo and Value, then ReadyToRegister; the handler registers with the tutorial manager
 /// on its next Update while enabled, and unregisters when disabled, destroyed, or when its key
-/// (FieldName or AdditionalInfo) changes, to register again under the new key.
+/// (FieldName or AdditionalInfo) changes, to register again under the new key. A handler that no
+/// script sets up (a marker's target on a button) is ready from its serialized setting.
 /// </summary>
 public class BaseTutorialStateHandler : MonoBehaviour, ITutorialStateHandler
 {
@@ -14,6 +15,8 @@ public class BaseTutorialStateHandler : MonoBehaviour, ITutorialStateHandler
     private string _fieldName;
     [SerializeField]
     private Vector2 _positionOffset;
+    [SerializeField]
+    private bool _readyToRegister;
 
     private IComparable _additionalInfo;
     private bool _registered;
@@ -50,7 +53,11 @@ public class BaseTutorialStateHandler : MonoBehaviour, ITutorialStateHandler
         get { return _positionOffset; }
     }
 
-    public bool ReadyToRegister { get; set; }
+    public bool ReadyToRegister
+    {
+        get { return _readyToRegister; }
+        set { _readyToRegister = value; }
+    }
 
     protected virtual void Update()
     {
