@@ -55,7 +55,7 @@ namespace Belvevik.Tests.Progression
                 Stage(2);
                 Advisor();
                 player.Tap(Pointer(() => Card("MONASTIC_GARDENS")));
-                player.Tap("_buildButton");
+                player.Tap(Pointer(() => ProgressionGame.Shown("_buildButton")));
 
                 // Stage 3: the player comes back to the game later: the pointer shows the queue; from its window the player speeds the building up.
                 Stage(3);
@@ -70,7 +70,7 @@ namespace Belvevik.Tests.Progression
                 // the troops screen; the player recruits five.
                 Stage(4);
                 player.Tap(Card("KEEP_WALL"));
-                player.Tap(ProgressionGame.Field(ProgressionGame.Shown<PopupWindow>(), "_listener"));
+                player.Tap(Pointer(() => ProgressionGame.Shown<PopupWindow>() is PopupWindow popup ? ProgressionGame.Field(popup, "_listener") : null));
                 Advisor();
                 KeepDistrictMenu keep = Object.FindObjectOfType<KeepDistrictMenu>();
                 Pointer(() => keep._towerHolder);
