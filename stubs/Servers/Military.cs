@@ -576,12 +576,12 @@ public sealed partial class Player
     public void RentLootSlot(int commander, int index)
     {
         JsonArray slots = J.Arr(Inventory["commander_loot_slots"][commander.ToString()]?["slots"]);
-        JsonNode config = J.At(W.StaticModel["crafting_config"]["commander_loot_slots"], index);
+        JsonArray configs = J.Arr(W.StaticModel["crafting_config"]["commander_loot_slots"]);
+        JsonNode config = J.At(configs, index);
         if (index < 0 || index >= slots.Count || config == null) throw GameError.Unknown("loot slot " + index);
         if (!J.B(slots[index]["is_locked"])) throw GameError.State("Loot slot " + index + " is open.");
         // The price the client shows: the slot's rental_cost before a battle (the army panel's rent view); with loot waiting in it
         // (the loot collection), its active_rental_cost less that of the slots up to it still rented (GetLootSlotActiveRentalCost).
-        JsonArray configs = J.Arr(W.StaticModel["crafting_config"]["commander_loot_slots"]);
         Func<int, bool> rented = i => J.B(configs[i]["locked"]) && slots[i]?["rental_expiry"] != null && J.Time(slots[i]["rental_expiry"]) > W.Now;
         PayGold(slots[index]["loot_item"] == null ? J.I(config["rental_cost"])
             : J.I(config["active_rental_cost"]) - Enumerable.Range(0, index + 1).Where(rented).Sum(i => J.I(configs[i]["active_rental_cost"])));

@@ -59,8 +59,7 @@ public sealed partial class Player
         Kingdom["last_harvest_time"] = now;
         if (W.NewPlayersPastTutorial) Kingdom["tutorial_stage"] = int.MaxValue;
         OfferObjective(1, false);
-        while (!W.IsFreeTile(8 + index % 7 * 8, 8 + index / 7 % 7 * 8)) index++;
-        Kingdom["location"] = J.Point(8 + index % 7 * 8, 8 + index / 7 % 7 * 8);
+        PlaceOnGrid(0, index);
         foreach (KeyValuePair<string, JsonNode> d in Districts)
             if (d.Value["date_modified"] != null) d.Value["date_modified"] = now;
         Notifications.Add(new JsonObject { ["id"] = "welcome", ["message"] = "notification_welcome", ["timestamp"] = now,
@@ -182,12 +181,18 @@ public sealed partial class Player
     /// <summary>The province move runs: the kingdom goes to the first free tile of the kingdom grid in its band's world.</summary>
     public void MoveUpProvince()
     {
-        int size = J.I(W.StaticModel["map_data"]["world_size"]), x0 = Band() * size, i = 0;
+        int size = J.I(W.StaticModel["map_data"]["world_size"]);
         if (X / size == Band()) return;
-        while (!W.IsFreeTile(x0 + 8 + i % 7 * 8, 8 + i / 7 % 7 * 8)) i++;
-        Kingdom["location"] = J.Point(x0 + 8 + i % 7 * 8, 8 + i / 7 % 7 * 8);
+        PlaceOnGrid(Band() * size, 0);
         W.MapChanged = W.Now;
         NewPveTargets();
+    }
+
+    /// <summary>The kingdom goes to the first free tile of the kingdom grid (every 8th tile) of the world at x0, from that index on.</summary>
+    void PlaceOnGrid(int x0, int index)
+    {
+        while (!W.IsFreeTile(x0 + 8 + index % 7 * 8, 8 + index / 7 % 7 * 8)) index++;
+        Kingdom["location"] = J.Point(x0 + 8 + index % 7 * 8, 8 + index / 7 % 7 * 8);
     }
 
     /// <summary>Harvests every named producer district: what it made since it was last emptied goes to the stock.</summary>
