@@ -152,7 +152,7 @@ namespace Belvevik.Tests.WorldMap
     
 
         // Job 20: the kingdom menu's scout segment opens the attack screen, whose scout button sends a scout: the silver is paid
-        // and the screen shows the report, district by district.
+        // and the screen shows the report, district by district (the keep's with its four resources).
         [Fact]
         public void AScoutShowsTheKingdomsDistricts()
         {
@@ -169,6 +169,9 @@ namespace Belvevik.Tests.WorldMap
             Assert.Equal(target.Id, _game.Service<ScoutingService>().GetScoutReports()[0].TargetId);
             DistrictScoutInfo food = screen.GetComponentsInChildren<DistrictScoutInfo>(true)[1];
             Assert.Equal((_game.Server(() => target.Res("food")) / 5).ToString(), MapGame.Field<UILabel>(food, "_resourceCount").text);
+            KeepDistrictScoutInfo keep = screen.GetComponentsInChildren<KeepDistrictScoutInfo>(true).Single();
+            foreach (string res in new[] { "Food", "Ore", "Stone", "Timber" })
+                Assert.Equal(Belvevik.Shared.Utility.Locale.L10NUtils.LocalizeNumberToThousands(_game.Server(() => target.Res(res.ToLower())) / 5), MapGame.Field<UILabel>(keep, "_keep" + res).text);
             _game.Close(screen);
         }
     
