@@ -461,8 +461,7 @@ public class DefensesPlayerScreen : MediatedUi, IUIManaged
 	private void ClearAll(GameObject go)
 	{
 		ClientSingleton.Instance.AudioManager.PlaySound(ClientSingleton.Instance.AssetBundleManager.LoadAsset("sfx/attack_deselect_district_01", typeof(AudioClip)) as AudioClip);
-        // Tries to remove every idle commander in the roster that is not healing. The mediator
-        // only sends a request for those currently defending.
+        // Removes every rostered commander that is defending.
         List<CommanderRosterSlot> rosterSlots = CommanderService.GetCommanderRoster();
 
 		foreach (CommanderRosterSlot slot in rosterSlots)
@@ -470,7 +469,7 @@ public class DefensesPlayerScreen : MediatedUi, IUIManaged
 			if (!slot.IsEmpty && slot.CommanderId > 0)
 			{
 				CommanderData c = CommanderService.GetCommander(slot.CommanderId);
-				if (c.Commander.State == CommanderState.IDLE && !c.Commander.IsHealing && !c.Commander.IsHealing)
+				if (c.Commander.State == CommanderState.DEFENDING)
 				{
 					_defenseScreenMediator.RemoveCommander(c.Id);
 				}	

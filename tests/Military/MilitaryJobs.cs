@@ -229,16 +229,30 @@ namespace Belvevik.Tests.MilitaryJobs
         [Fact]
         public void DefensesAssignAndRemoveACommander()
         {
+            // The player enlists commander 3 and puts him on the roster (the commanders screen, as in the roster test).
+            Func<CommanderVisuals, bool> third = c => Label(c, "_commanderName") == "commander_name_CMD_3".Localize();
+            CommanderVisuals card = Open("01-Commanders", "CommandersScreen", third);
+            Click(card, "_enlistButton");
+            // Unlocked, the roster's list shows him on another card.
+            Assert.True(_game.Run(() => (card = Find<CommanderVisuals>(c => third(c) && Active(c, "_addButton"))) != null, 20), "commander 3 was not unlocked");
+            Click(card, "_addButton");
+            Assert.True(_game.Run(() => Game.Service<CommanderService>().CommanderIsRostered(3), 20), "commander 3 was not put on the roster");
+            Close("CommandersScreen");
+
             // The defenses screen, from the side bar; its commanders bar picks the rostered commander 1 at home.
             DefensesPlayerScreen screen = Open<DefensesPlayerScreen>("03 - Defences", "DefensesScreen", d => true);
-            DistrictDefenderPad keep = Find<DistrictDefenderPad>(d => d.DistrictId == "KEEP");
+            DistrictDefenderPad keep = Find<DistrictDefenderPad>(d => d.DistrictId == "KEEP"), farm = Find<DistrictDefenderPad>(d => d.DistrictId == "FOOD_PRODUCTION");
             Assert.Equal(-1, keep.CommanderId);
 
-            // The player taps commander 1 on the screen's commanders bar, then the keep: commander 1 defends it (defensive slot 0).
-            HUDCommanderStatusButton commander = null;
-            Assert.True(_game.Run(() => (commander = screen.GetComponentsInChildren<HUDCommanderStatusButton>().FirstOrDefault(b => b.CommanderId == 1)) != null, 10));
-            Tap(commander.gameObject);
-            Tap(Child(screen, "KEEP_Collider").gameObject);
+            // The player taps a commander on the screen's commanders bar, then a district: commander 1 defends the keep (defensive slot 0).
+            void Defend(int id, string district)
+            {
+                HUDCommanderStatusButton commander = null;
+                Assert.True(_game.Run(() => (commander = screen.GetComponentsInChildren<HUDCommanderStatusButton>().FirstOrDefault(b => b.CommanderId == id)) != null, 10));
+                Tap(commander.gameObject);
+                Tap(Child(screen, district + "_Collider").gameObject);
+            }
+            Defend(1, "KEEP");
             Assert.True(_game.Run(() => keep.CommanderId == 1, 20), "the keep shows no defender");
             Assert.Equal(1, Server(p => J.I(p.Military["defences"]["commander_roster"][0])));
             Assert.Equal(1, Game.Service<DefenseService>().GetDefendingCommanders()["KEEP"].Id);
@@ -252,6 +266,17 @@ namespace Belvevik.Tests.MilitaryJobs
             Assert.True(_game.Run(() => keep.CommanderId == -1, 20), "the keep still shows its defender");
             Assert.Equal(0, Server(p => J.I(p.Military["defences"]["commander_roster"][0])));
             Assert.Empty(Game.Service<DefenseService>().GetDefendingCommanders());
+
+            // Commanders 1 and 3 defend the keep and the farm; "clear all" takes both off, on the screen and on the server.
+            Defend(1, "KEEP");
+            Assert.True(_game.Run(() => keep.CommanderId == 1, 20), "the keep shows no defender");
+            Defend(3, "FOOD_PRODUCTION");
+            Assert.True(_game.Run(() => farm.CommanderId == 3, 20), "the farm shows no defender");
+            Click(screen, "_clearAllButton");
+            string none = "no_commander".Localize();
+            Assert.True(_game.Run(() => Label(Child(screen, "KEEP_Info"), "_commanderName") == none && Label(Child(screen, "FOOD_PRODUCTION_Info"), "_commanderName") == none, 20),
+                "the screen still shows defenders");
+            Assert.All(Server(p => J.Arr(p.Military["defences"]["commander_roster"]).Select(J.I).ToList()), id => Assert.Equal(0, id));
             Close("DefensesScreen");
         }
 

@@ -38,9 +38,12 @@ namespace Belvevik.Tests.Social
             Assert.False(Has(chat, "_chatOffMessage"), "the connected chat says it is off");
 
             // The alliance tab of a player in no alliance says so and hides the input (a line typed there would go nowhere).
+            // It stays hidden past the screen's periodic update (every 2 s of game time).
             Assert.True(g.Tap(Child(chat, "_allianceChatButton"), () => Has(chat, "_noAllianceHolder")), "no alliance is not told");
+            float tapped = Time.time;
+            g.Run(() => Time.time > tapped + 3);
             Assert.False(chat._input.gameObject.activeInHierarchy, "the input shows on the alliance tab");
-            g.Tap(Child(chat, "_regionalChatButton"), () => chat._input.gameObject.activeInHierarchy);
+            Assert.True(g.Tap(Child(chat, "_regionalChatButton"), () => chat._input.gameObject.activeInHierarchy), "the realm tab hides its input");
 
             // The player writes on the realm (Return on the still empty input first sends nothing); the other client reads it, from
             // the player's kingdom.

@@ -26,6 +26,7 @@ namespace Belvevik.Kotr.View.Chat.Mediators
         private string _allianceChannel;
         private string _languageChannel;
         private bool _maxRetriesReached;
+        private bool? _wasConnected;
 
         public ChatScreenMediator(ChatScreen ui)
         {
@@ -63,7 +64,9 @@ namespace Belvevik.Kotr.View.Chat.Mediators
             {
                 KotrContext.Instance.ChatConnectFailsafe();
             }
-            _ui.ServiceIsActive(connected, !connected && _maxRetriesReached);
+            if (_wasConnected != connected)
+                _ui.ServiceIsActive(connected, !connected && _maxRetriesReached);
+            _wasConnected = connected;
             UpdateChannels();
         }
 
@@ -165,6 +168,7 @@ namespace Belvevik.Kotr.View.Chat.Mediators
         private void HandleMaxRetriesReached()
         {
             _maxRetriesReached = true;
+            _wasConnected = null;
         }
 
         /// <summary>
