@@ -2,6 +2,7 @@ using System.Linq;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Service;
+using Belvevik.Shared.Utility.Locale;
 using StandIn.Servers;
 using UnityEngine;
 using Xunit;
@@ -16,10 +17,12 @@ namespace Belvevik.Tests.WorldMap
         public ReportTests(MapGame game) { _game = game; }
 
         // Job 24: a neighbour attacks while we are away (we scouted it from the map before): at the next login the defence report
-        // (job 37) counts the attack and its title tells of the keep lost (the neighbour won it); its "view all" opens the reports
+        // (job 37) counts the attack and, the keep lost (the neighbour won it), shows the attacker (name, level, alliance) and our
+        // shield (none: an NPC leaves none); its "view all" opens the reports
         // list (battle results and scout reports loaded at the settlement's start) with the battle and the scout report; a tap on
         // the battle shows its report against that neighbour, a tap on the scout report the scouting screen with its target and
-        // what was seen. Once the login's screens close, the battle's notification (battle_complete) opens its report by itself.
+        // what was seen. The attacker's sigil opens the map, the revenge button the attack screen on him (the report closes).
+        // Once the login's screens close, the battle's notification (battle_complete) opens its report by itself.
         [Fact]
         public void TheLoginDefenceReportOpensTheReportsListAndABattlesReport()
         {
@@ -33,14 +36,17 @@ namespace Belvevik.Tests.WorldMap
             _game.Tap("SendScoutButton", () => scouting.WasDetectedLabel.gameObject.activeInHierarchy);
             _game.Close(attack);
             _game.Advance(3600);
-            _game.Server(() => { npc.Advance(); npc.Attack(_game.Me, "KEEP"); return 0; });
+            _game.Server(() => { _game.World.JoinAlliance(npc, _game.World.Alliances.Keys.First()); npc.Advance(); npc.Attack(_game.Me, "KEEP"); return 0; });
             _game.Advance(3600);
             string battle = _game.Server(() => { npc.Advance(); return J.S(_game.Me.BattleResults[0]["_id"]); });
 
             _game.Game.Restart("_mainInteractionButton"); // (the loading screen's continue)
             LoginDefenseReportScreen login = _game.Screen<LoginDefenseReportScreen>(90);
-            UILabel title = MapGame.Field<UILabel>(login.GetComponentsInChildren<DefenseReportTitle>(true).Single(), "_title");
-            Assert.True(_game.Run(() => title.text == Belvevik.Shared.Utility.Locale.L10NUtils.Localize("login_report_keep_lost")), "the title: " + title.text);
+            LoginDefenseReportWidget lost = login.GetComponentsInChildren<LoginDefenseReportWidget>(true).Single();
+            UILabel[] labels = new[] { "_playerLabel", "_playerLevelLabel", "_allianceLabel", "_shieldTitle" }.Select(f => MapGame.Field<UILabel>(lost, f)).ToArray();
+            string[] shown = { npc.Name, L10NUtils.LocalizeNumber(_game.Server(() => npc.Level)), "The Old Guard", L10NUtils.Localize("login_report_shield_inactive") };
+            Assert.True(_game.Run(() => labels.All(l => l.gameObject.activeInHierarchy) && labels.Select(l => l.text).SequenceEqual(shown)),
+                "the keep-lost panel shows: " + string.Join(", ", labels.Select(l => l.text)));
             CommandersAndReportListWidget summary = login.GetComponentsInChildren<CommandersAndReportListWidget>(true).Single();
             UIEventListener viewAll = MapGame.Field<UIEventListener>(summary, "_viewAllButton");
             Assert.True(_game.Run(() => viewAll.gameObject.activeInHierarchy), "no attack in the login report");
@@ -66,7 +72,14 @@ namespace Belvevik.Tests.WorldMap
             Assert.EndsWith(": " + Belvevik.Shared.Utility.Locale.L10NUtils.LocalizeNumber(food), MapGame.Field<UILabel>(farms, "_districtNameAndQTY").text);
             MapGame.Click(MapGame.Field<UIImageButton>(scout, "_closeButton"));
             MapGame.Click(MapGame.Field<UIImageButton>(list, "_closeButton"));
-            MapGame.Click(MapGame.Field<UIEventListener>(summary, "_confirmButton"));
+            _game.Game.Tap(MapGame.Field<SigilButton>(lost, "_sigilButton").EventListener.gameObject); // (the attacker's sigil: to the map)
+            WorldMapManager map = null;
+            Assert.True(_game.Run(() => (map = Object.FindObjectOfType<WorldMapManager>()) != null && map.gameObject.activeInHierarchy && map.PathManager?.PathFinderReady == true, 30),
+                "the map is not shown");
+            _game.Game.Tap(MapGame.Field<UIEventListener>(lost, "_revengeButton").gameObject);
+            AttackPlayerScreen revenge = _game.Screen<AttackPlayerScreen>(30);
+            Assert.True(_game.Run(() => MapGame.Field<UILabel>(revenge, "_playerName").text == npc.Name), "the revenge is not on " + npc.Name);
+            _game.Close(revenge);
             Assert.True(_game.Run(() => !login.gameObject.activeInHierarchy && !list.gameObject.activeInHierarchy), "the reports stayed open");
 
             // Then (after the welcome news, where unread) the battle's notification opens its report by itself; its close button
