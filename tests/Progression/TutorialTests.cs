@@ -66,15 +66,14 @@ namespace Belvevik.Tests.Progression
                 Pointer(() => Paths.Shown("QueueWindow(Clone)/_holder/BuildSlotRow(Clone)/PremiumbuttonWidget(Clone)"));
                 player.Tap(Paths.Shown("QueueWindow(Clone)/_holder/BuildSlotRow(Clone)/PremiumbuttonWidget(Clone)/_button/_eventListener"));
 
-                // Stage 4: a building's popup shown and closed, the advisor tells of troops; the pointer shows the keep's tower, whose button opens
-                // the troops screen; the player recruits five.
+                // Stage 4: the gardens' building-ready popup shows; the player closes it, the advisor tells of troops; the pointer shows the
+                // keep's tower, whose button opens the troops screen; the player recruits five.
                 Stage(4);
-                player.Tap(Card("KEEP_WALL"));
+                player.Await(() => Paths.Text("PopupWindow(Clone)/BuildingReadyPopup(Clone)/_buildingName")?.Contains("MONASTIC_GARDENS") == true, "the gardens' popup");
                 player.Tap(Pointer(() => ProgressionGame.Shown<PopupWindow>() is PopupWindow popup ? ProgressionGame.Field(popup, "_listener") : null));
                 Advisor();
                 KeepDistrictMenu keep = Object.FindObjectOfType<KeepDistrictMenu>();
-                Pointer(() => keep._towerHolder);
-                player.Tap(keep._button.gameObject);
+                player.Tap(Pointer(() => keep._button.gameObject));
                 RecruitColumn column = null;
                 player.Await(() => (column = Object.FindObjectsOfType<RecruitColumn>().FirstOrDefault(c => c.gameObject.activeInHierarchy && c.UnitId == 1)) != null, "the spearmen's column");
                 for (int i = 0; i < 4; i++) player.Tap(ProgressionGame.Field(column.GetComponentInChildren<NumberInput>(), "_plusButton"));
