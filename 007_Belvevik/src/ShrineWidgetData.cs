@@ -11,7 +11,7 @@ public class ShrineWidgetData
 {
 	public ShrineWidget.Mode mode;
 
-	public List<BuffInfo> buffs;
+	public List<BuffInfo> buffs = new List<BuffInfo>();
 	public int shrineCount;
 
 	public Tile shrine;

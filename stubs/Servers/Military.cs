@@ -277,6 +277,9 @@ public sealed partial class Player
     /// <summary>Lets the clock act on this player: healing ends, marches arrive and fight, returning squads come home.</summary>
     public void Advance()
     {
+        // A rented loot slot locks again once its rental has run out (rentable again).
+        foreach (JsonNode s in ((JsonObject)Inventory["commander_loot_slots"]).SelectMany(l => J.Arr(l.Value?["slots"])))
+            if (s?["rental_expiry"] != null && W.Now >= J.Time(s["rental_expiry"])) s["is_locked"] = true;
         foreach (JsonObject c in Commanders.Cast<JsonObject>().ToList())
         {
             if (J.B(c["is_healing"]) && W.Now >= J.Time(c["heal_finish_time"])) FinishHealing(c);

@@ -79,7 +79,8 @@ namespace Belvevik.Tests.WorldMap
                 "the report stayed or the notification was not acknowledged");
         }
         // Job 22 (shrines): a tap on a free shrine near our kingdom opens its screen with the commander chosen; its attack button
-        // sends him to take it (conquer_tile); its "view shrines" opens the shrine window listing the realm's shrines (get_shrine_tiles).
+        // sends him to take it (conquer_tile); once he holds it, its "view shrines" opens the shrine window listing it among our shrines
+        // and the realm's (get_shrine_tiles).
         [Fact]
         public void AShrineIsAttackedAndTheShrineWindowListsTheRealmsShrines()
         {
@@ -97,9 +98,13 @@ namespace Belvevik.Tests.WorldMap
             Assert.True(_game.Run(() => _game.Server(() => _game.Me.Commander(1)["deployment_data"] != null)), "no march");
             Assert.Equal(tile.Point.X + ":" + tile.Point.Y, _game.Server(() => (string)_game.Me.Commander(1)["deployment_data"]["target_data"]["target_id"]));
 
+            _game.Advance(3600);
+            Assert.True(_game.Run(() => _game.Server(() => J.I(_game.Me.Commander(1)["state"]) == Player.HOLDING)), "the shrine is not held");
+
             MapGame.Click(MapGame.Field<UIEventListener>(screen, "_viewShrinesButton"));
             ShrineWindow window = _game.Screen<ShrineWindow>();
-            Assert.True(_game.Run(() => window.GetComponentsInChildren<ShrineWidget>().Length > 0), "no list"); // (our shrines: their buffs' row)
+            Assert.True(_game.Run(() => window.GetComponentsInChildren<ShrineWidget>().Any(w => MapGame.Field<Tile>(w, "_shrineTile")?.Point == tile.Point)),
+                "our shrine is not listed"); // (our shrines: their buffs' row, then ours)
             MapGame.Click(MapGame.Field<RadioButton>(window, "_attackReportsButton")); // (the realm's shrines)
             Assert.True(_game.Run(() => window.GetComponentsInChildren<ShrineWidget>().Any(w => MapGame.Field<Tile>(w, "_shrineTile")?.Point == tile.Point)),
                 "the shrine is not listed");
