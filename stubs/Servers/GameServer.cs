@@ -84,7 +84,7 @@ public static class GameServer
             case "get_grid": resp["dynamic_grid"] = w.DynamicGrid(J.I(req["x"]), J.I(req["y"]), me.Id); return;
             case "get_public_paths": resp["paths"] = w.PublicPaths(J.I(req["region_x"]), J.I(req["region_y"])); return;
             case "get_shrine_tiles":
-                resp["shrine_tiles"] = req["alliance"] != null ? w.ShrineTiles(null, null, J.S(req["alliance"]), me.Id)
+                resp["shrine_tiles"] = req["region_x"] == null ? w.ShrineTiles(null, null, J.S(req["alliance"]), me.Id)
                     : w.ShrineTiles(J.I(req["region_x"]), J.I(req["region_y"]), null, me.Id);
                 return;
             case "kingdom_info":

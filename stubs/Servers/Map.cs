@@ -149,7 +149,7 @@ public sealed partial class World
         return new JsonObject { ["tiles"] = tiles, ["updated_chunks"] = chunks, ["timestamp"] = J.Ts(Now) };
     }
 
-    /// <summary>Shrines of a region, or those held by an alliance's members.</summary>
+    /// <summary>Shrines of a region, or those held by an alliance's members (without one, by the viewer).</summary>
     public JsonObject ShrineTiles(int? rx, int? ry, string alliance, string viewer)
     {
         if (rx.HasValue) Conquerable(rx.Value * RegionSize, ry.Value * RegionSize);
@@ -158,7 +158,7 @@ public sealed partial class World
         {
             if (J.I(t.Value["kind"]) != 2) continue;
             bool inRegion = rx.HasValue && Region(t.Key.Item1) == rx && Region(t.Key.Item2) == ry;
-            bool held = alliance != null && J.S(PlayerById(J.S(t.Value["owner"]))?.Kingdom["alliance"]) == alliance;
+            bool held = !rx.HasValue && (alliance != null ? J.S(PlayerById(J.S(t.Value["owner"]))?.Kingdom["alliance"]) == alliance : J.S(t.Value["owner"]) == viewer);
             if (inRegion || held) tiles.Add(ConquerableTile(t.Key.Item1, t.Key.Item2, t.Value, viewer));
         }
         return new JsonObject { ["tiles"] = tiles };
