@@ -17,12 +17,13 @@ namespace Belvevik.Tests.WorldMap
         public ReportTests(MapGame game) { _game = game; }
 
         // Job 24: a neighbour attacks while we are away (we scouted it from the map before): at the next login the defence report
-        // (job 37) counts the attack and, the keep lost (the neighbour won it), shows the attacker (name, level, alliance) and our
-        // shield (none: an NPC leaves none); its "view all" opens the reports
+        // (job 37) counts the attack and, the keep lost (the neighbour, signed in, won it), shows the attacker (name, level, alliance)
+        // and our shield's time left; its "view all" opens the reports
         // list (battle results and scout reports loaded at the settlement's start) with the battle and the scout report; a tap on
         // the battle shows its report against that neighbour, a tap on the scout report the scouting screen with its target and
-        // what was seen. The attacker's sigil opens the map, the revenge button the attack screen on him (the report closes).
-        // Once the login's screens close, the battle's notification (battle_complete) opens its report by itself.
+        // what was seen. The attacker's sigil opens the map on him, the revenge button the attack screen on him (the report closes).
+        // Once the login's screens close, the battle's notification (battle_complete) opens its report by itself, then the grief_shield one
+        // its popup.
         [Fact]
         public void TheLoginDefenceReportOpensTheReportsListAndABattlesReport()
         {
@@ -36,16 +37,16 @@ namespace Belvevik.Tests.WorldMap
             _game.Tap("SendScoutButton", () => scouting.WasDetectedLabel.gameObject.activeInHierarchy);
             _game.Close(attack);
             _game.Advance(3600);
-            _game.Server(() => { _game.World.JoinAlliance(npc, _game.World.Alliances.Keys.First()); npc.Advance(); npc.Attack(_game.Me, "KEEP"); return 0; });
+            _game.Server(() => { _game.World.JoinAlliance(npc, _game.World.Alliances.Keys.First()); _game.World.Accounts[npc.Id].MasterId = "south"; npc.Advance(); npc.Attack(_game.Me, "KEEP"); return 0; });
             _game.Advance(3600);
-            string battle = _game.Server(() => { npc.Advance(); return J.S(_game.Me.BattleResults[0]["_id"]); });
+            string battle = _game.Server(() => { npc.Advance(); _game.World.Accounts[npc.Id].MasterId = null; return J.S(_game.Me.BattleResults[0]["_id"]); });
 
             _game.Game.Restart("_mainInteractionButton"); // (the loading screen's continue)
             LoginDefenseReportScreen login = _game.Screen<LoginDefenseReportScreen>(90);
             LoginDefenseReportWidget lost = login.GetComponentsInChildren<LoginDefenseReportWidget>(true).Single();
-            UILabel[] labels = new[] { "_playerLabel", "_playerLevelLabel", "_allianceLabel", "_shieldTitle" }.Select(f => MapGame.Field<UILabel>(lost, f)).ToArray();
-            string[] shown = { npc.Name, L10NUtils.LocalizeNumber(_game.Server(() => npc.Level)), "The Old Guard", L10NUtils.Localize("login_report_shield_inactive") };
-            Assert.True(_game.Run(() => labels.All(l => l.gameObject.activeInHierarchy) && labels.Select(l => l.text).SequenceEqual(shown)),
+            UILabel[] labels = new[] { "_playerLabel", "_playerLevelLabel", "_allianceLabel", "_shieldTime" }.Select(f => MapGame.Field<UILabel>(lost, f)).ToArray();
+            string[] shown = { npc.Name, L10NUtils.LocalizeNumber(_game.Server(() => npc.Level)), "The Old Guard" };
+            Assert.True(_game.Run(() => labels.All(l => l.gameObject.activeInHierarchy) && labels.Take(3).Select(l => l.text).SequenceEqual(shown) && labels[3].text.Any(char.IsDigit)),
                 "the keep-lost panel shows: " + string.Join(", ", labels.Select(l => l.text)));
             CommandersAndReportListWidget summary = login.GetComponentsInChildren<CommandersAndReportListWidget>(true).Single();
             UIEventListener viewAll = MapGame.Field<UIEventListener>(summary, "_viewAllButton");
@@ -76,6 +77,7 @@ namespace Belvevik.Tests.WorldMap
             WorldMapManager map = null;
             Assert.True(_game.Run(() => (map = Object.FindObjectOfType<WorldMapManager>()) != null && map.gameObject.activeInHierarchy && map.PathManager?.PathFinderReady == true, 30),
                 "the map is not shown");
+            Assert.True(_game.Run(() => MapTouchCapture.GetCoordsInRealm() == new MapPoint(npc.X, npc.Y)), "the map is centred on " + MapTouchCapture.GetCoordsInRealm());
             _game.Game.Tap(MapGame.Field<UIEventListener>(lost, "_revengeButton").gameObject);
             AttackPlayerScreen revenge = _game.Screen<AttackPlayerScreen>(30);
             Assert.True(_game.Run(() => MapGame.Field<UILabel>(revenge, "_playerName").text == npc.Name), "the revenge is not on " + npc.Name);
@@ -88,8 +90,14 @@ namespace Belvevik.Tests.WorldMap
             Assert.True(_game.Run(() => (report = Object.FindObjectOfType<BattleReportUI>()) != null && MapGame.Field<string>(report, "_battleReportId") == battle,
                 30), "the battle's report did not open");
             MapGame.Click(MapGame.Field<UIEventListener>(report, "_closeButton"));
-            Assert.True(_game.Run(() => !report.gameObject.activeInHierarchy && _game.Server(() => !_game.Me.Notifications.Any(n => J.S(n["attributes"]["battle_id"]) == battle))),
-                "the report stayed or the notification was not acknowledged");
+            GriefShieldPopup popup = null; // (then the grief shield's popup)
+            Assert.True(_game.Run(() => !report.gameObject.activeInHierarchy && (popup = Object.FindObjectOfType<GriefShieldPopup>()) != null, 30), "no grief shield popup");
+            MapGame.Click(MapGame.Field<UIImageButton>(popup, "_closeButton"));
+            _game.Server(() => _game.Me.Kingdom["shield_expiry"] = J.Ts(_game.World.Now)); // (unshielded again, for the other tests)
+            // (a sync that crossed the acknowledgement brings the battle's notification back: its report shows again)
+            if (_game.Run(() => report.gameObject.activeInHierarchy, 5)) MapGame.Click(MapGame.Field<UIEventListener>(report, "_closeButton"));
+            Assert.True(_game.Run(() => !report.gameObject.activeInHierarchy && !popup.gameObject.activeInHierarchy && _game.Model<Kingdom>().ShieldTimeLeft == 0
+                && _game.Server(() => !_game.Me.Notifications.Any(n => J.S(n["attributes"]["battle_id"]) == battle))), "the report or popup stayed, or a notification was not acknowledged");
         }
         // Job 22 (shrines): a tap on a free shrine near our kingdom opens its screen with the commander chosen; its attack button
         // sends him to take it (conquer_tile); its "view shrines" opens the shrine window listing the realm's shrines (get_shrine_tiles).

@@ -129,7 +129,7 @@ public class WorldMapManager : MediatedUi
 
 		// A track or attack command waits in the scene arguments until its path or grid exists;
 		// the others are done with the first grid setup. On the first visit the home realm's grids
-		// are loaded first (the login loads only its static grid); the view is set up when they arrive.
+		// are loaded first (the login loads only its static grid); the view is set up, on the "goto" point if any, when they arrive.
 		Belvevik.Kotr.Services.TransitionManager transitionManager = ClientSingleton.Instance.TransitionManager;
 		string command = transitionManager.GetSceneArg("command") as string;
 		if (RealmService.RealmIsLoaded)
@@ -139,7 +139,7 @@ public class WorldMapManager : MediatedUi
 		else
 		{
 			CreatePathManager();
-			Mediator.GetHomeStaticGrid();
+			Mediator.GetHomeStaticGrid(transitionManager.GetSceneArg("goto") as MapPoint);
 			PathService.LoadPublicPaths(WorldMapService.GetOurRegion());
 		}
 		if (command != TRACK_ON_PATH_CMD && command != OPEN_ATTACK_SCREEN_CMD)

@@ -472,9 +472,9 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
         {
         }
 
-        public void GetHomeStaticGrid()
+        public void GetHomeStaticGrid(MapPoint jumpTarget = null)
         {
-            _jumpTarget = WorldMapService.GetOurKingdomLocation();
+            _jumpTarget = jumpTarget ?? WorldMapService.GetOurKingdomLocation();
 
             KingdomInfoService.ClearCallbacks(true);
             KingdomInfoService.ClearCache();
