@@ -122,7 +122,8 @@ namespace Belvevik.Tests.WorldMap
             _game.Advance(3600);
             Assert.True(_game.Run(() => _game.Server(() => J.I(_game.Me.Commander(1)["state"]) == Player.HOLDING)), "the shrine is not held");
 
-            MapGame.Click(MapGame.Field<UIEventListener>(screen, "_viewShrinesButton"));
+            _game.TapTile(tile.Point.X, tile.Point.Y); // (the held shrine's screen again)
+            MapGame.Click(MapGame.Field<UIEventListener>(_game.Screen<ShrineAttackScreen>(), "_viewShrinesButton"));
             ShrineWindow window = _game.Screen<ShrineWindow>();
             Assert.True(_game.Run(() => window.GetComponentsInChildren<ShrineWidget>().Any(w => MapGame.Field<Tile>(w, "_shrineTile")?.Point == tile.Point)),
                 "our shrine is not listed"); // (our shrines: their buffs' row, then ours)
