@@ -94,7 +94,7 @@ namespace Belvevik.Tests.WorldMap
             Assert.True(_game.Run(() => !report.gameObject.activeInHierarchy && (popup = Object.FindObjectOfType<GriefShieldPopup>()) != null, 30), "no grief shield popup");
             MapGame.Click(MapGame.Field<UIImageButton>(popup, "_closeButton"));
             _game.Server(() => _game.Me.Kingdom["shield_expiry"] = J.Ts(_game.World.Now)); // (unshielded again, for the other tests)
-            // (a sync that crossed the acknowledgement brings the battle's notification back: its report shows again)
+            // (a sync sent while the report was open answers its notification still pending: the report shows again)
             if (_game.Run(() => report.gameObject.activeInHierarchy, 5)) MapGame.Click(MapGame.Field<UIEventListener>(report, "_closeButton"));
             Assert.True(_game.Run(() => !report.gameObject.activeInHierarchy && !popup.gameObject.activeInHierarchy && _game.Model<Kingdom>().ShieldTimeLeft == 0
                 && _game.Server(() => !_game.Me.Notifications.Any(n => J.S(n["attributes"]["battle_id"]) == battle))), "the report or popup stayed, or a notification was not acknowledged");
