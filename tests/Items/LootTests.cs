@@ -54,8 +54,7 @@ namespace Belvevik.Tests.Items
                     lock (g.World.Lock) // (the rental runs out; his wounded are healed)
                     {
                         g.World.ClockOffset += System.TimeSpan.FromHours(25);
-                        foreach (System.Text.Json.Nodes.JsonNode t in J.Arr(g.Player.Commander(1)["army"]["troops"])) t["injured_count"] = 0;
-                        g.Player.Commander(1)["is_injured"] = false;
+                        Belvevik.Tests.WorldMap.MapGame.HealWounded(g.Player.Commander(1));
                     }
                     Assert.True(g.Run(() => Game.Service<Belvevik.Kotr.Service.CommanderService>().GetCommander(1).CanAttack, 30), "commander 1 is not ready");
                 }

@@ -113,11 +113,17 @@ namespace Belvevik.Tests.WorldMap
             {
                 JsonObject c = Me.Commander(id);
                 if (c["deployment_data"] != null) return false;
-                foreach (System.Text.Json.Nodes.JsonNode troop in J.Arr(c["army"]["troops"])) troop["injured_count"] = 0;
-                c["is_injured"] = false;
+                HealWounded(c);
                 return true;
             }), 30), "commander " + id + " did not come home");
             Assert.True(Run(() => Commander(id).CanAttack, 30), "commander " + id + " is not ready");
+        }
+
+        /// <summary>The commander's wounded are healed on the stand-in (the server's lock held).</summary>
+        public static void HealWounded(JsonObject c)
+        {
+            foreach (System.Text.Json.Nodes.JsonNode troop in J.Arr(c["army"]["troops"])) troop["injured_count"] = 0;
+            c["is_injured"] = false;
         }
 
         /// <summary>Our commander as the client knows it.</summary>

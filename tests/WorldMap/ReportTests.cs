@@ -125,11 +125,10 @@ namespace Belvevik.Tests.WorldMap
             _game.TapTile(tile.Point.X, tile.Point.Y); // (the held shrine's screen again)
             MapGame.Click(MapGame.Field<UIEventListener>(_game.Screen<ShrineAttackScreen>(), "_viewShrinesButton"));
             ShrineWindow window = _game.Screen<ShrineWindow>();
-            Assert.True(_game.Run(() => window.GetComponentsInChildren<ShrineWidget>().Any(w => MapGame.Field<Tile>(w, "_shrineTile")?.Point == tile.Point)),
-                "our shrine is not listed"); // (our shrines: their buffs' row, then ours)
+            System.Func<bool> listed = () => window.GetComponentsInChildren<ShrineWidget>().Any(w => MapGame.Field<Tile>(w, "_shrineTile")?.Point == tile.Point);
+            Assert.True(_game.Run(listed), "our shrine is not listed"); // (our shrines: their buffs' row, then ours)
             MapGame.Click(MapGame.Field<RadioButton>(window, "_attackReportsButton")); // (the realm's shrines)
-            Assert.True(_game.Run(() => window.GetComponentsInChildren<ShrineWidget>().Any(w => MapGame.Field<Tile>(w, "_shrineTile")?.Point == tile.Point)),
-                "the shrine is not listed");
+            Assert.True(_game.Run(listed), "the shrine is not listed");
 
             MapGame.Click(MapGame.Field<UIImageButton>(window, "_closeButton"));
             Assert.True(_game.Run(() => !window.gameObject.activeInHierarchy), "the shrine window stayed open");
