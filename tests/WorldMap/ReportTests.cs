@@ -101,7 +101,7 @@ namespace Belvevik.Tests.WorldMap
         }
         // Job 22 (shrines): a tap on a free shrine near our kingdom opens its screen with the commander chosen; its attack button
         // sends him to take it (conquer_tile); once he holds it, its "view shrines" opens the shrine window listing it among our shrines
-        // and the realm's (get_shrine_tiles).
+        // and the realm's (get_shrine_tiles). The next realm's shrine (job 17: the map's coordinates panel) is out of range: its tap tells so.
         [Fact]
         public void AShrineIsAttackedAndTheShrineWindowListsTheRealmsShrines()
         {
@@ -133,6 +133,30 @@ namespace Belvevik.Tests.WorldMap
             MapGame.Click(MapGame.Field<UIImageButton>(window, "_closeButton"));
             Assert.True(_game.Run(() => !window.gameObject.activeInHierarchy), "the shrine window stayed open");
             _game.Server(() => { _game.Me.Recall(1); return 0; }); // (the commander turns back, for the other tests)
+
+            // Out of range (the next realm's shrine, reached by the map's coordinates panel): the player is told so and no screen opens.
+            MapPoint next = new MapPoint(_game.Me.X / World.RegionSize + 1, _game.Me.Y / World.RegionSize);
+            _game.Tap("WorldMapPulloutButton", () => Object.FindObjectOfType<WorldMapPulloutPanel>() != null);
+            WorldMapPulloutPanel panel = _game.Screen<WorldMapPulloutPanel>();
+            AccountJobs.Hands.Type("_rTargetTile", "\b\b\b" + _game.Service<WorldMapService>().GetRegionId(next));
+            AccountJobs.Hands.Type("_xTargetTile", "\b\b\b30");
+            AccountJobs.Hands.Type("_yTargetTile", "\b\b\b30");
+            MapGame.Click(MapGame.Field<UIImageButton>(panel, "_goButton"));
+            Tile far = null;
+            Assert.True(_game.Run(() => _game.Service<RealmService>().RealmIsLoaded && _game.Service<RealmService>().GetRealmData().RealmPoint == next
+                && (far = _game.Service<RealmService>().GetRealmData().GetTile(next.X * World.RegionSize + 30, next.Y * World.RegionSize + 30)) != null, 40), "the map did not go there");
+            Assert.Equal(ConquerableType.Shrine, far.ConquerableTileData.Type);
+            _game.TapTile(far.Point.X, far.Point.Y);
+            Alert alert = _game.Screen<Alert>();
+            Assert.Equal(L10NUtils.Localize("map_cannot_attack"), MapGame.Field<UILabel>(alert, "_title").text);
+            Assert.False(Object.FindObjectsOfType<ShrineAttackScreen>().Any(s => s.gameObject.activeInHierarchy));
+            _game.Run(() => false, 0.1); // (its buttons are wired in Start, a frame after it shows)
+            MapGame.Field<GameObject>(alert, "_confirmButtonCenter").SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            Assert.True(_game.Run(() => !alert.gameObject.activeInHierarchy), "the alert stayed");
+            MapGame.Click(MapGame.Field<UIImageButton>(panel, "_homeButton"));
+            Assert.True(_game.Run(() => _game.Service<RealmService>().RealmIsLoaded && _game.Service<RealmService>().GetRealmData().IsLocalRealm, 40), "the map did not go home");
+            MapGame.Click(MapGame.Field<UIEventListener>(panel, "_eventListener"));
+            Assert.True(_game.Run(() => !panel.gameObject.activeInHierarchy), "the panel stayed open");
         }
     }
 }

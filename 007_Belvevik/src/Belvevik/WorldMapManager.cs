@@ -414,12 +414,12 @@ public class WorldMapManager : MediatedUi
 
 	public bool IsViewingRealmClosing()
 	{
-		return WorldMapService.IsRealmClosing(RealmService.GetRealmData().RealmPoint);
+		return RealmService.RealmIsLoaded && WorldMapService.IsRealmClosing(RealmService.GetRealmData().RealmPoint);
 	}
 
 	public bool IsViewingRealmClosingSoon()
 	{
-		return WorldMapService.IsRealmClosingSoon(RealmService.GetRealmData().RealmPoint);
+		return RealmService.RealmIsLoaded && WorldMapService.IsRealmClosingSoon(RealmService.GetRealmData().RealmPoint);
 	}
 
 	public long GetViewingRealmTimeRemaining()
@@ -690,12 +690,13 @@ public class WorldMapManager : MediatedUi
 		ShowAttackScreen("SendTileAttackScreen", this, location, name, resourceTile.Level, (int)resourceTile.Resource, PathManager.GetTravelPath(tile));
 	}
 
-	/// <summary>
-	/// The shrine screen shows its own out-of-range state, so it opens whatever the range.
-	/// </summary>
 	public void ShowShrineTileAttackMenu(MapPoint location, bool inRange, bool showPlannedPath, Tile tile, bool towerMode)
 	{
-		OpenAttackScreenAllowed(location, true, showPlannedPath);
+		if (!OpenAttackScreenAllowed(location, inRange, showPlannedPath))
+		{
+			return;
+		}
+
 		ShowAttackScreen("ShrineAttackScreen", this, tile, tile.ConquerableTileData.UserId, PathManager.GetTravelPath(tile), towerMode);
 	}
 
