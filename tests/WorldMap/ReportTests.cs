@@ -142,9 +142,10 @@ namespace Belvevik.Tests.WorldMap
             AccountJobs.Hands.Type("_xTargetTile", "\b\b\b30");
             AccountJobs.Hands.Type("_yTargetTile", "\b\b\b30");
             MapGame.Click(MapGame.Field<UIImageButton>(panel, "_goButton"));
+            RealmService realms = _game.Service<RealmService>();
             Tile far = null;
-            Assert.True(_game.Run(() => _game.Service<RealmService>().RealmIsLoaded && _game.Service<RealmService>().GetRealmData().RealmPoint == next
-                && (far = _game.Service<RealmService>().GetRealmData().GetTile(next.X * World.RegionSize + 30, next.Y * World.RegionSize + 30)) != null, 40), "the map did not go there");
+            Assert.True(_game.Run(() => realms.RealmIsLoaded && realms.GetRealmData().RealmPoint == next
+                && (far = realms.GetRealmData().GetTile(next.X * World.RegionSize + 30, next.Y * World.RegionSize + 30)) != null, 40), "the map did not go there");
             Assert.Equal(ConquerableType.Shrine, far.ConquerableTileData.Type);
             _game.TapTile(far.Point.X, far.Point.Y);
             Alert alert = _game.Screen<Alert>();
@@ -154,7 +155,7 @@ namespace Belvevik.Tests.WorldMap
             MapGame.Field<GameObject>(alert, "_confirmButtonCenter").SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
             Assert.True(_game.Run(() => !alert.gameObject.activeInHierarchy), "the alert stayed");
             MapGame.Click(MapGame.Field<UIImageButton>(panel, "_homeButton"));
-            Assert.True(_game.Run(() => _game.Service<RealmService>().RealmIsLoaded && _game.Service<RealmService>().GetRealmData().IsLocalRealm, 40), "the map did not go home");
+            Assert.True(_game.Run(() => realms.RealmIsLoaded && realms.GetRealmData().IsLocalRealm, 40), "the map did not go home");
             MapGame.Click(MapGame.Field<UIEventListener>(panel, "_eventListener"));
             Assert.True(_game.Run(() => !panel.gameObject.activeInHierarchy), "the panel stayed open");
         }
