@@ -254,6 +254,9 @@ namespace Belvevik.Kotr.Api
         private Dictionary<int, ChestDefinition> GetCombinedDefinitions ()
         {
             Dictionary<int, ChestDefinition> chests = new Dictionary<int, ChestDefinition> ();
+            foreach (int id in _tournamentDefinitions.Keys) {
+                chests [id] = _tournamentDefinitions [id];
+            }
             foreach (int id in _userDefinitions.Keys) {
                 chests [id] = _userDefinitions [id];
             }
