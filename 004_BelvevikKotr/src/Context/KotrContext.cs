@@ -381,6 +381,17 @@ namespace Belvevik.Kotr.Context
 			this.SettingsVersion = 1;
 			this.SettingsName = "test";
 			this._coroutineStarter = null;
+			this._logs = new Dictionary<LogContextType, Dictionary<LogLevel, List<string>>>();
+			// Every context holds an empty list per level, so Logs[context][level] can be read.
+			for (int context = 0; context < (int)LogContextType.END; context++)
+			{
+				Dictionary<LogLevel, List<string>> levels = new Dictionary<LogLevel, List<string>>();
+				for (int level = 0; level < (int)LogLevel.END; level++)
+				{
+					levels[(LogLevel)level] = new List<string>();
+				}
+				this._logs[(LogContextType)context] = levels;
+			}
 
 			// Built with a null coroutine starter. It is rebuilt when CoroutineStarter is
 			// assigned.
