@@ -25,14 +25,16 @@ namespace Belvevik.Kotr.Context.Platform.Events
 			ErrorCode = code;
 		}
 
-		protected string UserName
+		public string UserName
 		{
-			set { this.userName = value; }
+			get { return this.userName; }
+			protected set { this.userName = value; }
 		}
 
-		protected int ErrorCode
+		public int ErrorCode
 		{
-			set { this.errorCode = value; }
+			get { return this.errorCode; }
+			protected set { this.errorCode = value; }
 		}
 	}
 }
