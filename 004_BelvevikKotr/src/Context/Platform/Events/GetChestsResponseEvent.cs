@@ -26,6 +26,7 @@ namespace Belvevik.Kotr.Context.Platform.Events
             // Errors still get an empty list, so listeners can iterate Chests without a null
             // check.
             Chests = new List<ChestDefinition>();
+            Trigger = triggerEvent;
         }
     }
 }
