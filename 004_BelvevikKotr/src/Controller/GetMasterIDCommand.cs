@@ -43,10 +43,10 @@ namespace Belvevik.Kotr.Controller
 			string masterId = string.Empty;
 			// entities is required; only the first entity is read, and if it has no id the result
 			// is an empty master ID.
-			List<JsonNode>.Enumerator idEtor = responseData["entities"].list.GetEnumerator();
+			System.Collections.IEnumerator idEtor = responseData["entities"].list.GetEnumerator();
 			if (idEtor.MoveNext())
 			{
-				JsonNode masterIdData = idEtor.Current;
+				JsonNode masterIdData = (JsonNode)idEtor.Current;
 				if(masterIdData.HasField("id"))
 				{
 					masterId = masterIdData["id"].str;
