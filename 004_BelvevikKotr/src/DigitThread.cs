@@ -69,13 +69,15 @@ public class DigitThread
 	}
 	
 	/// <summary>
-	/// Sets the current thread's SynchronizationContext, then polls once per frame until one posted
+	/// Sets the current thread's SynchronizationContext while this coroutine runs (the previous one is
+	/// restored across frames and at the end), then polls once per frame until one posted
 	/// callback arrives and runs it. Only the first post is handled.
 	/// </summary>
 	private IEnumerator ProcessThreadCallback()
 	{
 		ConcurrentQueue<QueueSyncContext.CallBackData> queue = new ConcurrentQueue<QueueSyncContext.CallBackData>();
 		_callerContext = new QueueSyncContext(queue);
+		SynchronizationContext previousContext = SynchronizationContext.Current;
 		SynchronizationContext.SetSynchronizationContext(_callerContext);
 		bool processedCallback = false;
 		
@@ -89,9 +91,12 @@ public class DigitThread
 			} 
 			else
 			{
+				SynchronizationContext.SetSynchronizationContext(previousContext);
 				yield return null;
+				SynchronizationContext.SetSynchronizationContext(_callerContext);
 			}
 		}
+		SynchronizationContext.SetSynchronizationContext(previousContext);
 	}
 	
 	/// <summary>
