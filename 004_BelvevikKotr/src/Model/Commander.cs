@@ -134,9 +134,9 @@ namespace Belvevik.Kotr.Model {
 
         public float HealingCompletion {
             get {
-				// This is the remaining share of the heal time, not the elapsed share. A
+				// This is the elapsed share of the heal time. A
 				// TotalHealTime of 0 divides by zero before Clamp01 is applied.
-				return Utils.Clamp01((float)(HealTimeFinishLocal - KotrContext.Instance.DateTimeFactory.UtcNow).TotalMilliseconds / (float)TotalHealTime);
+				return Utils.Clamp01(1 - (float)(HealTimeFinishLocal - KotrContext.Instance.DateTimeFactory.UtcNow).TotalMilliseconds / (float)TotalHealTime);
 			}
         }
 
