@@ -31,16 +31,17 @@ namespace Belvevik.Kotr.Model
 
 			Defenses other = (Defenses)rhs;
 
-			// Compares every slot against every other slot by reference, so the result is true
-			// only when every pair is the same reference, or when either list is empty.
-			foreach (CommanderRosterSlot slot in CommanderRoster)
+			// Compares the slots pairwise in roster order; rosters of different length differ.
+			if (CommanderRoster.Count != other.CommanderRoster.Count)
 			{
-				foreach (CommanderRosterSlot otherSlot in other.CommanderRoster)
+				return false;
+			}
+
+			for (int i = 0; i < CommanderRoster.Count; i++)
+			{
+				if (!object.Equals(CommanderRoster[i], other.CommanderRoster[i]))
 				{
-					if (slot != otherSlot)
-					{
-						return false;
-					}
+					return false;
 				}
 			}
 
