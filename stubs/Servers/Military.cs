@@ -241,7 +241,7 @@ public sealed partial class Player
         JsonNode end = points[points.Count - 1];
         double distance = Math.Sqrt(Math.Pow(J.I(end["x"]) - X, 2) + Math.Pow(J.I(end["y"]) - Y, 2));
         int travel = Math.Max(J.I(Config["min_travel_time"]), (int)Math.Ceiling(distance * 2));
-        targetData["cid"] = id.ToString();
+        targetData["tid"] = id.ToString();
         c["state"] = TRAVELLING;
         c["deployment_data"] = new JsonObject { ["travel_time"] = travel, ["travel_start"] = J.Ts(W.Now),
             ["travel_path"] = new JsonObject { ["points"] = points.DeepClone() }, ["battle_report"] = W.NewId("battle"),

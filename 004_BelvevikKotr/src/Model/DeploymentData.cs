@@ -114,9 +114,9 @@ namespace Belvevik.Kotr.Model
 		{
 			get
 			{
-				if (TargetData.ContainsKey("cid"))
+				if (TargetData.ContainsKey("tid"))
 				{
-					return TargetData["cid"];
+					return TargetData["tid"];
 				}
 				return null;
 			}
