@@ -14,9 +14,9 @@ namespace Belvevik.Kotr.Model.Items
 		}
 
 		/// <summary>
-		/// Only readable here; no code in this class sets it.
+		/// Publicly readable; set internally when the level data is loaded.
 		/// </summary>
-		public int Weighting { get { return weighting; } }
+		public int Weighting { get { return weighting; } internal set { weighting = value; } }
 		public BuffGroupSpec Buff { get; internal set; }
 		internal int CraftXp { set; get; }
 		public float SuccessChance { get; internal set; }

@@ -234,6 +234,7 @@ namespace Belvevik.Kotr.Model.Parse
             return new ItemLevelSpec()
             {
                 Buff = buffSpec,
+                Weighting = json["weighting"].i,
                 CraftXp = json["craft_xp"].i,
                 SuccessChance = json["success_chance"].f,
                 ResourceCost = json["resource_cost"].i,                
