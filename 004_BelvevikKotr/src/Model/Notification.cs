@@ -37,14 +37,14 @@ namespace Belvevik.Kotr.Model
         public DateTime TimestampServer { private get; set; }
         public List<string> UuidList { get; protected set; }
         /// <summary>
-        /// Throws when UuidList is empty, which is the case after the four-argument constructor
+        /// Returns null when UuidList is empty, which is the case after the four-argument constructor
         /// alone. Equals and GetHashCode depend on this getter too.
         /// </summary>
         public string Uuid
         {
             get
             {
-                return UuidList[0];
+                return UuidList.Count > 0 ? UuidList[0] : null;
             }
         }
 
@@ -99,7 +99,7 @@ namespace Belvevik.Kotr.Model
             }
 
             // Return true if the fields match:
-            return (obj as Notification).Uuid.Equals(Uuid);
+            return string.Equals((obj as Notification).Uuid, Uuid);
         }
         
         /// <summary>
@@ -107,7 +107,7 @@ namespace Belvevik.Kotr.Model
         /// </summary>
         public override int GetHashCode()
         {
-            return Uuid.GetHashCode();
+            return Uuid == null ? 0 : Uuid.GetHashCode();
         }
     }
 }
