@@ -366,21 +366,20 @@ namespace Belvevik.Kotr.Model.Parse
 
             foreach(JsonNode jsonSlot in json["commander_loot_slots"].list)
             {
-                // The type here is compared against a JTokenType value, while the other parsers
-                // compare against JsonNode.Type.
-                if(jsonSlot.type != Newtonsoft.Json.Linq.JTokenType.Null)
+                // The type here is compared against JsonNode.Type, as in the other parsers.
+                if(jsonSlot.type != JsonNode.Type.NULL)
                     craftingConfig.LootSlots.Add(ParseLootSlotConfig(jsonSlot));
             }
 
             foreach(JsonNode jsonExtension in json["inventory_extensions"].list)
             {
-                if(jsonExtension.type != Newtonsoft.Json.Linq.JTokenType.Null)
+                if(jsonExtension.type != JsonNode.Type.NULL)
                     craftingConfig.InventoryExtensions.Add(ParseInventoryExtension(jsonExtension));
             }
 
             foreach (JsonNode jsonLootTier in json["loot_tiers"].list)
             {
-                if(jsonLootTier.type != Newtonsoft.Json.Linq.JTokenType.Null)
+                if(jsonLootTier.type != JsonNode.Type.NULL)
                     craftingConfig.LootTiers.Add(jsonLootTier.i);
             }
 
