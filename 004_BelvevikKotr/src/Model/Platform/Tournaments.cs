@@ -40,9 +40,10 @@ namespace Belvevik.Kotr.Model.Platform {
 			get {
 				var count = 0;
 				foreach(var item in TournamentList) {
-					// Throws for any tournament parsed without a "segments" field, because
-					// Segments is null for it.
-					count += item.Segments.Segments.Count;
+					// A tournament parsed without a "segments" field has null Segments and adds nothing.
+					if (item.Segments != null) {
+						count += item.Segments.Segments.Count;
+					}
 				}
 				return count;
 			}
