@@ -35,8 +35,8 @@ namespace Belvevik.Kotr.Service {
       UserHpBuff = 0;
       UserSpeedBuff = 0;
       UserHealBuff = 0;
-      // The model stays null until the first dynamic buff update, so methods that read it without
-      // a null check fail before then.
+      // The model stays null until the first dynamic buff update; until then the user and alliance
+      // buff groups read as empty.
       BuffDynamicModels = null;
       Models.RegisterModelListener<BuffDynamicModels>(HandleDynamicBuffUpdate);
     }
@@ -72,7 +72,7 @@ namespace Belvevik.Kotr.Service {
     /// twice. Only specs that apply to the alliance are kept.
     /// </summary>
     private List<BuffSpec> GetAllianceBuffSpecs() {
-      List<BuffGroup> allianceBuffGroups = GetAllianceBuffGroups();
+      List<BuffGroup> allianceBuffGroups = new List<BuffGroup>(GetAllianceBuffGroups());
       List<BuffGroup> userBuffGroups  = GetUserBuffGroups();
       
       foreach(BuffGroup userBuffGroup in userBuffGroups) {
@@ -100,10 +100,16 @@ namespace Belvevik.Kotr.Service {
     }
 
     private List<BuffGroup> GetAllianceBuffGroups() {
+      if (BuffDynamicModels == null) {
+        return new List<BuffGroup>();
+      }
       return BuffDynamicModels.AllianceGroups;
     }
 
     private List<BuffGroup> GetUserBuffGroups() {
+      if (BuffDynamicModels == null) {
+        return new List<BuffGroup>();
+      }
       return BuffDynamicModels.UserGroups;
     }
 
