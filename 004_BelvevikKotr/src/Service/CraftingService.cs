@@ -41,6 +41,8 @@ namespace Belvevik.Kotr.Service
         private void PendingTaskUpdateHandler(GSModel model)
         {
             PendingTasks = model as TaskQueue;
+            _cachedRecipes.Clear();
+            _cachedRecipeViews.Clear();
         }
 
         private void BlacksmithModelUpdateHandler(GSModel model)
@@ -48,8 +50,8 @@ namespace Belvevik.Kotr.Service
             Blacksmith = model as Blacksmith;
             // Recipes are built from Blacksmith data, so both caches are cleared together.
             // Otherwise views would keep recipes for sets that are no longer available. Inventory
-            // and task updates do not clear them, so cached recipes keep the inventory and task
-            // objects that were current when they were built.
+            // and task updates clear them too, so cached recipes use the current inventory and
+            // task objects.
             _cachedRecipes.Clear(); // invalidate the cached recipes if we have new @blacksmith info
             _cachedRecipeViews.Clear();
         }
@@ -62,6 +64,8 @@ namespace Belvevik.Kotr.Service
         private void InventoryUpdateHandler(GSModel model)
         {
             PlayerInventory = model as PlayerInventory;
+            _cachedRecipes.Clear();
+            _cachedRecipeViews.Clear();
             // Loot slots and chest data are refreshed from each inventory update. PlayerInventory
             // must not be null here.
             CommanderLootSlots = PlayerInventory.CommanderLootSlots;
@@ -332,7 +336,7 @@ namespace Belvevik.Kotr.Service
                 else
                 {
                     // Only reached when no recipe is cached for this id. A recipe is built once
-                    // per blacksmith update no matter how many filters ask for it.
+                    // per cache clear no matter how many filters ask for it.
                     var recipe = new Recipe(Blacksmith, itemSpec, materialInventory, itemInventory, PendingTasks, 1);
                     view.AddRecipe(recipe);
                     _cachedRecipes[itemSpec.Id] = recipe;
@@ -372,10 +376,11 @@ namespace Belvevik.Kotr.Service
 
         public float GetBlackSmithLevelProgress()
         {
-            // When the blacksmith is at the last configured level the divisor is -1, so the result
-            // is negative rather than a fraction. Example: 500 XP at the top level gives -500. A
-            // next-level requirement of 0 gives infinity or NaN.
-            return (float)GetBlackSmithXP() / (float)GetBlackSmithNextLevelXP();
+            // When the blacksmith is at the last configured level there is no next requirement,
+            // so progress is reported as full. A next-level requirement of 0 gives infinity or NaN.
+            var nextLevelXP = GetBlackSmithNextLevelXP();
+            if (nextLevelXP == -1) return 1f;
+            return (float)GetBlackSmithXP() / (float)nextLevelXP;
         }
 
         public int GetBlackSmithLevel()
