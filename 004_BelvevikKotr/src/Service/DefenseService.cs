@@ -94,8 +94,8 @@ namespace Belvevik.Kotr.Service
         public Dictionary<string, DistrictDefenseStats> GetDistrictsDefenceStats()
         {
             // The capacity comes from the commander count, but one entry is added per
-            // DistrictIndex value. This throws if no Military update has arrived yet.
-            var districtDefenseStats = new Dictionary<string, DistrictDefenseStats>(DefensiveCommanders.Count);
+            // DistrictIndex value. The capacity is 0 if no Military update has arrived yet.
+            var districtDefenseStats = new Dictionary<string, DistrictDefenseStats>(DefensiveCommanders == null ? 0 : DefensiveCommanders.Count);
             MilitaryService militaryService = Services.GetService<MilitaryService>();
 
             // Assumes DistrictIndex values run 0..n-1 with no gaps, since the loop casts the
