@@ -30,7 +30,9 @@ namespace Belvevik.Kotr.Service
                     var craftService = KotrContext.Instance.ServerContext.Api.Services.GetService<CraftingService>();
 					List<ItemInfo> equipment = commanderService.GetCommander(commanderId).CommanderEquipment;
                     ItemInventory inventory = craftService.GetItemInventory();
-					return equipment[1] == null && equipment[4] == null || IsHandSlot(equipment[1]) && IsHandSlot(equipment[4]) && inventory.InventoryTotalItemCount < inventory.InventorySize - 1;
+					return equipment[1] == null && equipment[4] == null
+						|| (equipment[1] == null && IsHandSlot(equipment[4]) || IsHandSlot(equipment[1]) && equipment[4] == null) && inventory.InventoryTotalItemCount < inventory.InventorySize
+						|| IsHandSlot(equipment[1]) && IsHandSlot(equipment[4]) && inventory.InventoryTotalItemCount < inventory.InventorySize - 1;
 				}
 			}
 
