@@ -372,12 +372,12 @@ namespace Belvevik.Kotr.Service
         {
             JsonNode dynamicLoadData = null;
 
-            if (_dynamicTileUpdatesEnabled)
+            if (_dynamicTileUpdatesEnabled && _realmData != null)
             {
                 dynamicLoadData = new JsonNode(JsonNode.Type.OBJECT);
 
-                // Dereferences _realmData, so this may only run once a dynamic grid has loaded
-                // while updates are enabled.
+                // Dereferences _realmData, so region data is only added once a dynamic grid has
+                // loaded while updates are enabled.
                 MapPoint point = _realmData.RealmPoint;
                 dynamicLoadData.AddField("region_id", string.Format("mr:{0}:{1}", point.X, point.Y));
                 dynamicLoadData.AddField("last_updated", LastDynamicTileUpdate);
