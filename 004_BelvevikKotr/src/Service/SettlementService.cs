@@ -246,7 +246,8 @@ namespace Belvevik.Kotr.Service
         public QueueData GetQueueData()
         {
             Kingdom kingdom = Models.FetchModel<Kingdom>();
-            Config Config = Models.FetchModel<StaticModel>().Config;
+            StaticModel staticModel = Models.FetchModel<StaticModel>();
+            Config Config = staticModel != null ? staticModel.Config : null;
             // May run before the Kingdom or StaticModel has loaded, so callers must handle a null
             // result.
             if (kingdom == null || Config == null)
