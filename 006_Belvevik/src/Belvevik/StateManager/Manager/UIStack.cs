@@ -193,10 +193,10 @@ namespace Belvevik.StateManager.Manager
 
 			_leftBgCollider = leftGameObject.AddComponent<BoxCollider>();
 			_leftBgCollider.enabled = true;
-			_leftBgCollider.center = new Vector3(-halfScreenW + rightWidth/2f, 0, 0);
-			_leftBgCollider.size = new Vector3(rightWidth, _activeScreenHeight, 1);
+			_leftBgCollider.center = new Vector3(-halfScreenW + hudXPos/2f, 0, 0);
+			_leftBgCollider.size = new Vector3(hudXPos, _activeScreenHeight, 1);
 
-			AddSpriteRenderer(leftGameObject, 1, new Vector4(-halfScreenW + rightWidth/2f, 0, rightWidth, _activeScreenHeight));
+			AddSpriteRenderer(leftGameObject, 1, new Vector4(-halfScreenW + hudXPos/2f, 0, hudXPos, _activeScreenHeight));
 
 			#endregion
 			
@@ -233,9 +233,9 @@ namespace Belvevik.StateManager.Manager
 			hudGO.transform.localScale = Vector3.one;
 			_hudCollider = hudGO.AddComponent<BoxCollider>();
 			_hudCollider.enabled = true;
-			_hudCollider.center = new Vector3(adjustedHUDX,-halfScreenH + hudHeight/2f, 0);
+			_hudCollider.center = new Vector3(-adjustedHUDX,-halfScreenH + hudHeight/2f, 0);
 			_hudCollider.size = new Vector3(hudWidth, hudHeight, 1);
-			AddSpriteRenderer(hudGO, 3, new Vector4(adjustedHUDX,-halfScreenH + hudHeight/2f, hudWidth, hudHeight));
+			AddSpriteRenderer(hudGO, 3, new Vector4(-adjustedHUDX,-halfScreenH + hudHeight/2f, hudWidth, hudHeight));
 			StateManagerUtils.ResetTransform(hudGO, new Vector3(0,0,HudZPos+10));
 
 			#endregion
