@@ -370,18 +370,18 @@ namespace Belvevik.StateManager.Manager
 				_uiCache.Attach (resourceId);
 			}
 
+			bool hadNotification = _currentNotification != null;
+			// This is cleared before the queue is processed, so a new current notification set by
+			// ProcessNotificationQueue is kept even when it is the same cached instance.
+			if (_currentNotification != null && _currentNotification.Equals (controller)) {
+				_currentNotification = null;
+			}
 			// Optimization check to see if we have a queue of popups waiting to show... only
 			// run at this point if we finished showing all the popups OR the UI returned
 			// was the current notification.  We have to check both because when you have more
 			// than one notification showing at the same time this becomes important to check for.
-			if (_currentNotification != null && _uiStack.Stack.Count == 0 && _uiStack.ShowHideQueue.Count == 0) {
+			if (hadNotification && _uiStack.Stack.Count == 0 && _uiStack.ShowHideQueue.Count == 0) {
 				ProcessNotificationQueue (resourceId);
-			}
-			// This is cleared after the queue is processed. If the returned UI was the current
-			// notification, ProcessNotificationQueue may already have set a new current one, and
-			// that one is cleared here too.
-			if (_currentNotification != null && _currentNotification.Equals (controller)) {
-				_currentNotification = null;
 			}
 		}
 
