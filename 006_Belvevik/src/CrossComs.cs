@@ -64,9 +64,9 @@ public class CrossComs
     static void _OnUnresolvedExceptionHandler(object sender, System.UnhandledExceptionEventArgs args)
     {
         if (args == null || args.ExceptionObject == null) return;
-        // Exact type match. Only objects whose runtime type is System.Exception itself pass, and
-        // subclasses return here.
-        if (args.ExceptionObject.GetType() != typeof(System.Exception)) return;
+        // Only objects that are a System.Exception or any subclass of it pass, and other objects
+        // return here.
+        if (!(args.ExceptionObject is System.Exception)) return;
 
         try
         {
