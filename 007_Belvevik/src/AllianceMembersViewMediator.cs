@@ -178,8 +178,8 @@ public class AllianceMembersViewMediator : RankingViewMediator
 		//Register an order to get the kingdom info in for that user.
 		foreach(RankingRow rankingRow in userRanking.BattleRating)
 		{
-			// Hands replies to the view directly, not through this class's Awake-checked handler.
-			KingdomInfoService.Request(rankingRow.Id, _ui.UpdateKingdomInfoForRow);
+			// Hands replies to the view through this class's Awake-checked handler.
+			KingdomInfoService.Request(rankingRow.Id, UpdateKingdomInfoForRow);
 		}
 		
 		//Request the alliance info for the given alliance information.
