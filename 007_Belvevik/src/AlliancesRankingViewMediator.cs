@@ -155,9 +155,9 @@ public class AlliancesRankingViewMediator : RankingViewMediator
 		_ui.OnLeaderboardUpdate(leaderboard, currentAlliancePosition);
 		
 		//Request the alliance info for each ranked alliance.
-		if(hasShrines && hasBattles)
+		if(hasShrines || hasBattles)
 		{
-			foreach(string allianceId1 in leaderboard.Leaderboard.LeaderboardEntries[_battlesKey].RankingDict.Keys)
+			foreach(string allianceId1 in leaderboardEntry.RankingDict.Keys)
 			{
 				AllianceInfoService.Request(allianceId1 ,UpdateAllianceInfoForRow);
 			}
