@@ -264,6 +264,11 @@ public class BattleReportUI : MediatedUi, IUIManaged
     /// </summary>
     public void OnUpdateOpponmentInfo(KingdomInfo info)
     {
+        if (this._report == null)
+        {
+            return;
+        }
+
         _oppInfo = info;
         this._viewOnMapButton.gameObject.SetActive(!IsPveReport);
 
@@ -513,6 +518,11 @@ public class BattleReportUI : MediatedUi, IUIManaged
             }
 
             this._battleSequenceManager.AddRounds(attackRoundsStrArray, defendRoundsStrArray);
+        }
+
+        if (report == null)
+        {
+            return;
         }
 
         // Levels show only when both are known (at least 1), so one side never shows a level
