@@ -16,8 +16,7 @@ namespace Belvevik.AssetBundleManager
                 {
                     AndroidJavaObject buffer = bufferClass.CallStatic<AndroidJavaObject>("allocate", 1);
                     int GL_EXTENSIONS = gl.GetStatic<int>("GL_EXTENSIONS");
-                    gl.CallStatic("glGetString", GL_EXTENSIONS, buffer);
-                    return buffer.Call<string>("get", 0);
+                    return gl.CallStatic<string>("glGetString", GL_EXTENSIONS);
                 }
             }
         }
