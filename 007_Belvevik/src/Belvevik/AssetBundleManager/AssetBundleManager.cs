@@ -229,7 +229,12 @@ namespace Belvevik.AssetBundleManager
 		{
 		    TrackCallBack(bundleName, assetName, callback);
 
-            var asset = Convert.ChangeType(LoadAsset(bundleName, assetName, typeof(T)), typeof(T));
+            var loaded = LoadAsset(bundleName, assetName, typeof(T));
+            if (typeof(T) == typeof(UIAtlas) && loaded is GameObject)
+            {
+                loaded = ((GameObject)loaded).GetComponent(typeof(T));
+            }
+            var asset = Convert.ChangeType(loaded, typeof(T));
 		    callback((T)asset);
 		}
 
@@ -267,7 +272,7 @@ namespace Belvevik.AssetBundleManager
                         var name = bundlePair.Key;
 						var quality = bundlePair.Value.defaultQuality;
 
-						if (quality.version == _manifest.Bundles[name].defaultQuality.version && quality.crc == _manifest.Bundles[name].defaultQuality.crc)
+						if (_manifest.Bundles.ContainsKey(name) && quality.version == _manifest.Bundles[name].defaultQuality.version && quality.crc == _manifest.Bundles[name].defaultQuality.crc)
 						{
 							// This bundle is up to date, load it locally
 							var filepath = string.Format("{0}/Bundles/{1}", ABUtilities.GetStreamingAssetsPath(), quality.fileName);
