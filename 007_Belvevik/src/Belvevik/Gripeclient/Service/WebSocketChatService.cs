@@ -99,8 +99,8 @@ namespace Belvevik.Gripeclient.Service
 		public ChannelBase GetChannel(string name) {
 
 			// "__privatemessages__" is an alias for the channel keyed by the kingdom name. If that
-			// channel is missing, it is created and established, and the lookup is redirected to
-			// it.
+			// channel is missing, it is created and established. The lookup is always redirected
+			// to it.
 			if (name == "__privatemessages__" || name == KotrContext.Instance.ServerContext.Api.Models.FetchModel<Kingdom>().Name) {
 				if (!_channels.ContainsKey(KotrContext.Instance.ServerContext.Api.Models.FetchModel<Kingdom>().Name)) {
 					// This should not be needed but seems that sometimes the chat server is re-connected before the 
@@ -113,6 +113,7 @@ namespace Belvevik.Gripeclient.Service
 					_channels[_privateMessageChannel] = new PrivateMessageChannel(this, name);
 					_channels[_privateMessageChannel].Establish();
 				}
+				name = KotrContext.Instance.ServerContext.Api.Models.FetchModel<Kingdom>().Name;
 			}
 
 			ConnectToChannel(name);
