@@ -198,6 +198,7 @@ namespace Belvevik.Kotr.Events
 			OnFreezeUserMapInteractionDelegate = null;
 			OnTargetReachedDelegate = null;
 			OnZoomChangeDelegate = null;
+			OnTileTappedDelegate = null;
 		}
 	}
 }
