@@ -188,6 +188,7 @@ namespace Belvevik.Kotr.Services
                         else
                         {
                             Debug.LogError("AsyncInstantiator cannot find prefab name: " + _inprogressLoads[i].PrefabName);
+                            toRemoveOngoing.Add(_inprogressLoads[i]);
                         }
                     }
                 }
