@@ -184,7 +184,7 @@ public class CraftAtlasRenderer : MonoBehaviour
       _renderTexture.Release();
     }
     // If we just got paused - we can stop this process here, as the device clearly does not care about our current status
-    if (paused) {
+    if (paused || _renderTexture == null) {
       return;
     }
     // and re-create our texture if we're back awake
