@@ -428,7 +428,8 @@ namespace Belvevik.Kotr.Services
                     CraftRenderQueueItem info = new CraftRenderQueueItem();
                     // The callback list is built here and fired only when the render runs, not
                     // now.
-                    info.callback.Add(callback);
+                    if (callback != null)
+                        info.callback.Add(callback);
                     info.data = currentSet;
                     info.key = key;
                     currentSet.IsInQueue = true;
@@ -447,7 +448,7 @@ namespace Belvevik.Kotr.Services
                 {
                     if (info.key == key)
                     {
-                        if (!info.callback.Contains(callback))
+                        if (callback != null && !info.callback.Contains(callback))
                         {
                             info.callback.Add(callback);
                         }
