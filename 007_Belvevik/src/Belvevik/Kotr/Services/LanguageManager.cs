@@ -97,7 +97,7 @@ namespace Belvevik.Kotr.Services
         /// <param name="language">Language to switch to.</param>
         public void SetLanguage(string language, bool reloadScene, bool userPicked = false)
         {
-            // Stored for the completion handler, which runs later.
+            // Records the most recently requested language.
             _targetLanguage = language;
 
             if (Localization.instance != null)
@@ -138,7 +138,7 @@ namespace Belvevik.Kotr.Services
             if (!hadError && localizationUpdated)
             {
                 ClientSingleton.Instance.ClearUICache();
-                Localization.instance.SetCurrentLanguage(_targetLanguage, true);
+                Localization.instance.SetCurrentLanguage(_languageSetToLocalization.ToString(), true);
             }
 
             // One-shot handler: it unsubscribes after the first completion, whether or not it
