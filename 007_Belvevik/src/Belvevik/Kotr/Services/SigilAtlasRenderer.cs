@@ -264,7 +264,7 @@ namespace Belvevik.Kotr.Services
         void SetTargetRenderSlot(int i, bool large)
         {
             _RenderToRect = _uiAtlasComponent.GetPixelRectForSlot( large ? ("big"+i):i.ToString() );
-            _RenderToRect = new Rect(_RenderToRect.x -_ImagePaddingInAtlas, _RenderTargetSizeY - _RenderToRect.y - _RenderToRect.height,
+            _RenderToRect = new Rect(_RenderToRect.x -_ImagePaddingInAtlas, _renderTexture.height - _RenderToRect.y - _RenderToRect.height,
                 _RenderToRect.width + _ImagePaddingInAtlas, _RenderToRect.height);
 
             _cam.pixelRect = _RenderToRect;
