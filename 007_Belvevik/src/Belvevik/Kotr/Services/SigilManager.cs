@@ -110,12 +110,13 @@ namespace Belvevik.Kotr.Services
 		}
 
 		/// <summary>
-		/// Only the sync handler is removed here; the render-texture handler stays subscribed.
+		/// Both the sync handler and the render-texture handler are removed here.
 		/// </summary>
 		public override void OnDestroy() {
 			base.OnDestroy();
 
 			Events.Server.GameEvents.OnSyncComplete -= OnKingdomSyncUpdate;
+			Events.SigilManager.OnRenderTextureRecreateDelegate -= OnRenderTextureReinit;
 		}
 
 		public void OnScreenChangeEvent(bool fullscreen, int screenWidth, int screenHeight) {
@@ -207,7 +208,11 @@ namespace Belvevik.Kotr.Services
 				}
 
 				// update only local sigil from server
+				SigilConfig previousConfig = _playerDataSet.SigilConfig;
 				SetOrAddPlayerSigilConfig(SigilConfigConverter.StringToSigilConfig(SettlementService.GetOurSigilConfig()));
+				if (previousConfig != _playerDataSet.SigilConfig) {
+					RenderPlayerAndDummySigil();
+				}
 			}
 		}
 
@@ -345,7 +350,9 @@ namespace Belvevik.Kotr.Services
 			                RenderSigil(dataSet.SigilConfig, dataSet.RenderSlotID);
 			                if (renderSigil.callback != null) {
 			                	foreach(var callback2 in renderSigil.callback) {
-			                    	callback2(renderSigil.userID, GetAtlas().GetSprite((_largeRenderer ? "big" : string.Empty) + dataSet.RenderSlotID.ToString()));
+			                    	if (callback2 != null) {
+			                    		callback2(renderSigil.userID, GetAtlas().GetSprite((_largeRenderer ? "big" : string.Empty) + dataSet.RenderSlotID.ToString()));
+			                    	}
 			                    }
 			                }
 			            } else if(renderSigil.waitingForCallback && (UnityEngine.Time.time - renderSigil.createTime) > 100.0f) {
