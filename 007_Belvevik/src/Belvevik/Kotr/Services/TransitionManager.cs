@@ -185,6 +185,11 @@ namespace Belvevik.Kotr.Services
         {
             if (sceneName != _currentScene || forceReload)
             {
+                if (async && asyncAdditive && Time.time <= _lastTransitionTime + _cooldown)
+                {
+                    return;
+                }
+
                 // Recorded before the switch so PreviousSceneName and ExitAdditiveScene can return
                 // to it.
                 _originSceneName = _currentScene;
@@ -243,8 +248,8 @@ namespace Belvevik.Kotr.Services
                 {
                     if (asyncAdditive)
                     {
-                        // Additive requests inside the cooldown are dropped silently, yet the
-                        // current scene name and args above have already changed.
+                        // Additive requests inside the cooldown are dropped silently before any
+                        // scene name or args change.
                         if (Time.time > _lastTransitionTime + _cooldown)
                         {
                             _lastTransitionTime = Time.time;
