@@ -401,9 +401,9 @@ namespace Belvevik.Kotr.Services.Tutorial
             {
                 TutorialBlackboardInfo info = _blackboard[handler.FieldName];
                 // A null AdditionalInfo on the handler always removes the head of the chain. The
-                // head's AdditionalInfo is dereferenced here, so a head stored with null
-                // AdditionalInfo throws when a handler with a non-null key is removed.
-                if ((handler.AdditionalInfo == null) || (info.AdditionalInfo.Equals(handler.AdditionalInfo)))
+                // handler's non-null key is compared against the head's, so a head stored with null
+                // AdditionalInfo is simply not matched.
+                if ((handler.AdditionalInfo == null) || (handler.AdditionalInfo.Equals(info.AdditionalInfo)))
                 {
                     if (info.Next == null)
                     {
@@ -431,7 +431,7 @@ namespace Belvevik.Kotr.Services.Tutorial
                     // left unchanged.
                     while (info != null)
                     {
-                        if (info.AdditionalInfo.Equals(handler.AdditionalInfo))
+                        if (handler.AdditionalInfo.Equals(info.AdditionalInfo))
                         {
                             previous.Next = info.Next;
                             return;
