@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Belvevik.Kotr.Sigil
 {
@@ -58,7 +59,7 @@ namespace Belvevik.Kotr.Sigil
               
                   return "1#0,0,1,1|0,0|f_0"
                   + Random.Range(1, _sigilDefaultBGColoursCount).ToString("00")
-                  + "|" + testBgClr.r + "," + testBgClr.g + "," + testBgClr.b + ",1"
+                  + "|" + testBgClr.r.ToString(CultureInfo.InvariantCulture) + "," + testBgClr.g.ToString(CultureInfo.InvariantCulture) + "," + testBgClr.b.ToString(CultureInfo.InvariantCulture) + ",1"
                   + "#0,0,1,1|0,0|none|0.145098,0.145098,0.145098,1#0,0,1,1|0,0|none|0.007843138,0.09019608,0.2352941,1"
                   + "#0.35,0.35,0.65,0.65|0,0|i_0" + Random.Range(1, _defaultSigilIconMaxIdx).ToString("00") +
                   "|0.1450980,0.1450980,0.1450980,1#0.35,0.35,0.65,0.65|0,0|none|0.4901961,0.4901961,0.4901961,1"
