@@ -37,9 +37,11 @@ namespace Belvevik.Kotr.Utility.BehaviourTree
 
 		public void ResetState()
 		{
-			// Only the child at the stored index, always the first, is reset. With no children
-			// this throws.
-			_childNodes[_nextToUpdateIdx].ResetState();
+			// Every child is reset.
+			for(int i = 0; i < _childNodes.Count; i ++)
+			{
+				_childNodes[i].ResetState();
+			}
 			_nextToUpdateIdx = 0;
 		}
 	}
