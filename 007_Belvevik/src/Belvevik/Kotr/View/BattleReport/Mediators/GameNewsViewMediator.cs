@@ -38,6 +38,7 @@ namespace Belvevik.Kotr.View.BattleReport.Mediators
 		private void HandleOnPlatformError(KOTRError error)
 		{
             Logger.LogUi(LogLevel.ERROR, string.Format("Failed to get LiveOps News: (Code:{0}, Message:{1})", error.Code, error.Message));
+			_ui.Loading = false;
 		}
 
 		/// <summary>
@@ -57,7 +58,7 @@ namespace Belvevik.Kotr.View.BattleReport.Mediators
 
 		/// <summary>
 		/// Fetches when nothing is cached yet or TimeForRefresh is set. Loading stays true until
-		/// OnMessagesReceived fires.
+		/// OnMessagesReceived or OnPlatformError fires.
 		/// </summary>
 		public void RefreshLiveOpsMessagesIfNeeded()
 		{
