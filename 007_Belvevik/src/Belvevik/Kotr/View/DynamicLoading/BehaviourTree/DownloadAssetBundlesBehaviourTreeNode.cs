@@ -40,6 +40,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                 // Subscribed only on the first frame. ResetState leaves init set, so a rerun
                 // neither subscribes nor restarts the download.
                 ClientSingleton.Instance.AssetBundleManager.OnImmediateError += OnDownloadError;
+                Startup.OnDownloadErrorInfo += HandleOnDownloadErrorInfo;
                 ClientSingleton.Instance.AssetBundleManager.StartDownload();
                 init = true;
             }
