@@ -33,6 +33,10 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree {
 		private IEnumerator GetOptionsJSONBlob(string url) {
 			using (WWW www = new WWW(url)) {
 				yield return www;
+				if (!string.IsNullOrEmpty(www.error)) {
+					_state = InnerState.completed_failed;
+					yield break;
+				}
 				JsonNode optionsData = JsonObject.Parse(www.text);
 				OptionsModelHandler.CurrentData = optionsData;
 				ClientSingleton.Instance.SettingsModel = Belvevik.Kotr.Services.SettingsModel.SettingsModel.FromJson(optionsData);
