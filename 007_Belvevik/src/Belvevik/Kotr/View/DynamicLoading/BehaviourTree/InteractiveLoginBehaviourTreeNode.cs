@@ -66,8 +66,8 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
             _manager.SetBlackboardValue("load_continue_clicked", null, false);
             _manager.SetBlackboardValue("load_new_clicked", null, false);
 
-            // _returnSuccess is never cleared, and ResetState is empty, so once done the node
-            // succeeds on every later run.
+            // _returnSuccess is cleared only by ResetState, so once done the node
+            // succeeds on every later run until the tree is reset.
             if (_returnSuccess)
             {
                 _manager.SetBlackboardValue("load_interactive_done", null, true);
@@ -79,7 +79,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 
         public void ResetState()
         {
-
+            _returnSuccess = false;
         }
     }
 }
