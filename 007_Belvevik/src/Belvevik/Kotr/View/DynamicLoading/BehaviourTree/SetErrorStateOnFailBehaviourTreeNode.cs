@@ -24,6 +24,8 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
         }
 
         public void ResetState()
-        {}
+        {
+            _childNode.ResetState();
+        }
     }
 }
