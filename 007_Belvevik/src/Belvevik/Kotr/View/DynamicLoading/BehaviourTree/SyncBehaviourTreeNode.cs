@@ -54,6 +54,8 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 			_manager.SetBlackboardValue("load_error_type", null, Events.Startup.DownloadIssueType.sync_failed);
 			_manager.SetBlackboardValue("load_error_subtype", null, error.Code);
 			_manager.SetBlackboardValue("load_error_message", null, error.Type);
+			clearEvents();
+			_state = InnerState.completed_failed;
 		}
 
 		private void HandleNetworkError(GSError error)
@@ -85,8 +87,8 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 					// during the call is still caught.
 					CoreEvents.OnGSNetworkError += HandleNetworkError;
 					
-					// Only the success callback changes the state; the error callback records
-					// blackboard values and leaves the node in waiting.
+					// Both callbacks change the state; the error callback also records
+					// blackboard values and marks the node as failed.
 					KotrContext.Instance.ServerContext.Api.Services.GetService<GameService>().ForceSyncWithGameServer( new CallbackContainer<int>( 
 				   (int useless) =>
 					{
