@@ -89,9 +89,9 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 						_cloudStuffDone = (bool)_manager.GetValueFromBlackboard( "load_cloud_finished", null);
 					}
 										
-					// Detection starts only while cloud or social work is still unfinished,
-					// because RetrieveAppLoginCredentials marks both done itself.
-					_AccountDetectionInProgress = !( _cloudStuffDone && _SocialAuthenticateDone );
+					// Detection starts whenever it has not yet completed since the last reset;
+					// RetrieveAppLoginCredentials marks cloud and social work done itself.
+					_AccountDetectionInProgress = !_AccountDetectionDone;
 					if( _AccountDetectionInProgress )
 					{
 						RetrieveAppLoginCredentials();
