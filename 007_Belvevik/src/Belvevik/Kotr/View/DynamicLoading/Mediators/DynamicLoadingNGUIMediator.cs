@@ -313,7 +313,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
 						{
 							socialId = string.Empty;
 						}
-						AdHocCredentialsItem aci = new AdHocCredentialsItem(string.Empty,socialId, srcArray[index + 2], srcArray[index + 3]);
+						AdHocCredentialsItem aci = new AdHocCredentialsItem(crossPlatformID,socialId, srcArray[index + 2], srcArray[index + 3]);
 						_adHocCredentials.Add(aci);
 					}
 					_primaryAdhocCredentialIndex = UserPrefs.GetInt("login_adhoc_credentials_primary_index", -1, false);
