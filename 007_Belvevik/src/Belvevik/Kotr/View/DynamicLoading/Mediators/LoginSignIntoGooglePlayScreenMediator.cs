@@ -86,6 +86,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
             if (_userInteractionRequired && CrossComs.CheckIfAuthCodeIntentReturned())
             {
                 HandleSocialAuthenticationSuccess();
+                _userInteractionRequired = false;
             }
         }
 
