@@ -357,7 +357,7 @@ namespace Belvevik.Kotr.View.Hud.Mediators
                         if (!string.IsNullOrEmpty(item.ValidUntil))
                         {
                             //backend returns a date string in the utc.
-                            _saleEnd = DateTimeUtils.ServerToLocalTime(DateTime.Parse(item.ValidUntil));
+                            _saleEnd = DateTimeUtils.ServerToLocalTime(DateTime.Parse(item.ValidUntil, null, System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal));
                         }
                         else
                         {
@@ -376,6 +376,10 @@ namespace Belvevik.Kotr.View.Hud.Mediators
                 if(UniBillerWasInited)
                 {
                     Logger.LogUi(LogLevel.DEBUG, "BuyGoldScreenMediator:BuyGoldScreenMediator UniBillerWasInited");
+                    if (_items == null)
+                    {
+                        onBillerReady(UnibillState.SUCCESS);
+                    }
                 }
                 else
                 {
