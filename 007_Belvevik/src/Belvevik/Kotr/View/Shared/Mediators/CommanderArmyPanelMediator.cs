@@ -186,7 +186,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 
 			// update=false sends the status through SetData, and it may start a kingdom info
 			// request for raid targets.
-			RefreshCommanderStatusData(commanderData.Commander.Id, false);
+			RefreshCommanderStatusData(oldCommanderId, false);
 			
 			_ui.UpdateStats();
 		}
