@@ -95,6 +95,7 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
                         _panTarget = target;
 
                         InitUI();
+                        MapTouchCapture.SetToTilePosition(target);
                         GetGrid(false);
                     }
                 }
