@@ -70,7 +70,7 @@ public class SpriteAnimPlayer : MonoBehaviour
 
 	private void UpdateUVs()
 	{
-		if (_currentClip.frames != null)
+		if (_currentClip != null && _currentClip.frames != null)
 		{
 			Rect uvRect = _currentClip.frames[_animationIndex].uvBounds;
 			if (_newUvs == null)
@@ -190,9 +190,9 @@ public class SpriteAnimPlayer : MonoBehaviour
 				break;
 			}
 		}
-		// Returns true when the frame did NOT change, so Update only rewrites UVs when the index
-		// stayed put or no step was due.
-		return (previousIndex == _animationIndex);
+		// Returns true when the frame changed, so Update only rewrites UVs when the index
+		// actually moved.
+		return (previousIndex != _animationIndex);
 	}
 }
 
