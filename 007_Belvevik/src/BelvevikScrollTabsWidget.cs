@@ -565,9 +565,9 @@ public class BelvevikScrollTabsWidget : MonoBehaviour
 			if(deltaMag > minMoveAmt)
 			{
 				float calcedAmount = _scrollAmount * Time.deltaTime * CalcCurveScaler();		
-				// Never moves less than the remaining distance, so when the step is larger the tab
+				// Never moves more than the remaining distance, so when the step is larger the tab
 				// jumps exactly onto the target and scrolling stops.
-				float distToMove = Mathf.Max(deltaMag, calcedAmount);
+				float distToMove = Mathf.Min(deltaMag, calcedAmount);
 				
 				bool willOvershoot = distToMove != calcedAmount;
 
