@@ -63,7 +63,7 @@ public class BestDownload : System.IDisposable, IDownload
 		Debug.Log ("COMPLETE");
 
 		// On failure no bundle is created, so assetBundle returns null once finished.
-		if (arg1.Exception == null) {
+		if (arg1.Exception == null && arg2 != null) {
 			_assetBundle = AssetBundle.CreateFromMemoryImmediate(arg2.Data);
 		}
 
