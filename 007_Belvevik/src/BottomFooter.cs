@@ -26,7 +26,7 @@ public class BottomFooter : MonoBehaviour {
     /// Allow visibility to be retrieved by other modules.
     /// </summary>
     /// <returns>True if the bottom footer is visible.</returns>
-    public bool IsVisisble() { return !_footerHidden; }
+    public bool IsVisisble() { return _isVisible && !_footerHidden; }
 	
     protected virtual void Start()
     { 
