@@ -10,7 +10,7 @@ public class BundlePrefabSpawner : MonoBehaviour {
 	/// The loaded asset is expected to be a GameObject. A null result makes Instantiate fail.
 	/// </summary>
 	private void Start() {
-		GameObject loaded = ClientSingleton.Instance.AssetBundleManager.LoadAsset(this._prefabName, typeof(UIAtlas)) as GameObject;
+		GameObject loaded = ClientSingleton.Instance.AssetBundleManager.LoadAsset(this._prefabName, typeof(GameObject)) as GameObject;
 		
 		GameObject result = Instantiate(loaded) as GameObject;
 		// Scale and position are reset after parenting so the prefab lines up with this object
