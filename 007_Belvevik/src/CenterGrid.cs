@@ -26,9 +26,9 @@ public class CenterGrid : MonoBehaviour
         else
         {
             float height = (Mathf.Min(_myGrid.ActiveDirectChildrenCount(), _myGrid.maxPerLine) * _myGrid.cellHeight);
-            // The vertical case also shifts x by half the height, so the grid is offset
-            // horizontally by its column height.
-            grid.transform.localPosition = new Vector3(startCenter - height * .5f, grid.transform.localPosition.y, grid.transform.localPosition.z);
+            // The vertical case shifts y up by half the height, since the column grows downward,
+            // so the grid is centred vertically on its column height.
+            grid.transform.localPosition = new Vector3(grid.transform.localPosition.x, startCenter + height * .5f, grid.transform.localPosition.z);
         }
     }
 }
