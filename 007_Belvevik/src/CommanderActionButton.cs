@@ -38,9 +38,10 @@ public class CommanderActionButton : MonoBehaviour
 	{
 		_action = action;
 		
-		// The gold button starts hidden on every call; only GoldAction shows it. GoldAction hides
-		// the background, and no other case turns it back on.
+		// The gold button starts hidden and the background shown on every call; only GoldAction
+		// shows the gold button and hides the background.
 		_goldButton.gameObject.SetActive(false);
+		_background.gameObject.SetActive(true);
 		
 		switch(_action)
 		{
