@@ -709,7 +709,7 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
 		// switch.
 		for (int ii = 0; ii < _commanderTabData.Length; ++ii)
 		{
-			if ((_commanderTabData[ii].args[0] as CommanderTabWidgetData).commanderData.Commander.Id == CurrentCommanderId)
+			if ((_commanderTabData[ii].args[0] as CommanderTabWidgetData).commanderData != null && (_commanderTabData[ii].args[0] as CommanderTabWidgetData).commanderData.Commander.Id == CurrentCommanderId)
 			{
 				tabIndex = ii;
 				break;
