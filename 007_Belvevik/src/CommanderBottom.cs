@@ -178,8 +178,8 @@ public class CommanderBottom : MonoBehaviour
 				if(_defendingDistrict != null)
 				{
 					_defendingDistrict.gameObject.SetActive(false);
-					_commanderLevelBg.SetActive(false);
-					_commanderLevel.gameObject.SetActive(false);
+					if(_commanderLevelBg != null) _commanderLevelBg.SetActive(false);
+					if(_commanderLevel != null) _commanderLevel.gameObject.SetActive(false);
 				}
 				_topText.gameObject.SetActive(true);
 				break;
@@ -191,8 +191,8 @@ public class CommanderBottom : MonoBehaviour
 				_statusLabel.gameObject.SetActive(false);
 				if(_defendingDistrict != null)
 				{
-					_commanderLevelBg.SetActive(false);
-					_commanderLevel.gameObject.SetActive(false);
+					if(_commanderLevelBg != null) _commanderLevelBg.SetActive(false);
+					if(_commanderLevel != null) _commanderLevel.gameObject.SetActive(false);
 					_defendingDistrict.gameObject.SetActive(false);
 				}
 				// Only the green button state hides the top text.
