@@ -369,12 +369,16 @@ public class CommanderItemSelection : MonoBehaviour
         return obj.Id == startCommanderId;
       });
 
-    // If startCommanderId is missing, commanderData stays null and the following calls dereference
-    // it.
+    // If startCommanderId is missing, the first commander in the list is shown instead.
     if (cdata != null)
     {
       commanderData = cdata;
       _commanderIndex = _data.IndexOf(cdata);
+    }
+    else
+    {
+      commanderData = _data[0];
+      _commanderIndex = 0;
     }
 
     SetCommanderData(commanderData);
