@@ -73,6 +73,7 @@ public class CommanderStatsWidget : MonoBehaviour
         {
             ret = true;
         }
+        prevNumActive = i;
         
         for (; i < _labels.Count; i++)
         {
