@@ -132,7 +132,7 @@ public class CommanderTargetInfo : MonoBehaviour
         // Clears the sigil flag when the commander changes state, so holding text from an older
         // state is not kept. This dereferences the previous _data, so it runs before the
         // assignment below.
-        if (_data.commanderData == null || _data.commanderData.Commander.State != state) {
+        if (_data == null || _data.commanderData == null || _data.commanderData.Commander.State != state) {
             _gotInfoYet = false;
         }
 
@@ -309,7 +309,7 @@ public class CommanderTargetInfo : MonoBehaviour
     private void SetForGathering(CommanderStatusData data, CommanderState state)
     {
         _state = State.GATHERING;
-        // Only the gathering state stores _pos, which the view-on-map path uses for stationary
+        // The gathering and holding states store _pos, which the view-on-map path uses for stationary
         // commanders.
         _pos = data.commanderData.Location;
 
@@ -342,6 +342,7 @@ public class CommanderTargetInfo : MonoBehaviour
     private void SetForHolding(CommanderStatusData data, CommanderState state)
     {
         _state = State.HOLDING;
+        _pos = data.commanderData.Location;
 
         _stateLabel.color = Color.gray;
         _progressBar.gameObject.SetActive(false);
