@@ -44,11 +44,11 @@ public class CommanderUnlock : MediatedUi, IMediatedWidget
             GetEventListener ().onClick -= UnlockHandler;
             GetEventListener ().onClick += UnlockHandler;
             _costLabel.color = Color.white;
+            _unlockButton.enabled = true;
             _unlockButton.SetState(UINetworkImageButton.State.kNormal);
         } else {
             _costLabel.color = Color.red;
-            // This path never re-enables the button or detaches the handler, so it stays off after
-            // a later affordable call.
+            // This path disables the button; a later affordable call enables it again.
             _unlockButton.enabled = false;
             _unlockButton.SetState(UINetworkImageButton.State.kDisabled);
         }
