@@ -69,13 +69,13 @@ public class CraftChestsTabMediator : BaseMediator
             new OnSuccess<int>(
                 item => 
                     {
-                        _ui.ChestOpeningSuccess();
+                        if (_ui != null) _ui.ChestOpeningSuccess();
                     }
             ),
             new OnError(
                 error => 
                     {
-                        _ui.ChestOpeningFailed();
+                        if (_ui != null) _ui.ChestOpeningFailed();
                     }
             )
             )
