@@ -192,8 +192,15 @@ public class CraftFilterWidget : MediatedUi
             UseAllFilter();
         }
 
-        // Mode switches report id 1 for sets and 0 otherwise, not the id of the first entry shown.
-        TriggerFilterChanged(_listType == ListType.SET ? 1 : 0);
+        // Mode switches report the id of the set shown for sets, and 0 otherwise.
+        if (_listType == ListType.SET)
+        {
+            OnTypeFilterSelectionChange(_typeFilter.selection);
+        }
+        else
+        {
+            TriggerFilterChanged(0);
+        }
     }
 
     private void OnListFilterSelectionChange(string item)
@@ -219,7 +226,14 @@ public class CraftFilterWidget : MediatedUi
 
         }
 
-        TriggerFilterChanged(_listType == ListType.SET ? 1 : 0);
+        if (_listType == ListType.SET)
+        {
+            OnTypeFilterSelectionChange(_typeFilter.selection);
+        }
+        else
+        {
+            TriggerFilterChanged(0);
+        }
     }
 
     private void UseCommanderItemTypeFilter()
