@@ -279,6 +279,11 @@ public class CraftItemsTab : MediatedUi, IMediatedWidget
             delegate (GSError error)
             {
                 _itemSellWidget.Clear();
+                _itemSellWidget.ResetSellButton();
+                if (Mediator != null)
+                {
+                    Mediator.UpdateItems();
+                }
             }
         ));
     }
