@@ -242,6 +242,10 @@ public class CraftingScene : MediatedUi
 
 	void OnDragItem(Vector2 delta)
 	{
+		if (_currentItem == null)
+		{
+			return;
+		}
 		ItemPlacementHelper itemHelper = _currentItem.GetComponent<ItemPlacementHelper>();
 		float minX = 0.0f;
 		float maxX = 0.0f;
