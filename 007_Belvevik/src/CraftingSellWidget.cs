@@ -395,6 +395,7 @@ public class CraftingSellWidget : MonoBehaviour
 		}
 		
 		_playingAnim = false;
+		_silverChangeAnim.onFinished = null;
 		_silverChangeAnim.StopAndResetAll();
 		Clear();
 	}
