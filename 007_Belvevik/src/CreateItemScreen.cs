@@ -306,6 +306,9 @@ public class CreateItemScreen : MediatedUi, Belvevik.StateManager.API.IUIManaged
 	{
 		NGUITools.DestroyImmediate(_3dScene);
 		NGUITools.DestroyImmediate(_loadedMesh.gameObject);
+		_returnToCrafting1.onClick -= ReturnToCrafting;
+		_returnToCrafting2.onClick -= ReturnToCrafting;
+		_viewItem.onClick -= ViewItem;
 	}
 	
 	#endregion
