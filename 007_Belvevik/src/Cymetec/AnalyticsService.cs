@@ -1019,8 +1019,10 @@ namespace Cymetec
                 }
                 else
                 {
+                    EventBatch currentBatch = pendingBatch;
                     pendingBatch = existingBatch;
                     Flush(false, id);
+                    pendingBatch = currentBatch;
 
                     // Waits for this upload to finish before the next stored batch replaces
                     // pendingBatch.
@@ -1067,7 +1069,7 @@ namespace Cymetec
                     Debug.Log(msg);
                 }
 
-                string id = persist ? PersistPendingBatch() : existingId;
+                string id = (persist && deviceToken != null) ? PersistPendingBatch() : existingId;
 
                 if (deviceToken != null)
                 {
@@ -1127,6 +1129,7 @@ namespace Cymetec
                             Debug.LogWarning("Failed multiple attempts to POST events - throttling back");
                         }
                         postAllowedTime = Time.time + throttlePeriod;
+                        shouldRetry = false;
                     }
                     else
                     {
