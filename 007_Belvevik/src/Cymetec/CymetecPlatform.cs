@@ -74,27 +74,27 @@ namespace Cymetec {
         /// <summary>
         /// Lower bound for c6 helpshift spend bucket.
         /// </summary>
-        private const int SPEND_BUCKET_5_THRESHOLD = 2000;
+        private const int SPEND_BUCKET_5_THRESHOLD = 2000 * 100;
 
         /// <summary>
         /// Lower bound for c5 helpshift spend bucket.
         /// </summary>
-        private const int SPEND_BUCKET_4_THRESHOLD = 500;
+        private const int SPEND_BUCKET_4_THRESHOLD = 500 * 100;
 
         /// <summary>
         /// Lower bound for c4 helpshift spend bucket.
         /// </summary>
-        private const int SPEND_BUCKET_3_THRESHOLD = 200;
+        private const int SPEND_BUCKET_3_THRESHOLD = 200 * 100;
 
         /// <summary>
         /// Lower bound for c3 helpshift spend bucket.
         /// </summary>
-        private const int SPEND_BUCKET_2_THRESHOLD = 50;
+        private const int SPEND_BUCKET_2_THRESHOLD = 50 * 100;
 
         /// <summary>
         /// Lower bound for c2 helpshift spend bucket.
         /// </summary>
-        private const int SPEND_BUCKET_1_THRESHOLD = 5;
+        private const int SPEND_BUCKET_1_THRESHOLD = 5 * 100;
 
         /// <summary>
         /// Lower bound for c1 helpshift spend bucket.
@@ -342,6 +342,7 @@ namespace Cymetec {
                 {"enableDialogUIForTablets", "yes"},
                 {"enableInAppNotification", "yes"}
             });
+#if UNITY_ANDROID
             AndroidJavaClass scp = new AndroidJavaClass("com.cymetec.unity.CymetecUnityActivity");
             try {
                 if (scp.CallStatic<bool>("isAdmAvailable")) {
@@ -358,8 +359,10 @@ namespace Cymetec {
                     scp.Dispose();
                 }
             }
+#endif
 
             StartCoroutine(SetupDeferred());
+            StartCoroutine(ServicePendingDeepLinkRequests());
             experimentsService.OnVariablesLoaded += () => {
                 if(OnVariablesLoaded != null) {
                     firedVariablesLoaded = true;
