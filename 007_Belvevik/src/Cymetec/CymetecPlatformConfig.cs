@@ -285,18 +285,22 @@ namespace Cymetec
 		}
 
 		/// <summary>
-		/// Built fresh on each read and carries only the Android Adjust tokens plus the two MAT
-		/// values; the iOS Adjust tokens are not passed here.
+		/// Built fresh on each read and carries the Adjust tokens for the build platform (iOS
+		/// tokens on iOS builds, Android tokens otherwise) plus the two MAT values.
 		/// </summary>
 		public AttributionWrapper.Config AttributionConfig {
 			get {
+				bool ios = false;
+#if UNITY_IOS || UNITY_IPHONE
+				ios = true;
+#endif
 				return new AttributionWrapper.Config (
-					_adjustAppTokenAndroid,
-					_adjustSetPropsTokenAndroid,
-					_adjustSetUserIdTokenAndroid,
-					_adjustGeneralRevenueTokenAndroid,
-					_adjustLoginTokenAndroid,
-					_adjustLevelUpTokenAndroid,
+					ios ? _adjustAppTokeniOS : _adjustAppTokenAndroid,
+					ios ? _adjustSetPropsTokeniOS : _adjustSetPropsTokenAndroid,
+					ios ? _adjustSetUserIdTokeniOS : _adjustSetUserIdTokenAndroid,
+					ios ? _adjustGeneralRevenueTokeniOS : _adjustGeneralRevenueTokenAndroid,
+					ios ? _adjustLoginTokeniOS : _adjustLoginTokenAndroid,
+					ios ? _adjustLevelUpTokeniOS : _adjustLevelUpTokenAndroid,
 					_matAdvertiserId,
 					_matConversionKey);
 			}
