@@ -372,7 +372,8 @@ public class DefensesPlayerScreen : MediatedUi, IUIManaged
 		else if (UICamera.lastHit.collider != null)
 		{
 			// On release the target is the collider under the pointer, not the pad that was
-			// pressed. Dropping outside every district counts as removing the selected commander.
+			// pressed. Dropping outside every district after pressing an occupied pad counts as
+			// removing the selected commander.
 			int districtPressed = _districtColliders.FindIndex(obj => obj.gameObject == UICamera.lastHit.collider.gameObject);
 
 			_startPressTime = 0f;
@@ -400,7 +401,7 @@ public class DefensesPlayerScreen : MediatedUi, IUIManaged
 					_districtPads[index].Enabled = true;
 				}
 			}
-			else
+			else if (_districtPads[index].CommanderId > -1)
 			{
 				ClientSingleton.Instance.AudioManager.PlaySound(ClientSingleton.Instance.AssetBundleManager.LoadAsset("sfx/defense_place_troop", typeof(AudioClip)) as AudioClip);
 				_defenseScreenMediator.RemoveCommander(_selectedCommanderId);
