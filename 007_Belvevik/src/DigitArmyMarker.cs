@@ -48,10 +48,10 @@ public class DigitArmyMarker : DigitBaseTile
                 _cachedSpriteData = new Dictionary<string, CachedSpriteData>();
                 CreateCachedSpriteData(markerSprite, SpriteAtlas);
                 CreateCachedSpriteData(resourceSprite, SpriteAtlas);
-                // Caches crate sprites 00 through 06 only (numberOfCrates - 1 entries);
-                // GenerateMeshData looks up tier - 1, so a loot tier above 7 finds no key and
+                // Caches crate sprites 00 through 07 (numberOfCrates entries);
+                // GenerateMeshData looks up tier - 1, so a loot tier above 8 finds no key and
                 // throws.
-                for(int i = 0; i < numberOfCrates-1; i++)
+                for(int i = 0; i < numberOfCrates; i++)
                 {
                     CreateCachedSpriteData(string.Format(lootCrateSprite, i), SpriteAtlas);
                 }
