@@ -159,9 +159,9 @@ public class DigitCRTTile : DigitBaseTile
             }
         }
 
-        // This runs only when there was a previous occupier. A tile that had none and is later
-        // given one is handled by the check below instead.
-        if (_occupierUserId != null && _occupierUserId != occupierUserId)
+        // This runs whenever the occupier changes, including a tile that had none and is later
+        // given one.
+        if (_occupierUserId != occupierUserId)
         {
             _occupierUserId = occupierUserId;
 
