@@ -214,10 +214,9 @@ public class DigitKingdomTile : DigitBaseTile
 			}
 			else 
 			{
-				// BuildingRating 1 maps to index 0. The clamp reaches 5, but the image and offset
-				// arrays hold five entries, so a rating of 6 or more fails the lookup and the
-				// catch below drops the rest of this call.
-				int buildingRating = Mathf.Clamp(_kingdomInfo.BuildingRating - 1, 0, 5);
+				// BuildingRating 1 maps to index 0. The clamp stops at the last of the five image
+				// and offset entries, so a rating of 6 or more uses the largest image.
+				int buildingRating = Mathf.Clamp(_kingdomInfo.BuildingRating - 1, 0, kingdownImages.Length - 1);
 				cachedSpriteData = _cachedSpriteData[kingdownImages[buildingRating]];
 				textOffset = kingdownImageOffsets[buildingRating];
 			}
