@@ -180,14 +180,14 @@ public class DigitScrollList : MonoBehaviour
     
     public void ForceReposition()
     {
-        // Rebuilds layout with every pooled view counted as visible, then rebinds views 0..total-1
-        // to matching data indices.
-        EnableScrollLock(widgetCount, widgetCount);
+        // Rebuilds layout with as many pooled views counted as visible as the data can fill, then
+        // rebinds views 0..total-1 to matching data indices.
+        EnableScrollLock(widgetCount, Mathf.Min(widgetCount, dataList.Count));
         
         int total = Mathf.Min(widgetCount, dataList.Count); 
         for (int i = 0; i < total; i++)
         {
-           widgets[i].Index = i;
+           widgets[i].Index = i - 1;
         }
     }
     
