@@ -47,7 +47,7 @@ public class DigitShrineTile : DigitBaseTile
 	private AlphaLerp _sigilAlphaLerp = new AlphaLerp();
 	
 	/// <summary>
-	/// When the user does not match, the sigil is cleared, but the given kingdom info is still
+	/// When the user does not match, the sigil is cleared and the given kingdom info is not
 	/// stored.
 	/// </summary>
 	public void KingdomInfoRecievedCallback(string userId, KingdomInfo kingdomInfo)
@@ -58,6 +58,10 @@ public class DigitShrineTile : DigitBaseTile
 			Belvevik.Lumberjack.Logger.LogUi(LogLevel.DEBUG, "KingdomInfoRecievedCallback userID changed");
 		}
 		
+		if (!string.IsNullOrEmpty(UserID) && userId != UserID)
+		{
+			return;
+		}
 		
 		_kingdomInfo = kingdomInfo;
 	}
@@ -90,9 +94,8 @@ public class DigitShrineTile : DigitBaseTile
 			}
 		}
 		
-		// This only runs when both the old and the new occupier are non-null and they differ. A
-		// tile built with a null occupier never takes one up here.
-		if (_occupierId != null && occupierId != null && _occupierId != occupierId)
+		// This runs whenever the occupier changes, including to or from a null occupier.
+		if (_occupierId != occupierId)
 		{
 			_occupierId = occupierId;
 
@@ -104,7 +107,8 @@ public class DigitShrineTile : DigitBaseTile
 			}
 			
 			sigilSpriteData = null;			
-			UserID = null;
+			UserID = _occupierId;
+			_kingdomInfo = null;
 		}
 		
 		// With an occupier known but no kingdom info, a request is repeated on every call until
@@ -258,7 +262,7 @@ public class DigitShrineTile : DigitBaseTile
 		
 		if(material == DigitKingdomTile.InfluenceMaterial)
 		{
-			if (hasInfluence && isMyAlliance && isOwner && myAllianceInfluence != null)
+			if (hasInfluence && isMyAlliance && isOwner && myAllianceInfluence != null && index + _cachedDiskData.vertices.Length < maxIndex)
 			{
 				
 				// The disk fades in over 0.6 s after activation and fades out over the 2 s before
@@ -270,7 +274,7 @@ public class DigitShrineTile : DigitBaseTile
 				var preColor = (isMyAlliance ? Utilities.KOTR_Alliance_Own_Color : Utilities.KOTR_Alliance_Other_Color);
 				Color myColor = DigitBaseTile.SetColorAlpha((preColor),alpha * influenceAlpha*0.2f);
 				
-				// The disk vertices are written without a capacity check against maxIndex, and no
+				// The disk vertices are written only when they fit before maxIndex, and no
 				// UVs are written.
 				for (int i = 0; i < _cachedDiskData.vertices.Length; ++i)
 				{
