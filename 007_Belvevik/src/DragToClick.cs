@@ -17,6 +17,7 @@ public class DragToClick : MonoBehaviour
 
     private UIEventListener _eventListener;
     private Vector2 _cumulativeDelta = Vector2.zero;
+    private bool _clickSent;
     [SerializeField]
     private Direction _positiveDirection;
     [SerializeField]
@@ -43,6 +44,7 @@ public class DragToClick : MonoBehaviour
 
     private void Send()
     {
+        _clickSent = true;
         if (_target == null)
         {
             // With no target set, OnClick goes to this object's own components.
@@ -56,8 +58,12 @@ public class DragToClick : MonoBehaviour
 
     private void HandleDrag(GameObject go, Vector2 delta)
     {
-        // The sum is only cleared on press, so every further drag event past the threshold sends
-        // OnClick again; with 40, deltas of 30 then 15 then 5 send at 45 and at 50.
+        // The sum is only cleared on press, and OnClick is sent at most once per press; with 40,
+        // deltas of 30 then 15 then 5 send once, at 45.
+        if (_clickSent)
+        {
+            return;
+        }
         _cumulativeDelta += delta;
         switch (_positiveDirection)
         {
@@ -99,6 +105,7 @@ public class DragToClick : MonoBehaviour
             // Reset at the start of each press so one gesture cannot count movement left over from
             // the previous one.
             _cumulativeDelta = Vector2.zero;
+            _clickSent = false;
         }
     }
 }
