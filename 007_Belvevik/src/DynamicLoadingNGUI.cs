@@ -542,6 +542,7 @@ public class DynamicLoadingNGUI : MediatedUi
 				}
 				break;
 			}
+			_currentState = newState;
 		}
 	}
 
