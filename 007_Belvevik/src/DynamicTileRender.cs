@@ -159,7 +159,7 @@ public class DynamicTileRender
                     // Both sigil slots (3 and 6) share this material, so both get a third of the
                     // quads, and the particle slot gets a quarter. For example, 1125 quads gives
                     // 375 sigil quads: 1500 vertices and 2250 indices.
-                    if (material == SigilAtlas.spriteMaterial)
+                    if (SigilAtlas != null && material == SigilAtlas.spriteMaterial)
                         maxQuadsCount /= 3;
                     else if (material == DigitBaseTile.ParticleAdditiveMaterial)
                         maxQuadsCount /= 4;
