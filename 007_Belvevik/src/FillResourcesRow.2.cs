@@ -121,7 +121,7 @@ public class FillResourcesRow: MonoBehaviour
 		
 		// Hidden by default; shown only when the item's revolving asset is already loaded, so
 		// nothing is fetched here.
-		_revTexture.enabled = false;
+		if(_revTexture != null) _revTexture.enabled = false;
     
 		if(_revTexture != null)
 		{
