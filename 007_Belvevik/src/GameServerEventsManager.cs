@@ -26,13 +26,14 @@ public class GameServerEventsManager : MediatedUi
         if(_mediator != null)
         {
             StartCoroutine(RefreshMapInfo());
+            WorldMap.OnRegionChanged -= OnRegionChanged;
+            WorldMap.OnRegionChanged += OnRegionChanged;
         }
     }
 
     void OnDisable()
     {
-        // After a disable the region subscription is only restored by Start, which does not run
-        // again.
+        // After a disable the region subscription is restored by OnEnable.
         WorldMap.OnRegionChanged -= OnRegionChanged;
     }
 
