@@ -144,7 +144,7 @@ public class HUDCommanderStatusButton : MonoBehaviour {
 		} 
 	}
 	
-	private float _lastProgress = 1;
+	private float _lastProgress = 0;
 	public bool IsLocked { get; protected set; }
 
 
@@ -441,9 +441,9 @@ public class HUDCommanderStatusButton : MonoBehaviour {
 				capacityBarText = ShowTime(commander.Commander.HealingTimeLeft, "commander_states_label_HEALING");
 
 				float progress = commander.Commander.HealingCompletion;
-				// Reports the commander as healed only once progress falls to zero from a higher
-				// value, so repeated refreshes at zero do not call again.
-				if (_lastProgress > progress && progress <= 0)
+				// Reports the commander as healed only once progress reaches one from a lower
+				// value, so repeated refreshes at one do not call again.
+				if (_lastProgress < progress && progress >= 1)
 				{
 					CommanderService.SetCommanderAsHealed(commander.Id);
 				}
