@@ -767,14 +767,14 @@ public class HudCommandersBar : MediatedUi, IUIManaged, IMediatedWidget
 			//Move the array of visible commander buttons in the appropriate direction
 			if (selectedCommanderIdx < COMMANDERS_SIZE / 2)
 			{
-				while (!_commandersArr[selectedCommanderIdx].gameObject.activeSelf)
+				if (!_commandersArr[selectedCommanderIdx].gameObject.activeSelf)
 				{
 					HandleLeftClick(null);
 				}
 			}
 			else
 			{
-				while (!_commandersArr[selectedCommanderIdx].gameObject.activeSelf)
+				if (!_commandersArr[selectedCommanderIdx].gameObject.activeSelf)
 				{
 					HandleRightClick(null);
 				}
