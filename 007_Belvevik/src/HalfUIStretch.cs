@@ -32,6 +32,8 @@ public class HalfUIStretch : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
+        Belvevik.Kotr.Events.Screen.OnScreenSizeChangeDelegate -= HandleScreenSizeChange;
+        Belvevik.Kotr.Events.Screen.OnScreenSizeChangeDelegate += HandleScreenSizeChange;
         UIStretch stretch = GetComponent<UIStretch>();
         if (stretch != null && Belvevik.Shared.Utility.Utilities.RequiresMobileDoubleScale())
         {
