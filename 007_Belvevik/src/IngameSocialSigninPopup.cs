@@ -311,6 +311,7 @@ public class IngameSocialSigninPopup : MediatedUi, IUIManaged
 					
 					this._rhsListener.onClick -= StartLogin;
 					this._rhsListener.onClick -= ShowSecondGCWarning;
+					this._rhsListener.onClick -= ShowSecondGPWarning;
 					this._rhsListener.onClick -= CloseWindow;
 					this._rhsListener.onClick += StartLogin;
 
@@ -338,6 +339,7 @@ public class IngameSocialSigninPopup : MediatedUi, IUIManaged
 					
 					this._rhsListener.onClick -= StartLogin;
 					this._rhsListener.onClick -= ShowSecondGCWarning;
+					this._rhsListener.onClick -= ShowSecondGPWarning;
 					this._rhsListener.onClick -= CloseWindow;
 					this._rhsListener.onClick += StartLogin;
 					
@@ -415,9 +417,8 @@ public class IngameSocialSigninPopup : MediatedUi, IUIManaged
 					
 	
 	
-					// Declining at the second warning signs out of Google Play; since
-					// _reloadOnClose is true below, closing through SignOutOfGP still resets the
-					// account and reloads.
+					// Declining at the second warning signs out of Google Play; SignOutOfGP clears
+					// _reloadOnClose for this mode, so the local game is kept.
 					this._lhsListener.onClick -= CloseWindow;
 					this._lhsListener.onClick -= SignOutOfGP;
 					this._lhsListener.onClick += SignOutOfGP;
@@ -479,6 +480,11 @@ public class IngameSocialSigninPopup : MediatedUi, IUIManaged
 		// set the flag to prevent auth on startup
 		Belvevik.Kotr.Services.UserPrefs.SetInt("DontTryGoogleAuth", 1, false);
 		UserPrefs.Save();
+		
+		if(this._currentMode == DisplayMode.GP_WARNING_LOSE_2)
+		{
+			this._reloadOnClose = false;
+		}
 		
 		this.CloseWindow(go);
 	}
@@ -574,7 +580,8 @@ public class IngameSocialSigninPopup : MediatedUi, IUIManaged
 	/// <summary>
 	/// Only GP_SUCCESS_CONFLICT, GC_SUCCESS_CONFLICT and GP_WARNING_LOSE_2 set _reloadOnClose, so
 	/// closing from any of those states (including via SignOutOfGP, which routes through
-	/// CloseWindow) wipes local data and reloads the scene. The callback is never invoked here.
+	/// CloseWindow, except from GP_WARNING_LOSE_2) wipes local data and reloads the scene. The
+	/// callback is never invoked here.
 	/// </summary>
 	public void HideUI(OnAnimationCompleted callback)
 	{
