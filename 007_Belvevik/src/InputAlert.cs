@@ -122,6 +122,8 @@ public class InputAlert : MonoBehaviour, IUIManaged
                     return nextChar;
                 }
             };
+        }else{
+            _input.validator = null;
         }
 
         BodyText = (string)args[0];
