@@ -287,6 +287,7 @@ public class ItemInfoGrid : MonoBehaviour
 			currentAmount = _filteredData.Count;
 		}
 		AddBlankSlots(_filteredData, _inventoryCapacity - currentAmount);
+		_filteredData.Sort(SortData);
 		UpdateDataDisplay(false);
 		UpdateInventoryCurrentCount(currentAmount);
 
