@@ -126,9 +126,8 @@ public class LogWindow : MonoBehaviour, IUIManaged
 				// to 249.
 				string selectedIdString = _listLabel.Text.Substring(Mathf.Max(0, strIndex - 100), strIndex-100 < 0 ? strIndex : 100);
 				var hashIdx = selectedIdString.LastIndexOf('#');
-				// The tag must start within 6 characters of "#", so ids longer than five digits
-				// are not found.
-				var endIdx = selectedIdString.Substring(hashIdx, 6).LastIndexOf('[') + hashIdx;
+				// The id ends at the first colour tag "[" after "#".
+				var endIdx = selectedIdString.IndexOf('[', hashIdx);
 				hashIdx++;
 				string idStr = selectedIdString.Substring(hashIdx, endIdx - hashIdx);
 				int idInt = -1;
