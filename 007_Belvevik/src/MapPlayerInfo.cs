@@ -64,6 +64,9 @@ public class MapPlayerInfo : MonoBehaviour
         _playerName.color = Utilities.KOTR_Grey_Color;
         _allianceName.text = "?";
         _allianceName.color = Utilities.KOTR_Grey_Color;
-        _otherRealmFlag.gameObject.SetActive(false);
+        if (_otherRealmFlag != null)
+        {
+            _otherRealmFlag.gameObject.SetActive(false);
+        }
     }
 }
