@@ -325,6 +325,8 @@ public class MapTouchCapture : MonoBehaviour {
         if (_PanToTileTarget != null && _HaveATargetPosition == false) {
             _startCameraPos = _mapCamera.transform.localPosition;
             _targetCameraPos = GetCameraPositionForTile(_PanToTileTarget, _mapCamera.transform.localPosition.z);
+            _targetCameraPos.x = Mathf.Clamp(_targetCameraPos.x, _panAreaRestriction.xMin, _panAreaRestriction.xMax);
+            _targetCameraPos.y = Mathf.Clamp(_targetCameraPos.y, _panAreaRestriction.yMin, _panAreaRestriction.yMax);
             _HaveATargetPosition = true;
             _lerp = 0;
         }
