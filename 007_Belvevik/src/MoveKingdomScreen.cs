@@ -83,12 +83,12 @@ public class MoveKingdomScreen : MonoBehaviour, IUIManaged
     }
 
 	/// <summary>
-	/// This fixed value replaces the cost set from the map manager while the screen is shown.
+	/// The cost from the map manager is set on the button while the screen is shown.
 	/// </summary>
 	public void ShowUI(OnAnimationCompleted callback)
     {
         _stateManager.SetHudActive(false);
-		int localKingdomCost = 2;
+		int localKingdomCost = _mapManager.GetMoveKingdomCost();
         _moveKingdomGold.PremiumValue = localKingdomCost;
     }
 	
