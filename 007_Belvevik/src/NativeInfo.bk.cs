@@ -38,9 +38,8 @@ public static class NativeInfo
     private const string ANI_GET_OPEN_GL_ES_VERSION = "getOpenGLESVersion";        
 
     /// <summary>
-    /// Calls a static Java method and returns its string result. On any failure the exception
-    /// message itself is returned in place of the value, so callers cannot tell an error text from
-    /// a real value.
+    /// Calls a static Java method and returns its string result. On any failure the error is
+    /// logged and an empty string is returned in place of the value.
     /// </summary>
     private static string GetStringFromAndroid(string javaClassName, string methodName, bool passCurrentActivity=false)
     {
@@ -70,9 +69,9 @@ public static class NativeInfo
         }
         catch (Exception e)
         {
-            // This message string flows on to the public getters, and those may URL-escape it like
-            // any other value.
-            retVal = e.Message;
+            // The error is logged and an empty string flows on to the public getters.
+            Debug.LogWarning("NativeInfo: " + methodName + " failed: " + e.Message);
+            retVal = string.Empty;
         }
 
         return retVal;
