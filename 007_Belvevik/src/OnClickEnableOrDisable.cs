@@ -8,14 +8,15 @@ public class OnClickEnableOrDisable : MonoBehaviour
 	public GameObject Target;
 	
 	// Active state applied to the target on click
+	[SerializeField]
 	private bool OnClickActivityState;
 	
 	private void OnClick()
 	{
 		if (Target)
 		{
-		  // OnClickActivityState is private and not serialized, so it keeps its default false and
-		  // a click always deactivates the target.
+		  // OnClickActivityState is serialized, so the value set in the inspector decides whether
+		  // a click activates or deactivates the target.
 		  Target.SetActive(OnClickActivityState);
 		}
     	else
