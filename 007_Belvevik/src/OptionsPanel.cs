@@ -91,6 +91,8 @@ public class OptionsPanel : MediatedUi , IUIManaged
     /// </summary>
     void OnEnable()
     {
+        UIStateManagerEvents.OnUIHiddenDelegate -= HandleOnUIHidden;
+        UIStateManagerEvents.OnUIHiddenDelegate += HandleOnUIHidden;
         Utilities.RemoveChildren(holder);
         index = 0;
         currentCategory = string.Empty;
