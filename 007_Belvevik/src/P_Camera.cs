@@ -23,7 +23,7 @@ public class P_Camera : MonoBehaviour {
             _audioManager = Belvevik.Kotr.Services.ClientSingleton.Instance.AudioManager;
         }
 
-        if (introSwoopAudio != null) {
+        if (introSwoopAudio != null && _audioManager != null) {
             _audioManager.PlaySoundClip(introSwoopAudio);
         }
 	}
