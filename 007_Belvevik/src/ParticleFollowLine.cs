@@ -104,7 +104,7 @@ public class ParticleFollowLine : MonoBehaviour
             {
                 if (pt.type == SimPoint.Type.Normal || pt.type == SimPoint.Type.Hidden || pt.type == SimPoint.Type.Split)
                 {
-                    int target = data.splitEnabled && pt.type == SimPoint.Type.Split ? pt.nextTargetIndex2 : pt.nextTargetIndex;
+                    int target = data.splitEnabled && pt == data.point && pt.type == SimPoint.Type.Split ? pt.nextTargetIndex2 : pt.nextTargetIndex;
                     float currentDistance = Vector3.Distance(_simPoints[target].point * goodScale, pt.point * goodScale);
                     int particleCount = Mathf.CeilToInt(currentDistance / distanceBetweenPoints);
 
