@@ -106,7 +106,7 @@ public class ParticleSystemsScaler : MonoBehaviour
                 _particleNormalizedTimeProgress = 1 - (_particleArray[ _i ].lifetime / _particleArray[ _i ].startLifetime);
                 // Example: a particle with lifetime 1 of startLifetime 4 has progress 0.75, so its
                 // size is 0.75 of the scaled start size.
-                _particleArray[ _i ].size = _particleNormalizedTimeProgress * paramSet.target.startSize * _combinedScaleFactor;
+                _particleArray[ _i ].size = _particleNormalizedTimeProgress * paramSet.startSize * _combinedScaleFactor;
                 _particleArray[ _i ].startLifetime = paramSet.startLifeTime * _combinedScaleFactor;
                 // scale based on velocity magnitude
 				_particleArray[ _i ].velocity = _particleArray[ _i ].velocity.normalized * paramSet.startSpeed * _combinedScaleFactor;
