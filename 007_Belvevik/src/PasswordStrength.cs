@@ -78,7 +78,7 @@ public class PasswordStrength : MonoBehaviour {
 			return false;
 		}
 		
-		if(strength >= PasswordScore.Ok) {
+		if(strength >= PasswordScore.TooWeak) {
 			if(confirmedPassword.Length < 1 || confirmedPassword.Equals(L10NUtils.Localize("login_password_default"))) {
 				_stengthLabel.text = L10NUtils.Localize("register_password_confirm");
 				_arrowSprite.color = Color.white;
