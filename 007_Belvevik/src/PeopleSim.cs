@@ -101,12 +101,12 @@ public class PeopleSim : MonoBehaviour
                 // UVs.
                 if (!flip)
                     vertices[i] = vertices[i] +
-                        new Vector3((-sprite.paddingRight + sprite.paddingLeft) * sprite.outer.width * 0.5f,
-                        ((-1 + sprite.paddingBottom - sprite.paddingTop) * 0.5f) * sprite.outer.height, 0);
+                        new Vector3((-sprite.paddingRight + sprite.paddingLeft) * outer.width * 0.5f,
+                        ((-1 + sprite.paddingBottom - sprite.paddingTop) * 0.5f) * outer.height, 0);
                 else
                     vertices[i] = vertices[i] +
-                        new Vector3((-sprite.paddingRight + sprite.paddingLeft) * sprite.outer.width * -0.5f,
-                        ((-1 + sprite.paddingBottom - sprite.paddingTop) * 0.5f) * sprite.outer.height, 0);
+                        new Vector3((-sprite.paddingRight + sprite.paddingLeft) * outer.width * -0.5f,
+                        ((-1 + sprite.paddingBottom - sprite.paddingTop) * 0.5f) * outer.height, 0);
             }
 
         }
@@ -349,10 +349,10 @@ public class PeopleSim : MonoBehaviour
             {
                 if (data.spriteData.Count > 0)
                 {
-                    // Authored west-facing animations are dropped when they hold sprites and are
-                    // replaced below by mirrored copies of the east-facing ones. Sprite lists are
-                    // then cleared because they are rebuilt from the atlas.
-                    if (data.type == SimAnimData.Type.West || data.type == SimAnimData.Type.NorthWest || data.type == SimAnimData.Type.SouthWest)
+                    // With flipEast set, authored west-facing animations are dropped when they hold
+                    // sprites and are replaced below by mirrored copies of the east-facing ones. Sprite
+                    // lists are then cleared because they are rebuilt from the atlas.
+                    if (simData.flipEast && (data.type == SimAnimData.Type.West || data.type == SimAnimData.Type.NorthWest || data.type == SimAnimData.Type.SouthWest))
                     {
                         removes.Add(data);
                     }
@@ -379,7 +379,8 @@ public class PeopleSim : MonoBehaviour
                     //load em
                     foreach (SimAnimData anim in data.animData)
                     {
-                        prefixList.Add(anim.prefix);
+                        if (!prefixList.Contains(anim.prefix))
+                            prefixList.Add(anim.prefix);
                     }
                 }
             }
@@ -412,7 +413,7 @@ public class PeopleSim : MonoBehaviour
             foreach (SimAnimData data in simData.animData)
             {
                 //load em
-                foreach (UIAtlas.Sprite sprite in s_prefixData[data.prefix])
+                foreach (UIAtlas.Sprite sprite in GetPrefixSprites(data.prefix))
                 {
                     QuadData quadData = null;
 
@@ -457,7 +458,7 @@ public class PeopleSim : MonoBehaviour
                         {
                             mirrorData.type = SimAnimData.Type.SouthWest;
                         }
-                        foreach (UIAtlas.Sprite sprite in s_prefixData[data.prefix])
+                        foreach (UIAtlas.Sprite sprite in GetPrefixSprites(data.prefix))
                         {
                             QuadData quadData = null;
 
@@ -676,6 +677,21 @@ public class PeopleSim : MonoBehaviour
         return new Vector3(RandomTarget.x, RandomTarget.y, 0) + point.point / scale;
     }
     #region HELPERS
+    private List<UIAtlas.Sprite> GetPrefixSprites(string prefix)
+    {
+        List<UIAtlas.Sprite> sprites;
+        if (!s_prefixData.TryGetValue(prefix, out sprites))
+        {
+            sprites = new List<UIAtlas.Sprite>();
+            foreach (UIAtlas.Sprite s in _atlas.spriteList)
+            {
+                if (string.IsNullOrEmpty(prefix) || s.name.StartsWith(prefix))
+                    sprites.Add(s);
+            }
+            s_prefixData.Add(prefix, sprites);
+        }
+        return sprites;
+    }
     void SetColor(Color[] colors, int index, Color color)
     {
         for (int j = 0; j < 4; j++)
@@ -740,13 +756,18 @@ public class PeopleSim : MonoBehaviour
         //figure out whats the direction vector
         Vector3 forward = (agent.target - agent.position).normalized;
         // Angle from +y, which is north, is 0 to 180. On the side where the cross product's z is
-        // positive it is mirrored to 360 − angle, and 22.5 is added to centre the 45-degree
-        // sectors. With 8 directions, sector index 8 wraps back to 0 (North).
+        // positive it is mirrored to 360 − angle. With 8 directions 22.5 is added on both sides to
+        // centre the 45-degree sectors, and sector index 8 wraps back to 0 (North); the
+        // four-direction groups below each take two whole sectors counted from north.
         float angle = Vector2.Angle(forward, new Vector3(0, 1, 0));
         Vector3 cross = Vector3.Cross(forward, new Vector3(0, 1, 0));
         if (cross.z > 0)
         {
-            angle = 360 - angle + 22.5f;
+            angle = 360 - angle;
+        }
+        if (agent.animData.simAgentData.eightDirections)
+        {
+            angle += 22.5f;
         }
         // The enum order North through NorthEast must follow these sectors, since the index is
         // cast straight to the enum.
