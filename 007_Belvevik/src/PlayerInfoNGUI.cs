@@ -28,9 +28,10 @@ public class PlayerInfoNGUI : MediatedUi, IPlayerInfoUI {
     string _battleLeaderBoardId;
     string _mightLeaderBoardId;
     void Start () {
-        // The Android leaderboard ids are always used here, on every platform.
-        _battleLeaderBoardId = leaderboard_battle_rating_droid;
-        _mightLeaderBoardId = leaderboard_might_droid;
+        // The iOS leaderboard ids are used on iOS, the Android ids on every other platform.
+        bool isIos = Application.platform == RuntimePlatform.IPhonePlayer;
+        _battleLeaderBoardId = isIos ? leaderboard_battle_rating_ios : leaderboard_battle_rating_droid;
+        _mightLeaderBoardId = isIos ? leaderboard_might_ios : leaderboard_might_droid;
         _playerName.text = SettlementService.GetKingdomName();
         // The mediator is created only after the name label is filled, so its first update lands
         // on a fully set up widget.
