@@ -467,7 +467,13 @@ public class PlayerLevelRankingView : RankingView
 		// Only exactly one battle entry is accepted; the other categories are read at index 0 with
 		// no count check.
 		if(userRanking.BattleRating.Count != 1)
+		{
+			FadePanelIn(_leftColumn.gameObject);
+			_leftSideNetworkSpinner.gameObject.SetActive(false);
+			_refreshUserRankingsInProgress = false;
+			CheckReadyForInput();
 			return;
+		}
 
 		_userRankingWidget.SetRankingData(	playerName, 
 											playerLevel, 
