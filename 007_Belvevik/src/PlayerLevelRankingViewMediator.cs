@@ -144,23 +144,23 @@ public class PlayerLevelRankingViewMediator: RankingViewMediator {
 			LeaderboardEntry selectedLeaderboard = null;
 			if ( _ui.GetSelectWidget().IsBattleTabSelected ) {
 				// Entries are keyed by the lower-case enum name, such as battle_rating.
-				if ( leaderboard.Leaderboard.LeaderboardEntries.ContainsKey( LeaderboardType.BATTLE_RATING.ToString().ToLower() ) ) {
-					selectedLeaderboard = leaderboard.Leaderboard.LeaderboardEntries[LeaderboardType.BATTLE_RATING.ToString().ToLower()];   
+				if ( leaderboard.Leaderboard.LeaderboardEntries.ContainsKey( LeaderboardType.BATTLE_RATING.ToString().ToLowerInvariant() ) ) {
+					selectedLeaderboard = leaderboard.Leaderboard.LeaderboardEntries[LeaderboardType.BATTLE_RATING.ToString().ToLowerInvariant()];   
 				}
 			}
 			else if ( _ui.GetSelectWidget().IsEconomyTabSelected ) {
-				if ( leaderboard.Leaderboard.LeaderboardEntries.ContainsKey( LeaderboardType.ECONOMY.ToString().ToLower() ) ) {
-					selectedLeaderboard = leaderboard.Leaderboard.LeaderboardEntries[LeaderboardType.ECONOMY.ToString().ToLower()];
+				if ( leaderboard.Leaderboard.LeaderboardEntries.ContainsKey( LeaderboardType.ECONOMY.ToString().ToLowerInvariant() ) ) {
+					selectedLeaderboard = leaderboard.Leaderboard.LeaderboardEntries[LeaderboardType.ECONOMY.ToString().ToLowerInvariant()];
 				}
 			}
 			else if ( _ui.GetSelectWidget().IsMilitaryTabSelected ) {
-				if ( leaderboard.Leaderboard.LeaderboardEntries.ContainsKey( LeaderboardType.MILITARY.ToString().ToLower() ) ) {
-					selectedLeaderboard = leaderboard.Leaderboard.LeaderboardEntries[LeaderboardType.MILITARY.ToString().ToLower()];
+				if ( leaderboard.Leaderboard.LeaderboardEntries.ContainsKey( LeaderboardType.MILITARY.ToString().ToLowerInvariant() ) ) {
+					selectedLeaderboard = leaderboard.Leaderboard.LeaderboardEntries[LeaderboardType.MILITARY.ToString().ToLowerInvariant()];
 				}
 			}
 			else if( _ui.GetSelectWidget().IsKillsTabSelected ) {
-				if ( leaderboard.Leaderboard.LeaderboardEntries.ContainsKey( LeaderboardType.KILLS.ToString().ToLower() ) ) {
-					selectedLeaderboard = leaderboard.Leaderboard.LeaderboardEntries[LeaderboardType.KILLS.ToString().ToLower()];
+				if ( leaderboard.Leaderboard.LeaderboardEntries.ContainsKey( LeaderboardType.KILLS.ToString().ToLowerInvariant() ) ) {
+					selectedLeaderboard = leaderboard.Leaderboard.LeaderboardEntries[LeaderboardType.KILLS.ToString().ToLowerInvariant()];
 				}
 			}
 			
