@@ -158,9 +158,9 @@ public class PremiumButton : MonoBehaviour
         }
         else
         {
-            // A new value is only queued when the comparison of _newPremValue and _premValue finds
-            // them different.
-            if (_newPremValue != _premValue)
+            // A new value is queued when _newPremValue and _premValue differ, or when the label is
+            // still blank after the button was unlocked.
+            if (_newPremValue != _premValue || (!_isLocked && _ammountLabel.text == string.Empty))
             {
                 _haveNewValueToShow = true;
                 _oldValueStillShowing = true;
