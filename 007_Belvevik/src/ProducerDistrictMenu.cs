@@ -75,7 +75,8 @@ public class ProducerDistrictMenu : DistrictMenu,
             // overfull crate clamps to the last one.
             double crateProportion = _resourceCurrent / _resourceCap;
             // A cap of 0 passed in later makes the ratio infinite or NaN; the Min clamps infinity,
-            // but NaN casts to an undefined index.
+            // and NaN is treated as an empty crate.
+            if (double.IsNaN(crateProportion)) crateProportion = 0.0;
             Texture crateTexture = _crateList[(int)Math.Min(crateProportion * _crateList.Count, _crateList.Count - 1)];
             _crateTexture.transform.localScale = new Vector3(crateTexture.width, crateTexture.height, 1.0f); 
             _crateTexture.mainTexture = crateTexture;
