@@ -66,7 +66,7 @@ public class ProgressBar : MonoBehaviour
     /// </summary>
     public ProgressState SwitchNextState()
     {
-        if (_state >= ProgressState.eNUMBER_STATES)
+        if (_state >= ProgressState.eResetting)
         {
             _state = ProgressState.eIncreasing;
             return _state;
@@ -87,13 +87,18 @@ public class ProgressBar : MonoBehaviour
                 case ProgressState.eIncreasing:
                     _resettingScale = null;
                     break;
-                // Entering eDecreasing captures the tracker's current length as the full length
+                // Entering eDecreasing captures the tracker's current length (or the bar's own,
+                // with no tracker) as the full length
                 // for the decrease, so the bar shrinks from where it stopped and not from
                 // maxWidth.
                 case ProgressState.eDecreasing:
                     if (trackerSprite != null)
                     {
                         _progressMaxWidth = (vertical ? trackerSprite.height : trackerSprite.width);
+                    }
+                    else
+                    {
+                        _progressMaxWidth = (vertical ? progressSprite.height : progressSprite.width);
                     }
                     _resettingScale = null;
                     break;
