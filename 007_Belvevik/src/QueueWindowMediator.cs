@@ -277,9 +277,9 @@ public class QueueWindowMediator : BaseMediator
                 data.progress = item.Progress;
                 data.timeRemainingMillis = item.TimeRemaining;
 
-                // A remaining time of exactly zero means the job is done and waiting to be
+                // A remaining time of zero or less means the job is done and waiting to be
                 // collected. Any other value counts as still running.
-                if (data.timeRemainingMillis == 0)
+                if (data.timeRemainingMillis <= 0)
                 {
                     data.state = SlotRowState.TO_COLLECT;
                 }
