@@ -103,8 +103,11 @@ public abstract class RadialMenu : MonoBehaviour, IRadialMenu
         }
         else
         {
-            // Passing null returns the menu to the no-segment-selected state.
-            _state = RadialState.kAppearedNoSegmentSelected;
+            // Passing null returns an appeared menu to the no-segment-selected state.
+            if (_state == RadialState.kAppearedSegmentSelected)
+            {
+                _state = RadialState.kAppearedNoSegmentSelected;
+            }
         }
 
     }
