@@ -92,7 +92,7 @@ public class RadialSegment : RadioButton
         this.onStateChange += StateChangeForwarder;
         // Coroutines cannot start on an inactive object; inactive segments load the sound from
         // OnEnable instead.
-        if( gameObject.activeInHierarchy == true )
+        if( gameObject.activeInHierarchy == true && _clip == null && _clipLoad == null )
         {
             LoadSoundAppearClip();
         }
