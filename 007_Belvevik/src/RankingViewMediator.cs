@@ -110,6 +110,11 @@ public abstract class RankingViewMediator : BaseMediator
 		}
 
 		List<MapPoint>	openRealms	= WorldMapService.GetOpenRegions();
+		if (realmId >= openRealms.Count)
+		{
+			return String.Empty;
+		}
+
 		MapPoint		map			= openRealms[realmId];
 
 		return string.Format("{0}_{1}", map.X, map.Y);
