@@ -67,14 +67,14 @@ public class RealmClosingScreen : MediatedUi, IUIManaged
     
     public void ShowUI(OnAnimationCompleted callback)
     {
-        _showHideTween.onFinished = System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted),callback.Target,callback) as TweenGroup.AllTweensCompleted;
+        _showHideTween.onFinished = System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted),callback.Target,callback.Method) as TweenGroup.AllTweensCompleted;
 		_showHideTween.Play(true);
         if(_timeRemaining != null) {StartCoroutine(UpdateTimeRemaining());}
     }
 
     public void HideUI(OnAnimationCompleted callback)
     {
-        _showHideTween.onFinished = System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted),callback.Target,callback) as TweenGroup.AllTweensCompleted;
+        _showHideTween.onFinished = System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted),callback.Target,callback.Method) as TweenGroup.AllTweensCompleted;
 		_showHideTween.Play(false);
     }
     
