@@ -97,8 +97,11 @@ public class RecruitPanelMediator : BaseMediator
         // Orders troops by the commander level needed to command them, then by unit id, so units
         // on the same level keep a stable order.
         units.Sort(new Comparison<UnitInfo>( (UnitInfo lhs, UnitInfo rhs) => {
-            int lhsLevel = CommanderService.GetRequiredLevelToCommandTroop(lhs.Id).Id;
-            int rhsLevel = CommanderService.GetRequiredLevelToCommandTroop(rhs.Id).Id;
+            var lhsRequired = CommanderService.GetRequiredLevelToCommandTroop(lhs.Id);
+            var rhsRequired = CommanderService.GetRequiredLevelToCommandTroop(rhs.Id);
+            // Units with no level requirement sort ahead of all others.
+            int lhsLevel = lhsRequired != null ? lhsRequired.Id : int.MinValue;
+            int rhsLevel = rhsRequired != null ? rhsRequired.Id : int.MinValue;
             if (lhsLevel == rhsLevel)
             {
                 return lhs.Id.CompareTo(rhs.Id);
