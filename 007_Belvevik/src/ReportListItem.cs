@@ -73,6 +73,7 @@ public class ReportListItem : MonoBehaviour
 
     public void Setup(string reportId, ReportType type, bool isPve, string userID, string playerName, int level, DateTime timestamp, bool isNew)
     {
+        ReportId = reportId;
         _newMarkerGroup.SetActive(isNew);
         _timeStamp.text = L10NUtils.LocalizeTimestamp(timestamp);
 
@@ -100,9 +101,9 @@ public class ReportListItem : MonoBehaviour
         else
         {
             _targetLevelBG.SetActive(true);
-            _targetLevelPvp.gameObject.SetActive(true);
+            _targetLevelPvp.gameObject.SetActive(!isPve);
             _targetLevelPvp.text = L10NUtils.LocalizeNumber(level);
-            _targetLevelPve.gameObject.SetActive(true);
+            _targetLevelPve.gameObject.SetActive(isPve);
             _targetLevelPve.text = L10NUtils.LocalizeNumber(level);
         }
     }
