@@ -180,13 +180,13 @@ public class ReportsList : MonoBehaviour, IUIManaged
 
     public void ShowUI(OnAnimationCompleted callback)
     {
-        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback); ;
+        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method); ;
         _showHideTween.Play(true);
     }
 
     public void HideUI(OnAnimationCompleted callback)
     {
-        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         _showHideTween.Play(false);
     }
 
