@@ -124,5 +124,11 @@ public class ScoutedDistrictUI : MonoBehaviour
                 _noCommanderGroup.SetActive(true);
             }
         }
+        else
+        {
+            _wallLevelLabel.text = string.Empty;
+            _commanderGroup.SetActive(false);
+            _noCommanderGroup.SetActive(true);
+        }
     }
 }
