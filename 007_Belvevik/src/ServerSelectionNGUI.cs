@@ -147,6 +147,7 @@ public class ServerSelectionNGUI : MediatedUi, IServerSelector
     }
 
 	private void VagrantSelection(GameObject go, bool state) {
+		if (state) return;
 		this._serverSelectionListener(
 			VAGRANT_AUTH_URL, VAGRANT_GAME_URL, VAGRANT_CHAT_URL, VAGRANT_EVENT_URL, VAGRANT_PAYMENTS_URL, VAGRANT_PLATFORM_SERVICES_URL, VAGRANT_ASSETS_URL,
 			string.Empty,
@@ -175,11 +176,13 @@ public class ServerSelectionNGUI : MediatedUi, IServerSelector
 
     private void PresetSubmission(GameObject go, bool state)
     {
+        if (state) return;
         var config = this._configs [_serverList.selection];
         this._serverSelectionListener(config.AuthServerUrl, config.GameServerUrl, config.ChatServerUrl, config.BellmanEventsUrl, config.PaymentsServerUrl, config.PlatformServicesServerUrl, config.AssetBundleUrl, config.EndpointUrl, config.LocalizationFilesUrl, config.Version, config.CheckoutURL, config.TechnicalSupportUrl);
     }
 
     private void CustomSubmission(GameObject go, bool state) {
+        if (state) return;
         this._serverSelectionListener(
             this._authUrlLabel.text,
             this._gameUrlLabel.text,
