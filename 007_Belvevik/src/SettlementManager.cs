@@ -311,9 +311,11 @@ public class SettlementManager : MediatedUi {
 		}
 		
 		// add animated buildings after all that has happened
-		foreach (Transform g in _visualsHolder.transform) {
-			foreach (Transform c in g) {
-				if (c.GetComponent<SpriteAnimPlayer>() != null) _animatedBuildings.Add(c.gameObject);
+		if (_visualsHolder != null) {
+			foreach (Transform g in _visualsHolder.transform) {
+				foreach (Transform c in g) {
+					if (c.GetComponent<SpriteAnimPlayer>() != null) _animatedBuildings.Add(c.gameObject);
+				}
 			}
 		}
 		EnableBuildingAnimations(UserPrefs.GetBool("settlement_animations", true));
