@@ -493,12 +493,13 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
     }
 
     /// <summary>
-    /// Stores the target and the path, then resets the UI with autoSelect set. The tile itself is
-    /// kept later by UpdateTile.
+    /// Stores the target, the tile and the path, then resets the UI with autoSelect set. UpdateTile
+    /// replaces the tile on later refreshes.
     /// </summary>
     public void SetTarget(Tile tile, string CID, TravelPath path)
     {
         _targetPoint = tile.Point;
+        _conqTile = tile;
         _travelPath = path;
         ResetUI(true);
         
