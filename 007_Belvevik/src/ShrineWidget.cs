@@ -272,8 +272,16 @@ public class ShrineWidget : MonoBehaviour, IDigitScrollWidget
 
             _effectLabel.text = string.Empty;
 
-            // May answer later; Callbacks then fills in owner and alliance.
-            requestDataDelegate(_shrineTile, Callbacks);
+            // May answer later; Callbacks then fills in owner and alliance if the row still shows
+            // the same shrine.
+            Tile requestedTile = _shrineTile;
+            requestDataDelegate(_shrineTile, (userId, kingdomInfo, allianceInfo) =>
+            {
+                if (_shrineTile == requestedTile)
+                {
+                    Callbacks(userId, kingdomInfo, allianceInfo);
+                }
+            });
         }
         return;
     }
