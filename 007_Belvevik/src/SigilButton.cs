@@ -125,14 +125,14 @@ public class SigilButton : MonoBehaviour
         if (state)
         {
             TweenColor.Begin(_sigil.Sprite.gameObject, 0.05f, _pressed);
-            // The press shift and the release shift cancel out; each is computed from the sprite
-            // position, not the sigil's own.
-            _sigil.transform.localPosition = new Vector3(_sigil.Sprite.transform.localPosition.x, _sigil.Sprite.transform.localPosition.y + HOVER_OFFSET, _sigil.Sprite.transform.localPosition.z);
+            // The press shift and the release shift cancel out; each is computed from the sigil's
+            // own position.
+            _sigil.transform.localPosition = new Vector3(_sigil.transform.localPosition.x, _sigil.transform.localPosition.y + HOVER_OFFSET, _sigil.transform.localPosition.z);
         }
         else
         {
             TweenColor.Begin(_sigil.Sprite.gameObject, 0.05f, _hover);
-            _sigil.transform.localPosition = new Vector3(_sigil.Sprite.transform.localPosition.x, _sigil.Sprite.transform.localPosition.y - HOVER_OFFSET, _sigil.Sprite.transform.localPosition.z);
+            _sigil.transform.localPosition = new Vector3(_sigil.transform.localPosition.x, _sigil.transform.localPosition.y - HOVER_OFFSET, _sigil.transform.localPosition.z);
         }        
     }
 
