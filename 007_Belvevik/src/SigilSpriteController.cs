@@ -116,6 +116,7 @@ public class SigilSpriteController : MediatedUi
 		// Setup is run here too, so the fields exist even if the object was destroyed before it
 		// was set up.
 		SetupIfRequired();
+		Belvevik.Kotr.Events.SigilManager.OnRenderTextureRecreateDelegate -= FadeOutSigils;
 
 		if (_referenceMode == SigilReferenceMode.CREATE_AND_DESTROY)
 		{
