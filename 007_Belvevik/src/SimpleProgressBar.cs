@@ -49,7 +49,7 @@ public class SimpleProgressBar : MonoBehaviour
 
             _progressSprite = value;
             _progressSprite.gameObject.SetActive(true);
-            Progress = _progress;
+            Progress = _invert ? 1 - _progress : _progress;
         }
     }
 
