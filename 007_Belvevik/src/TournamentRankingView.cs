@@ -116,13 +116,18 @@ public class TournamentRankingView : RankingView
     }
 
     /// <summary>
-    /// Returns the segment index stored on the first tab whose id matches the tournament, or -1 if
-    /// none matches. Every segment tab of one tournament shares its id, so this always finds the
-    /// first segment's tab, not the selected one.
+    /// Returns the segment index stored on the selected tab when it belongs to the tournament,
+    /// otherwise on the first tab whose id matches the tournament, or -1 if none matches.
     /// </summary>
     private int GetSegmentIndex(Belvevik.Kotr.Model.Platform.Tournament tournament)
     {
         int index = -1;
+
+        BelvevikTabData selectedTab = _dynamicTabWidget.SelectedTabData;
+        if (selectedTab.id.Equals(tournament.Id))
+        {
+            return ((TournamentTabData)selectedTab.args[0]).segmentIndex;
+        }
 
         for (int i = 0; i < _tabData.Length; i++)
         {
@@ -576,7 +581,7 @@ public class TournamentRankingView : RankingView
     {
         _infoWidget.Init(tournament);
         _longDescription.Text = tournament.LongDescription;
-        // Rewards always come from the tournament's first segment tab, and milestone tournaments
+        // Rewards come from the tournament's selected segment tab, and milestone tournaments
         // list their rewards in reverse rank order.
         _rewardsWidget.SetData(tournament.Segments.Segments[GetSegmentIndex(tournament)].Rewards, tournament.PlacementType == TournamentPlacementType.MILESTONE);
     }
