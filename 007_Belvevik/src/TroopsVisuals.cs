@@ -167,6 +167,7 @@ public class TroopsVisuals : MonoBehaviour
     public void CollapseStats()
     {
         _statsAndInfoButtons.SetExpanded(false);
+        _overlayColumn.SetWidgetActive(_statsInfoPanel.gameObject, false);
     }
 
     public void ExpandStats()
