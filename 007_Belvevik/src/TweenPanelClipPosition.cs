@@ -43,9 +43,9 @@ public class TweenPanelClipPosition : UITweener
     /// <summary>
 	/// Start the tweening operation.
 	/// </summary>
-	static public TweenPanelClipScale Begin (GameObject go, float duration, Vector3 targetScale, bool tweenBoxCollider = false)
+	static public TweenPanelClipPosition Begin (GameObject go, float duration, Vector3 targetScale, bool tweenBoxCollider = false)
     {
-        TweenPanelClipScale comp = UITweener.Begin<TweenPanelClipScale>(go, duration);
+        TweenPanelClipPosition comp = UITweener.Begin<TweenPanelClipPosition>(go, duration);
         comp.from = new Vector3( comp.cachedPanel.clipRange.x, comp.cachedPanel.clipRange.y, 1 );
         comp.to = targetScale;
         comp.tweenBoxCollider = tweenBoxCollider;
