@@ -52,8 +52,8 @@ public class UIAtlasSpritesGrid : MonoBehaviour
         int i = 0;
 
         // The prototype takes the first matching sprite, so there is no extra copy of it. With no
-        // matching sprites, index 0 would be out of range.
-        if (OverwritePrototype)
+        // matching sprites, the prototype is left as it is.
+        if (OverwritePrototype && filteredSpriteList.Count > 0)
         {
             OverwritePrototypeSprite(0, filteredSpriteList[0]);
             i = 1;
