@@ -36,10 +36,11 @@ public class UINetworkImageButton : UIImageButton
     }
     public void SetState(State newState)
     {
-        // State changes are ignored during network activity so the activity display is not
-        // overwritten; use ForceState to override.
+        // State changes during network activity are only applied once it completes so the
+        // activity display is not overwritten; use ForceState to override.
         if (_state == newState || IsNetworkActivityInProgress())
         {
+            if (IsNetworkActivityInProgress()) _state = newState;
             return;
         }
 
@@ -130,5 +131,6 @@ public class UINetworkImageButton : UIImageButton
         _activityStartTime = 0f;
 
         SetButtonActive(true);
+        if (_state == State.kDisabled) ForceState(_state);
     }
 }
