@@ -363,6 +363,9 @@ public class UIPathManager
 
 					// We need to cache the portal paths as absolute matrix-based coordinates.
 					TravelPath path = NodesToTravelPath(result, data.BoundsUpperLeft);
+					if(path == null) {
+						continue;
+					}
 					
 					// Offset the coordinates for the cache
 					for(int j = 0; j < path.Points.Count; ++j) {
