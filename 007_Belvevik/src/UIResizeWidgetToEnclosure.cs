@@ -180,7 +180,7 @@ public class UIResizeWidgetToEnclosure : MonoBehaviour
 			}
 			
 			if(onScaleChange != null)
-				onScaleChange(transform.localScale);
+				onScaleChange(new Vector3(mWidget.width, mWidget.height, transform.localScale.z));
 			
 			if(onReposition != null)
 				onReposition(gameObject);
