@@ -95,13 +95,14 @@ public class UITileManager
 	public void RemoveCoroutines()
 	{
 		_periodicRefreshStarted = false;
+		MapControl.OnWorldTileSpaceRectChange -= OnWorldTileRectUpdated;
 	}
 	
 	public bool Ready { get; set; }
 	
 	/// <summary>
-	/// The handler is removed only here, so the static MapControl event keeps this instance
-	/// reachable until the handler is removed.
+	/// The handler is removed here and in RemoveCoroutines; the static MapControl event keeps this
+	/// instance reachable until the handler is removed.
 	/// </summary>
 	~UITileManager()
 	{
@@ -605,6 +606,8 @@ public class UITileManager
 		if (!_periodicRefreshStarted)
 		{				
 			_periodicRefreshStarted = true;
+			MapControl.OnWorldTileSpaceRectChange -= OnWorldTileRectUpdated;
+			MapControl.OnWorldTileSpaceRectChange += OnWorldTileRectUpdated;
 			KotrContext.Instance.CoroutineStarter.StartCoroutine(RefreshVisibleChunksKingdomData());
 			KotrContext.Instance.CoroutineStarter.StartCoroutine(RefreshOurKingdomData());
 		}
