@@ -88,11 +88,13 @@ public static class WP8UIOptimizer
         }
     }
     /// <summary>
-    /// Restores the background when leaving an additive scene. Disabled children are included so
-    /// panels and labels disabled earlier get re-enabled too.
+    /// Restores the background when leaving an additive scene, unless an exclusive UI is still
+    /// showing. Disabled children are included so panels and labels disabled earlier get re-enabled too.
     /// </summary>
     private static void OnSceneAdditiveUnloading(string name)
     {
+        if (ExclusiveUIPrefabNames.Any(p => ClientSingleton.Instance.UIStateManager.IsShowing(p)))
+            return;
         IsolateUIIfExclusive(true, true, true);
     }
 
@@ -151,13 +153,14 @@ public static class WP8UIOptimizer
 
 
     /// <summary>
-    /// When a UI is hidden, if it's in the Exclusive list, enable the background.
+    /// When a UI is hidden, if it's in the Exclusive list and no other exclusive UI is showing, enable the background.
     /// </summary>
     /// <param name="prefabName"></param>
     public static void OnUIHiddenEvent(string prefabName, string parent)
     {
 
-        if (ExclusiveUIPrefabNames.Contains(prefabName))
+        if (ExclusiveUIPrefabNames.Contains(prefabName) &&
+            !ExclusiveUIPrefabNames.Any(p => p != prefabName && ClientSingleton.Instance.UIStateManager.IsShowing(p)))
         {
             IsolateUIIfExclusive(true);
         }
