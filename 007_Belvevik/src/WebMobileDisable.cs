@@ -12,6 +12,9 @@ public class WebMobileDisable : MonoBehaviour
 		foreach(GameObject go in EnableWeb)
 		{
 			bool active = false;
+			#if UNITY_WEBPLAYER || UNITY_WEBGL
+			active = true;
+			#endif
 			go.SetActive(active);
 		}
 		
