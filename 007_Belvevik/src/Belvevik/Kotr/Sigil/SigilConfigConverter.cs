@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 
 namespace Belvevik.Kotr.Sigil
@@ -15,16 +16,15 @@ namespace Belvevik.Kotr.Sigil
 		const char VectorDelimiter = ',';
 
 		/// <summary>
-		/// Numbers use the current culture's format, so the decimal separator must not be a comma
-		/// for the text to parse back.
+		/// Numbers use the invariant culture's format, so the decimal separator is never a comma.
 		/// </summary>
 		public static string LayerConfig2String (SigilLayerConfig config)
 		{
 			
-			string request = string.Format("{0},{1},{2},{3}{4}", config.TargetUVRect.x, config.TargetUVRect.y, config.TargetUVRect.z, config.TargetUVRect.w, ChunkDelimiter);
-			request += string.Format("{0},{1}{2}", config.Offset.x, config.Offset.y, ChunkDelimiter);
+			string request = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}{4}", config.TargetUVRect.x, config.TargetUVRect.y, config.TargetUVRect.z, config.TargetUVRect.w, ChunkDelimiter);
+			request += string.Format(CultureInfo.InvariantCulture, "{0},{1}{2}", config.Offset.x, config.Offset.y, ChunkDelimiter);
 			request += config.SpriteName + ChunkDelimiter;
-			request += string.Format("{0},{1},{2},{3}", config.Color.x, config.Color.y, config.Color.z, config.Color.w);
+			request += string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", config.Color.x, config.Color.y, config.Color.z, config.Color.w);
 			return request;
 		
 		}
@@ -80,19 +80,19 @@ namespace Belvevik.Kotr.Sigil
             string[] layers = data.Split(ChunkDelimiter);
 
             string[] uvProp = layers[0].Split(VectorDelimiter);
-            result.TargetUVRect = new UnityEngine.Vector4((float)(double.Parse(uvProp[0])),
-                        (float)(double.Parse(uvProp[1])),
-                        (float)(double.Parse(uvProp[2])),
-                        (float)(double.Parse(uvProp[3])));
+            result.TargetUVRect = new UnityEngine.Vector4((float)(double.Parse(uvProp[0], CultureInfo.InvariantCulture)),
+                        (float)(double.Parse(uvProp[1], CultureInfo.InvariantCulture)),
+                        (float)(double.Parse(uvProp[2], CultureInfo.InvariantCulture)),
+                        (float)(double.Parse(uvProp[3], CultureInfo.InvariantCulture)));
 
             string[] texOffsChunks = layers[1].Split(VectorDelimiter);
-            result.Offset = new UnityEngine.Vector2((float)(double.Parse(texOffsChunks[0])), (float)(double.Parse(texOffsChunks[1])));
+            result.Offset = new UnityEngine.Vector2((float)(double.Parse(texOffsChunks[0], CultureInfo.InvariantCulture)), (float)(double.Parse(texOffsChunks[1], CultureInfo.InvariantCulture)));
 
             result.SpriteName = layers[2];
 
             string[] textureCol = layers[3].Split(VectorDelimiter);
 
-            result.Color = new UnityEngine.Vector4(float.Parse(textureCol[0]), float.Parse(textureCol[1]), float.Parse(textureCol[2]), float.Parse(textureCol[3]));
+            result.Color = new UnityEngine.Vector4(float.Parse(textureCol[0], CultureInfo.InvariantCulture), float.Parse(textureCol[1], CultureInfo.InvariantCulture), float.Parse(textureCol[2], CultureInfo.InvariantCulture), float.Parse(textureCol[3], CultureInfo.InvariantCulture));
           
             return result;
         }
