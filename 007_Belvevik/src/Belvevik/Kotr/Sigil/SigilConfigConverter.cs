@@ -71,7 +71,7 @@ namespace Belvevik.Kotr.Sigil
         }
 
         /// <summary>
-        /// Parsing is culture dependent, and a missing or malformed chunk throws.
+        /// Parsing uses the invariant culture, and a missing or malformed chunk throws.
         /// </summary>
         public static SigilLayerConfig StringToSigilLayerConfig(string data)
         {
