@@ -451,7 +451,7 @@ public class TournamentRankingView : RankingView
             {
                 tournament = tournaments.TournamentList[j];
 
-                int numSegments = tournament.Segments.Segments.Count;
+                int numSegments = tournament.Segments != null ? tournament.Segments.Segments.Count : 0;
                 for (int i = 0; i < numSegments; i++)
                 {
                     Belvevik.Kotr.Model.Platform.TournamentSegment segment = tournament.Segments.Segments[i];
