@@ -65,10 +65,10 @@ namespace Belvevik.Kotr.Controller
 
 			// instances is required; a response without it throws and lands in the
 			// malformed-response path. Only the first instance is used.
-			List<JsonNode>.Enumerator instanceEtor = responseData["instances"].list.GetEnumerator();
+			System.Collections.IEnumerator instanceEtor = responseData["instances"].list.GetEnumerator();
 			if (instanceEtor.MoveNext())
 			{
-				JsonNode instanceData = instanceEtor.Current;
+				JsonNode instanceData = (JsonNode)instanceEtor.Current;
 				// An entry missing either field yields instance 0 and an empty ID, still reported
 				// as success.
 				if (instanceData.HasField("account_id") && instanceData.HasField("instance"))
