@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Belvevik.AssetBundleManager;
 using Belvevik.Shared.Utility.CrossPlatform;
 using UnityEngine;
@@ -75,6 +76,31 @@ namespace Belvevik.Tests.Behaviour
                 Assert.Equal(new[] { "ghost" }, assets.FailedBundles);
                 Assert.Null(assets.LoadAsset("ghost/greeting", typeof(TextAsset)));
                 Assert.NotNull(assets.LoadAsset("text/greeting", typeof(TextAsset)));
+            }
+        }
+        [Fact]
+        public void ABundleThatOnlyTheDevicesOwnManifestListsDoesNotStopTheDownload()
+        {
+            // The device's shipped manifest (streaming assets) still lists a bundle that the server's manifest has dropped.
+            string dataPath = EngineLoop.PersistentDataPath;
+            EngineLoop.PersistentDataPath = Directory.CreateTempSubdirectory("t007-bundles-").FullName;
+            try
+            {
+                Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "Bundles"));
+                File.WriteAllText(Path.Combine(Application.streamingAssetsPath, "Bundles", "assetManifest_Default.json"), "{" + Entry("old", "old.bundle") + "}");
+                var errors = new List<string>();
+                using (LocalServer server = AssetServer(Entry("text", "text.bundle")))
+                {
+                    AssetLoader assets = Downloaded(server, errors);
+
+                    Assert.Equal("hello", ((TextAsset)assets.LoadAsset("text/greeting", typeof(TextAsset))).text);
+                    Assert.Empty(errors);
+                }
+            }
+            finally
+            {
+                Directory.Delete(EngineLoop.PersistentDataPath, true);
+                EngineLoop.PersistentDataPath = dataPath;
             }
         }
     }
