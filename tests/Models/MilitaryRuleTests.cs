@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Text.Json.Nodes;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Service;
+using StandIn.Servers;
 using Xunit;
 using Client = Belvevik.Tests.Requests.Client;
 
@@ -50,6 +52,28 @@ namespace Belvevik.Tests.Models
                 UnitStats stats = Client.Service<MilitaryService>().GetUnitStatsWithEquipment(1, new List<int> { 101, 0 });
 
                 Assert.Equal((10, 2, 30, 0), (stats.Attack, stats.AttackBonus, stats.Armour, stats.ArmourBonus));
+            }
+        }
+
+        [Fact]
+        public void AHealThatHasJustStartedIsBarelyComplete()
+        {
+            using (StandIn standIn = new StandIn())
+            {
+                // Commander 1's 4 injured spearmen started healing now, for 40 seconds; the HUD reports a commander healed at 1.
+                lock (standIn.World.Lock)
+                {
+                    JsonObject c = standIn.Me.Commander(1);
+                    c["army"]["troops"][0]["injured_count"] = 4;
+                    c["is_healing"] = true;
+                    c["heal_start_time"] = J.Ts(standIn.World.Now);
+                    c["heal_finish_time"] = J.Ts(standIn.World.Now.AddSeconds(40));
+                }
+                standIn.Sync();
+                Commander commander = Client.Service<CommanderService>().GetCommander(1).Commander;
+
+                Assert.True(commander.IsHealing);
+                Assert.InRange(commander.HealingCompletion, 0f, 0.5f);
             }
         }
     }
