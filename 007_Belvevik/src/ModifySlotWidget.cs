@@ -266,8 +266,11 @@ public class ModifySlotWidget : MediatedUi
 		// the carousel order is stable.
 		unitInfos.Sort(delegate(UnitInfo lhs, UnitInfo rhs)
 		{
-			int id = CommanderService.GetRequiredLevelToCommandTroop(lhs.Id).Id;
-			int id2 = CommanderService.GetRequiredLevelToCommandTroop(rhs.Id).Id;
+			CommanderLevel lhsRequired = CommanderService.GetRequiredLevelToCommandTroop(lhs.Id);
+			CommanderLevel rhsRequired = CommanderService.GetRequiredLevelToCommandTroop(rhs.Id);
+			// Units with no level requirement sort ahead of all others.
+			int id = lhsRequired != null ? lhsRequired.Id : int.MinValue;
+			int id2 = rhsRequired != null ? rhsRequired.Id : int.MinValue;
 			return (id != id2) ? id.CompareTo(id2) : lhs.Id.CompareTo(rhs.Id);
 		});
 		_reserveTroops = unitInfos;
@@ -561,7 +564,9 @@ public class ModifySlotWidget : MediatedUi
 		num3 = Mathf.Min(num3, num2);
 		_strongVs.SetTroopData(unitId);
 		_statsInfo.SetAllTroops(MilitaryService.GetUnitSpec(unitId).BattleStats);
-		int id = CommanderService.GetRequiredLevelToCommandTroop(unitId).Id;
+		CommanderLevel requiredLevel = CommanderService.GetRequiredLevelToCommandTroop(unitId);
+		// No commander requirement counts as level 0.
+		int id = requiredLevel != null ? requiredLevel.Id : 0;
 		// A unit the commander cannot lead yet, or one that costs more than the whole slot, is
 		// locked to zero.
 		if (id > _setupCommanderLevel)
