@@ -93,7 +93,8 @@ public class TroopInfoPopup : MonoBehaviour, IPopupWidget
         CommanderService srv = KotrContext.Instance.ServerContext.Api.Services.GetService<CommanderService>();
         CommanderLevel level = srv.GetRequiredLevelToCommandTroop(troop.Id);
 
-        _troopType.text =  string.Format(L10NUtils.Localize("unit_commander_level_req"), level.Id).ToUpperDigit();
+        // No commander requirement shows as level 0.
+        _troopType.text =  string.Format(L10NUtils.Localize("unit_commander_level_req"), level != null ? level.Id : 0).ToUpperDigit();
         _troopName.text = L10NUtils.Localize("unit_TRINITY_UNIT_" + troop.Id);
         _troopText.text = L10NUtils.Localize("unit_TRINITY_UNIT_" + troop.Id + "_desc");
         _attack.text = L10NUtils.LocalizeNumber(((AttackStats) troop.BattleStats).Attack);
