@@ -332,19 +332,19 @@ public class PlayerLevelRankingView : RankingView
 		if(_selectWidget.IsBattleTabSelected)
 		{
 			// Entries are keyed by the lower-case enum name, for example "player_battle".
-			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.BATTLE_RATING.ToString().ToLower()];
+			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.BATTLE_RATING.ToString().ToLowerInvariant()];
 		}
 		else if(_selectWidget.IsEconomyTabSelected)
 		{
-			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.ECONOMY.ToString().ToLower()];
+			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.ECONOMY.ToString().ToLowerInvariant()];
 		}
 		else if (_selectWidget.IsMilitaryTabSelected)
 		{
-			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.MILITARY.ToString().ToLower()];
+			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.MILITARY.ToString().ToLowerInvariant()];
 		}
 		else if (_selectWidget.IsKillsTabSelected)
 		{
-			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.KILLS.ToString().ToLower()];
+			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.KILLS.ToString().ToLowerInvariant()];
 		}
 		
 		// Returns null when no tab is selected, and OnLeaderboardUpdate would then throw on the
