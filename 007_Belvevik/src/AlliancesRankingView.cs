@@ -155,8 +155,8 @@ public class AlliancesRankingView : RankingView
     public override void OnLeaderboardUpdate(LeaderboardData leaderboard, int ourPosition)
     {
         // Entry keys are the lower-cased enum names, for example "battle_rating" and "shrines_captured".
-        string topPlayersKey = LeaderboardType.BATTLE_RATING.ToString().ToLower();
-        string shrineKey = LeaderboardType.SHRINES_CAPTURED.ToString().ToLower();
+        string topPlayersKey = LeaderboardType.BATTLE_RATING.ToString().ToLowerInvariant();
+        string shrineKey = LeaderboardType.SHRINES_CAPTURED.ToString().ToLowerInvariant();
         LeaderboardEntry topAlliancesLeaderboardEntry = null;
         LeaderboardEntry shrinesLeaderboardEntry = null;
         if (leaderboard.Leaderboard.LeaderboardEntries.ContainsKey(topPlayersKey))
