@@ -30,8 +30,8 @@ public class AlliancesRankingViewMediator : RankingViewMediator
 		};
 		
 		// Lower-cased names are the keys used in the leaderboard entries dictionary.
-		_shrinesKey = LeaderboardType.SHRINES_CAPTURED.ToString().ToLower();
-		_battlesKey = LeaderboardType.BATTLE_RATING.ToString().ToLower();
+		_shrinesKey = LeaderboardType.SHRINES_CAPTURED.ToString().ToLowerInvariant();
+		_battlesKey = LeaderboardType.BATTLE_RATING.ToString().ToLowerInvariant();
 	}
 	
 	public override void RegisterEvents()
