@@ -30,8 +30,8 @@ public class AlliancesRankingViewMediator : RankingViewMediator
 		};
 		
 		// Lower-cased names are the keys used in the leaderboard entries dictionary.
-		_shrinesKey = LeaderboardType.SHRINES_CAPTURED.ToString().ToLower();
-		_battlesKey = LeaderboardType.BATTLE_RATING.ToString().ToLower();
+		_shrinesKey = LeaderboardType.SHRINES_CAPTURED.ToString().ToLowerInvariant();
+		_battlesKey = LeaderboardType.BATTLE_RATING.ToString().ToLowerInvariant();
 	}
 	
 	public override void RegisterEvents()
@@ -155,9 +155,9 @@ public class AlliancesRankingViewMediator : RankingViewMediator
 		_ui.OnLeaderboardUpdate(leaderboard, currentAlliancePosition);
 		
 		//Request the alliance info for each ranked alliance.
-		if(hasShrines && hasBattles)
+		if(hasShrines || hasBattles)
 		{
-			foreach(string allianceId1 in leaderboard.Leaderboard.LeaderboardEntries[_battlesKey].RankingDict.Keys)
+			foreach(string allianceId1 in leaderboardEntry.RankingDict.Keys)
 			{
 				AllianceInfoService.Request(allianceId1 ,UpdateAllianceInfoForRow);
 			}

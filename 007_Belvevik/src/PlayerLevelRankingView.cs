@@ -332,19 +332,19 @@ public class PlayerLevelRankingView : RankingView
 		if(_selectWidget.IsBattleTabSelected)
 		{
 			// Entries are keyed by the lower-case enum name, for example "player_battle".
-			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.BATTLE_RATING.ToString().ToLower()];
+			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.BATTLE_RATING.ToString().ToLowerInvariant()];
 		}
 		else if(_selectWidget.IsEconomyTabSelected)
 		{
-			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.ECONOMY.ToString().ToLower()];
+			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.ECONOMY.ToString().ToLowerInvariant()];
 		}
 		else if (_selectWidget.IsMilitaryTabSelected)
 		{
-			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.MILITARY.ToString().ToLower()];
+			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.MILITARY.ToString().ToLowerInvariant()];
 		}
 		else if (_selectWidget.IsKillsTabSelected)
 		{
-			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.KILLS.ToString().ToLower()];
+			leaderboard = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.KILLS.ToString().ToLowerInvariant()];
 		}
 		
 		// Returns null when no tab is selected, and OnLeaderboardUpdate would then throw on the
@@ -467,7 +467,13 @@ public class PlayerLevelRankingView : RankingView
 		// Only exactly one battle entry is accepted; the other categories are read at index 0 with
 		// no count check.
 		if(userRanking.BattleRating.Count != 1)
+		{
+			FadePanelIn(_leftColumn.gameObject);
+			_leftSideNetworkSpinner.gameObject.SetActive(false);
+			_refreshUserRankingsInProgress = false;
+			CheckReadyForInput();
 			return;
+		}
 
 		_userRankingWidget.SetRankingData(	playerName, 
 											playerLevel, 
