@@ -330,7 +330,7 @@ public class BattleReportUI : MediatedUi, IUIManaged
         this.SetupData(this._battleReportMediator.GetReport(_battleReportId));
         // The callback is wrapped into the tween's delegate type so the state manager is told when
         // the show animation ends.
-        this._showHideTween.onFinished = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        this._showHideTween.onFinished = (TweenGroup.AllTweensCompleted)Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         this._showHideTween.Play(true);
     }
 
@@ -340,7 +340,7 @@ public class BattleReportUI : MediatedUi, IUIManaged
         // previous report.
         this._report = null;
         this._oppInfo = null;
-        this._showHideTween.onFinished = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        this._showHideTween.onFinished = (TweenGroup.AllTweensCompleted)Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         this._showHideTween.Play(false);
     }
 

@@ -460,7 +460,7 @@ public class BuyGoldScreen : MonoBehaviour, IUIManaged
         if (Application.isWebPlayer) { ClientSingleton.Instance.ScreenManager.ChangeFullscreen(active: false); }
 
         // Wraps the state manager's callback so it runs when the show tweens finish.
-        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         _showHideGroup.Play(true);
 
         if (!this.gameObject.activeSelf)
@@ -493,7 +493,7 @@ public class BuyGoldScreen : MonoBehaviour, IUIManaged
 
         this.CleanUpBeforeClose();
 
-        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         _showHideGroup.Play(false);
     }
 

@@ -235,13 +235,13 @@ public class ChestsScreen : MonoBehaviour, IUIManaged {
     /// method as the callback.
     /// </summary>
     public void ShowUI(OnAnimationCompleted callback) {
-        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)(DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback));
+        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)(Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method));
         _showHideTween.Play(true);
     }
 
     public void HideUI(OnAnimationCompleted callback) {
         
-        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)(DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback));
+        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)(Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method));
         _showHideTween.Play(false);
         
         

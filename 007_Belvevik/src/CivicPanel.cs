@@ -117,13 +117,13 @@ public class CivicPanel : MediatedUi, IUIManaged, ICivicPanel
     {
         // Replaces any earlier finish callback, so only the latest show or hide notifies its
         // caller.
-        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         _showHideGroup.Play(true);
     }
 	
 	public void HideUI(OnAnimationCompleted callback)
     {
-        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         _showHideGroup.Play(false);
     }
 	

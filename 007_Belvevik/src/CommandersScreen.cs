@@ -181,7 +181,7 @@ public class CommandersScreen : MonoBehaviour, IUIManaged
 
     public void ShowUI(OnAnimationCompleted callback)
     {
-        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         _showHideTween.Play(true);
         // Army modes place a roster state beneath their own, so going back from an army view lands
         // on the roster.
@@ -200,7 +200,7 @@ public class CommandersScreen : MonoBehaviour, IUIManaged
 
     public void HideUI(OnAnimationCompleted callback)
     {
-        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         _showHideTween.Play(false);
         // Resets the army panel on hide, so the next opening does not start from leftover state.
         _commanderArmyPanel.Reset();

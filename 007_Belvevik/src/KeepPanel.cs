@@ -104,13 +104,13 @@ public class KeepPanel : MediatedUi, IUIManaged, IKeepPanel
     {
         // The callback is rewrapped as the tween's delegate type; it replaces any earlier
         // onFinished handler.
-        this._showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        this._showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         this._showHideGroup.Play(true);
     }
     
     public void HideUI(OnAnimationCompleted callback)
     {
-        this._showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        this._showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         this._showHideGroup.Play(false);
     }
 

@@ -342,7 +342,7 @@ public class LeaderboardsScreen : MonoBehaviour, IUIManaged
         // Raised through the event, not Mode, so the view is set and the state is pushed even when
         // the mode has not changed since the last time the screen was shown.
         Belvevik.Kotr.Events.Leaderboards.TriggerChangeViewMode(_args.mode);
-        _showHideTween.onFinished = DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback) as TweenGroup.AllTweensCompleted;
+        _showHideTween.onFinished = Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method) as TweenGroup.AllTweensCompleted;
         _showHideTween.Play(true);
     }
 
@@ -355,7 +355,7 @@ public class LeaderboardsScreen : MonoBehaviour, IUIManaged
         _alliancesRankingView.ResetLeaderboardState();
         _tournamentRankingView.ResetLeaderboardState();
 
-        _showHideTween.onFinished = DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback) as TweenGroup.AllTweensCompleted;
+        _showHideTween.onFinished = Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method) as TweenGroup.AllTweensCompleted;
         _showHideTween.Play(false);
     }
 

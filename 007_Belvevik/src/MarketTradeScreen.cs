@@ -561,14 +561,14 @@ public class MarketTradeScreen : MediatedUi, IUIManaged
 		((MarketTradeScreenMediator)_mediator).ManualRefresh();
 
 		// Show UI
-		_showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+		_showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
 		_showHideGroup.Play(true);
 	}
 
 	public void HideUI (OnAnimationCompleted callback)
 	{
 		// Hide UI
-		_showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+		_showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
 		_showHideGroup.Play(false);
 	}
 	

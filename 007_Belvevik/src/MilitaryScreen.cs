@@ -101,7 +101,7 @@ public class MilitaryScreen : MonoBehaviour, IUIManaged {
     }
 
     public void ShowUI(OnAnimationCompleted callback) {
-        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         _showHideTween.Play(true);
 
         // If the mode was already RECRUITMENT the setter skips the refresh, so panel states are
@@ -112,7 +112,7 @@ public class MilitaryScreen : MonoBehaviour, IUIManaged {
     }
 
     public void HideUI(OnAnimationCompleted callback) {
-        _showHideTween.onFinished  = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideTween.onFinished  = (TweenGroup.AllTweensCompleted)Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         _showHideTween.Play(false);
     }
 

@@ -43,13 +43,13 @@ public class RateDialog : MonoBehaviour, IUIManaged
     {
         // NGUI's tween callback type differs from OnAnimationCompleted, so the callback is wrapped
         // in a new delegate bound to the same target.
-        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         _showHideTween.Play(true);
     }
 
     public void HideUI(OnAnimationCompleted callback)
     {
-        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         _showHideTween.Play(false);
     }
 

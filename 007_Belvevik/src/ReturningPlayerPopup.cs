@@ -53,12 +53,12 @@ public class ReturningPlayerPopup : MediatedUi, IUIManaged {
 	}
 
 	public void ShowUI(OnAnimationCompleted callback){
-		_showHideTween.onFinished = System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted),callback.Target,callback) as TweenGroup.AllTweensCompleted;
+		_showHideTween.onFinished = System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted),callback.Target,callback.Method) as TweenGroup.AllTweensCompleted;
 		_showHideTween.Play(true);
 	}
 	
 	public void HideUI(OnAnimationCompleted callback){
-		_showHideTween.onFinished = System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted),callback.Target,callback) as TweenGroup.AllTweensCompleted;
+		_showHideTween.onFinished = System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted),callback.Target,callback.Method) as TweenGroup.AllTweensCompleted;
 		_showHideTween.Play(false);
 	}
 	

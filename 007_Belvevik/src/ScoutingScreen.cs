@@ -276,7 +276,7 @@ public class ScoutingScreen : MediatedUi, IUIManaged
         gameObject.transform.localScale = this.GetComponent<TweenScale>().from;
         // Assigning replaces any earlier completion handler, so callbacks from an earlier show or
         // hide don't fire again.
-        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         if (SecondaryShowCallback != null)
         {
             _showHideGroup.onFinished += SecondaryShowCallback;
@@ -290,7 +290,7 @@ public class ScoutingScreen : MediatedUi, IUIManaged
     {
         // Cleared so the next opening without a report argument does a full refresh.
         ViewingReportFromList = false;
-        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         if (SecondaryHideCallback != null)
         {
             _showHideGroup.onFinished += SecondaryHideCallback;

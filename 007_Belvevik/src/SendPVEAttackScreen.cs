@@ -421,7 +421,7 @@ public class SendPVEAttackScreen : MediatedUi, IUIManaged {
         ResetUI();
 
         // Show this ui element
-        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         _showHideGroup.Play (true);
 
         if (_commandersRow != null) {
@@ -442,7 +442,7 @@ public class SendPVEAttackScreen : MediatedUi, IUIManaged {
         // Map zoom locking is released whenever this screen hides.
         MapTouchCapture.LockZoomToCentre = false;
         // Hide this ui element
-        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         _showHideGroup.Play (false);
     }
 

@@ -899,7 +899,7 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
         ResetUI();
         // The caller's callback is wrapped into the tween's delegate type, so it fires when the
         // show animation finishes.
-        _showHideTween.onFinished = DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback) as TweenGroup.AllTweensCompleted;
+        _showHideTween.onFinished = Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method) as TweenGroup.AllTweensCompleted;
         _showHideTween.Play(true);
 
         // Makes the commander bar raise its screen-change event, which sends the current selection
@@ -911,7 +911,7 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
     {
         // Hiding always releases the map's zoom-to-centre lock.
         MapTouchCapture.LockZoomToCentre = false;
-        _showHideTween.onFinished = DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback) as TweenGroup.AllTweensCompleted;
+        _showHideTween.onFinished = Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method) as TweenGroup.AllTweensCompleted;
         _showHideTween.Play(false);
     }
 

@@ -340,13 +340,13 @@ public class ShrineWindow : MediatedUi, IUIManaged
         _firstSync = true;
         _shrineMediator.ForceDataUpdates();
         StartCoroutine(WindowInit());
-        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         _showHideTween.Play(true);
     }
 
     public void HideUI(OnAnimationCompleted callback)
     {
-        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         _showHideTween.Play(false);
     }
 

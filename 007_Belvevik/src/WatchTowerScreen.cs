@@ -357,7 +357,7 @@ public class WatchTowerScreen : MediatedUi, IUIManaged, IWatchTowerUI
         ((WatchTowerMediator)_mediator).ManualRefresh();
 
         // Assigning with = replaces earlier handlers, so show and hide callbacks do not pile up.
-        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         if(SecondaryShowCallback != null)
         {
             _showHideGroup.onFinished += SecondaryShowCallback;
@@ -367,7 +367,7 @@ public class WatchTowerScreen : MediatedUi, IUIManaged, IWatchTowerUI
 
     public void HideUI (OnAnimationCompleted callback)
     {
-        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate (typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+        _showHideGroup.onFinished = (TweenGroup.AllTweensCompleted)Delegate.CreateDelegate (typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         if(SecondaryHideCallback != null)
         {
             _showHideGroup.onFinished += SecondaryHideCallback;

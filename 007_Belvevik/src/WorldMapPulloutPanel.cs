@@ -395,7 +395,7 @@ public class WorldMapPulloutPanel : MonoBehaviour, IUIManaged
 	
 	public void ShowUI(OnAnimationCompleted callback)
 	{
-		this._tweenGroup.onFinished = (TweenGroup.AllTweensCompleted)global::System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+		this._tweenGroup.onFinished = (TweenGroup.AllTweensCompleted)global::System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
 		this._tweenGroup.Play(true);
 
 		ValidateCooldown();
@@ -405,7 +405,7 @@ public class WorldMapPulloutPanel : MonoBehaviour, IUIManaged
 	
 	public void HideUI(OnAnimationCompleted callback)
 	{
-		this._tweenGroup.onFinished = (TweenGroup.AllTweensCompleted)global::System.DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+		this._tweenGroup.onFinished = (TweenGroup.AllTweensCompleted)global::System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
 		this._tweenGroup.Play(false);
 
 		// Hiding the panel always leaves the map in normal mode so move-kingdom mode cannot

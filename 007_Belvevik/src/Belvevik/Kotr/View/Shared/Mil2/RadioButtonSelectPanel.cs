@@ -152,7 +152,7 @@ namespace Belvevik.Kotr.View.Shared.Mil2 {
                 _appearTweenGroup.onFinished -= MinimizeFinished;
                 _appearTweenGroup.onFinished += MinimizeFinished;
                 if (callback != null) {
-                    _appearTweenGroup.onFinished += (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+                    _appearTweenGroup.onFinished += (TweenGroup.AllTweensCompleted)Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
                 }
                 _appearTweenGroup.Play(false);
             }
@@ -188,7 +188,7 @@ namespace Belvevik.Kotr.View.Shared.Mil2 {
                 _appearTweenGroup.onFinished -= ExpandFinished;
                 _appearTweenGroup.onFinished += ExpandFinished;
                 if (callback != null) {
-                    _appearTweenGroup.onFinished += (TweenGroup.AllTweensCompleted)DigitDelegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback);
+                    _appearTweenGroup.onFinished += (TweenGroup.AllTweensCompleted)Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
                 }
                 _appearTweenGroup.Play(true);
 
