@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Belvevik.Tests.AccountJobs
 {
-    // Job 3's rule that the client computes from the polled product status: only a change is reported, the end only after a start.
+    // The maintenance rule that the client computes from the polled product status: only a change is reported, the end only after a start.
     public class MaintenanceRuleTests
     {
         static string Product(int status)

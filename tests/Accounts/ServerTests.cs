@@ -10,7 +10,7 @@ using Belvevik.Shared.Utility.Locale;
 
 namespace Belvevik.Tests.AccountJobs
 {
-    // Job 3: a start refused for its version, then a start of a test build that shows the server choice, asks for new terms of
+    // A start refused for its version, then a start of a test build that shows the server choice, asks for new terms of
     // service, and follows the servers into maintenance and back.
     public class ServerTests
     {

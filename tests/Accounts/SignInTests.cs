@@ -11,7 +11,7 @@ using HostProgram = Belvevik.Host.Program;
 
 namespace Belvevik.Tests.AccountJobs
 {
-    // Job 2 on the loading screen, across starts of the game on one device: the player saves the game with an email (a sign-in
+    // Signing in on the loading screen, across starts of the game on one device: the player saves the game with an email (a sign-in
     // method linked), signs out (the device's sign-in method removed), starts a new game, then signs in to the saved one (another
     // account) with email and password; Google Play answers "not signed in" and the screen says so.
     public class SignInTests

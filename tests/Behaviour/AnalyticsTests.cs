@@ -12,7 +12,7 @@ using HostProgram = Belvevik.Host.Program;
 
 namespace Belvevik.Tests.Behaviour
 {
-    // Job 47: events tracked through CymetecPlatform are batched by AnalyticsService and posted to the collector that the
+    // Events tracked through CymetecPlatform are batched by AnalyticsService and posted to the collector that the
     // platform config's TitanUrl names (here a local receiver in place of the stand-in collector), after the device registers there.
     public class AnalyticsTests : IDisposable
     {

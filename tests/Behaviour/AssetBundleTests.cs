@@ -8,7 +8,7 @@ using AssetLoader = Belvevik.AssetBundleManager.AssetBundleManager;
 
 namespace Belvevik.Tests.Behaviour
 {
-    // Job 46: the asset bundle manager as the login joins it: the manifest fetched from the asset server, the manager made
+    // The asset bundle manager as the login joins it: the manifest fetched from the asset server, the manager made
     // from it as ClientSingleton.SetupAssetManager makes it on a device, the bundles it lists downloaded (the stand-in
     // engine's bundle format), then loaded from and unloaded.
     public class AssetBundleTests

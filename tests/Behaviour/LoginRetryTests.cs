@@ -10,7 +10,7 @@ using Issue = Belvevik.Kotr.Events.Startup.DownloadIssueType;
 
 namespace Belvevik.Tests.Behaviour
 {
-    // Issue 9: the login tree's retry and timeout nodes around a network node, built as DynamicLoadingNGUIMediator builds
+    // The login tree's retry and timeout nodes around a network node, built as DynamicLoadingNGUIMediator builds
     // its master id step (SetErrorStateOnFail(RetryNTimes(TimeoutAfterNSeconds(GetMasterId)))), with shorter times, on
     // the mediator's blackboard, against a local accounts server; the tree is ticked once a frame as the mediator ticks it.
     public class LoginRetryTests : IDisposable

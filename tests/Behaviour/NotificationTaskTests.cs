@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Belvevik.Tests.Behaviour
 {
-    // Job 45: the notification graph's NodeCanvas tasks (007 Kotr/Notifications/Tasks), bound to a blackboard as a graph owner binds them.
+    // The notification graph's NodeCanvas tasks (007 Kotr/Notifications/Tasks), bound to a blackboard as a graph owner binds them.
     public class NotificationTaskTests : System.IDisposable
     {
         public void Dispose() { Plumbing.EndContext(); }

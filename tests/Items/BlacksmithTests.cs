@@ -15,7 +15,7 @@ namespace Belvevik.Tests.Items
         readonly ItemsGame _g;
         public BlacksmithTests(ItemsGame g) { _g = g; }
 
-        // Job 25: in the blacksmith's yard the player researches a recipe (and speeds it up: its minute is within the free time, as
+        // In the blacksmith's yard the player researches a recipe (and speeds it up: its minute is within the free time, as
         // the button shows), then crafts it with a crafting stone: the player's first craft at 90 % fails, losing the recipe's first
         // material (the stone is used either way); the next one is shown made.
         [Fact]
@@ -66,7 +66,7 @@ namespace Belvevik.Tests.Items
             return success.alpha >= 1f;
         }
 
-        // Job 25: a craft that levels the blacksmith up: the yard's notification tree pops the server's level-up notice, the crafting
+        // A craft that levels the blacksmith up: the yard's notification tree pops the server's level-up notice, the crafting
         // screen acknowledges it (acknowledge_notifications) and shows the new level.
         [Fact]
         public void CraftThatLevelsTheBlacksmithUp()
@@ -101,7 +101,7 @@ namespace Belvevik.Tests.Items
             _g.Run(() => false, 1);
         }
 
-        // Job 25: on the items tab the player buys more slots (gold), whose count counts up; on the materials tab he refines three
+        // On the items tab the player buys more slots (gold), whose count counts up; on the materials tab he refines three
         // iron ores and sells a leather (silver).
         [Fact]
         public void BuySlotsRefineAndSellMaterials()

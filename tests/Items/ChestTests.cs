@@ -13,7 +13,7 @@ namespace Belvevik.Tests.Items
         readonly ItemsGame _g;
         public ChestTests(ItemsGame g) { _g = g; }
 
-        // Job 28: the player owns a wooden chest; on the chests tab it is shown (first, selected) and the player opens it: its
+        // The player owns a wooden chest; on the chests tab it is shown (first, selected) and the player opens it: its
         // materials go to the inventory and the tab shows no chest, and no open button.
         [Fact]
         public void OpenAChest()
@@ -36,7 +36,7 @@ namespace Belvevik.Tests.Items
             Assert.Null(ItemsGame.Shown("_openChestButton", tab));
         }
 
-        // Jobs 29 and 28: from the chests tab the player opens the chest store (its special chests first: the golden one), then its
+        // From the chests tab the player opens the chest store (its special chests first: the golden one), then its
         // general tab, which lists the iron and wooden chests, and buys the iron chest for gold: after the gold confirmation the
         // purchased popup names it, its gift for the alliance (gold) is given (the buyer is in no alliance: to the buyer), and the
         // server holds the chest.

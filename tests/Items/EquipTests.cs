@@ -14,7 +14,7 @@ namespace Belvevik.Tests.Items
         readonly ItemsGame _g;
         public EquipTests(ItemsGame g) { _g = g; }
 
-        // Job 26: on the items tab the player's sword is shown (the first item) and the player assigns it: the assign tab opens on the first rostered commander, and
+        // On the items tab the player's sword is shown (the first item) and the player assigns it: the assign tab opens on the first rostered commander, and
         // equipping puts the sword in the commander's first hand slot (slot 1).
         [Fact]
         public void AssignASwordToTheCommander()

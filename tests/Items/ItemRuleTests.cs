@@ -9,7 +9,7 @@ using StandInGame = Belvevik.Tests.Models.StandIn;
 
 namespace Belvevik.Tests.Items
 {
-    // Issue 18: what the client works out for crafting from the server's models: recipes' material checks and inventory slots.
+    // What the client works out for crafting from the server's models: recipes' material checks and inventory slots.
     public class ItemRuleTests
     {
         // The client with the static models and the crafting model loaded, as the game loads them before its crafting screens.

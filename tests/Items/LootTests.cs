@@ -9,7 +9,7 @@ namespace Belvevik.Tests.Items
 {
     public class LootTests
     {
-        // Job 27, in a game of its own past the tutorial (the HUD shows the world map's button): from the world map the player sends
+        // In a game of its own past the tutorial (the HUD shows the world map's button): from the world map the player sends
         // commander 1 on the nearest camp; he wins it and comes home with its loot (loot idle). The map's commanders bar offers his
         // loot chest; it opens the loot collection, where the player rents the locked slot for the gold its button shows and collects
         // the loot of all three. Once the rental has run out, the next camp's loot collection offers the slot for rent again.

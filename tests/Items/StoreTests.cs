@@ -11,7 +11,7 @@ namespace Belvevik.Tests.Items
         readonly ItemsGame _g;
         public StoreTests(ItemsGame g) { _g = g; }
 
-        // Job 30: the HUD's gold chest opens the store, which lists the store's gold packs at the store's prices. A purchase ends
+        // The HUD's gold chest opens the store, which lists the store's gold packs at the store's prices. A purchase ends
         // unpaid (the store answers so) and the screen says so; a purchase this test sets in the store sends its receipt, which the
         // platform refuses.
         [Fact]

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Belvevik.Tests.MilitaryJobs
 {
-    // Jobs 11-16 (troops and commanders) as a player does them: from the settlement's side bar, against the stand-in servers.
+    // Troops and commanders as a player does them: from the settlement's side bar, against the stand-in servers.
     [Collection("Military")]
     public class MilitaryJobs
     {
@@ -402,7 +402,7 @@ namespace Belvevik.Tests.MilitaryJobs
         static Belvevik.StateManager.API.IUIStateManager Ui { get { return ClientSingleton.Instance.UIStateManager; } }
     }
 
-    // One game of a new player past the tutorial, shared by the tests of jobs 11-16.
+    // One game of a new player past the tutorial, shared by the tests of troops and commanders.
     public sealed class MilitaryGame : IDisposable
     {
         public Game Game { get; } = new Game(true);

@@ -9,7 +9,7 @@ using Client = Belvevik.Tests.Requests.Client;
 
 namespace Belvevik.Tests.Models
 {
-    // Issue 6: what the client works out for the world map jobs: map coordinates, range, the path finder, tile updates.
+    // What the client works out for the world map jobs: map coordinates, range, the path finder, tile updates.
     public class MapRuleTests
     {
         [Fact]

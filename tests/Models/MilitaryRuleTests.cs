@@ -8,7 +8,7 @@ using Client = Belvevik.Tests.Requests.Client;
 
 namespace Belvevik.Tests.Models
 {
-    // Issue 6: what the client works out for the military jobs (squad capacity, unit stats) from the static model.
+    // What the client works out for the military jobs (squad capacity, unit stats) from the static model.
     public class MilitaryRuleTests
     {
         [Fact]

@@ -10,7 +10,7 @@ using Client = Belvevik.Tests.Requests.Client;
 
 namespace Belvevik.Tests.Models
 {
-    // Issue 6: the parsers that KotrInitialiser registers, on the answers of the stand-in game server.
+    // The parsers that KotrInitialiser registers, on the answers of the stand-in game server.
     public class ParserTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Client = Belvevik.Tests.Requests.Client;
 
 namespace Belvevik.Tests.Models
 {
-    // Issue 6: what the client works out for the settlement jobs (queues, timers, costs) from the server's models.
+    // What the client works out for the settlement jobs (queues, timers, costs) from the server's models.
     public class SettlementRuleTests
     {
         // Changes the client's copy of the static model's config.

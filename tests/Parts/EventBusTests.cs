@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Belvevik.Tests.Parts
 {
-    // Job 43: 005's event bus, commands and mediators.
+    // 005's event bus, commands and mediators.
     public class EventBusTests
     {
         class CountCommand : Command

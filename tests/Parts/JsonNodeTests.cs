@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Belvevik.Tests.Parts
 {
-    // Job 42: 003's JsonNode, the parser every response goes through.
+    // 003's JsonNode, the parser every response goes through.
     public class JsonNodeTests
     {
         [Fact]

@@ -6,7 +6,7 @@ using static Belvevik.Tests.Social.Play;
 
 namespace Belvevik.Tests.Parts
 {
-    // Job 41: logging through 001's LogContext, as every part logs, read where the game shows its log: the chat's console command.
+    // Logging through 001's LogContext, as every part logs, read where the game shows its log: the chat's console command.
     public class LoggingTests
     {
         [Fact]

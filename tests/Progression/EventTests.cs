@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Belvevik.Tests.Progression
 {
-    // Job 37 (issue 20): server events through GameEventService. Nothing in the game connects its event connection, so what runs
+    // Server events through GameEventService. Nothing in the game connects its event connection, so what runs
     // is its tick's sync-only branch: the game polls the server instead.
     [Collection("Progression")]
     public class EventTests
@@ -16,7 +16,7 @@ namespace Belvevik.Tests.Progression
         public EventTests(ProgressionGame game) { _game = game; }
 
         [Fact]
-        public void Job37_WithTheEventConnectionDownTheGameSyncsWithTheServerEveryTenSeconds()
+        public void WithTheEventConnectionDownTheGameSyncsWithTheServerEveryTenSeconds()
         {
             // The state ChatScreen's debug status shows, and the short poll the service's tick set on the game service.
             Assert.Equal(ServiceState.SyncOnly, ProgressionGame.Service<GameEventService>().GetState());

@@ -6,11 +6,11 @@ using Xunit;
 
 namespace Belvevik.Tests.Progression
 {
-    // Job 38 (issue 20): the live-ops news the settlement's notification tree shows once a session, in a game of its own.
+    // The live-ops news the settlement's notification tree shows once a session, in a game of its own.
     public class NewsTests
     {
         [Fact]
-        public void Job38_TheWelcomeNewsListTheLiveOpsMessagesAndTappingOneShowsIt()
+        public void TheWelcomeNewsListTheLiveOpsMessagesAndTappingOneShowsIt()
         {
             using (Game game = new Game(true))
             {

@@ -7,11 +7,11 @@ using Xunit;
 
 namespace Belvevik.Tests.Progression
 {
-    // Job 36 (issues 20, 25): a level that takes the kingdom to the next province, in a game of its own.
+    // A level that takes the kingdom to the next province, in a game of its own.
     public class ProvinceTests
     {
         [Fact]
-        public void Job36_AProvinceUpShowsTheLevelUpToProvinceScreenAndItsButtonRunsTheMoveThroughToTheWorldMap()
+        public void AProvinceUpShowsTheLevelUpToProvinceScreenAndItsButtonRunsTheMoveThroughToTheWorldMap()
         {
             using (Game game = new Game(true))
             {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Belvevik.Tests.Progression
 {
-    // The rules jobs 37 and 40 rest on, computed by the client, in the shared game (its word list and game settings).
+    // The rules that notifications and settings rest on, computed by the client, in the shared game (its word list and game settings).
     [Collection("Progression")]
     public class RuleTests
     {

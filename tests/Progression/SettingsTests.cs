@@ -10,7 +10,7 @@ using HostProgram = Belvevik.Host.Program;
 
 namespace Belvevik.Tests.Progression
 {
-    // Job 40 (issue 20): the options' audio sliders and the rate dialog a level up brings, in the folder's shared game.
+    // The options' audio sliders and the rate dialog a level up brings, in the folder's shared game.
     [Collection("Progression")]
     public class SettingsTests
     {
@@ -62,7 +62,7 @@ namespace Belvevik.Tests.Progression
         }
     }
 
-    // Job 40 (issue 20): the support and account categories' button rows, in a game of its own (the reset leaves its player).
+    // The support and account categories' button rows, in a game of its own (the reset leaves its player).
     public class SettingsAccountTests
     {
         [Fact]

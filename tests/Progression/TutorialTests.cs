@@ -10,12 +10,12 @@ using Paths = Belvevik.Tests.Settlement.SettlementGame;
 
 namespace Belvevik.Tests.Progression
 {
-    // Job 35 (issues 20, 25, 32): a new player's tutorial, each stage moved on by the server's tutorial_stage as the player does what it asks;
+    // A new player's tutorial, each stage moved on by the server's tutorial_stage as the player does what it asks;
     // at each step its pointer shows the player what to tap.
     public class TutorialTests
     {
         [Fact]
-        public void Job35_ANewPlayersTutorialGoesStageByStageAsThePlayerDoesWhatEachAsksToItsEnd()
+        public void ANewPlayersTutorialGoesStageByStageAsThePlayerDoesWhatEachAsksToItsEnd()
         {
             using (Game game = new Game())
             {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Belvevik.Tests.Requests
 {
-    // Issue 5: KotrContext's chat reconnection: how many attempts it makes and how long the client waits between them.
+    // KotrContext's chat reconnection: how many attempts it makes and how long the client waits between them.
     public class ChatRetryTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Belvevik.Tests.Requests
 {
-    // Issue 5: RequestDispatcher and GSParserRegistry, as KotrContext.SetupGame joins them (KotrInitialiser's parsers and
+    // RequestDispatcher and GSParserRegistry, as KotrContext.SetupGame joins them (KotrInitialiser's parsers and
     // services), running each game server answer through the error, root and keyed parsers and storing or announcing
     // the models by their action.
     public class DispatcherTests

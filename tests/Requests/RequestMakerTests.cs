@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Belvevik.Tests.Requests
 {
-    // Issue 5: RequestMaker, as the accounts service's platform commands use it: the headers of a POST, retries after
+    // RequestMaker, as the accounts service's platform commands use it: the headers of a POST, retries after
     // an error or a timeout, and the check of the answer's http_code, code and msg.
     public class RequestMakerTests
     {

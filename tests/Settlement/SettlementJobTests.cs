@@ -10,7 +10,7 @@ using Resources = Belvevik.Kotr.Model.Resources;
 
 namespace Belvevik.Tests.Settlement
 {
-    // Jobs 4-10 (issue 15) as a player plays them from the start, against the stand-in servers. Each test leaves the
+    // The settlement as a player plays them from the start, against the stand-in servers. Each test leaves the
     // shared game as another could find it (its screens closed), and reads its results as changes from what it saw first.
     [Collection("Settlement")]
     public class SettlementJobTests
@@ -45,7 +45,7 @@ namespace Belvevik.Tests.Settlement
         }
 
         [Fact]
-        public void Job4_TheSettlementShowsThePlayersKingdomDistrictsAndKeepsItsSessionAlive()
+        public void TheSettlementShowsThePlayersKingdomDistrictsAndKeepsItsSessionAlive()
         {
             Assert.Equal(_game.Player.Name, SettlementGame.Text("PlayerInfo/_playerName"));
             Assert.Equal(_game.Player.Level.ToString(), SettlementGame.Text("PlayerInfo/_currentLevelDisplay"));
@@ -71,7 +71,7 @@ namespace Belvevik.Tests.Settlement
         }
 
         [Fact]
-        public void Job5_TappingABuildingOffersItsUpgradeAndBuildStartsIt()
+        public void TappingABuildingOffersItsUpgradeAndBuildStartsIt()
         {
             _game.FreeBuilders();
             int stone = ServerRes("stone");
@@ -98,7 +98,7 @@ namespace Belvevik.Tests.Settlement
         }
 
         [Fact]
-        public void Job6_HarvestingAProducerOrAllOfThemBringsInWhatTheyMade()
+        public void HarvestingAProducerOrAllOfThemBringsInWhatTheyMade()
         {
             _game.Advance(600);
             int food = ServerRes("food");
@@ -129,7 +129,7 @@ namespace Belvevik.Tests.Settlement
         }
 
         [Fact]
-        public void Job7_BurningBuildingsAndFallenWallsAreRepairedFromTheirMarkersAndThePulloutPanel()
+        public void BurningBuildingsAndFallenWallsAreRepairedFromTheirMarkersAndThePulloutPanel()
         {
             // The keep's wall built, a neighbour's won attack sets the keep's and the food district's last buildings burning and drops the wall.
             _game.FreeBuilders();
@@ -253,7 +253,7 @@ namespace Belvevik.Tests.Settlement
         }
 
         [Fact]
-        public void Job8_TheQueueWindowSpeedsUpCollectsAndUnlocksSlots()
+        public void TheQueueWindowSpeedsUpCollectsAndUnlocksSlots()
         {
             _game.FreeBuilders();
             SettlementService settlement = SettlementGame.Service<SettlementService>();
@@ -300,7 +300,7 @@ namespace Belvevik.Tests.Settlement
         }
 
         [Fact]
-        public void Job9_TheMarketTradesResourcesForSilverAndSellsFillsForGold()
+        public void TheMarketTradesResourcesForSilverAndSellsFillsForGold()
         {
             // The civic district's button opens the market on its trade page (mode 0).
             _game.Tap("Settlement/CIVIC/CivicDistrictMenu(Clone)/_button");
@@ -326,7 +326,7 @@ namespace Belvevik.Tests.Settlement
         }
 
         [Fact]
-        public void Job10_TheSigilScreenSavesThePlayersNewSigil()
+        public void TheSigilScreenSavesThePlayersNewSigil()
         {
             // The player's sigil on the HUD opens the sigil creator, showing the sigil the player has (the default one).
             _game.Tap("PlayerSigil");
@@ -359,7 +359,7 @@ namespace Belvevik.Tests.Settlement
         }
 
         [Fact]
-        public void Job23_TheHudShowsAnArmyMarchingOnTheKingdom()
+        public void TheHudShowsAnArmyMarchingOnTheKingdom()
         {
             // A neighbour's army marches on the kingdom (the operator's attack): the HUD's incoming label counts down to it while it
             // marches (within the watchtower's warning time), on its incoming button, whose tap opens the defences.

@@ -8,7 +8,7 @@ using static Belvevik.Tests.Social.Play;
 
 namespace Belvevik.Tests.Social
 {
-    // Job 31: alliances from the HUD's alliances tab: the list, an alliance's members, join, leave, create, accept, reject, kick.
+    // Alliances from the HUD's alliances tab: the list, an alliance's members, join, leave, create, accept, reject, kick.
     [Collection("Social")]
     public class AllianceTests
     {

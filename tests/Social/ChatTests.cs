@@ -14,7 +14,7 @@ using static Belvevik.Tests.Social.Play;
 
 namespace Belvevik.Tests.Social
 {
-    // Job 32: chat. The player's chat (ChatScreen, its mediator, KotrContext's connection, the web socket chat service) against another
+    // Chat. The player's chat (ChatScreen, its mediator, KotrContext's connection, the web socket chat service) against another
     // chat client made of 002's own channels: history on join, no input on the alliance tab out of an alliance, realm and private
     // messages both ways, and a dropped connection retried up to KotrContext's limit, then reconnected by the player.
     [Collection("Social")]

@@ -8,7 +8,7 @@ using static Belvevik.Tests.Social.Play;
 
 namespace Belvevik.Tests.Social
 {
-    // Job 33: leaderboards and tournaments, from the HUD's tournament badge: the tournament's results, then the level and player boards;
+    // Leaderboards and tournaments, from the HUD's tournament badge: the tournament's results, then the level and player boards;
     // the HUD's battle rating after a battle.
     [Collection("Social")]
     public class LeaderboardTests

@@ -11,7 +11,7 @@ using Resources = Belvevik.Kotr.Model.Resources;
 
 namespace Belvevik.Tests.Start
 {
-    // Job 1: the start as the host runs it, against the stand-in servers: a new player through the login tree to the settlement
+    // The start as the host runs it, against the stand-in servers: a new player through the login tree to the settlement
     // (Game), then a second start (a new program on the same device data) that logs in with the saved credentials.
     [Collection("Engine")]
     public class StartTests

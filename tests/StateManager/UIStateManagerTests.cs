@@ -22,7 +22,7 @@ namespace Belvevik.Tests.StateManager
         IEnumerator Done(OnAnimationCompleted callback) { yield return null; callback(this); }
     }
 
-    // Job 44: 006's UI state manager, driven as 007's UIStateManagerPlugin joins it, on the stand-in engine's frames.
+    // 006's UI state manager, driven as 007's UIStateManagerPlugin joins it, on the stand-in engine's frames.
     [Collection("Engine")]
     public class UIStateManagerTests
     {

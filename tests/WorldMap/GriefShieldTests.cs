@@ -12,7 +12,7 @@ namespace Belvevik.Tests.WorldMap
 
         public GriefShieldTests(MapGame game) { _game = game; }
 
-        // Job 24 (grief shield): another player, whose kingdom we looked at on the map (its info known: the popup reads the battle's
+        // Another player, whose kingdom we looked at on the map (its info known: the popup reads the battle's
         // report at once, and a report is listed once its attacker's info is there), takes our keep: the next sync brings the
         // battle, our shield and the grief_shield notification; the notification tree shows the grief shield popup (the attacker,
         // the shield's time left); its report button opens the battle's report; its close button ends the popup and the

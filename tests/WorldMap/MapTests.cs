@@ -15,7 +15,7 @@ namespace Belvevik.Tests.WorldMap
 
         public MapTests(MapGame game) { _game = game; }
 
-        // Job 17: the HUD's world map button opens the map on our realm (static and dynamic grid, paths); a tap on a
+        // The HUD's world map button opens the map on our realm (static and dynamic grid, paths); a tap on a
         // neighbour's kingdom asks for its info and shows its radial menu with its name.
         [Fact]
         public void TheMapOpensOnOurRealmAndATapOnAKingdomShowsItsMenu()
@@ -39,7 +39,7 @@ namespace Belvevik.Tests.WorldMap
         }
     
 
-        // Job 18: the map's pullout panel, its move button, a tap on an empty tile and the gold button (confirmed): the kingdom
+        // The map's pullout panel, its move button, a tap on an empty tile and the gold button (confirmed): the kingdom
         // moves there on the server for its gold, and the client's kingdom is there.
         [Fact]
         public void TheKingdomMovesToATappedEmptyTile()
@@ -61,7 +61,7 @@ namespace Belvevik.Tests.WorldMap
             Assert.True(_game.Run(() => _game.Service<WorldMapService>().GetOurKingdomLocation() == to), "the client's kingdom did not move");
         }
 
-        // Job 22: a tap on a resource tile in range opens its screen with the commander chosen; its attack button sends him to hold
+        // A tap on a resource tile in range opens its screen with the commander chosen; its attack button sends him to hold
         // the tile (conquer_tile); there, the tile's screen offers his return, which calls him home (recall_stationed_squad).
         [Fact]
         public void AResourceTileIsHeldAndLeft()
@@ -87,10 +87,10 @@ namespace Belvevik.Tests.WorldMap
             Assert.True(_game.Run(() => _game.Server(() => (int)_game.Me.Commander(1)["state"] == Player.RETURNING)), "the commander was not called home");
         }
 
-        // Job 23: an NPC's army marches on our kingdom (the operator's attack): the map asks for the battles under way and draws the
+        // An NPC's army marches on our kingdom (the operator's attack): the map asks for the battles under way and draws the
         // incoming army with its marker, and the HUD (past the map's visit: the realm's tower known) shows its incoming button; a
         // tap on the marker opens the army panel with the attacker's commander (commander_breakdown).
-        // Job 17: our own march's marker opens the panel with its target column (the kingdom attacked, its districts).
+        // Our own march's marker opens the panel with its target column (the kingdom attacked, its districts).
         [Fact]
         public void AnIncomingArmyIsDrawnAndItsMarkerShowsTheAttackersCommander()
         {
@@ -121,7 +121,7 @@ namespace Belvevik.Tests.WorldMap
             _game.Server(() => { _game.Me.Recall(ours); return 0; }); // (the commander turns back, for the other tests)
         }
 
-        // Job 19: the kingdom menu's attack segment opens the attack screen; the player picks districts and attacks: the march
+        // The kingdom menu's attack segment opens the attack screen; the player picks districts and attacks: the march
         // starts on the server and the screen closes. Back with a won streak, the screen offers to insure it, and the player does.
         [Fact]
         public void AnAttackOnAKingdomSendsTheCommanderAndItsStreakCanBeInsured()
@@ -151,7 +151,7 @@ namespace Belvevik.Tests.WorldMap
         }
     
 
-        // Job 20: the kingdom menu's scout segment opens the attack screen, whose scout button sends a scout: the silver is paid
+        // The kingdom menu's scout segment opens the attack screen, whose scout button sends a scout: the silver is paid
         // and the screen shows the report, district by district (the keep's with its four resources).
         [Fact]
         public void AScoutShowsTheKingdomsDistricts()
@@ -176,7 +176,7 @@ namespace Belvevik.Tests.WorldMap
         }
     
 
-        // Job 21: a tap on a camp opens the camp attack screen with the commander chosen and its loot ready (the camp's loot_time
+        // A tap on a camp opens the camp attack screen with the commander chosen and its loot ready (the camp's loot_time
         // passed, on the server's clock moved on); its attack button sends him there.
         [Fact]
         public void AnAttackOnACampSendsTheCommanderThere()

@@ -16,8 +16,8 @@ namespace Belvevik.Tests.WorldMap
 
         public ReportTests(MapGame game) { _game = game; }
 
-        // Job 24: a neighbour attacks while we are away (we scouted it from the map before): at the next login the defence report
-        // (job 37) counts the attack and, the keep lost (the neighbour, signed in, won it), shows the attacker (name, level, alliance)
+        // A neighbour attacks while we are away (we scouted it from the map before): at the next login the defence report
+        // counts the attack and, the keep lost (the neighbour, signed in, won it), shows the attacker (name, level, alliance)
         // and our shield's time left; its "view all" opens the reports
         // list (battle results and scout reports loaded at the settlement's start) with the battle and the scout report; a tap on
         // the battle shows its report against that neighbour, a tap on the scout report the scouting screen with its target and
@@ -99,9 +99,9 @@ namespace Belvevik.Tests.WorldMap
             Assert.True(_game.Run(() => !report.gameObject.activeInHierarchy && !popup.gameObject.activeInHierarchy && _game.Model<Kingdom>().ShieldTimeLeft == 0
                 && _game.Server(() => !_game.Me.Notifications.Any(n => J.S(n["attributes"]["battle_id"]) == battle))), "the report or popup stayed, or a notification was not acknowledged");
         }
-        // Job 22 (shrines): a tap on a free shrine near our kingdom opens its screen with the commander chosen; its attack button
+        // A tap on a free shrine near our kingdom opens its screen with the commander chosen; its attack button
         // sends him to take it (conquer_tile); once he holds it, its "view shrines" opens the shrine window listing it among our shrines
-        // and the realm's (get_shrine_tiles). The next realm's shrine (job 17: the map's coordinates panel) is out of range: its tap tells so.
+        // and the realm's (get_shrine_tiles). The next realm's shrine (reached from the map's coordinates panel) is out of range: its tap tells so.
         [Fact]
         public void AShrineIsAttackedAndTheShrineWindowListsTheRealmsShrines()
         {

@@ -12,7 +12,7 @@ namespace Belvevik.Tests.WorldMap
 
         public WatchTowerTests(MapGame game) { _game = game; }
 
-        // Jobs 5 and 23: a tap on our own kingdom shows its menu; its watchtower segment opens the watchtower screen (level and
+        // A tap on our own kingdom shows its menu; its watchtower segment opens the watchtower screen (level and
         // detection range, the next level's cost); its upgrade button starts the tower's next level on the server (start_task), and
         // the screen then shows the upgrade under way.
         [Fact]
