@@ -280,7 +280,7 @@ public class RecruitColumn : MonoBehaviour, IDigitScrollWidget
 		
 		_cost.SetFlags(true, true, false, true, true);
 				
-		// TroopMode is only ever RECRUIT or LOCKED at this point, so this check decides between
+		// TroopMode is only ever RECRUIT or REQUIRES_BUILDING (locked) at this point, so this check decides between
 		// the branch below and the locked branch.
 		if(_troopStateButton.TroopMode != TroopStateButton.Mode.REQUIRES_BUILDING)
 		{
