@@ -110,7 +110,7 @@ public sealed partial class Player
 
     public JsonArray NotificationList()
     {
-        return new JsonArray(Notifications.Select(n => (JsonNode)n.DeepClone()).ToArray());
+        return new JsonArray(Notifications.Select(n => n.DeepClone()).ToArray());
     }
 
     #endregion

@@ -314,7 +314,7 @@ namespace UnityEngine
             get
             {
                 if (_sharedMesh == null) { _sharedMesh = new Mesh(); _ownMesh = true; }
-                else if (!_ownMesh) { _sharedMesh = (Mesh)Instantiate(_sharedMesh); _ownMesh = true; }
+                else if (!_ownMesh) { _sharedMesh = Instantiate(_sharedMesh); _ownMesh = true; }
                 return _sharedMesh;
             }
             set { _sharedMesh = value; _ownMesh = true; }
