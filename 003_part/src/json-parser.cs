@@ -106,14 +106,14 @@ public class JsonNode
                     foreach (JToken j in (_jtoken as JArray))
                         _list.Add(new JsonNode(j));
                 }
-                else if ((_jtoken as JToken) is JObject)
+                else if (_jtoken is JObject)
                 {
                     // For an object, items follow the key order after sorting, not the order of
                     // the source text, so list[k] matches keys[k] once both are built.
                     keys.Sort();
                     foreach (object key in keys)
                     {
-                        _list.Add(new JsonNode(_jtoken[key] as JToken));
+                        _list.Add(new JsonNode(_jtoken[key]));
                     }
                 }
             }

@@ -234,7 +234,7 @@ public class CommanderStatus : MonoBehaviour
             bool canAfford = _resourcesWidget.UpdateCanAfford(data.kingdomResources);
             // totalHealTime is scaled by 1000 here, so it is taken as seconds and the button gets
             // milliseconds.
-            _healButton.SetTimeRemaining(data.totalHealTime * (long)1000);
+            _healButton.SetTimeRemaining(data.totalHealTime * 1000);
             _healButton.SetEnabled(canAfford);
 
             _buyResourcesButton.gameObject.SetActive(!canAfford);

@@ -216,7 +216,7 @@ public class CommanderVisuals : MonoBehaviour, IDigitScrollWidget {
             // Rostered commanders show points in use, while others show the points available at
             // their level. Missing stats count as 0 used.
             _armyPoints.SetData(commanderData.IsRostered ? ArmyPoints.ArmyPointsState.APS_NORMAL : ArmyPoints.ArmyPointsState.APS_INACTIVE,
-                commanderData.CommanderStats != null ? commanderData.CommanderStats.ArmyPointsUsed : 0, (int)commanderData.Level.ArmyPoints, 0);
+                commanderData.CommanderStats != null ? commanderData.CommanderStats.ArmyPointsUsed : 0, commanderData.Level.ArmyPoints, 0);
 
             if (commanderData.IsLocked && commanderData.Spec.AvailablePlatform == CommanderSpec.Platform.CROSS) {
                 _buyCommanderWidget.SetData(commanderData.Spec.Cost, currentResources);

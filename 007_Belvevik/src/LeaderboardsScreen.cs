@@ -105,14 +105,14 @@ public class LeaderboardsScreen : MonoBehaviour, IUIManaged
 
         // All four views are created once and switched by toggling active, so each one keeps its
         // state between tabs.
-        _playerLevelRankingView = Utilities.InstantiatePrefab("PlayerLevelRankingView", _viewHolder, true).GetComponent<PlayerLevelRankingView>() as PlayerLevelRankingView;
-        _alliancesRankingView = Utilities.InstantiatePrefab("AlliancesRankingView", _viewHolder, true).GetComponent<AlliancesRankingView>() as AlliancesRankingView;
+        _playerLevelRankingView = Utilities.InstantiatePrefab("PlayerLevelRankingView", _viewHolder, true).GetComponent<PlayerLevelRankingView>();
+        _alliancesRankingView = Utilities.InstantiatePrefab("AlliancesRankingView", _viewHolder, true).GetComponent<AlliancesRankingView>();
         _alliancesRankingView.onViewMembersPressed += OnViewMembersPressed;
-        _allianceMembersView = Utilities.InstantiatePrefab("AllianceMembersView", _viewHolder, true).GetComponent<AllianceMembersView>() as AllianceMembersView;
-        _tournamentRankingView = Utilities.InstantiatePrefab("TournamentRankingView", _viewHolder, true).GetComponent<TournamentRankingView>() as TournamentRankingView;
+        _allianceMembersView = Utilities.InstantiatePrefab("AllianceMembersView", _viewHolder, true).GetComponent<AllianceMembersView>();
+        _tournamentRankingView = Utilities.InstantiatePrefab("TournamentRankingView", _viewHolder, true).GetComponent<TournamentRankingView>();
         _tournamentRankingView.onViewMembersPressed += OnViewMembersPressed;
 
-        _cacheMediatorManager = gameObject.GetComponent<CachedUIMediatorManager>() as CachedUIMediatorManager;
+        _cacheMediatorManager = gameObject.GetComponent<CachedUIMediatorManager>();
         _cacheMediatorManager.InitWidgetList();
 
         Belvevik.Kotr.Events.Leaderboards.OnChangeViewModeDelegate -= OnChangeViewMode;

@@ -132,7 +132,7 @@ public class RegistrationNGUI : MonoBehaviour {
 		
 	    canSubmit &= CheckUsernameFormat();
 
-		UIToggle terms = ((UIToggle)_terms.transform.parent.parent.gameObject.GetComponent<UIToggle>());
+		UIToggle terms = _terms.transform.parent.parent.gameObject.GetComponent<UIToggle>();
 		canSubmit &= terms.isChecked;
 		
 		bool passwordCanSubmit = _strengthChecker.CheckPasswordsOk(_password.text, _confirmedPassword.text);

@@ -12,7 +12,7 @@ public class TutorialHolder : MonoBehaviour
     private const float MARKER_RADIUS = 40f;             //clear-out circle radius
     private const float TUTORIAL_WINDOW_HALF_HEIGHT = 100f; //half of tutorial_window.png's height
 
-    private const float MARKER_OUTSIDE_RADIUS = (float)MARKER_RADIUS * 2;
+    private const float MARKER_OUTSIDE_RADIUS = MARKER_RADIUS * 2;
 
     //is set on tutorial_window.png and ClickShield.png in the scene
     private const int NOMINAL_WINDOW_HEIGHT = 768;

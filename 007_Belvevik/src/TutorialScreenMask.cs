@@ -199,7 +199,7 @@ public class TutorialScreenMask : MonoBehaviour
         _meshFilter = gameObject.GetComponent<MeshFilter>();
         if (_meshFilter == null)
         {
-            _meshFilter = gameObject.AddComponent<MeshFilter>() as MeshFilter;
+            _meshFilter = gameObject.AddComponent<MeshFilter>();
             _mesh = new Mesh();
             _mesh.name = "ScreenMaskMesh";
             _meshFilter.mesh = _mesh;
@@ -215,7 +215,7 @@ public class TutorialScreenMask : MonoBehaviour
         _meshRenderer = gameObject.GetComponent<MeshRenderer>();
         if (_meshRenderer == null)
         {
-            MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>() as MeshRenderer;
+            MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
                 // A renderer added here needs _vertexColorBlendShader assigned, because the
                 // material is created from it.
                 Material material = new Material(_vertexColorBlendShader);

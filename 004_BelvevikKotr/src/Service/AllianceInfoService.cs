@@ -111,7 +111,7 @@ namespace Belvevik.Kotr.Service
 
 			// The cast assumes the default game server request is a PostRequest; any other type
 			// throws here.
-			PostRequest request = (PostRequest)Dispatcher.GetDefaultGameServerRequest(formattedEndpoint);
+			PostRequest request = Dispatcher.GetDefaultGameServerRequest(formattedEndpoint);
 			
 			// Some endpoints take a name (create)
 			JsonNode body = new JsonNode (JsonNode.Type.OBJECT);

@@ -28,7 +28,7 @@ namespace Belvevik.Kotr.Model.Parse
             // ArmySize keeps its default value when "army_size" is absent.
             if (json.HasField("army_size"))
             {
-                result.ArmySize = (int)json["army_size"].i;
+                result.ArmySize = json["army_size"].i;
             }
             return result;
         }

@@ -34,7 +34,7 @@ namespace Belvevik.Kotr.Model.Parse
             }
 
             JsonNode err = (JsonNode)list[0];
-            error.Code = (int)err["code"].i;
+            error.Code = err["code"].i;
             error.Category = err["type"].str;
             error.Message = err["msg"].str;
 

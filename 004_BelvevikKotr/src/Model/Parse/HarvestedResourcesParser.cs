@@ -22,7 +22,7 @@ namespace Belvevik.Kotr.Model.Parse
 
             foreach ( string key in json.keys ){
 
-                hd.AddHarvestAmount( key, (int)json[key].GetField( "harvest_amount" ).i );
+                hd.AddHarvestAmount( key, json[key].GetField( "harvest_amount" ).i );
             }
 
             return hd;

@@ -64,7 +64,7 @@ namespace Belvevik.Kotr.Model.Parse
 			var jsonNode6 = inputJson.GetField("troop_pool");
 			foreach (string text in jsonNode6.keys)
 			{
-				var jsonNode7 = jsonNode6.GetField(text) as JsonNode;
+				var jsonNode7 = jsonNode6.GetField(text);
 				// Troop pool keys are unit ids as strings and must parse as integers.
 				military.TroopPool.Add(new UnitInfo(int.Parse(text), (int)jsonNode7.GetField("count").n, jsonNode7.GetField("unlocked").b));
 			}

@@ -143,7 +143,7 @@ namespace Belvevik.Kotr.Model.Parse
 
                     if (modNode.type != JsonNode.Type.NULL)
                     {
-                        modifiers.Add( (string)modNode.GetField("mod_id").str, (float)modNode.GetField("value").n);
+                        modifiers.Add( modNode.GetField("mod_id").str, (float)modNode.GetField("value").n);
                     }
 
                 }
@@ -415,8 +415,8 @@ namespace Belvevik.Kotr.Model.Parse
             // Armour is taken from hit_points, and Size and ArmyPoints both read army_points.
             battleStats.Armour = (int)json["hit_points"].n;
             battleStats.RoundedTravelSpeed = (int)weight;
-            battleStats.Carry = (int)json["carrying_capacity"].i;
-            battleStats.Size = (int)json["army_points"].i;
+            battleStats.Carry = json["carrying_capacity"].i;
+            battleStats.Size = json["army_points"].i;
 
             return new UnitSpec
             {
@@ -436,12 +436,12 @@ namespace Belvevik.Kotr.Model.Parse
                 MonsterHunterWeighting = (int)json["monster_hunter_weighting"].n,
 
                 BattleStats = battleStats,
-                ArmyPoints = (int)json["army_points"].i,
-                EquipmentPoints = (int)json["equipment_points"].i,
-                InfantryStrength = (int)json["str_inf"].i,
-                RangedStrength = (int)json["str_ran"].i,
-                CavalryStrength = (int)json["str_cav"].i,
-                MonsterStrength = (int)json["str_mon"].i
+                ArmyPoints = json["army_points"].i,
+                EquipmentPoints = json["equipment_points"].i,
+                InfantryStrength = json["str_inf"].i,
+                RangedStrength = json["str_ran"].i,
+                CavalryStrength = json["str_cav"].i,
+                MonsterStrength = json["str_mon"].i
             };
         }
 

@@ -346,7 +346,7 @@ public class CraftAtlasRenderer : MonoBehaviour
 
       // Item levels start at 1, so this index starts at 0. Level 1 maps to CraftStoneSettings[0].
       int level = config.item.Level - 1;
-      int itemId = (int)config.item.ItemId;
+      int itemId = config.item.ItemId;
       Color32 modColor = Color.black;
       Color color = Color.white;
       if (config.item.Type == ItemType.CRAFTING_STONE) {
@@ -499,7 +499,7 @@ public class CraftAtlasRenderer : MonoBehaviour
       }
       // The clear colour takes the background hue with zero alpha. Uncovered pixels then stay
       // transparent in the atlas.
-      _cam.backgroundColor = new Color32(modColor.r, modColor.g, modColor.b, (byte) 0);
+      _cam.backgroundColor = new Color32(modColor.r, modColor.g, modColor.b, 0);
       if (config != null && config.noBG) {
         _cam.backgroundColor = new Color32(0, 0, 0, 0);
       }
@@ -539,7 +539,7 @@ public class CraftAtlasRenderer : MonoBehaviour
         }
         // The glow colour components are 0..1 floats, so multiplying by the modifier gives 0..255
         // bytes. The glow is black for index 1 and below.
-        color = new Color32((byte)(colorModifier * color.r), (byte)(colorModifier * color.g), (byte)(colorModifier * color.b), (byte) 255);
+        color = new Color32((byte)(colorModifier * color.r), (byte)(colorModifier * color.g), (byte)(colorModifier * color.b), 255);
         GlowSprite.renderer.material.color = color;
         GlowSprite.mesh.triangles = new int[] { 0, 1, 2, 2, 1, 3 };
         baseMod = 32;

@@ -624,7 +624,7 @@ namespace Belvevik.Shared.Utility
 
         public static GameObject InstantiatePrefab(string resourceId, GameObject parent, bool resetTransform = true)
         {
-            GameObject createdGo =  (GameObject)(GameObject.Instantiate(ClientSingleton.Instance.AssetBundleManager.ResourcesLoad(resourceId)) as GameObject);
+            GameObject createdGo =  GameObject.Instantiate(ClientSingleton.Instance.AssetBundleManager.ResourcesLoad(resourceId)) as GameObject;
             createdGo.transform.parent = parent.transform;
 
             if (resetTransform)

@@ -1354,7 +1354,7 @@ namespace Belvevik.Kotr.Services.Tutorial
                 _treeNodes.Add(new SucceedOnceDecoratorBehaviourTreeNode(new ConditionalBehaviourTreeNode<int, int>(this, "tut_recruit_number", ConditionalTreeNodeComparisonType.GREATER_THAN_OR_EQUAL, 5, 1)));
 
                 // Stage 5: Show pointer at the recruit queue button.
-                _treeNodes.Add(new ShowClickMarkerActionBehaviourTreeNode(this, "tut_recruit_recruit_button", (int)1, TutorialArrowPosition.TUTAP_TOP, true, 4));
+                _treeNodes.Add(new ShowClickMarkerActionBehaviourTreeNode(this, "tut_recruit_recruit_button", 1, TutorialArrowPosition.TUTAP_TOP, true, 4));
 
                 // Add the entire node branch.
                 _sequenceStage0.Add(new SequenceBehaviourTreeNode(_treeNodes));

@@ -62,7 +62,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
             clearEvents();
             _manager.SetBlackboardValue("load_error_area", null, DynamicLoadingNGUIMediator.LoadLoginErrorArea.LLEA_LOGIN);
             _manager.SetBlackboardValue("load_error_type", null, Startup.DownloadIssueType.offline);
-            _manager.SetBlackboardValue("load_error_subtype", null, (int)0);
+            _manager.SetBlackboardValue("load_error_subtype", null, 0);
             _manager.SetBlackboardValue("load_error_message", null, error.Message);
             _state = InnerState.completed_failed_dont_retry;
         }
