@@ -101,25 +101,25 @@ public class ChestDetailsScreen : MonoBehaviour
     foreach (ChestItem item in items)
     {
       // Rarity key is zero-padded to four digits, e.g. rarity 3 gives "crafting_mat_rarity_0003".
-      string text = L10NUtils.Localize(string.Format("crafting_mat_rarity_{0:D4}", (object) item.Rarity));
+      string text = L10NUtils.Localize(string.Format("crafting_mat_rarity_{0:D4}", item.Rarity));
       if (item.Type == ItemType.MATERIAL || item.Type == ItemType.CRAFTING_STONE)
       {
         string str1 = Utilities.MaterialRarityTextColor(item.Rarity);
         string str2 = string.Empty;
-        string str3 = string.Format(L10NUtils.Localize("building_panel_district_level"), (object) L10NUtils.LocalizeNumber(item.Level));
+        string str3 = string.Format(L10NUtils.Localize("building_panel_district_level"), L10NUtils.LocalizeNumber(item.Level));
         if (item.Type == ItemType.CRAFTING_STONE)
         {
           // Crafting stones always show the crafting stone name, whatever their ItemId.
-          str2 = L10NUtils.Localize(string.Format("crafting_mat_name_{0:D4}", (object) ChestDetailsScreen.CRAFTING_STONE_ID));
+          str2 = L10NUtils.Localize(string.Format("crafting_mat_name_{0:D4}", ChestDetailsScreen.CRAFTING_STONE_ID));
           // Format argument order differs from display order: count ({3}) is shown right after the
           // name.
-          str = str + str1 + ChestDetailsScreen.BULLET + string.Format("{0} : x{3} ({1} - {2})[-]\n", (object) str2, (object) text, (object) str3, (object) L10NUtils.LocalizeNumber(item.Count));
+          str = str + str1 + ChestDetailsScreen.BULLET + string.Format("{0} : x{3} ({1} - {2})[-]\n", str2, text, str3, L10NUtils.LocalizeNumber(item.Count));
         }
         else
         {
           string str4 = L10NUtils.Localize("chest_material_class");
-          str2 = L10NUtils.Localize(string.Format("crafting_mat_name_{0:D4}", (object) item.ItemId));
-          str = str + str1 + ChestDetailsScreen.BULLET + string.Format("{0} : {1} x{4} ({2} - {3})[-]\n", (object) str4, (object) str2, (object) text, (object) str3, (object) L10NUtils.LocalizeNumber(item.Count));
+          str2 = L10NUtils.Localize(string.Format("crafting_mat_name_{0:D4}", item.ItemId));
+          str = str + str1 + ChestDetailsScreen.BULLET + string.Format("{0} : {1} x{4} ({2} - {3})[-]\n", str4, str2, text, str3, L10NUtils.LocalizeNumber(item.Count));
         }
       }
       else if (item.Type == ItemType.ITEM)
@@ -127,10 +127,10 @@ public class ChestDetailsScreen : MonoBehaviour
         string str5 = L10NUtils.Localize("chest_item_class");
         // Assumes CommanderItemInfo and its Set are populated for commander items.
         string str6 = Utilities.ItemSetTextColor(item.CommanderItemInfo.Set.Id);
-        string str7 = L10NUtils.Localize(string.Format("crafting_item_name_{0:D4}", (object) item.ItemId));
-        string str8 = string.Format(L10NUtils.Localize("building_panel_district_level"), (object) L10NUtils.LocalizeNumber(item.Level));
-        string str9 = L10NUtils.Localize(string.Format("crafting_sets_name_{0:D4}", (object) item.CommanderItemInfo.Set.Id));
-        str = str + str6 + ChestDetailsScreen.BULLET + string.Format("{0} : {1} x{4} ({2} - {3})[-]\n", (object) str5, (object) str7, (object) str9, (object) str8, (object) L10NUtils.LocalizeNumber(item.Count));
+        string str7 = L10NUtils.Localize(string.Format("crafting_item_name_{0:D4}", item.ItemId));
+        string str8 = string.Format(L10NUtils.Localize("building_panel_district_level"), L10NUtils.LocalizeNumber(item.Level));
+        string str9 = L10NUtils.Localize(string.Format("crafting_sets_name_{0:D4}", item.CommanderItemInfo.Set.Id));
+        str = str + str6 + ChestDetailsScreen.BULLET + string.Format("{0} : {1} x{4} ({2} - {3})[-]\n", str5, str7, str9, str8, L10NUtils.LocalizeNumber(item.Count));
       }
       else if (item.Type == ItemType.CHEST)
       {
@@ -138,8 +138,8 @@ public class ChestDetailsScreen : MonoBehaviour
         string str2 = string.IsNullOrEmpty(item.ChestTitle) ? str1 : item.ChestTitle;
         // Accepts the colour with or without a leading '#', since NGUI colour tags take bare hex;
         // a missing colour falls back to grey.
-        string str3 = string.IsNullOrEmpty(item.ChestColor) ? "[bbbbbb]" : string.Format("[{0}]", (object) (item.ChestColor.StartsWith("#") ? item.ChestColor.Substring(1) : item.ChestColor));
-        str = str + str3 + ChestDetailsScreen.BULLET + string.Format("{0} : {1} x{2}[-]\n", (object) str1, (object) str2, (object) L10NUtils.LocalizeNumber(item.Count));
+        string str3 = string.IsNullOrEmpty(item.ChestColor) ? "[bbbbbb]" : string.Format("[{0}]", (item.ChestColor.StartsWith("#") ? item.ChestColor.Substring(1) : item.ChestColor));
+        str = str + str3 + ChestDetailsScreen.BULLET + string.Format("{0} : {1} x{2}[-]\n", str1, str2, L10NUtils.LocalizeNumber(item.Count));
       }
     }
     return str;

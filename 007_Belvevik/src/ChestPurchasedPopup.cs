@@ -47,7 +47,7 @@ public class ChestPurchasedPopup : MonoBehaviour, IUIManaged
     if (!ClientSingleton.Instance.TransitionManager.IsCurrentSceneAdditive())
     {
       Dictionary<string, object> extensionDictionary = new Dictionary<string, object>();
-      extensionDictionary.Add("chestId", (object) this._chestId);
+      extensionDictionary.Add("chestId", this._chestId);
       Belvevik.Kotr.Events.Crafting.TriggerOpenCraftingScreen(CraftingScene.SceneMode.Chests, extensionDictionary);
     }
     else
@@ -67,7 +67,7 @@ public class ChestPurchasedPopup : MonoBehaviour, IUIManaged
   {
     if (args.Length < 4)
     {
-      Belvevik.Lumberjack.Logger.LogUi(LogLevel.WARN, string.Format("ChestPurchasedPopup::InitUIFromCache() not enought args ({0})", (object) args.Length));
+      Belvevik.Lumberjack.Logger.LogUi(LogLevel.WARN, string.Format("ChestPurchasedPopup::InitUIFromCache() not enought args ({0})", args.Length));
     }
     else
     {

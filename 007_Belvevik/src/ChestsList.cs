@@ -68,7 +68,7 @@ public class ChestsList : MediatedUi, IMediatedWidget
     {
       if (this._mediator != null)
         this._hasModelLoadedLiveChests = (this._mediator as Belvevik.Kotr.View.Chests.Mediators.ChestsMediator).UpdateWithStaleChests();
-      yield return (object) new WaitForSeconds(2f);
+      yield return new WaitForSeconds(2f);
     }
   }
 

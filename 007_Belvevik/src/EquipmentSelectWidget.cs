@@ -295,7 +295,7 @@ public partial class EquipmentSelectWidget : MediatedUi, IMediatedWidget
 
         for(int i=0; i<_equipmentRowData.Count; i++)
         {
-            object data = (object)_equipmentRowData[i];
+            object data = _equipmentRowData[i];
             EquipmentButtonRowData dataStruct = (EquipmentButtonRowData)data;
 
             if(dataStruct.weaponData.upgradeable)
@@ -335,7 +335,7 @@ public partial class EquipmentSelectWidget : MediatedUi, IMediatedWidget
     {
         for(int i=0; i<_equipmentRowData.Count; i++)
         {
-            object data = (object)_equipmentRowData[i];
+            object data = _equipmentRowData[i];
             EquipmentButtonRowData dataStruct = (EquipmentButtonRowData)data;
             dataStruct.ResetTint();
             _equipmentRowData[i] = dataStruct;
@@ -467,7 +467,7 @@ public partial class EquipmentSelectWidget : MediatedUi, IMediatedWidget
         // cell at most.
         for (int i = 0; i < _equipmentRowData.Count; i++)
         {
-            object data = (object)_equipmentRowData[i];
+            object data = _equipmentRowData[i];
             EquipmentButtonRowData dataStruct = (EquipmentButtonRowData)data;
 
             if (dataStruct.weaponData.equipment != null && dataStruct.weaponData.equipment.Id == equipmentId)
@@ -536,7 +536,7 @@ public partial class EquipmentSelectWidget : MediatedUi, IMediatedWidget
             
             for (int i = 0; i < _equipmentRowData.Count; i++)
             {
-                object data = (object)_equipmentRowData[i];
+                object data = _equipmentRowData[i];
                 EquipmentButtonRowData dataStruct = (EquipmentButtonRowData)data;
 
                 // Every button is checked against each queue entry; a match sets the button to
@@ -591,7 +591,7 @@ public partial class EquipmentSelectWidget : MediatedUi, IMediatedWidget
         {
             for (int i = 0; i < _equipmentRowData.Count; i++)
             {
-                object data = (object)_equipmentRowData[i];
+                object data = _equipmentRowData[i];
                 EquipmentButtonRowData dataStruct = (EquipmentButtonRowData)data;
 
                 if (dataStruct.Contains(button.Equipment.Id))
@@ -641,7 +641,7 @@ public partial class EquipmentSelectWidget : MediatedUi, IMediatedWidget
     {
         for (int i = 0; i < _equipmentRowData.Count; i++)
         {
-            object data = (object)_equipmentRowData[i];
+            object data = _equipmentRowData[i];
             EquipmentButtonRowData dataStruct = (EquipmentButtonRowData)data;
             dataStruct.RadioSelectButtons(newlySelectedButtonId);
             dataStruct.SetEquipButtons(type, (levelSelected == dataStruct.level));

@@ -556,7 +556,7 @@ namespace Belvevik.Kotr.Services
                     ClientConfig.ClientConfig ccf = (ClientConfig.ClientConfig)obj;
                     _uiModel.UpdateConfig(ccf);
                 };
-                thread.DoWorkAsync((object)clientConfigJsonFile.text);
+                thread.DoWorkAsync(clientConfigJsonFile.text);
             }
             else
             {
