@@ -7,8 +7,7 @@ namespace UnityEngine
     {
         public static ScriptableObject CreateInstance(Type type)
         {
-            ScriptableObject o = (ScriptableObject)Activator.CreateInstance(type, true);
-            return o;
+            return (ScriptableObject)Activator.CreateInstance(type, true);
         }
 
         public static T CreateInstance<T>() where T : ScriptableObject
