@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     internal static class SerializedFields
     {
-        const int MaxDepth = 7;
+        internal const int MaxDepth = 7;
         static readonly Dictionary<Type, FieldInfo[]> s_fields = new Dictionary<Type, FieldInfo[]>();
 
         // The fields Unity would serialize: public or [SerializeField], not static/readonly/const, not [NonSerialized]; base classes included.
@@ -240,7 +240,7 @@ namespace UnityEngine
                 foreach (object item in (IList)value) copy.Add(CopyValue(item, map, depth));
                 return copy;
             }
-            if (depth >= 7) return null;
+            if (depth >= SerializedFields.MaxDepth) return null;
             object o = Activator.CreateInstance(t, true);
             CopyFields(value, o, t, map, depth + 1);
             return o;
