@@ -57,7 +57,7 @@ public class HudCommandersBar : MediatedUi, IUIManaged, IMediatedWidget
 	private GameObject _statusButtonPrefab;
 
 	[SerializeField]
-	private HUDCommanderStatusButton[] _commandersArr = new HUDCommanderStatusButton[6];
+	private HUDCommanderStatusButton[] _commandersArr = new HUDCommanderStatusButton[COMMANDERS_SIZE];
 
 	//Commanders shown
 	[SerializeField]

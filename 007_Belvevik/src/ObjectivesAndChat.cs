@@ -38,13 +38,13 @@ public class ObjectivesAndChat : MonoBehaviour, IUIManaged
 
 	private const int ORIGINAL_SHADOW_PADDING_TOP = 51;
 
-	private int SCREEN_HEIGHT_UNAVAILABLE_MOBILE_CHAT_INPUT = 15;
+	private int SCREEN_HEIGHT_UNAVAILABLE_MOBILE_CHAT_INPUT = ORIGINAL_SCREEN_HEIGHT_UNAVAILABLE_MOBILE_CHAT_INPUT;
 
-	private int SCREEN_HEIGHT_UNAVAILABLE_HIGH_CHAT = 120;
+	private int SCREEN_HEIGHT_UNAVAILABLE_HIGH_CHAT = ORIGINAL_SCREEN_HEIGHT_UNAVAILABLE_HIGH_CHAT;
 
-	private int SCREEN_HEIGHT_UNAVAILABLE_LOW_CHAT = 428;
+	private int SCREEN_HEIGHT_UNAVAILABLE_LOW_CHAT = ORIGINAL_SCREEN_HEIGHT_UNAVAILABLE_LOW_CHAT;
 
-	private int SHADOW_PADDING_TOP = 51;
+	private int SHADOW_PADDING_TOP = ORIGINAL_SHADOW_PADDING_TOP;
 
 	private const int CHAT_SPACE_UNAVAILABLE_IN_WINDOW = 163;
 
@@ -545,8 +545,8 @@ public class ObjectivesAndChat : MonoBehaviour, IUIManaged
 		// From here on, num and num2 include the Y_OFFSET_FOR_CONTENTS lift of 10. The background
 		// heights above were set before this shift, so moving these increments earlier would make
 		// the backgrounds 10 units taller.
-		num2 += 10;
-		num += 10;
+		num2 += Y_OFFSET_FOR_CONTENTS;
+		num += Y_OFFSET_FOR_CONTENTS;
 		_chatHolderPositionExpandTween.to = new Vector3(0f, num);
 		_chatHolderPositionToFullscreenTween.from = new Vector3(0f, num);
 		_chatHolderPositionToFullscreenTween.to = new Vector3(0f, num2);
@@ -557,23 +557,23 @@ public class ObjectivesAndChat : MonoBehaviour, IUIManaged
 		}
 		// The collider center X of 206 is half of BACKGROUND_WIDTH (412). Y is half the height
 		// plus PADDING_FOR_BOX_COL_CENTER (21), so num = 350 gives a center Y of 196.
-		_backgroundColliderCenterExpandTween.to = new Vector3(206f, num / 2 + 21, _backgroundColliderCenterExpandTween.to.z);
-		_backgroundColliderSizeExpandTween.to = new Vector3(412f, num, _backgroundColliderSizeExpandTween.to.z);
-		_backgroundColliderCenterToFullscreenTween.from = new Vector3(206f, num / 2 + 21, _backgroundColliderCenterToFullscreenTween.from.z);
-		_backgroundColliderCenterToFullscreenTween.to = new Vector3(206f, num2 / 2 + 21, _backgroundColliderCenterToFullscreenTween.to.z);
-		_backgroundColliderSizeToFullscreenTween.from = new Vector3(412f, num, _backgroundColliderSizeToFullscreenTween.from.z);
-		_backgroundColliderSizeToFullscreenTween.to = new Vector3(412f, num2, _backgroundColliderSizeToFullscreenTween.to.z);
-		_backgroundColliderCenterFullscreenCloseTween.from = new Vector3(206f, num2 / 2 + 21, _backgroundColliderCenterFullscreenCloseTween.from.z);
-		_backgroundColliderSizeFullscreenCloseTween.from = new Vector3(412f, num2, _backgroundColliderSizeFullscreenCloseTween.from.z);
+		_backgroundColliderCenterExpandTween.to = new Vector3(206f, num / 2 + PADDING_FOR_BOX_COL_CENTER, _backgroundColliderCenterExpandTween.to.z);
+		_backgroundColliderSizeExpandTween.to = new Vector3(BACKGROUND_WIDTH, num, _backgroundColliderSizeExpandTween.to.z);
+		_backgroundColliderCenterToFullscreenTween.from = new Vector3(206f, num / 2 + PADDING_FOR_BOX_COL_CENTER, _backgroundColliderCenterToFullscreenTween.from.z);
+		_backgroundColliderCenterToFullscreenTween.to = new Vector3(206f, num2 / 2 + PADDING_FOR_BOX_COL_CENTER, _backgroundColliderCenterToFullscreenTween.to.z);
+		_backgroundColliderSizeToFullscreenTween.from = new Vector3(BACKGROUND_WIDTH, num, _backgroundColliderSizeToFullscreenTween.from.z);
+		_backgroundColliderSizeToFullscreenTween.to = new Vector3(BACKGROUND_WIDTH, num2, _backgroundColliderSizeToFullscreenTween.to.z);
+		_backgroundColliderCenterFullscreenCloseTween.from = new Vector3(206f, num2 / 2 + PADDING_FOR_BOX_COL_CENTER, _backgroundColliderCenterFullscreenCloseTween.from.z);
+		_backgroundColliderSizeFullscreenCloseTween.from = new Vector3(BACKGROUND_WIDTH, num2, _backgroundColliderSizeFullscreenCloseTween.from.z);
 		if (flag)
 		{
-			_backgroundColliderCenterExpandTween.cachedCollider.center = new Vector3(206f, ((!flag2) ? num : num2) / 2 + 21, _backgroundColliderCenterExpandTween.to.z);
-			_backgroundColliderSizeExpandTween.cachedCollider.size = new Vector3(412f, (!flag2) ? num : num2, _backgroundColliderSizeExpandTween.to.z);
+			_backgroundColliderCenterExpandTween.cachedCollider.center = new Vector3(206f, ((!flag2) ? num : num2) / 2 + PADDING_FOR_BOX_COL_CENTER, _backgroundColliderCenterExpandTween.to.z);
+			_backgroundColliderSizeExpandTween.cachedCollider.size = new Vector3(BACKGROUND_WIDTH, (!flag2) ? num : num2, _backgroundColliderSizeExpandTween.to.z);
 		}
 		// The chat log loses CHAT_SPACE_UNAVAILABLE_IN_WINDOW (163) to the rest of the window.
 		// With num = 350, num4 = 187.
-		int num3 = num2 - 163;
-		int num4 = num - 163;
+		int num3 = num2 - CHAT_SPACE_UNAVAILABLE_IN_WINDOW;
+		int num4 = num - CHAT_SPACE_UNAVAILABLE_IN_WINDOW;
 		_chatLogBackgroundHeightExpandTween.to = num4;
 		_chatLogBackgroundHeightToFullscreenTween.from = num4;
 		_chatLogBackgroundHeightToFullscreenTween.to = num3;
@@ -603,14 +603,14 @@ public class ObjectivesAndChat : MonoBehaviour, IUIManaged
 		_chatLogTouchAreaCenterToFullscreenTween.from = new Vector3(159f, -num4 / 2, _chatLogTouchAreaCenterToFullscreenTween.to.z);
 		_chatLogTouchAreaCenterToFullscreenTween.to = new Vector3(159f, -num3 / 2, _chatLogTouchAreaCenterToFullscreenTween.to.z);
 		_chatLogTouchAreaCenterFullscreenCloseTween.from = new Vector3(0f, -num3 / 2, _chatLogTouchAreaCenterFullscreenCloseTween.from.z);
-		_chatLogTouchAreaSizeExpandTween.to = new Vector3(318f, num4, _chatLogTouchAreaSizeExpandTween.to.z);
-		_chatLogTouchAreaSizeToFullscreenTween.from = new Vector3(318f, num4, _chatLogTouchAreaSizeToFullscreenTween.from.z);
-		_chatLogTouchAreaSizeToFullscreenTween.to = new Vector3(318f, num3, _chatLogTouchAreaSizeToFullscreenTween.to.z);
-		_chatLogTouchAreaSizeFullscreenCloseTween.from = new Vector3(318f, num3, _chatHolderPositionFullscreenCloseTween.to.z);
+		_chatLogTouchAreaSizeExpandTween.to = new Vector3(CHAT_AREA_WIDTH, num4, _chatLogTouchAreaSizeExpandTween.to.z);
+		_chatLogTouchAreaSizeToFullscreenTween.from = new Vector3(CHAT_AREA_WIDTH, num4, _chatLogTouchAreaSizeToFullscreenTween.from.z);
+		_chatLogTouchAreaSizeToFullscreenTween.to = new Vector3(CHAT_AREA_WIDTH, num3, _chatLogTouchAreaSizeToFullscreenTween.to.z);
+		_chatLogTouchAreaSizeFullscreenCloseTween.from = new Vector3(CHAT_AREA_WIDTH, num3, _chatHolderPositionFullscreenCloseTween.to.z);
 		if (flag)
 		{
 			_chatLogTouchAreaCenterExpandTween.cachedCollider.center = new Vector3(159f, (float)(-((!flag2) ? num4 : num3) / 2), _chatLogTouchAreaCenterExpandTween.to.z);
-			_chatLogTouchAreaSizeExpandTween.cachedCollider.size = new Vector3(318f, (!flag2) ? num4 : num3, _chatLogTouchAreaSizeExpandTween.to.z);
+			_chatLogTouchAreaSizeExpandTween.cachedCollider.size = new Vector3(CHAT_AREA_WIDTH, (!flag2) ? num4 : num3, _chatLogTouchAreaSizeExpandTween.to.z);
 		}
 	}
 }
