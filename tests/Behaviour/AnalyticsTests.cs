@@ -18,7 +18,7 @@ namespace Belvevik.Tests.Behaviour
     {
         readonly List<LocalServer.Request> _posts = new List<LocalServer.Request>();
         readonly LocalServer _collector;
-        readonly string _dir = Path.Combine(Path.GetTempPath(), "t007-analytics-" + Guid.NewGuid().ToString("N"));
+        readonly string _dir = Path.Combine(Path.GetTempPath(), "belvevik-analytics-" + Guid.NewGuid().ToString("N"));
         readonly string _dataPath = EngineLoop.PersistentDataPath;
 
         public AnalyticsTests()

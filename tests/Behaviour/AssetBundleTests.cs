@@ -83,7 +83,7 @@ namespace Belvevik.Tests.Behaviour
         {
             // The device's shipped manifest (streaming assets) still lists a bundle that the server's manifest has dropped.
             string dataPath = EngineLoop.PersistentDataPath;
-            EngineLoop.PersistentDataPath = Directory.CreateTempSubdirectory("t007-bundles-").FullName;
+            EngineLoop.PersistentDataPath = Directory.CreateTempSubdirectory("belvevik-bundles-").FullName;
             try
             {
                 Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "Bundles"));
