@@ -101,45 +101,45 @@ public class ChestDetailsScreen : MonoBehaviour
     foreach (ChestItem item in items)
     {
       // Rarity key is zero-padded to four digits, e.g. rarity 3 gives "crafting_mat_rarity_0003".
-      string text = L10NUtils.Localize(string.Format("crafting_mat_rarity_{0:D4}", item.Rarity));
+      string rarityName = L10NUtils.Localize(string.Format("crafting_mat_rarity_{0:D4}", item.Rarity));
       if (item.Type == ItemType.MATERIAL || item.Type == ItemType.CRAFTING_STONE)
       {
-        string str1 = Utilities.MaterialRarityTextColor(item.Rarity);
-        string str2 = string.Empty;
-        string str3 = string.Format(L10NUtils.Localize("building_panel_district_level"), L10NUtils.LocalizeNumber(item.Level));
+        string colorTag = Utilities.MaterialRarityTextColor(item.Rarity);
+        string itemName = string.Empty;
+        string levelText = string.Format(L10NUtils.Localize("building_panel_district_level"), L10NUtils.LocalizeNumber(item.Level));
         if (item.Type == ItemType.CRAFTING_STONE)
         {
           // Crafting stones always show the crafting stone name, whatever their ItemId.
-          str2 = L10NUtils.Localize(string.Format("crafting_mat_name_{0:D4}", ChestDetailsScreen.CRAFTING_STONE_ID));
+          itemName = L10NUtils.Localize(string.Format("crafting_mat_name_{0:D4}", ChestDetailsScreen.CRAFTING_STONE_ID));
           // Format argument order differs from display order: count ({3}) is shown right after the
           // name.
-          str = str + str1 + ChestDetailsScreen.BULLET + string.Format("{0} : x{3} ({1} - {2})[-]\n", str2, text, str3, L10NUtils.LocalizeNumber(item.Count));
+          str = str + colorTag + ChestDetailsScreen.BULLET + string.Format("{0} : x{3} ({1} - {2})[-]\n", itemName, rarityName, levelText, L10NUtils.LocalizeNumber(item.Count));
         }
         else
         {
-          string str4 = L10NUtils.Localize("chest_material_class");
-          str2 = L10NUtils.Localize(string.Format("crafting_mat_name_{0:D4}", item.ItemId));
-          str = str + str1 + ChestDetailsScreen.BULLET + string.Format("{0} : {1} x{4} ({2} - {3})[-]\n", str4, str2, text, str3, L10NUtils.LocalizeNumber(item.Count));
+          string className = L10NUtils.Localize("chest_material_class");
+          itemName = L10NUtils.Localize(string.Format("crafting_mat_name_{0:D4}", item.ItemId));
+          str = str + colorTag + ChestDetailsScreen.BULLET + string.Format("{0} : {1} x{4} ({2} - {3})[-]\n", className, itemName, rarityName, levelText, L10NUtils.LocalizeNumber(item.Count));
         }
       }
       else if (item.Type == ItemType.ITEM)
       {
-        string str5 = L10NUtils.Localize("chest_item_class");
+        string className = L10NUtils.Localize("chest_item_class");
         // Assumes CommanderItemInfo and its Set are populated for commander items.
-        string str6 = Utilities.ItemSetTextColor(item.CommanderItemInfo.Set.Id);
-        string str7 = L10NUtils.Localize(string.Format("crafting_item_name_{0:D4}", item.ItemId));
-        string str8 = string.Format(L10NUtils.Localize("building_panel_district_level"), L10NUtils.LocalizeNumber(item.Level));
-        string str9 = L10NUtils.Localize(string.Format("crafting_sets_name_{0:D4}", item.CommanderItemInfo.Set.Id));
-        str = str + str6 + ChestDetailsScreen.BULLET + string.Format("{0} : {1} x{4} ({2} - {3})[-]\n", str5, str7, str9, str8, L10NUtils.LocalizeNumber(item.Count));
+        string colorTag = Utilities.ItemSetTextColor(item.CommanderItemInfo.Set.Id);
+        string itemName = L10NUtils.Localize(string.Format("crafting_item_name_{0:D4}", item.ItemId));
+        string levelText = string.Format(L10NUtils.Localize("building_panel_district_level"), L10NUtils.LocalizeNumber(item.Level));
+        string setName = L10NUtils.Localize(string.Format("crafting_sets_name_{0:D4}", item.CommanderItemInfo.Set.Id));
+        str = str + colorTag + ChestDetailsScreen.BULLET + string.Format("{0} : {1} x{4} ({2} - {3})[-]\n", className, itemName, setName, levelText, L10NUtils.LocalizeNumber(item.Count));
       }
       else if (item.Type == ItemType.CHEST)
       {
-        string str1 = L10NUtils.Localize("chest_chest_class");
-        string str2 = string.IsNullOrEmpty(item.ChestTitle) ? str1 : item.ChestTitle;
+        string className = L10NUtils.Localize("chest_chest_class");
+        string title = string.IsNullOrEmpty(item.ChestTitle) ? className : item.ChestTitle;
         // Accepts the colour with or without a leading '#', since NGUI colour tags take bare hex;
         // a missing colour falls back to grey.
-        string str3 = string.IsNullOrEmpty(item.ChestColor) ? "[bbbbbb]" : string.Format("[{0}]", (item.ChestColor.StartsWith("#") ? item.ChestColor.Substring(1) : item.ChestColor));
-        str = str + str3 + ChestDetailsScreen.BULLET + string.Format("{0} : {1} x{2}[-]\n", str1, str2, L10NUtils.LocalizeNumber(item.Count));
+        string colorTag = string.IsNullOrEmpty(item.ChestColor) ? "[bbbbbb]" : string.Format("[{0}]", (item.ChestColor.StartsWith("#") ? item.ChestColor.Substring(1) : item.ChestColor));
+        str = str + colorTag + ChestDetailsScreen.BULLET + string.Format("{0} : {1} x{2}[-]\n", className, title, L10NUtils.LocalizeNumber(item.Count));
       }
     }
     return str;
