@@ -83,8 +83,7 @@ namespace Belvevik.Kotr.Model.Parse
 			var jsonNode9 = inputJson.GetField("walls");
 			foreach (string text2 in jsonNode9.keys)
 			{
-				string text3 = text2;
-				military.Walls[text3] = this.ParseWallState(jsonNode9.GetField(text2));
+				military.Walls[text2] = this.ParseWallState(jsonNode9.GetField(text2));
 			}
 			var jsonNode10 = inputJson.GetField("equipment");
 			foreach (string text4 in jsonNode10.keys)
