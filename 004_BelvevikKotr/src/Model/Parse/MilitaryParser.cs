@@ -26,31 +26,31 @@ namespace Belvevik.Kotr.Model.Parse
 		public override GSModel Parse(JsonNode inputJson)
 		{
 			var military = new Military();
-			var list = inputJson.GetField("commanders").list;
-			var jsonNode = inputJson.GetField("kill_streaks");
-			var jsonNode2 = jsonNode.GetField("commander_streaks");
-			var list2 = new List<int>();
+			var commandersJson = inputJson.GetField("commanders").list;
+			var killStreaksJson = inputJson.GetField("kill_streaks");
+			var commanderStreaksJson = killStreaksJson.GetField("commander_streaks");
+			var insuredCommanderIds = new List<int>();
 			// Insured commander ids; non-integer entries are ignored.
-			foreach (JsonNode jsonNode3 in jsonNode.GetField("insurance").list)
+			foreach (JsonNode insuredJson in killStreaksJson.GetField("insurance").list)
 			{
-				if (jsonNode3.type == JsonNode.Type.INTEGER)
+				if (insuredJson.type == JsonNode.Type.INTEGER)
 				{
-					list2.Add(jsonNode3.i);
+					insuredCommanderIds.Add(insuredJson.i);
 				}
 			}
-			foreach (JsonNode jsonNode4 in list)
+			foreach (JsonNode commanderJson in commandersJson)
 			{
-				var commander = this.ParseCommander(jsonNode4);
+				var commander = this.ParseCommander(commanderJson);
 				// Streaks are keyed by the commander id as a string; each commander must have an
 				// entry there.
-				foreach (JsonNode jsonNode5 in jsonNode2.GetField(string.Concat(commander.Id)).list)
+				foreach (JsonNode streakJson in commanderStreaksJson.GetField(string.Concat(commander.Id)).list)
 				{
-					if (jsonNode5.type == JsonNode.Type.STRING)
+					if (streakJson.type == JsonNode.Type.STRING)
 					{
-						commander.KillStreak.Add(jsonNode5.str);
+						commander.KillStreak.Add(streakJson.str);
 					}
 				}
-				if (list2.Contains(commander.Id))
+				if (insuredCommanderIds.Contains(commander.Id))
 				{
 					commander.IsKillStreakInsured = true;
 				}
@@ -61,46 +61,46 @@ namespace Belvevik.Kotr.Model.Parse
 				}
 				military.Commanders.Add(commander);
 			}
-			var jsonNode6 = inputJson.GetField("troop_pool");
-			foreach (string text in jsonNode6.keys)
+			var troopPoolJson = inputJson.GetField("troop_pool");
+			foreach (string unitId in troopPoolJson.keys)
 			{
-				var jsonNode7 = jsonNode6.GetField(text);
+				var unitJson = troopPoolJson.GetField(unitId);
 				// Troop pool keys are unit ids as strings and must parse as integers.
-				military.TroopPool.Add(new UnitInfo(int.Parse(text), (int)jsonNode7.GetField("count").n, jsonNode7.GetField("unlocked").b));
+				military.TroopPool.Add(new UnitInfo(int.Parse(unitId), (int)unitJson.GetField("count").n, unitJson.GetField("unlocked").b));
 			}
 			// Sorting after parsing makes the pool order independent of JSON key order.
 			military.TroopPool.Sort(new UnitComparer());
-			var list3 = inputJson.GetField("commander_roster").list;
-			int num = 0;
-			foreach (JsonNode jsonNode8 in list3)
+			var rosterJson = inputJson.GetField("commander_roster").list;
+			int position = 0;
+			foreach (JsonNode rosterSlotJson in rosterJson)
 			{
 				// A roster slot's position is its index in the server list.
-				military.CommanderRoster.Add(new CommanderRosterSlot(jsonNode8.i, num));
-				num++;
+				military.CommanderRoster.Add(new CommanderRosterSlot(rosterSlotJson.i, position));
+				position++;
 			}
 			// The key is spelled "defences" in the reply.
 			military.Defenses = this.ParseDefenses(inputJson.GetField("defences"));
-			var jsonNode9 = inputJson.GetField("walls");
-			foreach (string text2 in jsonNode9.keys)
+			var wallsJson = inputJson.GetField("walls");
+			foreach (string districtName in wallsJson.keys)
 			{
-				military.Walls[text2] = this.ParseWallState(jsonNode9.GetField(text2));
+				military.Walls[districtName] = this.ParseWallState(wallsJson.GetField(districtName));
 			}
-			var jsonNode10 = inputJson.GetField("equipment");
-			foreach (string text4 in jsonNode10.keys)
+			var equipmentJson = inputJson.GetField("equipment");
+			foreach (string unitId in equipmentJson.keys)
 			{
-				var jsonNode11 = jsonNode10.GetField(text4);
-				int[] array = new int[jsonNode11.list.Count];
-				for (int i = 0; i < jsonNode11.list.Count; i++)
+				var unitEquipmentJson = equipmentJson.GetField(unitId);
+				int[] equipmentIds = new int[unitEquipmentJson.list.Count];
+				for (int i = 0; i < unitEquipmentJson.list.Count; i++)
 				{
-					array[i] = ((JsonNode)jsonNode11.list[i]).i;
+					equipmentIds[i] = ((JsonNode)unitEquipmentJson.list[i]).i;
 				}
-				military.Equipment[text4] = array;
+				military.Equipment[unitId] = equipmentIds;
 			}
-			var jsonNode12 = jsonNode.GetField("insurance_costs");
-			foreach (string text5 in jsonNode12.keys)
+			var insuranceCostsJson = killStreaksJson.GetField("insurance_costs");
+			foreach (string commanderId in insuranceCostsJson.keys)
 			{
 				// Add throws if two keys parse to the same integer, e.g. "1" and "01".
-				military.KillStreakInsuranceCost.Add(int.Parse(text5), jsonNode12.GetField(text5).i);
+				military.KillStreakInsuranceCost.Add(int.Parse(commanderId), insuranceCostsJson.GetField(commanderId).i);
 			}
 			return military;
 		}
