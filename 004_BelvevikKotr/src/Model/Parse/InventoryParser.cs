@@ -25,23 +25,23 @@ namespace Belvevik.Kotr.Model.Parse
 		public override GSModel Parse(JsonNode inputJson)
 		{
 			var playerInventory = new PlayerInventory();
-			foreach (string obj in inputJson["commander_loot_slots"].keys)
+			foreach (string commanderId in inputJson["commander_loot_slots"].keys)
 			{
-				playerInventory.CommanderLootSlots[obj] = this.ParseLootSlots(inputJson["commander_loot_slots"][obj]);
+				playerInventory.CommanderLootSlots[commanderId] = this.ParseLootSlots(inputJson["commander_loot_slots"][commanderId]);
 			}
-			foreach (string obj2 in inputJson["commander_inventories"].keys)
+			foreach (string commanderId in inputJson["commander_inventories"].keys)
 			{
-				playerInventory.CommanderInventories[obj2] = this.ParseCommanderInventory(inputJson["commander_inventories"][obj2]);
+				playerInventory.CommanderInventories[commanderId] = this.ParseCommanderInventory(inputJson["commander_inventories"][commanderId]);
 			}
-			foreach (JsonNode json in inputJson["item_inventories"].list)
+			foreach (JsonNode itemInventoryJson in inputJson["item_inventories"].list)
 			{
-				playerInventory.ItemInventories.Add(this.ParseItemInventory(json));
+				playerInventory.ItemInventories.Add(this.ParseItemInventory(itemInventoryJson));
 			}
-			var jsonNode = inputJson["chests"];
-			foreach (string obj3 in jsonNode.keys)
+			var chestsJson = inputJson["chests"];
+			foreach (string chestUuid in chestsJson.keys)
 			{
-				var json2 = jsonNode[obj3];
-				playerInventory.Chests.Add(this.ParseChest(obj3, json2));
+				var chestJson = chestsJson[chestUuid];
+				playerInventory.Chests.Add(this.ParseChest(chestUuid, chestJson));
 			}
 			return playerInventory;
 		}

@@ -30,31 +30,31 @@ namespace Belvevik.Kotr.Model.Parse
 			MapPoint position = null;
 			if (jsonInput.HasFieldValue("position"))
 			{
-				int num = jsonInput["position"]["x"].i;
-				int num2 = jsonInput["position"]["y"].i;
-				position = new MapPoint(num, num2);
+				int x = jsonInput["position"]["x"].i;
+				int y = jsonInput["position"]["y"].i;
+				position = new MapPoint(x, y);
 			}
-			var list = new List<string>();
+			var shrines = new List<string>();
 			// Non-string entries in "shrines" and "realm_towers" are skipped.
-			foreach (JsonNode jsonNode in jsonInput.GetField("shrines").list)
+			foreach (JsonNode shrineJson in jsonInput.GetField("shrines").list)
 			{
-				if (jsonNode.type == JsonNode.Type.STRING)
+				if (shrineJson.type == JsonNode.Type.STRING)
 				{
-					list.Add(jsonNode.str);
+					shrines.Add(shrineJson.str);
 				}
 			}
-			var list2 = new List<MapPoint>();
-			foreach (JsonNode jsonNode2 in jsonInput.GetField("realm_towers").list)
+			var realmTowers = new List<MapPoint>();
+			foreach (JsonNode towerJson in jsonInput.GetField("realm_towers").list)
 			{
-				if (jsonNode2.type == JsonNode.Type.STRING)
+				if (towerJson.type == JsonNode.Type.STRING)
 				{
 					// Tower positions arrive as "x:y" strings, e.g. "12:40" becomes MapPoint(12,
 					// 40); a missing colon or non-number throws.
-					string[] array = jsonNode2.str.Split(new char[]
+					string[] coordinates = towerJson.str.Split(new char[]
 					{
 						':'
 					});
-					list2.Add(new MapPoint(int.Parse(array[0]), int.Parse(array[1])));
+					realmTowers.Add(new MapPoint(int.Parse(coordinates[0]), int.Parse(coordinates[1])));
 				}
 			}
 			return new KingdomInfo
@@ -65,8 +65,8 @@ namespace Belvevik.Kotr.Model.Parse
 				Sigil = (jsonInput.HasFieldValue("sigil") ? jsonInput["sigil"].str : null),
 				ShieldExpiryServer = KotrContext.Instance.ServerContext.Internals.DateTimeFactory.Parse(jsonInput["shield_expiry"].str),
 				Level = jsonInput["level"].i,
-				Shrines = list,
-				RealmTowers = list2,
+				Shrines = shrines,
+				RealmTowers = realmTowers,
 				Alliance = (jsonInput.HasFieldValue("alliance") ? jsonInput["alliance"].str : null),
 				fetchTime = DateTime.UtcNow,
 				Protected = (jsonInput.HasFieldValue("protected") && jsonInput["protected"].b),
