@@ -241,17 +241,17 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged
 		{
 			// Picks the smallest time-till-attack; e.g. battles at 90000 and 30000 ms show the
 			// 30000 one and make it the click target.
-			long num = long.MaxValue;
+			long earliestTimeTillAttack = long.MaxValue;
 			foreach (BattleImpl battle in battles)
 			{
 				long timeTillAttack = battle.GetTimeTillAttack();
-				if (timeTillAttack < num)
+				if (timeTillAttack < earliestTimeTillAttack)
 				{
-					num = timeTillAttack;
+					earliestTimeTillAttack = timeTillAttack;
 					_earliestBattle = battle;
 				}
 			}
-			_incomingLabel.text = L10NUtils.LocalizeTimeToTwoDegrees(num);
+			_incomingLabel.text = L10NUtils.LocalizeTimeToTwoDegrees(earliestTimeTillAttack);
 		}
 	}
 
@@ -279,15 +279,15 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged
 			if (activeTournaments.Count > 0)
 			{
 				Tournament tournament = activeTournaments[0];
-				string text = (!PlayerPrefs.HasKey(NEW_TOURNAMENT_ID_PLAYER_PREF_KEY)) ? string.Empty : PlayerPrefs.GetString(NEW_TOURNAMENT_ID_PLAYER_PREF_KEY);
-				int num = (!PlayerPrefs.HasKey(NEW_TOURNAMENT_VIEWED_PLAYER_PREF_KEY)) ? 0 : PlayerPrefs.GetInt(NEW_TOURNAMENT_VIEWED_PLAYER_PREF_KEY);
-				bool flag = _prevTournaments != null && _tournaments.HasNewTournament(_prevTournaments);
+				string storedTournamentId = (!PlayerPrefs.HasKey(NEW_TOURNAMENT_ID_PLAYER_PREF_KEY)) ? string.Empty : PlayerPrefs.GetString(NEW_TOURNAMENT_ID_PLAYER_PREF_KEY);
+				int viewed = (!PlayerPrefs.HasKey(NEW_TOURNAMENT_VIEWED_PLAYER_PREF_KEY)) ? 0 : PlayerPrefs.GetInt(NEW_TOURNAMENT_VIEWED_PLAYER_PREF_KEY);
+				bool hasNewTournament = _prevTournaments != null && _tournaments.HasNewTournament(_prevTournaments);
 				// The "new" bubble pulses when the first active tournament's id differs from the
 				// stored one or the server list gained a tournament. A changed id also resets the
 				// viewed flag to 0 so the bubble holds until something sets it back to 1.
-				if (flag || !text.Equals(tournament.Id))
+				if (hasNewTournament || !storedTournamentId.Equals(tournament.Id))
 				{
-					if (!text.Equals(tournament.Id))
+					if (!storedTournamentId.Equals(tournament.Id))
 					{
 						PlayerPrefs.SetString(NEW_TOURNAMENT_ID_PLAYER_PREF_KEY, tournament.Id);
 						PlayerPrefs.SetInt(NEW_TOURNAMENT_VIEWED_PLAYER_PREF_KEY, 0);
@@ -305,7 +305,7 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged
 					tweenScale.pingPongCount = 5;
 					_tournamentLabel.color = Utilities.KOTR_Yellow_Color;
 				}
-				else if (num == 1)
+				else if (viewed == 1)
 				{
 					TweenScale component = _tournamentLabel.gameObject.GetComponent<TweenScale>();
 					if (component != null)
@@ -328,7 +328,7 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged
 				_tournamentImageButton.target.spriteName = string.Format("tournament_badge_{0}", tournament.Icon);
 				// Clears the stored id when that tournament is no longer in the list, so a later
 				// tournament with the same id counts as new again.
-				if (!string.IsNullOrEmpty(text) && !_tournaments.ContainsTournament(text))
+				if (!string.IsNullOrEmpty(storedTournamentId) && !_tournaments.ContainsTournament(storedTournamentId))
 				{
 					PlayerPrefs.SetString(NEW_TOURNAMENT_ID_PLAYER_PREF_KEY, string.Empty);
 					PlayerPrefs.Save();
@@ -352,9 +352,9 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged
 			List<Tournament> activeTournaments = _tournaments.GetActiveTournaments();
 			if (activeTournaments.Count > 0)
 			{
-				int num = (!PlayerPrefs.HasKey(NEW_TOURNAMENT_VIEWED_PLAYER_PREF_KEY)) ? 0 : PlayerPrefs.GetInt(NEW_TOURNAMENT_VIEWED_PLAYER_PREF_KEY);
+				int viewed = (!PlayerPrefs.HasKey(NEW_TOURNAMENT_VIEWED_PLAYER_PREF_KEY)) ? 0 : PlayerPrefs.GetInt(NEW_TOURNAMENT_VIEWED_PLAYER_PREF_KEY);
 				Tournament tournament = activeTournaments[0];
-				if (num == 1)
+				if (viewed == 1)
 				{
 					if (tournament.TimeInfo.RunningMode == TournamentRunningMode.ANNOUNCING)
 					{
@@ -416,15 +416,15 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged
 		// incoming button; any other flag change always rebuilds.
 		if (((_showingGoldOfferChest != _wasShowingGoldOfferChest || _showingIncoming != _wasShowingIncoming) && !_showingShielded) || _showingShielded != _wasShowingShielded || _showingTournament != _wasShowingTournament || _showKing != _wasShowingKing || _showRealmClosing != _wasShowingRealmClosing)
 		{
-			bool flag = _showingIncoming && !_showingShielded;
+			bool showIncoming = _showingIncoming && !_showingShielded;
 			_activeList.Clear();
 			_goldChest.SetActive(_showingGoldOfferChest);
 			_activeList.Add(new DigitWidgetContainer.GameObjectBoolCombo(_goldChest, _showingGoldOfferChest));
 			_activeList.Add(new DigitWidgetContainer.GameObjectBoolCombo(_shieldedButton, _showingShielded));
-			_activeList.Add(new DigitWidgetContainer.GameObjectBoolCombo(_incomingButton, flag));
+			_activeList.Add(new DigitWidgetContainer.GameObjectBoolCombo(_incomingButton, showIncoming));
 			// The padding follows whichever of shield or incoming is visible, and hides when
 			// neither is.
-			_activeList.Add(new DigitWidgetContainer.GameObjectBoolCombo(_shieldIncomingPadding, _showingShielded || flag));
+			_activeList.Add(new DigitWidgetContainer.GameObjectBoolCombo(_shieldIncomingPadding, _showingShielded || showIncoming));
 			_tournamentsButton.SetActive(_showingTournament);
 			_realmKingButton.SetActive(_showKing);
 			_realmClosingButton.SetActive(_showRealmClosing);

@@ -31,29 +31,29 @@ namespace Belvevik.Kotr.Model.Parse
 				var kingdomInfoParser = new KingdomInfoParser();
 				foreach (string key in inputJson["battles_fought"].keys)
 				{
-					var jsonNode = inputJson["battles_fought"][key];
-					loginReport.BattlesFought[key] = kingdomInfoParser.Parse(jsonNode["attacker_info"]);
+					var battleJson = inputJson["battles_fought"][key];
+					loginReport.BattlesFought[key] = kingdomInfoParser.Parse(battleJson["attacker_info"]);
 				}
-				var jsonNode2 = inputJson["district_defense_breakdown"];
-				foreach (string key2 in jsonNode2.keys)
+				var breakdownJson = inputJson["district_defense_breakdown"];
+				foreach (string districtKey in breakdownJson.keys)
 				{
-					loginReport.DistrictDefenseBreakdown[key2] = new DistrictDefenseReport
+					loginReport.DistrictDefenseBreakdown[districtKey] = new DistrictDefenseReport
 					{
-						CommanderId = jsonNode2[key2]["commander_id"].i,
-						XpGained = jsonNode2[key2]["xp_gained"].i,
-						WasAttacked = jsonNode2[key2]["was_attacked"].b
+						CommanderId = breakdownJson[districtKey]["commander_id"].i,
+						XpGained = breakdownJson[districtKey]["xp_gained"].i,
+						WasAttacked = breakdownJson[districtKey]["was_attacked"].b
 					};
 				}
 				// keep_defeat is optional; when absent the keep attacker fields stay unset.
 				if (inputJson.HasField("keep_defeat"))
 				{
-					var jsonNode3 = inputJson["keep_defeat"];
-					loginReport.KeepAttackerId = jsonNode3["attacker_id"].str;
-					loginReport.ShieldExpiry = DateTimeFactory.Parse(jsonNode3["shield_expiry"].str);
-					loginReport.ShieldDuration = jsonNode3["shield_duration"].i;
-					loginReport.KeepAttacker = kingdomInfoParser.Parse(jsonNode3["attacker_info"]);
-					loginReport.KeepAttackerAlliance = jsonNode3["alliance_name"].str;
-					loginReport.KeepDefeatReport = jsonNode3["battle_id"].str;
+					var keepDefeatJson = inputJson["keep_defeat"];
+					loginReport.KeepAttackerId = keepDefeatJson["attacker_id"].str;
+					loginReport.ShieldExpiry = DateTimeFactory.Parse(keepDefeatJson["shield_expiry"].str);
+					loginReport.ShieldDuration = keepDefeatJson["shield_duration"].i;
+					loginReport.KeepAttacker = kingdomInfoParser.Parse(keepDefeatJson["attacker_info"]);
+					loginReport.KeepAttackerAlliance = keepDefeatJson["alliance_name"].str;
+					loginReport.KeepDefeatReport = keepDefeatJson["battle_id"].str;
 				}
 			}
 			return loginReport;
