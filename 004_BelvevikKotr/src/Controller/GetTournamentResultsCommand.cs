@@ -53,26 +53,26 @@ namespace Belvevik.Kotr.Controller
 			{
 				return new GetTournamentResultsResponseEvent(errors);
 			}
-			List<ChestDefinition> list = new List<ChestDefinition>();
+			List<ChestDefinition> chests = new List<ChestDefinition>();
 			// A missing or empty "chests" array gives an empty list, never null, and null entries
 			// are skipped.
 			if (responseData.HasField("chests"))
 			{
-				ArrayList list2 = responseData["chests"].list;
-				if (list2.Count > 0)
+				ArrayList chestsJson = responseData["chests"].list;
+				if (chestsJson.Count > 0)
 				{
-					foreach (JsonNode jsonNode in list2)
+					foreach (JsonNode chestJson in chestsJson)
 					{
-						if (jsonNode.type != JsonNode.Type.NULL)
+						if (chestJson.type != JsonNode.Type.NULL)
 						{
-							list.Add(ChestDefinition.FromJson(jsonNode));
+							chests.Add(ChestDefinition.FromJson(chestJson));
 						}
 					}
 				}
 			}
 			// Config and results come from two sibling nodes under "tournament", and both are
 			// required.
-			return new GetTournamentResultsResponseEvent(Tournament.FromJson(responseData["tournament"]["config"], responseData["tournament"]["results"]), list);
+			return new GetTournamentResultsResponseEvent(Tournament.FromJson(responseData["tournament"]["config"], responseData["tournament"]["results"]), chests);
 		}
 	}
 }

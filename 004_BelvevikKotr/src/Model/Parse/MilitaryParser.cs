@@ -112,10 +112,10 @@ namespace Belvevik.Kotr.Model.Parse
 			commander.Exp = node.GetField("exp").i;
 			commander.Army = this.ParseArmy(node.GetField("army"));
 			commander.State = (CommanderState)node.GetField("state").i;
-			var jsonNode = node.GetField("deployment_data");
-			if (jsonNode.type != JsonNode.Type.NULL)
+			var deploymentJson = node.GetField("deployment_data");
+			if (deploymentJson.type != JsonNode.Type.NULL)
 			{
-				commander.DeploymentData = new DeploymentDataParser().Parse(jsonNode);
+				commander.DeploymentData = new DeploymentDataParser().Parse(deploymentJson);
 			}
 			commander.IsInjured = node.GetField("is_injured").b;
 			commander.IsHealing = node.GetField("is_healing").b;
@@ -164,12 +164,12 @@ namespace Belvevik.Kotr.Model.Parse
 		private Defenses ParseDefenses(JsonNode json)
 		{
 			var defenses = new Defenses();
-			var list = json.GetField("commander_roster").list;
-			int num = 0;
-			foreach (JsonNode jsonNode in list)
+			var rosterJson = json.GetField("commander_roster").list;
+			int position = 0;
+			foreach (JsonNode rosterSlotJson in rosterJson)
 			{
-				defenses.CommanderRoster.Add(new CommanderRosterSlot(jsonNode.i, num));
-				num++;
+				defenses.CommanderRoster.Add(new CommanderRosterSlot(rosterSlotJson.i, position));
+				position++;
 			}
 			return defenses;
 		}
@@ -181,23 +181,23 @@ namespace Belvevik.Kotr.Model.Parse
 		{
 			var army = new Army();
 			army.Name = json.GetField("name").str;
-			var list = json.GetField("troops").list;
-			foreach (JsonNode jsonNode in list)
+			var troopsJson = json.GetField("troops").list;
+			foreach (JsonNode troopJson in troopsJson)
 			{
-				if (jsonNode.type != JsonNode.Type.NULL)
+				if (troopJson.type != JsonNode.Type.NULL)
 				{
-					army.TroopSlots.Add(this.ParseUnitSlot(jsonNode));
+					army.TroopSlots.Add(this.ParseUnitSlot(troopJson));
 				}
 			}
-			int num = 0;
+			int totalTroops = 0;
 			foreach (var unitSlot in army.TroopSlots)
 			{
 				if (unitSlot.Count > 0)
 				{
-					num += unitSlot.Count;
+					totalTroops += unitSlot.Count;
 				}
 			}
-			army.TotalTroops = num;
+			army.TotalTroops = totalTroops;
 			return army;
 		}
 
