@@ -226,8 +226,8 @@ public class CraftItemPanel : MonoBehaviour
 	private void CraftPressed(GameObject go)
 	{
 		// No stone means stone level 0 for the success chance.
-		int num = ((_selectedStone != null) ? _selectedStone.Item.Level : 0);
-		GameObject ui = ClientSingleton.Instance.UIStateManager.InstantiateUI("CreateItemScreen", _recipe.Item.ItemId, _selectedLevel, (_selectedStone != null) ? _selectedStone.Item.Level : 0, _recipe.GetSuccessChance(_selectedLevel, num), _recipe.Item);
+		int stoneLevel = ((_selectedStone != null) ? _selectedStone.Item.Level : 0);
+		GameObject ui = ClientSingleton.Instance.UIStateManager.InstantiateUI("CreateItemScreen", _recipe.Item.ItemId, _selectedLevel, (_selectedStone != null) ? _selectedStone.Item.Level : 0, _recipe.GetSuccessChance(_selectedLevel, stoneLevel), _recipe.Item);
 		// The stone is cleared before leaving so the next visit starts with no stone picked.
 		RemoveCraftingStone();
 		// Hides whichever panel is on top of the UI stack before showing the create screen.
@@ -255,8 +255,8 @@ public class CraftItemPanel : MonoBehaviour
 	{
 		// Button position maps to level: index 0 is level 1, so the radio list must be ordered by
 		// level.
-		int num = _radioButtons.IndexOf(button);
-		_selectedLevel = num + 1;
+		int buttonIndex = _radioButtons.IndexOf(button);
+		_selectedLevel = buttonIndex + 1;
 		CraftingService service = KotrContext.Instance.ServerContext.Api.Services.GetService<CraftingService>();
 		// The recipe is re-fetched per level because costs, materials and craftability depend on
 		// it.
@@ -276,7 +276,7 @@ public class CraftItemPanel : MonoBehaviour
 		}
 		for (int i = 0; i < _radioButtons.Count; i++)
 		{
-			_radioButtons[i].IsSelected = i == num;
+			_radioButtons[i].IsSelected = i == buttonIndex;
 		}
 		UpdateCraftability();
 		// Called after UpdateCraftability so the detail view reflects the new level.
@@ -313,7 +313,7 @@ public class CraftItemPanel : MonoBehaviour
 	{
 		// The list is built before the null check; a null recipe leaves the mode and visibility
 		// untouched.
-		List<DigitWidgetContainer.GameObjectBoolCombo> list = new List<DigitWidgetContainer.GameObjectBoolCombo>();
+		List<DigitWidgetContainer.GameObjectBoolCombo> widgets = new List<DigitWidgetContainer.GameObjectBoolCombo>();
 		if (_recipe == null)
 		{
 			return;
@@ -322,14 +322,14 @@ public class CraftItemPanel : MonoBehaviour
 		// Craftability is shown with the passed mode, not _mode, since _mode is only updated at
 		// the end.
 		_craftGroup.UpdateCraftability(craftability, mode != CraftItemPanelMode.PickCraftStone);
-		list.Add(new DigitWidgetContainer.GameObjectBoolCombo(_titleGroup, true));
-		list.Add(new DigitWidgetContainer.GameObjectBoolCombo(_tabButtonGroup, mode != CraftItemPanelMode.PickCraftStone));
-		list.Add(new DigitWidgetContainer.GameObjectBoolCombo(_itemDetailsGroup.gameObject, mode == CraftItemPanelMode.ItemDetails || mode == CraftItemPanelMode.Research));
-		list.Add(new DigitWidgetContainer.GameObjectBoolCombo(_materialInfoGroup.gameObject, mode == CraftItemPanelMode.MaterialInfo || mode == CraftItemPanelMode.MaterialInfoResearch));
-		list.Add(new DigitWidgetContainer.GameObjectBoolCombo(_craftingStoneRows.gameObject, mode == CraftItemPanelMode.PickCraftStone));
-		list.Add(new DigitWidgetContainer.GameObjectBoolCombo(_recipeRow.gameObject, true));
-		list.Add(new DigitWidgetContainer.GameObjectBoolCombo(_craftGroup.gameObject, mode != CraftItemPanelMode.Research && mode != CraftItemPanelMode.MaterialInfoResearch));
-		list.Add(new DigitWidgetContainer.GameObjectBoolCombo(_researchItemGroup.gameObject, mode == CraftItemPanelMode.Research || mode == CraftItemPanelMode.MaterialInfoResearch));
+		widgets.Add(new DigitWidgetContainer.GameObjectBoolCombo(_titleGroup, true));
+		widgets.Add(new DigitWidgetContainer.GameObjectBoolCombo(_tabButtonGroup, mode != CraftItemPanelMode.PickCraftStone));
+		widgets.Add(new DigitWidgetContainer.GameObjectBoolCombo(_itemDetailsGroup.gameObject, mode == CraftItemPanelMode.ItemDetails || mode == CraftItemPanelMode.Research));
+		widgets.Add(new DigitWidgetContainer.GameObjectBoolCombo(_materialInfoGroup.gameObject, mode == CraftItemPanelMode.MaterialInfo || mode == CraftItemPanelMode.MaterialInfoResearch));
+		widgets.Add(new DigitWidgetContainer.GameObjectBoolCombo(_craftingStoneRows.gameObject, mode == CraftItemPanelMode.PickCraftStone));
+		widgets.Add(new DigitWidgetContainer.GameObjectBoolCombo(_recipeRow.gameObject, true));
+		widgets.Add(new DigitWidgetContainer.GameObjectBoolCombo(_craftGroup.gameObject, mode != CraftItemPanelMode.Research && mode != CraftItemPanelMode.MaterialInfoResearch));
+		widgets.Add(new DigitWidgetContainer.GameObjectBoolCombo(_researchItemGroup.gameObject, mode == CraftItemPanelMode.Research || mode == CraftItemPanelMode.MaterialInfoResearch));
 		// Modes that hide material info drop the selected material so a later click on it counts
 		// as a new pick.
 		switch (mode)
@@ -344,7 +344,7 @@ public class CraftItemPanel : MonoBehaviour
 			_currentSelectedMat = null;
 			break;
 		}
-		_column.SetWidgetsActive(list, false);
+		_column.SetWidgetsActive(widgets, false);
 		_mode = mode;
 	}
 
@@ -374,11 +374,11 @@ public class CraftItemPanel : MonoBehaviour
 		_selectedLevel = 1;
 		// Scans from the top level down; with no level available it stays at 1. For availability
 		// [true, true, false] the result is 2.
-		for (int num = recipe.ItemLevelAvailability.Count; num > 0; num--)
+		for (int level = recipe.ItemLevelAvailability.Count; level > 0; level--)
 		{
-			if (recipe.ItemLevelAvailability[num - 1])
+			if (recipe.ItemLevelAvailability[level - 1])
 			{
-				_selectedLevel = num;
+				_selectedLevel = level;
 				break;
 			}
 		}
