@@ -126,7 +126,7 @@ public class CraftItemsScreen : MediatedUi, IMediatedWidget
 		_shownItemsDisplay.text = $"{availableRecipes} / {totalRecipes}";
 		_displayData.Clear();
 		// True only on the first fill, which forces a full panel setup below.
-		bool flag = _previouslySelectedRecipe < 0;
+		bool firstFill = _previouslySelectedRecipe < 0;
 		// An out-of-range selection, e.g. after a filter shrinks the list, falls back to the first
 		// recipe.
 		if (_previouslySelectedRecipe < 0 || _previouslySelectedRecipe >= recipes.Count)
@@ -150,7 +150,7 @@ public class CraftItemsScreen : MediatedUi, IMediatedWidget
 		if (_craftItemPanel != null && recipes.Count > 0 && _previouslySelectedRecipe >= 0 && _previouslySelectedRecipe <= recipes.Count - 1)
 		{
 			Recipe recipe = recipes[_previouslySelectedRecipe];
-			if (flag || forceModeRefresh)
+			if (firstFill || forceModeRefresh)
 			{
 				SetupCraftItemPanel(recipe);
 				return;
@@ -167,13 +167,13 @@ public class CraftItemsScreen : MediatedUi, IMediatedWidget
 
 	public void SetupCraftItemPanel(Recipe recipe)
 	{
-		bool flag = false;
+		bool isNewItem = false;
 		// recipe.Item is read in this condition and below, so a null recipe is not handled.
 		if (recipe == null || recipe.Item.ItemId != _lastSelectedRecipeItemId)
 		{
-			flag = true;
+			isNewItem = true;
 		}
-		if (flag)
+		if (isNewItem)
 		{
 			// Only a different item resets the level to its highest available one and clears the
 			// stone; the same item keeps both.
@@ -186,7 +186,7 @@ public class CraftItemsScreen : MediatedUi, IMediatedWidget
 		bool researchQueueFull = count >= numResearchers;
 		_lastSelectedRecipeItemId = recipe.Item.ItemId;
 		_craftItemPanel.SetData(recipe, currentResources, researchQueueFull);
-		if (flag)
+		if (isNewItem)
 		{
 			_craftItemPanel.RemoveCraftingStone();
 		}
@@ -266,7 +266,7 @@ public class CraftItemsScreen : MediatedUi, IMediatedWidget
 			_smithLevel.SetData(CraftingService.Blacksmith.Level, CraftingService.GetBlackSmithLevelProgress(), CraftingService.GetBlackSmithXP(), CraftingService.GetBlackSmithNextLevelXP());
 		}
 		RecipeFilter.TypeFilter type = RecipeFilter.TypeFilter.ALL;
-		bool flag = false;
+		bool reapplyFilter = false;
 		if (_lastFilterType != CraftFilterWidget.ListType.ALL)
 		{
 			if (_lastFilterType == CraftFilterWidget.ListType.ITEM)
@@ -278,11 +278,11 @@ public class CraftItemsScreen : MediatedUi, IMediatedWidget
 				type = RecipeFilter.TypeFilter.ITEM_SET;
 			}
 			// A filter id of -1 means no stored filter, so only the unfiltered fetch runs.
-			flag = _lastFilterId != -1;
+			reapplyFilter = _lastFilterId != -1;
 		}
 		_currentFilter = new RecipeFilter(type);
 		(_mediator as CraftItemsScreenMediator).GetRecipes(_currentFilter, false);
-		if (flag)
+		if (reapplyFilter)
 		{
 			// Reapplies the last ITEM or SET filter, which fetches again, this time filtered and
 			// with a forced mode refresh.

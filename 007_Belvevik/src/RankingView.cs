@@ -360,7 +360,7 @@ public abstract class RankingView : MediatedUi, IMediatedWidget
 			return -1;
 		}
 		int result = -1;
-		int num = 0;
+		int index = 0;
 		using (List<object>.Enumerator enumerator = data.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
@@ -368,10 +368,10 @@ public abstract class RankingView : MediatedUi, IMediatedWidget
 				// Matches on rowId, not user id, and returns the first match; -1 when not found.
 				if (((LeaderboardRowData)enumerator.Current).rowId.Equals(rowId))
 				{
-					result = num;
+					result = index;
 					break;
 				}
-				num++;
+				index++;
 			}
 		}
 		return result;
