@@ -206,17 +206,17 @@ public class ModifySlotWidget : MediatedUi
 	{
 		if (_reserveTroops != null && _reserveTroops.Count > 0)
 		{
-			int num = 0;
+			int count = 0;
 			UnitInfo unitInfo = _reserveTroops.Find((UnitInfo obj) => obj.Id == unitId);
 			if (unitInfo != null)
 			{
-				num = unitInfo.Count;
+				count = unitInfo.Count;
 			}
 			if (unitId == _setupUnitId)
 			{
-				num += _setupTroopCount;
+				count += _setupTroopCount;
 			}
-			return Mathf.Max(0, num);
+			return Mathf.Max(0, count);
 		}
 		return 0;
 	}
@@ -451,14 +451,14 @@ public class ModifySlotWidget : MediatedUi
 
 	private void ClampDiff(ref Vector3 diff)
 	{
-		float num = 10f;
-		if (diff.x > num)
+		float limit = 10f;
+		if (diff.x > limit)
 		{
-			diff.x = num;
+			diff.x = limit;
 		}
-		if (diff.x < 0f - num)
+		if (diff.x < 0f - limit)
 		{
-			diff.x = 0f - num;
+			diff.x = 0f - limit;
 		}
 	}
 
@@ -553,15 +553,15 @@ public class ModifySlotWidget : MediatedUi
 		}
 		ChangeTroopTypeIcon(MilitaryService.GetUnitSpec(unitId).EnumType);
 		// Unit id 0 uses a very large point cost, so every count below works out to 0.
-		int num = (unitId != 0) ? MilitaryService.GetUnitSpec(unitId).ArmyPoints : 1000000;
+		int pointsPerUnit = (unitId != 0) ? MilitaryService.GetUnitSpec(unitId).ArmyPoints : 1000000;
 		int reserveCount = GetReserveCount(unitId);
 		// The maximum is capped by the points available for the slot and by the reserve. For
 		// example, 100 points at 8 points per unit with a reserve of 20 gives min(12, 20) = 12.
-		int num2 = Mathf.Min(GetArmySizeAvailable() / num, reserveCount);
+		int maxCount = Mathf.Min(GetArmySizeAvailable() / pointsPerUnit, reserveCount);
 		// The previous unit's point usage is turned into a starting count for the new unit, so
 		// switching units keeps roughly the same share of the slot.
-		int num3 = _lastUnitArmySize / num;
-		num3 = Mathf.Min(num3, num2);
+		int count = _lastUnitArmySize / pointsPerUnit;
+		count = Mathf.Min(count, maxCount);
 		_strongVs.SetTroopData(unitId);
 		_statsInfo.SetAllTroops(MilitaryService.GetUnitSpec(unitId).BattleStats);
 		CommanderLevel requiredLevel = CommanderService.GetRequiredLevelToCommandTroop(unitId);
@@ -573,33 +573,33 @@ public class ModifySlotWidget : MediatedUi
 		{
 			_infoLabel.text = string.Format(L10NUtils.Localize("modify_slot_commander_error"), id);
 			_infoLabel.color = Belvevik.Shared.Utility.Utilities.KOTR_Red_Color;
-			num3 = 0;
-			num2 = 0;
+			count = 0;
+			maxCount = 0;
 		}
-		else if (num > GetArmySizeAvailable())
+		else if (pointsPerUnit > GetArmySizeAvailable())
 		{
 			_infoLabel.text = L10NUtils.Localize("modify_slot_room_error");
 			_infoLabel.color = Belvevik.Shared.Utility.Utilities.KOTR_Red_Color;
-			num3 = 0;
-			num2 = 0;
+			count = 0;
+			maxCount = 0;
 		}
 		else
 		{
 			_infoLabel.text = L10NUtils.Localize("modify_slot_add_troop_to_slot");
 			_infoLabel.color = Color.white;
 		}
-		if (num3 > 0)
+		if (count > 0)
 		{
-			_lastUnitArmySize = num * num3;
+			_lastUnitArmySize = pointsPerUnit * count;
 		}
-		_numberInput.Setup(num3, num2, num2);
+		_numberInput.Setup(count, maxCount, maxCount);
 		_numberInput.EnableInteraction(true);
-		_curTroopCount = num3;
+		_curTroopCount = count;
 		SetReserveLabel(unitId);
-		SlotHasChanged = (unitId != _setupUnitId || num3 != _setupTroopCount);
+		SlotHasChanged = (unitId != _setupUnitId || count != _setupTroopCount);
 		if (OnValueChangedCallback != null)
 		{
-			OnValueChangedCallback(_setupSlotIdx, GetUnitId(CurrentUnitIdIndex), num3);
+			OnValueChangedCallback(_setupSlotIdx, GetUnitId(CurrentUnitIdIndex), count);
 		}
 	}
 }
