@@ -12,13 +12,13 @@ using HostProgram = Belvevik.Host.Program;
 
 namespace Belvevik.Tests.Behaviour
 {
-    // Job 47: events tracked through CymetecPlatform are batched by AnalyticsService and posted to the collector that the
+    // Events tracked through CymetecPlatform are batched by AnalyticsService and posted to the collector that the
     // platform config's TitanUrl names (here a local receiver in place of the stand-in collector), after the device registers there.
     public class AnalyticsTests : IDisposable
     {
         readonly List<LocalServer.Request> _posts = new List<LocalServer.Request>();
         readonly LocalServer _collector;
-        readonly string _dir = Path.Combine(Path.GetTempPath(), "t007-analytics-" + Guid.NewGuid().ToString("N"));
+        readonly string _dir = Path.Combine(Path.GetTempPath(), "belvevik-analytics-" + Guid.NewGuid().ToString("N"));
         readonly string _dataPath = EngineLoop.PersistentDataPath;
 
         public AnalyticsTests()

@@ -8,7 +8,7 @@ using AssetLoader = Belvevik.AssetBundleManager.AssetBundleManager;
 
 namespace Belvevik.Tests.Behaviour
 {
-    // Job 46: the asset bundle manager as the login joins it: the manifest fetched from the asset server, the manager made
+    // The asset bundle manager as the login joins it: the manifest fetched from the asset server, the manager made
     // from it as ClientSingleton.SetupAssetManager makes it on a device, the bundles it lists downloaded (the stand-in
     // engine's bundle format), then loaded from and unloaded.
     public class AssetBundleTests
@@ -83,7 +83,7 @@ namespace Belvevik.Tests.Behaviour
         {
             // The device's shipped manifest (streaming assets) still lists a bundle that the server's manifest has dropped.
             string dataPath = EngineLoop.PersistentDataPath;
-            EngineLoop.PersistentDataPath = Directory.CreateTempSubdirectory("t007-bundles-").FullName;
+            EngineLoop.PersistentDataPath = Directory.CreateTempSubdirectory("belvevik-bundles-").FullName;
             try
             {
                 Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "Bundles"));
