@@ -16,7 +16,7 @@ namespace Belvevik.Tests.Progression
         public EventTests(ProgressionGame game) { _game = game; }
 
         [Fact]
-        public void WithTheEventConnectionDownTheGameSyncsWithTheServerEveryTenSeconds()
+        public void Job37_WithTheEventConnectionDownTheGameSyncsWithTheServerEveryTenSeconds()
         {
             // The state ChatScreen's debug status shows, and the short poll the service's tick set on the game service.
             Assert.Equal(ServiceState.SyncOnly, ProgressionGame.Service<GameEventService>().GetState());

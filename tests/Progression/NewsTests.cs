@@ -10,7 +10,7 @@ namespace Belvevik.Tests.Progression
     public class NewsTests
     {
         [Fact]
-        public void TheWelcomeNewsListTheLiveOpsMessagesAndTappingOneShowsIt()
+        public void Job38_TheWelcomeNewsListTheLiveOpsMessagesAndTappingOneShowsIt()
         {
             using (Game game = new Game(true))
             {

@@ -21,7 +21,7 @@ namespace Belvevik.Tests.Progression
         int ServerRes(string name) { lock (_game.World.Lock) return _game.Player.Res(name); }
 
         [Fact]
-        public void AQuestIsCompletedByBuildingWhatItNamesAndCollectClaimsItsReward()
+        public void Job34_AQuestIsCompletedByBuildingWhatItNamesAndCollectClaimsItsReward()
         {
             // The quests screen shows the new kingdom's quest (build the keep) underway: nothing to collect yet.
             QuestsScreen screen = OpenQuests();
@@ -67,7 +67,7 @@ namespace Belvevik.Tests.Progression
         int ServerNotifications() { lock (_game.World.Lock) return _game.Player.Notifications.Count; }
 
         [Fact]
-        public void TheSyncsNotificationsArePoppedByTheSettlementsTreeAndAcknowledged()
+        public void Job37_TheSyncsNotificationsArePoppedByTheSettlementsTreeAndAcknowledged()
         {
             // The new kingdom's welcome came with the start's player state: the settlement's notification tree took it and acknowledged it.
             _game.Await(() => ServerNotifications() == 0, "the welcome acknowledged");
@@ -97,7 +97,7 @@ namespace Belvevik.Tests.Progression
         List<string> ServerTopics() { lock (_game.World.Lock) return _game.World.Accounts.Values.First(a => a.Id == _game.Player.Id).Topics.ToList(); }
 
         [Fact]
-        public void ThePushNotificationsCheckboxUnsubscribesAndSubscribesTheDefaultTopic()
+        public void Job39_ThePushNotificationsCheckboxUnsubscribesAndSubscribesTheDefaultTopic()
         {
             // The start subscribed the device to the default topic (the preference is on by default).
             _game.Await(() => ServerTopics().Count == 1, "the default topic subscribed");
@@ -115,7 +115,7 @@ namespace Belvevik.Tests.Progression
         }
 
         [Fact]
-        public void ChangeNameInTheOptionsRenamesThePlayersKingdom()
+        public void Job40_ChangeNameInTheOptionsRenamesThePlayersKingdom()
         {
             OptionsPanel options = OpenOptions("options_account");
             InputAlert dialog = null;

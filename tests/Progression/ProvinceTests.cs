@@ -11,7 +11,7 @@ namespace Belvevik.Tests.Progression
     public class ProvinceTests
     {
         [Fact]
-        public void AProvinceUpShowsTheLevelUpToProvinceScreenAndItsButtonRunsTheMoveThroughToTheWorldMap()
+        public void Job36_AProvinceUpShowsTheLevelUpToProvinceScreenAndItsButtonRunsTheMoveThroughToTheWorldMap()
         {
             using (Game game = new Game(true))
             {

@@ -15,7 +15,7 @@ namespace Belvevik.Tests.Progression
     public class TutorialTests
     {
         [Fact]
-        public void ANewPlayersTutorialGoesStageByStageAsThePlayerDoesWhatEachAsksToItsEnd()
+        public void Job35_ANewPlayersTutorialGoesStageByStageAsThePlayerDoesWhatEachAsksToItsEnd()
         {
             using (Game game = new Game())
             {

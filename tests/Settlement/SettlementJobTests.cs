@@ -45,7 +45,7 @@ namespace Belvevik.Tests.Settlement
         }
 
         [Fact]
-        public void TheSettlementShowsThePlayersKingdomDistrictsAndKeepsItsSessionAlive()
+        public void Job4_TheSettlementShowsThePlayersKingdomDistrictsAndKeepsItsSessionAlive()
         {
             Assert.Equal(_game.Player.Name, SettlementGame.Text("PlayerInfo/_playerName"));
             Assert.Equal(_game.Player.Level.ToString(), SettlementGame.Text("PlayerInfo/_currentLevelDisplay"));
@@ -71,7 +71,7 @@ namespace Belvevik.Tests.Settlement
         }
 
         [Fact]
-        public void TappingABuildingOffersItsUpgradeAndBuildStartsIt()
+        public void Job5_TappingABuildingOffersItsUpgradeAndBuildStartsIt()
         {
             _game.FreeBuilders();
             int stone = ServerRes("stone");
@@ -98,7 +98,7 @@ namespace Belvevik.Tests.Settlement
         }
 
         [Fact]
-        public void HarvestingAProducerOrAllOfThemBringsInWhatTheyMade()
+        public void Job6_HarvestingAProducerOrAllOfThemBringsInWhatTheyMade()
         {
             _game.Advance(600);
             int food = ServerRes("food");
@@ -129,7 +129,7 @@ namespace Belvevik.Tests.Settlement
         }
 
         [Fact]
-        public void BurningBuildingsAndFallenWallsAreRepairedFromTheirMarkersAndThePulloutPanel()
+        public void Job7_BurningBuildingsAndFallenWallsAreRepairedFromTheirMarkersAndThePulloutPanel()
         {
             // The keep's wall built, a neighbour's won attack sets the keep's and the food district's last buildings burning and drops the wall.
             _game.FreeBuilders();
@@ -253,7 +253,7 @@ namespace Belvevik.Tests.Settlement
         }
 
         [Fact]
-        public void TheQueueWindowSpeedsUpCollectsAndUnlocksSlots()
+        public void Job8_TheQueueWindowSpeedsUpCollectsAndUnlocksSlots()
         {
             _game.FreeBuilders();
             SettlementService settlement = SettlementGame.Service<SettlementService>();
@@ -300,7 +300,7 @@ namespace Belvevik.Tests.Settlement
         }
 
         [Fact]
-        public void TheMarketTradesResourcesForSilverAndSellsFillsForGold()
+        public void Job9_TheMarketTradesResourcesForSilverAndSellsFillsForGold()
         {
             // The civic district's button opens the market on its trade page (mode 0).
             _game.Tap("Settlement/CIVIC/CivicDistrictMenu(Clone)/_button");
@@ -326,7 +326,7 @@ namespace Belvevik.Tests.Settlement
         }
 
         [Fact]
-        public void TheSigilScreenSavesThePlayersNewSigil()
+        public void Job10_TheSigilScreenSavesThePlayersNewSigil()
         {
             // The player's sigil on the HUD opens the sigil creator, showing the sigil the player has (the default one).
             _game.Tap("PlayerSigil");
@@ -359,7 +359,7 @@ namespace Belvevik.Tests.Settlement
         }
 
         [Fact]
-        public void TheHudShowsAnArmyMarchingOnTheKingdom()
+        public void Job23_TheHudShowsAnArmyMarchingOnTheKingdom()
         {
             // A neighbour's army marches on the kingdom (the operator's attack): the HUD's incoming label counts down to it while it
             // marches (within the watchtower's warning time), on its incoming button, whose tap opens the defences.
