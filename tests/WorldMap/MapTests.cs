@@ -119,6 +119,8 @@ namespace Belvevik.Tests.WorldMap
             Assert.True(_game.Run(() => MapGame.Field<UILabel>(MapGame.Field<MapPlayerInfo>(target, "_playerInfo"), "_playerName").text == npc.Name), "the target is not shown");
             Assert.True(MapGame.Field<UISprite>(MapGame.Field<AttackTargetsWidget>(target, "_targetsWidget"), "_keepTarget").gameObject.activeSelf);
             _game.Server(() => { _game.Me.Recall(ours); return 0; }); // (the commander turns back, for the other tests)
+            _game.ReadyCommander(); // (home again: its panel closes with its path, and the map's next tap is the next test's)
+            Assert.True(_game.Run(() => !target.MapPanel.gameObject.activeInHierarchy, 40), "our march's panel stayed open");
         }
 
         // The kingdom menu's attack segment opens the attack screen; the player picks districts and attacks: the march
