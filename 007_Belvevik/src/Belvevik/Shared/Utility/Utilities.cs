@@ -271,7 +271,7 @@ namespace Belvevik.Shared.Utility
         {
             float result = -1;
             string versionStr = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
-            float.TryParse(versionStr.Substring(0,1), out result);
+            float.TryParse(versionStr.Split('.')[0], out result);
             
             return result;
         }
