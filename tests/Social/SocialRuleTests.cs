@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Belvevik.Gripeclient.Model;
 using Belvevik.Kotr.Model.Platform;
+using Belvevik.Shared.Utility;
 using Xunit;
 
 namespace Belvevik.Tests.Social
@@ -49,6 +50,14 @@ namespace Belvevik.Tests.Social
             relayed.AddField("message", new ChatMessage("Wanderer", "psst back", "w", "t").ToJson().ToString());
             relayed.AddField("timestamp", 5);
             Assert.Equal(new[] { null, null, "psst back", null }, new ChannelBase[] { realm, other, mine, broadcast }.Select(c => c.AcceptCommand(relayed)?.Message.Value));
+        }
+
+        // The alliance rejoin cooldown reads the server's unix timestamp back to a date: a date made a timestamp reads back as itself.
+        [Fact]
+        public void ADateMadeAUnixTimestampReadsBackAsItself()
+        {
+            var left = new System.DateTime(2020, 1, 2, 3, 4, 5, System.DateTimeKind.Utc);
+            Assert.Equal(left, Utilities.UnixTimestampToDateTime(Utilities.DateTimeToUnixTimestamp(left)));
         }
 
         sealed class Sender : ChannelBase.ICommandSender

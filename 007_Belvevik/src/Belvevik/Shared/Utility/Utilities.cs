@@ -1052,7 +1052,7 @@ namespace Belvevik.Shared.Utility
 
         public static long DateTimeToUnixTimestamp(DateTime dateTime)
         {
-            return (dateTime - new DateTime(1970, 1, 1, 0, 0, 0, 0, System.DateTimeKind.Utc)).Ticks / 10000;
+            return (dateTime - new DateTime(1970, 1, 1, 0, 0, 0, 0, System.DateTimeKind.Utc)).Ticks / TimeSpan.TicksPerSecond;
 
         }
 
