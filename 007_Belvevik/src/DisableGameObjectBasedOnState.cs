@@ -6,14 +6,14 @@ public class DisableGameObjectBasedOnState : MonoBehaviour
 
     private void Awake()
     {
-        // Outside debug builds the object is always hidden, whatever the flag says.
+        // Outside debug builds the object is shown only when the flag hides it in debug ones.
         if (ClientSingleton.Instance.GameConfig.IsDebug)
         {
             gameObject.SetActive(!_disableInDebug);
         }
         else
         {
-            gameObject.SetActive(false);
+            gameObject.SetActive(_disableInDebug);
         }
     }
 }

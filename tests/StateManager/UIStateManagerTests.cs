@@ -159,5 +159,22 @@ namespace Belvevik.Tests.StateManager
             Assert.Empty(dialog.ScreenHistoryStates);
             Assert.Equal(new[] { 7 }, System.Linq.Enumerable.Select(panel.ScreenHistoryStates, s => s.id));
         }
+
+        // A screen's part set to be hidden in debug builds shows in a release build (the shipped game config's).
+        [Fact]
+        public void APartHiddenInDebugBuildsShowsInARelease()
+        {
+            Belvevik.Tests.Behaviour.Plumbing.StartContext("http://127.0.0.1:9");
+            try
+            {
+                var part = new GameObject("release only");
+                part.SetActive(false);
+                var script = part.AddComponent<DisableGameObjectBasedOnState>();
+                typeof(DisableGameObjectBasedOnState).GetField("_disableInDebug", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(script, true);
+                part.SetActive(true);
+                Assert.True(part.activeSelf);
+            }
+            finally { Belvevik.Tests.Behaviour.Plumbing.EndContext(); }
+        }
     }
 }
