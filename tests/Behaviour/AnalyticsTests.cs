@@ -101,5 +101,26 @@ namespace Belvevik.Tests.Behaviour
             Assert.Equal(30, Posted(0).Events.Count);
             Assert.True(Time.time < start + 10);
         }
+
+        // In the editor (as on any player but Android's and iOS's) the push tags go to the service that only logs them.
+        [Fact]
+        public void InTheEditorAPushTagGoesToTheServiceThatLogsIt()
+        {
+            var logged = new List<string>();
+            Application.LogCallback log = (line, stack, type) => logged.Add(line);
+            RuntimePlatform platform = Application.platform;
+            Application.platform = RuntimePlatform.OSXEditor;
+            Application.logMessageReceived += log;
+            try
+            {
+                Cymetec.UrbanAirship.UrbanAirship.Instance.SetPushTag("vip");
+                Assert.Contains("Ignoring SetTag vip", logged);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+                Application.platform = platform;
+            }
+        }
     }
 }

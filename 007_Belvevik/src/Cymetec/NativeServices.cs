@@ -32,11 +32,11 @@ namespace Cymetec {
         {
             get 
             { 
-                // The Android implementation is created lazily on first use, not when the static
-                // constructor runs.
+                // The platform's implementation (Android's, else the stub) is created lazily on first
+                // use, not when the static constructor runs.
                 if(servicesImpl == null)
                 {
-                    servicesImpl = new NativeServicesAndroid();
+                    servicesImpl = Application.platform == RuntimePlatform.Android ? (INativeServices)new NativeServicesAndroid() : new NativeServicesStub();
                 }
                 return servicesImpl;
             }

@@ -15,20 +15,22 @@ namespace Cymetec.UrbanAirship
         private IAirshipService service;
 
         /// <summary>
-        /// First access creates a GameObject named "Promo" holding this component and the Android
-        /// service, and keeps it across scene loads. Every platform gets the Android service here.
+        /// First access creates a GameObject named "Promo" holding this component and the platform's
+        /// service (Android's, iOS's, else the stub), and keeps it across scene loads.
         /// </summary>
         public static UrbanAirship Instance {
             get {
                 if (instance == null) {
+                    Type serviceType = Application.platform == RuntimePlatform.Android ? typeof(AirshipServiceAndroid)
+                        : Application.platform == RuntimePlatform.IPhonePlayer ? typeof(AirshipServiceIOS) : typeof(AirshipServiceStub);
                     // Create the GameObject with reference to this script, add the script to that GameObject.
-                    var ob = new GameObject("Promo", typeof(UrbanAirship), typeof(AirshipServiceAndroid));
+                    var ob = new GameObject("Promo", typeof(UrbanAirship), serviceType);
 
                     // Create a reference to this script and set its memeber reference to itself.
                     instance = ob.GetComponent<UrbanAirship>();
                     // The service must be set before any tag call, otherwise SetPushTag and
                     // RemovePushTag fail on a null reference.
-                    instance.service = ob.GetComponent<AirshipServiceAndroid>();
+                    instance.service = (IAirshipService)ob.GetComponent(serviceType);
 
                     // Dont destroy objects instance from scene to scene.
                     DontDestroyOnLoad(ob);
