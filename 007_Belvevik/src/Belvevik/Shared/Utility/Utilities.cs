@@ -271,7 +271,7 @@ namespace Belvevik.Shared.Utility
         {
             float result = -1;
             string versionStr = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
-            float.TryParse(versionStr.Substring(0,1), out result);
+            float.TryParse(versionStr.Split('.')[0], out result);
             
             return result;
         }
@@ -1052,7 +1052,7 @@ namespace Belvevik.Shared.Utility
 
         public static long DateTimeToUnixTimestamp(DateTime dateTime)
         {
-            return (dateTime - new DateTime(1970, 1, 1, 0, 0, 0, 0, System.DateTimeKind.Utc)).Ticks / 10000;
+            return (dateTime - new DateTime(1970, 1, 1, 0, 0, 0, 0, System.DateTimeKind.Utc)).Ticks / TimeSpan.TicksPerSecond;
 
         }
 
