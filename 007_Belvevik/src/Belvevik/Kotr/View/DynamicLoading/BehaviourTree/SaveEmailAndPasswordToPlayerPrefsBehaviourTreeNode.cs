@@ -14,7 +14,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
         public Belvevik.Kotr.Utility.BehaviourTree.BehaviourState Update()
         {
             PlayerPrefs.SetString("username", _manager.AccountInfo.EMail);
-            PlayerPrefs.SetString("password", _manager.AccountInfo.Password);
+            PlayerPrefs.DeleteKey("password");
             return Belvevik.Kotr.Utility.BehaviourTree.BehaviourState.BTN_SUCCESS;
         }
 
