@@ -75,6 +75,8 @@ public class ServerSelectionNGUI : MediatedUi, IServerSelector
     private static readonly string CUSTOM_GAME_URL = @"http://{0}:8000";
     
     private static readonly string CUSTOM_CHAT_URL = @"{0}:8081";
+
+    private static readonly string CUSTOM_EVENT_URL = @"{0}:8085";
 	
 	private Dictionary<string, GameConfig> _configs;
     
@@ -170,6 +172,7 @@ public class ServerSelectionNGUI : MediatedUi, IServerSelector
         this._platformServicesUrlLabel.text = string.Format(CUSTOM_PLATFORM_SERVICES_URL, baseUrl);
         this._gameUrlLabel.text = string.Format(CUSTOM_GAME_URL, baseUrl);
         this._chatUrlLabel.text = string.Format(CUSTOM_CHAT_URL, baseUrl);
+        this._eventUrlLabel.text = string.Format(CUSTOM_EVENT_URL, baseUrl);
         this._endpointsUrlInput.text = string.Format(CUSTOM_GAME_URL, baseUrl);
         this._paymentsUrlLabel.text = string.Format(CUSTOM_PAYMENTS_URL, baseUrl);
     }

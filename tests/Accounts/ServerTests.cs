@@ -34,6 +34,11 @@ namespace Belvevik.Tests.AccountJobs
                 game.Restart();
                 Assert.True(game.Run(() => Shown("_presets") && Object.FindObjectOfType<UIPopupList>().items.Count > 0));
                 Assert.Equal(new[] { "stand-in" }, Object.FindObjectOfType<UIPopupList>().items);
+                // The custom form's addresses follow the host typed in it (the event server's too); back to the presets.
+                Press("_custom");
+                Type("_baseUrlLabel", "devbox");
+                Assert.Equal("devbox:8085", Game.Label("_eventUrlLabel"));
+                Press("_backButton");
                 Press("_presets");
                 Press("_serverListSubmit");
                 Assert.True(game.Run(() => Game.Label("_mainInteractionButtonLabel") == "register_continue_button".Localize()));
