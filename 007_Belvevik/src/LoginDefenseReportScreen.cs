@@ -32,8 +32,7 @@ public class LoginDefenseReportScreen : MediatedUi, IUIManaged
 
         _title = _titleHolder.InstantiatePrefab<DefenseReportTitle>();
         _defenseReportWidget = _defeatedHolder.InstantiatePrefab<LoginDefenseReportWidget>();
-        // Both report widgets start hidden and are revealed by ShowUI or by the title tween
-        // callbacks.
+        // Both report widgets start hidden and are revealed by the title tween callbacks.
         _defenseReportWidget.gameObject.SetActive(false);
 
         _commandersReportsWidget = _commandersAndReportListHolder.InstantiatePrefab<CommandersAndReportListWidget>();
@@ -94,19 +93,8 @@ public class LoginDefenseReportScreen : MediatedUi, IUIManaged
         _showHideTween.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
         _showHideTween.Play();
 
-        // A defended keep shows the title first and the rest follows through
-        // OnTitleShowHideComplete; otherwise the title is skipped and the widgets show at once.
-        if (_data.KeepDefended)
-        {
-            _title.ShowHideTweenGroup.Play();
-        }
-        else
-        {
-            _title.gameObject.SetActive(false);
-            _defenseReportWidget.Show();
-
-            _commandersReportsWidget.ShowHideTween.Play();
-        }
+        // The title shows first and the rest follows through OnTitleShowHideComplete.
+        _title.ShowHideTweenGroup.Play();
         ClientSingleton.Instance.AudioManager.PlaySound(_openSfx);
     }
 

@@ -44,6 +44,8 @@ namespace Belvevik.Tests.WorldMap
             _game.Game.Restart("_mainInteractionButton"); // (the loading screen's continue)
             LoginDefenseReportScreen login = _game.Screen<LoginDefenseReportScreen>(90);
             LoginDefenseReportWidget lost = login.GetComponentsInChildren<LoginDefenseReportWidget>(true).Single();
+            UILabel title = MapGame.Field<UILabel>(MapGame.Field<DefenseReportTitle>(login, "_title"), "_title"); // (the title first, then the report)
+            Assert.True(_game.Run(() => title.gameObject.activeInHierarchy && title.text == L10NUtils.Localize("login_report_keep_lost")), "no keep-lost title");
             UILabel[] labels = new[] { "_playerLabel", "_playerLevelLabel", "_allianceLabel", "_shieldTime" }.Select(f => MapGame.Field<UILabel>(lost, f)).ToArray();
             string[] shown = { npc.Name, L10NUtils.LocalizeNumber(_game.Server(() => npc.Level)), "The Old Guard" };
             Assert.True(_game.Run(() => labels.All(l => l.gameObject.activeInHierarchy) && labels.Take(3).Select(l => l.text).SequenceEqual(shown) && labels[3].text.Any(char.IsDigit)),
