@@ -51,8 +51,9 @@ namespace Belvevik.Kotr.Model.Parse
             }
             target.ResourceType = (ResourceTypes) Enum.Parse(typeof (ResourceTypes), resourceType);
             // This is a random multiple of the level and is not read from the server. At level 0
-            // it is always 0, and at high levels the product can overflow int.
-            target.ResourceAmount = target.Level * new Random().Next();
+            // it is always 0, and the multiplier is kept below int.MaxValue / level so that the
+            // product fits an int.
+            target.ResourceAmount = target.Level * new Random().Next(int.MaxValue / Math.Max(target.Level, 1));
             // loot_time and chance_loot_level are optional, but loot_tier is required.
             if (json.HasField("loot_time"))
             {
