@@ -18,10 +18,10 @@ namespace Belvevik.Kotr.Controller
 		static readonly string LEADERBOARD_PATH_MATCH_LEVEL = "&similiar_level=" + AccountsService.MATCH_USER_LEVEL_RANGE;
 		static readonly string LEADERBOARD_PATH_FILTERED = "&filter=privetor_mario";
 		/// <summary>
-		/// Realm order differs: the realm string goes in slot 4 directly after count, then
-		/// timestamp, then level match and filter.
+		/// Realm order differs: the realm string goes in slot 4 as the realm parameter after
+		/// count, then timestamp, then level match and filter.
 		/// </summary>
-		static readonly string LEADERBOARD_PATH_FORMAT_REALM = "v1/leaderboards/types/{0}/range?account_id={1}&start={2}&count={3}{4}&timestamp={5}{6}{7}";
+		static readonly string LEADERBOARD_PATH_FORMAT_REALM = "v1/leaderboards/types/{0}/range?account_id={1}&start={2}&count={3}&realm={4}&timestamp={5}{6}{7}";
 		
 		public LeaderboardsCommand (BaseNetContext context, string platformApiKey) : base(context, platformApiKey)
 		{
