@@ -303,7 +303,6 @@ public class MapBackgroundPanel : MonoBehaviour, IUIManaged
     /// </summary>
     public void Init(IMapPanelColumn mainWidget, IMapPanelColumn extraInfoWidget, ExtraInfoAlignment infoAlignment, BackgroundType bgType, string icon)
     {
-        SetIcon(icon);
         _bg.spriteName = bgType == BackgroundType.NORMAL || bgType == BackgroundType.NORMAL_WITH_ARROW ? BG_TYPE_NORMAL : BG_TYPE_WARNING;
 
         _panelArrow.gameObject.SetActive(bgType == BackgroundType.NORMAL_WITH_ARROW || bgType == BackgroundType.WARNING_WITH_ARROW);
@@ -316,9 +315,9 @@ public class MapBackgroundPanel : MonoBehaviour, IUIManaged
             _panelArrow.color = Utilities.KOTR_Red_Color;
         }
 
-        // Reset destroys the previous columns, so it has to run after the icon is set, because it
-        // clears the icon.
+        // Reset destroys the previous columns and clears the icon, so the icon is set after it.
         Reset();
+        SetIcon(icon);
 
         _infoAlignment = infoAlignment;
 
