@@ -281,7 +281,7 @@ public class DigitCRTTile : DigitBaseTile
                 }
             }
         }
-        else if (material == SigilMaterial && _occupierUserId != null && zoomLevelNormalized > 0.5f)
+        else if (material == SigilMaterial && _occupied && _occupierUserId != null && zoomLevelNormalized > 0.5f)
         {
             ClientSingleton.Instance.SigilManager.RequestSigil(_occupierUserId, SetSigilCallBack);
 

@@ -335,10 +335,10 @@ public class DigitShrineTile : DigitBaseTile
 			}
 		} else if (material == this.SigilMaterial)
 		{
-			if(_occupierId != null)
+			if(_occupied && _occupierId != null)
 			{
-				// The sigil is requested again on every sigil pass. The callback fills
-				// sigilSpriteData, which is then drawn on a later pass.
+				// While occupied, the sigil is requested again on every sigil pass. The callback
+				// fills sigilSpriteData, which is then drawn on a later pass.
 				ClientSingleton.Instance.SigilLargeManager.RequestSigil(_occupierId, SetSigilCallBack);
 
 				if (sigilSpriteData != null && index + 4 < maxIndex)
