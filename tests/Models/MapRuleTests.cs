@@ -4,6 +4,8 @@ using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Utility;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Resources = UnityEngine.Resources;
 using Xunit;
 using Client = Belvevik.Tests.Requests.Client;
 
@@ -67,6 +69,21 @@ namespace Belvevik.Tests.Models
                 Assert.DoesNotContain(path.Nodes, n => n.X + paths.MatrixTopLeft.X == rock.X && n.Y + paths.MatrixTopLeft.Y == rock.Y);
                 Assert.Equal(2 * 1.41421356f, path.Length, 4);
             }
+        }
+
+        [Fact]
+        public void AMapPanelOpenedWithAnIconShowsIt()
+        {
+            Belvevik.Tests.Behaviour.Plumbing.FreshEngine();
+            Belvevik.Host.Placeholders.RegisterPrefabs(System.IO.Path.Combine(EngineLoop.ResourcesRoot, "prefabs.json"));
+            MapBackgroundPanel panel = Object.Instantiate(Resources.Load<GameObject>("MapBackgroundPanel")).GetComponent<MapBackgroundPanel>();
+
+            panel.Init(Object.Instantiate(Resources.Load<GameObject>("ArmyMarkerIncomingAttack")).GetComponent<ArmyMarkerIncomingAttack>(), null,
+                MapBackgroundPanel.ExtraInfoAlignment.APPEAR_ON_RIGHT, MapBackgroundPanel.BackgroundType.WARNING, "badge-incoming");
+
+            UISprite icon = Belvevik.Tests.WorldMap.MapGame.Field<UISprite>(panel, "_icon");
+            Assert.True(icon.gameObject.activeSelf);
+            Assert.Equal("badge-incoming", icon.spriteName);
         }
 
         [Fact]
