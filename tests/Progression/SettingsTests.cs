@@ -31,6 +31,13 @@ namespace Belvevik.Tests.Progression
             Assert.Equal(3f / 9, audio.MusicSourceManager.Source.volume, 4);
             Assert.Equal(8f / 9, audio.SoundEffectsSourceManager.Source.volume, 4);
             Assert.Equal(3f / 9, audio.MusicSourceManager.Volume, 4);
+            // The music that a scene's load starts, played at half by the volumes file, plays at half the music volume and leaves the
+            // player's preference as set.
+            ClientSingleton.Instance.VolumeOverridesManager.Volumes["music_01"] = 0.5f;
+            audio.PlayMusic("music/music_01", true);
+            ClientSingleton.Instance.VolumeOverridesManager.Volumes.Remove("music_01");
+            Assert.Equal(1.5f / 9, audio.MusicSourceManager.Source.volume, 4);
+            Assert.Equal(3f / 9, UserPrefs.GetFloat("volume_music", true), 4);
             _player.Tap(options.closeButton.gameObject);
             _game.Await(() => !options.gameObject.activeInHierarchy, "the options closed");
         }

@@ -146,9 +146,9 @@ namespace Belvevik.Kotr.Services
                     }
                     else
                     {
-                        // Non-one-shot playback stores the scaled volume as the user preference
-                        // through the Volume setter.
-                        sourceManager.Volume = volume;
+                        // Non-one-shot playback sets the scaled volume on the source only, so the
+                        // user preference stays as set.
+                        sourceManager.Source.volume = volume;
                         sourceManager.Source.clip = clip;
                         sourceManager.Source.Play();
                     }
