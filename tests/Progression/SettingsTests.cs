@@ -38,6 +38,9 @@ namespace Belvevik.Tests.Progression
             ClientSingleton.Instance.VolumeOverridesManager.Volumes.Remove("music_01");
             Assert.Equal(1.5f / 9, audio.MusicSourceManager.Source.volume, 4);
             Assert.Equal(3f / 9, UserPrefs.GetFloat("volume_music", true), 4);
+            // Without the override, the music plays at the music volume itself.
+            audio.PlayMusic("music/music_01", true);
+            Assert.Equal(3f / 9, audio.MusicSourceManager.Source.volume, 4);
             _player.Tap(options.closeButton.gameObject);
             _game.Await(() => !options.gameObject.activeInHierarchy, "the options closed");
         }

@@ -87,9 +87,7 @@ namespace Belvevik.Kotr.Services
             CurrentMusic = clip != null ? clip.name : null;
             if (clip != null)
             {
-                // Passes the music volume as the base, and PlaySound multiplies it by the music
-                // volume again, giving the square of it (0.75 becomes about 0.56).
-                return PlaySound(clip, MusicSourceManager.Volume, 1.0f, false, true);
+                return PlaySound(clip, 1.0f, 1.0f, false, true);
             }
 
             Logger.LogUi(LogLevel.INFO, string.Format("Music clip '{0}' is NULL", CurrentMusic));
