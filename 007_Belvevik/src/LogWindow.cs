@@ -234,10 +234,10 @@ public class LogWindow : MonoBehaviour, IUIManaged
 				multiplyer = 32;
 				break;
 			case TextureFormat.DXT1:
-				multiplyer = 8;
+				multiplyer = 4;
 				break;
 			case TextureFormat.DXT5:
-				multiplyer = 4;
+				multiplyer = 8;
 				break;
 			case TextureFormat.ETC_RGB4:
 				multiplyer = 4;

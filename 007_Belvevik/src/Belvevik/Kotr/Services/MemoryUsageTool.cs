@@ -281,10 +281,10 @@ namespace Belvevik.Kotr.Services
 					bpp *= 32;
 					break;
 				case TextureFormat.DXT1:
-					bpp *= 8;
+					bpp *= 4;
 					break;
 				case TextureFormat.DXT5:
-					bpp *= 4;
+					bpp *= 8;
 					break;
 				case TextureFormat.ETC_RGB4:
 					bpp *= 4;
