@@ -89,12 +89,14 @@ public class NumberInput : MonoBehaviour
                 // Min is applied after max, so if _minSettable exceeds _maxSettable the min wins.
                 // Example: range 0..10 and a request of 15 stores 10.
                 _currentValue = Mathf.Max(Mathf.Min(_maxSettable, value), _minSettable);
+                // The text shows the clamped value even when it did not change, so a typed number
+                // beyond a bound that is already reached is replaced.
+                _input.text = L10NUtils.LocalizeNumber(_currentValue);
 
-                // Listeners and the text only update when clamping actually changed the value, so
-                // a request beyond a bound that is already reached is silent.
+                // Listeners only update when clamping actually changed the value, so a request
+                // beyond a bound that is already reached is silent.
                 if (_currentValue != lastValue)
                 {
-                    _input.text = L10NUtils.LocalizeNumber(_currentValue);
                     if (onValueChange != null)
                     {
                         onValueChange(_currentValue);

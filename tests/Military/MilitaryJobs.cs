@@ -162,6 +162,13 @@ namespace Belvevik.Tests.MilitaryJobs
             Assert.True(_game.Run(() => Ui.IsShowing("DisbandTroopPopup") && (popup = Find<DisbandTroopPopup>(p => true)) != null, 10), "the disband popup did not show");
             _game.Run(() => false, 0.2);
             NumberInput amount = popup.GetComponentInChildren<NumberInput>();
+            // A number typed past the reserve shows the reserve, also once the amount is already there; then the player types 1 again.
+            UIInput field = amount.GetComponentInChildren<UIInput>();
+            void Type(int number) { field.SendMessage("OnInput", new string('\b', field.text.Length) + number + "\n", SendMessageOptions.DontRequireReceiver); }
+            Type(pool + 1);
+            Type(pool + 5);
+            Assert.Equal((pool, L10NUtils.LocalizeNumber(pool)), (amount.CurrentValue, field.text));
+            Type(1);
             Click(amount, "_plusButton");
             Assert.Equal(2, amount.CurrentValue);
             Click(popup, "_disbandButton");
