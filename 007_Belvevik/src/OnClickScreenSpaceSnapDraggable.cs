@@ -38,6 +38,15 @@ public class OnClickScreenSpaceSnapDraggable : MonoBehaviour
 	      Logger.LogUi(LogLevel.ERROR, "OnClickScreenSpaceSnapDraggable component on " +  gameObject.name + ": target is null");
 		}
     }
+
+	private void OnDestroy()
+	{
+		if (Target)
+		{
+			Target.onClickWithoutDrag -= OnPlaneClick;
+			Target.onHoverStateChanged -= OnHoverChanged;
+		}
+	}
 	
 	/// <summary>
 	/// Hit-tests the widget's screen rectangle against the mouse, because the draggable panel takes
