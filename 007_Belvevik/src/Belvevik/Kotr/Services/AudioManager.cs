@@ -87,9 +87,7 @@ namespace Belvevik.Kotr.Services
             CurrentMusic = clip != null ? clip.name : null;
             if (clip != null)
             {
-                // Passes the music volume as the base, and PlaySound multiplies it by the music
-                // volume again, giving the square of it (0.75 becomes about 0.56).
-                return PlaySound(clip, MusicSourceManager.Volume, 1.0f, false, true);
+                return PlaySound(clip, 1.0f, 1.0f, false, true);
             }
 
             Logger.LogUi(LogLevel.INFO, string.Format("Music clip '{0}' is NULL", CurrentMusic));
@@ -146,9 +144,9 @@ namespace Belvevik.Kotr.Services
                     }
                     else
                     {
-                        // Non-one-shot playback stores the scaled volume as the user preference
-                        // through the Volume setter.
-                        sourceManager.Volume = volume;
+                        // Non-one-shot playback sets the scaled volume on the source only, so the
+                        // user preference stays as set.
+                        sourceManager.Source.volume = volume;
                         sourceManager.Source.clip = clip;
                         sourceManager.Source.Play();
                     }
