@@ -56,6 +56,19 @@ namespace Belvevik.Tests.Models
         }
 
         [Fact]
+        public void ALockedCommanderCannotAttack()
+        {
+            using (new StandIn())
+            {
+                // A new player owns commander 1 only: commander 2 is locked, with no commander record.
+                CommanderData locked = Client.Service<CommanderService>().GetCommander(2);
+
+                Assert.True(locked.IsLocked);
+                Assert.False(locked.CanAttack);
+            }
+        }
+
+        [Fact]
         public void AHealThatHasJustStartedIsBarelyComplete()
         {
             using (StandIn standIn = new StandIn())

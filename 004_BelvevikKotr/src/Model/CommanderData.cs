@@ -184,7 +184,7 @@ namespace Belvevik.Kotr.Model
 		{
 			get
 			{
-				return (Commander.State == CommanderState.IDLE || Commander.State == CommanderState.DEFENDING) &&
+				return Commander != null && (Commander.State == CommanderState.IDLE || Commander.State == CommanderState.DEFENDING) &&
 					!Commander.IsOutOfAction && !Commander.IsInjured && !Commander.IsHealing && Commander.Army != null && Commander.Army.TotalTroops > 0;
 			}
 		}
