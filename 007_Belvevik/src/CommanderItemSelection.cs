@@ -354,14 +354,15 @@ public class CommanderItemSelection : MonoBehaviour
 
   public void Setup(List<CommanderData> data, int startCommanderId)
   {
-    _data = data;
-
-    // With an empty list nothing is shown and no callback fires; the arrow handlers must not run
-    // before data arrives, since clamping to -1 would index out of range.
+    // An empty list leaves the widget unchanged: the current list and index are kept and no
+    // callback fires. The arrow handlers must not run before data arrives, since there is no list
+    // to index then.
     if (data.Count == 0)
     {
       return;
     }
+
+    _data = data;
 
     CommanderData commanderData = null;
     CommanderData cdata = _data.Find((CommanderData obj) =>

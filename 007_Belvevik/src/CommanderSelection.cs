@@ -184,11 +184,11 @@ public class CommanderSelection : MonoBehaviour {
 	}
 	
 	public void Setup(List<CommanderData> data, int startCommanderId=-1) {
-		this._data = data;
-		// An empty list leaves the widget unchanged, and the current index is kept.
+		// An empty list leaves the widget unchanged: the current list and index are kept.
 		if (data.Count == 0) {
 			return;
 		}
+		this._data = data;
 		
 		// On first setup, a requested id wins, then the auto-picked attacker, then index 0. The
 		// callback fires only on this path.
