@@ -145,6 +145,16 @@ public class CommanderItemSelection : MonoBehaviour
     _commanderClicked.gameObject.SetActive(!_isBuffViewOn);
   }
 
+  /// <summary>
+  /// Hiding the widget stops a running fade: it is settled here, so arrow clicks are taken again and
+  /// the bust is opaque.
+  /// </summary>
+  private void OnEnable()
+  {
+    _animatingToNewCommander = false;
+    _commanderImage.alpha = 1f;
+  }
+
   private void OnLeftArrowClick(GameObject go)
   {
     ChangeSelectedCommander(_commanderIndex - 1);

@@ -100,6 +100,10 @@ public class CommanderSelection : MonoBehaviour {
 	
 	void OnEnable() {
 		this._commanderIndex = -1;
+		// Hiding the widget stops a running fade: it is settled here, so arrow clicks are taken again
+		// and the bust is opaque.
+		this._animatingToNewCommander = false;
+		this._commanderImage.alpha = 1;
 	}
 	
 	void OnLeftArrowClick(GameObject go) {

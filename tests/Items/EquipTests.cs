@@ -41,4 +41,42 @@ namespace Belvevik.Tests.Items
                 w => w.Item?.ItemId == 1 && w.GetComponentInChildren<CraftSpriteController>()?.Item?.ItemId == 1);
         }
     }
+
+    public class AssignTabCommanderTests
+    {
+        // In a game of its own past the tutorial, with a sword and commander 2 enlisted and on the roster: the assign tab opens on
+        // commander 1; the player taps its right arrow and at once the materials tab, which hides the assign tab before the bust
+        // has faded back. Back on the assign tab, its right arrow still turns it to commander 2.
+        [Fact]
+        public void TheCommanderArrowsStillTurnAfterTheAssignTabWasLeftMidFade()
+        {
+            using (Game g = new Game(true))
+            {
+                lock (g.World.Lock) { g.Player.AddItem('I', 1, 1, 1); g.Player.UnlockCommander(2); g.Player.Activate(2, 1, false); }
+                Game.Service<GameService>().ForceSyncWithGameServer(new Belvevik.Kotr.Utility.CallbackContainer<int>(r => { }, e => { }));
+                Assert.True(g.Run(() => Game.Service<CommanderService>().CommanderIsRostered(2) && Game.Service<CraftingService>().GetMyItems().Any(i => i.ItemId == 1)),
+                    "the sword or commander 2 did not reach the game");
+                GameObject crafting = null;
+                Assert.True(g.Tap("CraftingButton", () => (crafting = ItemsGame.Shown("CraftingScreen(Clone)")) != null, 20), "the crafting screen did not open");
+                CommanderItemSelection commanders = OpenAssign(g, crafting);
+                UIEventListener right = Belvevik.Tests.WorldMap.MapGame.Field<UIEventListener>(commanders, "_rightArrowButton");
+                Assert.True(g.Run(() => right.gameObject.activeInHierarchy), "no right arrow");
+                right.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                g.Tap(ItemsGame.Shown("_materialsButton", crafting));
+
+                Assert.Same(commanders, OpenAssign(g, crafting));
+                g.Tap(right.gameObject);
+                string second = Belvevik.Shared.Utility.Locale.L10NUtils.Localize("commander_name_CMD_2");
+                Assert.True(g.Run(() => Belvevik.Tests.WorldMap.MapGame.Field<UILabel>(commanders, "_commanderNameLabel").text == second, 5), "the arrow did not turn to commander 2");
+            }
+        }
+
+        // The items tab, then its assign button on the selected item (the sword): the assign tab's commander widget.
+        static CommanderItemSelection OpenAssign(Game g, GameObject crafting)
+        {
+            g.Tap(ItemsGame.Shown("_itemsButton", crafting));
+            g.Tap(ItemsGame.Shown("_assignButton", ItemsGame.Shown("CraftItemsTab(Clone)", crafting)));
+            return ItemsGame.Shown("AssignCommanderItemsTab(Clone)", crafting).GetComponentInChildren<CommanderItemSelection>();
+        }
+    }
 }
