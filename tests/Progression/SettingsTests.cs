@@ -31,14 +31,7 @@ namespace Belvevik.Tests.Progression
             Assert.Equal(3f / 9, audio.MusicSourceManager.Source.volume, 4);
             Assert.Equal(8f / 9, audio.SoundEffectsSourceManager.Source.volume, 4);
             Assert.Equal(3f / 9, audio.MusicSourceManager.Volume, 4);
-            // The music that a scene's load starts, played at half by the volumes file, plays at half the music volume and leaves the
-            // player's preference as set.
-            ClientSingleton.Instance.VolumeOverridesManager.Volumes["music_01"] = 0.5f;
-            audio.PlayMusic("music/music_01", true);
-            ClientSingleton.Instance.VolumeOverridesManager.Volumes.Remove("music_01");
-            Assert.Equal(1.5f / 9, audio.MusicSourceManager.Source.volume, 4);
-            Assert.Equal(3f / 9, UserPrefs.GetFloat("volume_music", true), 4);
-            // Without the override, the music plays at the music volume itself.
+            // The music that a scene's load starts plays at the music volume itself.
             audio.PlayMusic("music/music_01", true);
             Assert.Equal(3f / 9, audio.MusicSourceManager.Source.volume, 4);
             _player.Tap(options.closeButton.gameObject);

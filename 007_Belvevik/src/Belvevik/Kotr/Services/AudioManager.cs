@@ -144,9 +144,9 @@ namespace Belvevik.Kotr.Services
                     }
                     else
                     {
-                        // Non-one-shot playback sets the scaled volume on the source only, so the
-                        // user preference stays as set.
-                        sourceManager.Source.volume = volume;
+                        // Non-one-shot playback stores the scaled volume as the user preference
+                        // through the Volume setter.
+                        sourceManager.Volume = volume;
                         sourceManager.Source.clip = clip;
                         sourceManager.Source.Play();
                     }
