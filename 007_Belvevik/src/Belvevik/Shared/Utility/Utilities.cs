@@ -674,11 +674,12 @@ namespace Belvevik.Shared.Utility
 
         public static bool SequenceEqual<T>(List<T> list1, List<T> list2)
         {
-            bool isEqual = true;
+            bool isEqual = list1.Count == list2.Count;
+            int index = 0;
 
             foreach (T elem in list1)
             {
-                if (list2.Find( delegate(T a){ return a.Equals(elem); }) == null)
+                if (!isEqual || !EqualityComparer<T>.Default.Equals(list2[index++], elem))
                 {
                     isEqual = false;
                     break;
