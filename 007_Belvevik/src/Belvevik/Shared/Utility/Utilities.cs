@@ -674,12 +674,17 @@ namespace Belvevik.Shared.Utility
 
         public static bool SequenceEqual<T>(List<T> list1, List<T> list2)
         {
-            bool isEqual = list1.Count == list2.Count;
+            if (list1.Count != list2.Count)
+            {
+                return false;
+            }
+
+            bool isEqual = true;
             int index = 0;
 
             foreach (T elem in list1)
             {
-                if (!isEqual || !EqualityComparer<T>.Default.Equals(list2[index++], elem))
+                if (!EqualityComparer<T>.Default.Equals(list2[index++], elem))
                 {
                     isEqual = false;
                     break;
